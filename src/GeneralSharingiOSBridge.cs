@@ -1,0 +1,4 @@
+/// <summary>
+/// Empty type.
+/// </summary>
+public class GeneralSharingiOSBridge { }

@@ -1,0 +1,7 @@
+using UnityEngine;
+using com.norvira.gop_tt.communications.api;
+
+public class HintEnterArea : HintBase
+{
+
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class QuitGameComponent : PopupBase
+{
+    public void YesPressed()
+    {
+        Application.Quit();
+    }
+
+    public void NoPressed()
+    {
+        Close(true);
+    }
+}

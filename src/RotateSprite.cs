@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds rSpeed degrees per frame, so the speed depends on frame rate.
+/// </summary>
+public class RotateSprite : MonoBehaviour
+{
+  public float rSpeed;
+
+  private void Start()
+  {
+  }
+
+  private void Update()
+  {
+    Vector3 eulerAngles = ((Component) this).transform.eulerAngles;
+    eulerAngles.z += this.rSpeed;
+    ((Component) this).transform.eulerAngles = eulerAngles;
+  }
+}
