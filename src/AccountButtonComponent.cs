@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using com.norvira.unity.assets;
-using LbUnityTools;
 
 /// <summary>
 /// One linked account in the choose-account grid. A press sends the account's device id up to

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using WHE;
 
 /// <summary>
 /// Four preset bet buttons for the bet phase; each checks the local chip balance before sending a

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using com.norvira.unity.assets;
 using com.norvira.unity.localization;
 using Holoville.HOTween;
-using HoloVille;
 using com.norvira.unity.extension;
 using com.norvira.utility;
 using com.norvira.unity.singleton;
 using com.norvira.unity.restful;
 using com.norvira.unity.events;
-using com.pg.constant;
-using com.photon.phunity;
 using com.norvira.unity.controller;
 
 /// <summary>

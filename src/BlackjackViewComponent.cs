@@ -5,7 +5,6 @@ using com.norvira.unity.assets;
 using com.norvira.utility;
 using com.norvira.gop_tt.client.blackjack;
 using com.norvira.gop_tt.client.worldnav.model;
-using WHE;
 
 /// <summary>
 /// View for one blackjack table: builds the scene hierarchy, subscribes to controller events and

@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.norvira.gop_tt.communications.api;
-using Communication;
 
 /// <summary>
 /// One command with its payload, retry count, timing and timeout settings.

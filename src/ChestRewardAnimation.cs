@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LbUnityTools;
 using UnityEngine;
-using norvira.unity.scripts.loaders;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.unity.assets;
 using com.norvira.utility;
@@ -11,7 +9,6 @@ using com.norvira.unity.popup;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using com.norvira.unity.logging;
-using means.framework.loadingmanager;
 using Spine;
 using Spine.Unity;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TienLenProject.CustomManager.Definition;
 
 /// <summary>
 /// Serializable so Unity can save these fields and show them in the Inspector.

@@ -1,13 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
-using LbUnityTools;
-using means.framework.loadingmanager;
 using UnityEngine;
 using com.norvira.unity.popup;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.unity;
 using System;
-using ArabicSupport;
 
 /// <summary>
 /// Lists the profiles for every linked device id and restarts the game with the chosen one.

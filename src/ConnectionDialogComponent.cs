@@ -1,4 +1,5 @@
 using UnityEngine;
+using com.norvira.gop_tt.communications.api;
 
 /// <summary>
 /// Full-screen notice shown when the connection fails; pauses the communicator and spins a sprite.

@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using SmartFoxClientAPI.Data;
-using SmartFoxClientAPI;
-using SmartFoxClientAPI.Requests;
 using Prime31;
 using com.norvira.gop_tt.communications.api;
 

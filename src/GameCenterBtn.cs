@@ -1,6 +1,5 @@
 using UnityEngine;
 using Prime31;
-using GameFramework;
 
 /// <summary>
 /// One component serves three roles, chosen by its flags: quest list, achievements, or sign-out.

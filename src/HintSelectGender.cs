@@ -1,7 +1,6 @@
 using UnityEngine;
 using com.norvira.gop_tt.communications.api;
 
-using LoadingIndicator = com.norvira.gop_tt.communications.api.components.LoadingIndicator;
 
 public class HintSelectGender : HintBase
 {

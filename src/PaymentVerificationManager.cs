@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Ixlalio.Analytics;
 using com.norvira.gop_tt.communications.api;
 
 public class PaymentVerificationManager : Singleton<PaymentVerificationManager>

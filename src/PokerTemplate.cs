@@ -132,8 +132,8 @@ public class PokerTemplate {
 				JSONObject blindInstance = blINdList[i];
 				int smallBlind = (int)blindInstance["smallBlind"].n;
 				int bigBlind = (int)blindInstance["bigBlind"].n;
-				blindLevels.Add(new Blind(Blind.TYPE_SMALL, i, smallBlind));
-				blindLevels.Add(new Blind(Blind.TYPE_BIG, i, bigBlind));
+				blindLevels.Add(new Blind(Blind.TYPE_SMALL_BLIND, i, smallBlind));
+				blindLevels.Add(new Blind(Blind.TYPE_BIG_BLIND, i, bigBlind));
 			}
 		}
 	}

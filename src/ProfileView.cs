@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameLogic;
 
 /// <summary>
 /// Popup that fills one player's profile from a profile request reply; CustomStart takes the user

@@ -119,8 +119,8 @@ public class SaloonInfoBigWinPopup : MonoBehaviour {
 
 			}
 			// Only blind level 0 is shown, meaning the blinds at the start of the tournament.
-			string bigBlind = UITools.ShortFormatNumber(mLocation.getBlindByTypeAndLevel(Blind.TYPE_BIG, 0).amount, 1000).ToString ();
-			string smallBlind = UITools.ShortFormatNumber(mLocation.getBlindByTypeAndLevel(Blind.TYPE_SMALL, 0).amount, 1000).ToString ();
+			string bigBlind = UITools.ShortFormatNumber(mLocation.getBlindByTypeAndLevel(Blind.TYPE_BIG_BLIND, 0).amount, 1000).ToString ();
+			string smallBlind = UITools.ShortFormatNumber(mLocation.getBlindByTypeAndLevel(Blind.TYPE_SMALL_BLIND, 0).amount, 1000).ToString ();
 			BlindsAmountLabel.text = smallBlind + "/" + bigBlind;
 		}
 		// Being locked by access takes priority over timing. The unlock button and lock icon

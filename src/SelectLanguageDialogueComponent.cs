@@ -1,8 +1,6 @@
-using Ixlalio.Analytics;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using BuildSettings;
 
 
 public class SelectLanguageDialogueComponent : PopupBase

@@ -1,6 +1,4 @@
-using Ixlalio.Analytics;
 using UnityEngine;
-using BuildSettings;
 
 public class SelectLanguageInfoComponent : MonoBehaviour 
 {

@@ -7,15 +7,6 @@ using com.norvira.gop_tt.communications;
 using com.norvira.gop_tt.client.game.scripts;
 using com.norvira.gop_tt.client.shared.gui;
 
-using Windows;
-using Windows.Globals;
-using Windows.Magic.Events;
-using Windows.Tables;
-using Windows.Socket;
-using Windows.Zone;
-using Windows.Login;
-using Windows.Master.Data;
-using Windows.Matchmaking;
 
 
 public class SettingsButtonComponent : MonoBehaviour

@@ -8,7 +8,6 @@ using com.norvira.gop_tt.communications;
 using com.norvira.gop_tt.communications.packets;
 using com.norvira.gop_tt_base.helpers;
 
-using SmartFox2X.Entities.Data;
 
 using Inventory = com.norvira.gop_tt.communications.api.InventoryService;
 

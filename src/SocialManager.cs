@@ -1,12 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Linq;
-using UASDK;
 using Facebook.MiniJSON;
 using System.Collections.Generic;
 using System;
 using com.norvira.gop_tt.communications.api;
-using com.ootii.Messages;
 
 /// <summary>
 /// Hub for friend invites, friend lists, profile-picture caching, screenshot sharing and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LbUnityTools;
 
 /// <summary>
 /// Toggles between an inactive and an active child object. Exactly one of the two is shown after

@@ -32,7 +32,7 @@ public class UserInfoDataProccessor : Singleton<UserInfoDataProccessor> {
         // Nothing below runs in that case.
         if(Singleton<UserGameInfo>.Instance.userId != -1){
             Singleton<UserGameInfo>.Instance.userId = -1;
-            Singleton<com.norvira.gop_tt.client.game.ApplicationManager>.Instance.RestartGame();
+            Singleton<ApplicationManager>.Instance.RestartGame();
             return;
         }
 
