@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.communications.api.services;
-using com.norvira.gop_tt.utils;
 using System.Globalization;
 using System.Linq;
 using DeltaDNA;

@@ -1,14 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using com.norvira.unity.assets;
-using com.norvira.unity.localization;
 using Holoville.HOTween;
-using com.norvira.unity.extension;
 using com.norvira.utility;
-using com.norvira.unity.singleton;
-using com.norvira.unity.restful;
-using com.norvira.unity.events;
-using com.norvira.unity.controller;
 
 /// <summary>
 /// Pool of card objects for one blackjack table; cards are reused by flipping isUsed rather than

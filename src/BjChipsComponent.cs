@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.norvira.unity.assets;
-using com.norvira.unity.controller;
 
 public class BjChipsComponent : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.norvira.utility;
-using com.norvira.user.model;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using com.norvira.gop_tt.games;
 using System.Collections.Generic;
 public class BuddyData
 {

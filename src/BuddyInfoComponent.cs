@@ -4,7 +4,6 @@ using UnityEngine;
 using com.norvira.gop_tt.client.poker;
 using com.norvira.gop_tt.communications;
 using com.norvira.gop_tt.communications.api;
-using com.norvira.gop_tt.logic;
 using com.norvira.unity.assets;
 
 /// <summary>

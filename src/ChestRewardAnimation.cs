@@ -5,10 +5,8 @@ using UnityEngine;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.unity.assets;
 using com.norvira.utility;
-using com.norvira.unity.popup;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using com.norvira.unity.logging;
 using Spine;
 using Spine.Unity;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using Holoville.HOTween;
-using com.norvira.core;
 using com.norvira.utility;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using com.norvira.unity.popup;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.unity;
 using System;

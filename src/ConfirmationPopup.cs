@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using com.norvira.gop_tt.communications.api;
-using com.norvira.gop_tt_base.helpers;
 
 public class ConfirmationPopup : PopupBase 
 {

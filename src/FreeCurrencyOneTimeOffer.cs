@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using com.norvira.logger;
 
 /// <summary>
 /// A one-time free currency offer button; the reward text comes from the user's free currency list.

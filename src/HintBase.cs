@@ -26,6 +26,9 @@ public class HintBase : PopupBase
 	[Tooltip("Turn animations on or off (scale/bounce).")]
 	public bool EnterAnimation = true;
 
+	[Tooltip("Ease of the enter animations.")]
+	public EaseType inAnimation = EaseType.EaseOutBack;
+
 	[Tooltip("After this level, the hint won't be shown anymore. (0 = no cap)")]
 	public int LevelCap = 7;
 

@@ -183,7 +183,7 @@ public class ItemCurrency : MonoBehaviour
 			}
 			else
 			{
-				int startAmount = mShopType == ShopData.GOLD ? Singleton<ShopController>.Instance.GoldStartAmount : Singleton<ShopController>.Instance.ChipsStartAmount;
+				int startAmount = (int)(mShopType == ShopData.GOLD ? Singleton<ShopController>.Instance.GoldStartAmount : Singleton<ShopController>.Instance.ChipsStartAmount);
 				float startPrice = mShopType == ShopData.GOLD ? Singleton<ShopController>.Instance.GoldStartPrice : Singleton<ShopController>.Instance.ChipsStartPrice;
 				// This is the amount the price would buy at the starting rate. With a start price
 				// of 0.99, a start amount of 1000 and a price of "4.99", floor(5.04) × 1000 =

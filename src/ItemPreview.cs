@@ -139,7 +139,7 @@ public class ItemPreview : MonoBehaviour {
 		{
 			HatComponent _component = animatedHatSlot.GetComponent<HatComponent>();
 			// Skips the call while the win animation is already current, so it is not restarted.
-			if (_component.currentModel.animationState != _component.GetAnimationStateName(HatComponent.HatAnimationState.win)) {
+			if (_component.currentModel.animationState != _component.GetAnimationStateName(HatState.ROYALFLUSH)) {
 				animatedHatSlot.GetComponent<HatComponent>().PlayWinAnimation();
 			}
 		}

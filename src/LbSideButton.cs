@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Holoville.HOTween;
-using com.norvira.gop_tt.log;
 
 public class LbSideButton : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.norvira.gop_tt.log;
 
 /// <summary>
 /// Leaderboard Top Bar Big Win

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using com.norvira.gop_tt.log;
 
 /// <summary>
 /// Leaderboard Top Bar Normal

@@ -80,7 +80,7 @@ public class LoadingIndicator : MonoBehaviour
         Singleton<ExternalCommunicator>.Instance.OnCallFailed += CancelLoading;
     }
 
-    public void StartLoading(int _callId)
+    public void StartLoading(int _callId = -1)
     {
         startLoading(_callId, mTimeOut, string.Empty, 0.0f, string.Empty, false);
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using com.norvira.gop_tt.log;
 
 public class NotificationData
 {
@@ -33,7 +32,7 @@ public class NotificationData
 			//Force ignore incomming inivte requests older than 15 minutes
 			if(itemData.gameId != -1)
 			{
-				int secondsAgo = Mathf.RoundToInt((Singleton<TimeManager>.Instance.serverTime - itemData.time) / 1000f);
+				int secondsAgo = Mathf.RoundToInt((float)((Singleton<TimeManager>.Instance.serverTime - itemData.time) / 1000f));
 				int minutesAgo = secondsAgo / 60;
 
 				if(minutesAgo > 15)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using com.norvira.gop_tt.log;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.client.worldnav.controller;
 

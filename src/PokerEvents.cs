@@ -87,7 +87,7 @@ public class PokerEvents
             OnShowContextMenu(userId, nickName, position);
     }
 
-    public void PlayerAction(int _action, long _raiseAmount)
+    public void PlayerAction(int _action, long _raiseAmount = 0)
     {
         if (OnPlayerAction != null)
             OnPlayerAction(_action, _raiseAmount);

@@ -225,7 +225,7 @@ public class PokerGUIManager : UnityEngine.MonoBehaviour
         generalUIManager.ToggleLeaderboardButton(_on, _bigWinId);
     }
 
-    public void UpdateHandValueIndicator(int _playerIndex, string _handType, int _value)
+    public void UpdateHandValueIndicator(int _playerIndex, string _handType, int _value = 0)
     {
         playerInfoManager.UpdateHandValueIndicator(_playerIndex, _handType, _value);
     }

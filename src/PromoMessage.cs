@@ -114,7 +114,7 @@ public class PromoMessage:PopupBase
 
 		promoMessageData = _promoMessageData;
 
-		if(promoMessageData.panelType == PromoMessageData.PanelType.OFFER)
+		if(promoMessageData.panelType == PromoMessageData.PanelType.DIRECT_PURCHASE)
 		{
 			// Only the first package id of an offer is used. A null result leaves the sale button
 			// showing "NODATA" and disables buying.
@@ -133,7 +133,7 @@ public class PromoMessage:PopupBase
 			duration = promoMessageData.duration - (Singleton<TimeManager>.Instance.serverTime/1000d - promoMessageData.startCooldown);
 		}
 
-		if(promoMessageData.panelType == PromoMessageData.PanelType.OFFER)
+		if(promoMessageData.panelType == PromoMessageData.PanelType.DIRECT_PURCHASE)
 		{
 			if(inShop == false)
 			{
@@ -456,7 +456,7 @@ public class PromoMessage:PopupBase
 	public void PopupPressed()
 	{
 		// Offers are only acted on through their buttons, and nothing fires from inside the shop.
-		if(inShop || promoMessageData.panelType == PromoMessageData.PanelType.OFFER)
+		if(inShop || promoMessageData.panelType == PromoMessageData.PanelType.DIRECT_PURCHASE)
 		{
 			return;
 		}

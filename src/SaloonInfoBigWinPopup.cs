@@ -3,7 +3,6 @@ using UnityEngine;
 
 using com.norvira.gop_tt.client.worldnav.model;
 using com.norvira.gop_tt.client.worldnav.controller;
-using com.norvira.gop_tt.client.shop.data;
 using com.norvira.utility;
 
 using com.norvira.gop_tt.communications.api;

@@ -4,8 +4,6 @@ using System.Diagnostics;
 using Debug=UnityEngine.Debug;
 
 using com.norvira.gop_tt.communications;
-using com.norvira.gop_tt.client.game.scripts;
-using com.norvira.gop_tt.client.shared.gui;
 
 
 

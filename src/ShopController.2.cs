@@ -5,11 +5,8 @@ using System.Linq;
 
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.communications;
-using com.norvira.gop_tt.communications.packets;
-using com.norvira.gop_tt_base.helpers;
 
 
-using Inventory = com.norvira.gop_tt.communications.api.InventoryService;
 
 /// <summary>
 /// Shop item built from one server JSON object. A field keeps its default when its key is absent,

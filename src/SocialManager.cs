@@ -309,7 +309,7 @@ public class SocialManager : Singleton<SocialManager>
             Debug.Log("r:" + r);
             friendData = new JSONObject(r, -2, false, false, true);
             onComplete(friendData);
-        }, null
+        }
                 );
 
 
@@ -361,7 +361,7 @@ public class SocialManager : Singleton<SocialManager>
             r = SpecialChar.DecodeEncodedNonAsciiCharacters(r);
             inviteAbleFriends = new JSONObject(r, -2, false, false, true);
             onComplete(inviteAbleFriends);
-        }, null
+        }
                 );
     }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.norvira.onenilteenscontroller;
 using Holoville.HOTween;
 
 /// <summary>

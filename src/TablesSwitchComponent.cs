@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
 using com.norvira.gop_tt.client.worldnav.controller;
-using com.norvira.gop_tt.client.worldnav.data;
+using com.norvira.gop_tt.client.worldnav.model;
 
 /// <summary>
 /// Keeps one switch button per open table, stacked upward from a fixed viewport anchor, plus one

@@ -5,7 +5,6 @@ using com.norvira.utility;
 using com.norvira.gop_tt.client.worldnav.model;
 
 using com.norvira.gop_tt.client.worldnav.controller;
-using com.norvira.user.model;
 
 /// <summary>
 /// Handle interactions with the top bar.

@@ -78,7 +78,7 @@ public class TopBarController : Singleton<TopBarController>
 		Singleton<PopupManager>.Instance.AddToQueue("HandRankMenu");
 	}
 
-	public void OpenNamePopup(bool manualTriggered)
+	public void OpenNamePopup(bool manualTriggered = false)
 	{
 		Singleton<PopupManager>.Instance.AddToQueue("EnterNamePopup", manualTriggered);
 	}

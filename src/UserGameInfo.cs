@@ -303,7 +303,7 @@ public class UserGameInfo : Singleton<UserGameInfo>
 		return this.mutedPlayers.Contains(userId);
 	}
 
-	public void AddGolChipsXp(long goldAmount, long chipsAmount, long xpAmount, List<int> itemIds, Vector3 viewportPos, string infoTitle = "", string infoMessage = "", string infoIconType = "", bool splashEffect = true, bool skipAnimation = false)
+	public void AddGolChipsXp(long goldAmount, long chipsAmount, long xpAmount = 0, List<int> itemIds = null, Vector3 viewportPos = default(Vector3), string infoTitle = "", string infoMessage = "", string infoIconType = "", bool splashEffect = true, bool skipAnimation = false)
 	{
 		// Reserve the amounts in the top bar before the setters fire, so their change events see
 		// the pending values.

@@ -120,7 +120,7 @@ namespace GameServer
             },
             ["v1.0/item/use-item.json"] = (r, u) =>
             {
-                var ids = (r["itemIds"] as JsonArray ?? new JsonArray()).Select(n => (int)(n?.GetValue<double>() ?? 0)).Where(i => i > 0).ToList();
+                var ids = (r["itemIds"] as JsonArray ?? new JsonArray()).Select(n => n is JsonValue v && v.TryGetValue(out double d) ? (int)d : 0).Where(i => i > 0).ToList();
                 var bad = ids.FirstOrDefault(i => w.Item(i)?.Type != "appearance" || u.Inventory.GetValueOrDefault(i) <= 0);
                 if (bad != 0) return Error("item_not_owned", "You do not own this item");
                 foreach (var it in ids.Select(w.Item)) { if (it.Sub == "hat") u.Hat = it.Id; if (it.Sub == "shirt") u.Shirt = it.Id; if (it.Sub == "pin") u.Pin = it.Id; }
@@ -279,6 +279,7 @@ namespace GameServer
             ["v1.0/bigwin/check-admission-cooldown.json"] = (r, u) => Cmd("CheckAdmissionCooldown", new JsonObject { ["status"] = new JsonObject { ["cooldown"] = Cooldown(u, Int(r, "eventId")) } }),
             ["v1.0/bigwin/remove-cooldown.json"] = (r, u) =>
             {
+                if (Cooldown(u, Int(r, "eventId")) <= 0) return Error("cooldown_not_active", "There is no cooldown to remove");
                 if (u.Gold < World.BigWinSkipPrice) return Error("not_enough_gold", "Not enough gold");
                 u.Gold -= World.BigWinSkipPrice; u.BigWinCooldown.Remove(Int(r, "eventId"));
                 return Cmd("RemoveCooldown", new JsonObject { ["status"] = new JsonObject { ["cooldown"] = 0 }, ["gold"] = u.Gold });
@@ -331,7 +332,7 @@ namespace GameServer
             return Cmd("DoAccountAuthentication", new JsonObject
             {
                 ["token"] = u.Token, ["userId"] = u.Id, ["needsTutorial"] = u.NeedsTutorial, ["isUserNew"] = isNew, ["affiliateId"] = u.Affiliate, ["campaignId"] = "",
-                ["connectProviders"] = u.Email != "" ? new JsonArray("orange") : new JsonArray(),
+                ["connectProviders"] = u.Email != "" ? new JsonArray(new JsonObject { ["providerName"] = "orange" }) : new JsonArray(),
             });
         }
 
@@ -361,7 +362,7 @@ namespace GameServer
         JsonObject GetProfiles(JsonObject r, User u)
         {
             var found = new List<User>();
-            foreach (var n in r["userIdList"] as JsonArray ?? new JsonArray()) if (n is JsonValue v && w.Users.TryGetValue((int)v.GetValue<double>(), out var q)) found.Add(q);
+            foreach (var n in r["userIdList"] as JsonArray ?? new JsonArray()) if (n is JsonValue v && v.TryGetValue(out double d) && w.Users.TryGetValue((int)d, out var q)) found.Add(q);
             foreach (var n in r["providerTokenList"] as JsonArray ?? new JsonArray())
             {
                 string dev = n is JsonObject o ? Str(o, "deviceId") : n is JsonValue v && v.TryGetValue(out string s) ? s : "";
@@ -550,9 +551,9 @@ namespace GameServer
         }
 
         // Seats the user: answers the table server's host (127.0.0.1) and port, the zone and the room ("id"), which the client joins.
-        JsonObject Seat(User u, Saloon s, string zone, long buyin, string ignore)
+        JsonObject Seat(User u, Saloon s, string zone, long buyin, string ignore, string id = null)
         {
-            string id = (s.Id * 10 + 1).ToString();
+            id ??= (s.Id * 10 + 1).ToString();
             if (id == ignore) id = (s.Id * 10 + 2).ToString();
             u.CurrentGame = id; u.CurrentLocation = s.Id;
             return new JsonObject
@@ -577,7 +578,7 @@ namespace GameServer
             if (!w.Accessible(u, s)) return Error("location_locked", "This saloon is locked", "error", "close_game");
             if (buyin < s.MinBuyin || buyin > s.MaxBuyin) return Error("buyin_out_of_range", "The buy-in must be between " + s.MinBuyin + " and " + s.MaxBuyin, "error", "close_game");
             if (u.Chips < buyin + s.Fee) return Error("not_enough_chips", "Not enough chips", "error", "close_game");
-            var o = Seat(u, s, "Pokerzone", buyin, Str(r, "ignoreGame"));
+            var o = Seat(u, s, "Pokerzone", buyin, Str(r, "ignoreGame"), gameId != "" && r["locationId"] == null ? gameId : null);
             o["privacyLevel"] = Int(r, "privacyLevel");
             return Cmd("PlayPokerGame", o);
         }

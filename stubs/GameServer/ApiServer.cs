@@ -88,7 +88,7 @@ namespace GameServer
             if (user != null) user.LastSeen = World.NowMs;
             JsonObject reply;
             if (!handlers.TryGetValue(method, out var h)) reply = Error("unknown_method", "Unknown method " + method);
-            else if (user == null && !noUser.Contains(method)) reply = Error("session_expired", "Not logged in", "restart_msg_1");
+            else if (user == null && !noUser.Contains(method)) reply = Error("session_expired", "Not logged in");
             else reply = h(req, user);
             if (req["cmdId"] != null) reply["cmdId"] = Num(req, "cmdId");
             return reply;
@@ -109,6 +109,8 @@ namespace GameServer
             var n = o?[key] as JsonValue;
             if (n == null) return dflt;
             if (n.TryGetValue(out double d)) return d;
+            if (n.TryGetValue(out long l)) return l;
+            if (n.TryGetValue(out int i)) return i;
             if (n.TryGetValue(out string s) && double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d)) return d;
             if (n.TryGetValue(out bool b)) return b ? 1 : 0;
             return dflt;

@@ -73,7 +73,7 @@ namespace GameServer
                 ["name"] = room, ["seatIndex"] = Me,
                 ["initRoomData"] = new JsonObject
                 {
-                    ["setPlayerInTurnIndex"] = -1, ["setPlayerInTurnTime"] = 0, ["rematchCost"] = 0, ["turnInfo"] = new JsonObject { ["index"] = -1 },
+                    ["setPlayerInTurnIndex"] = -1, ["setPlayerInTurnTime"] = 0, ["rematchCost"] = 0, ["turnInfo"] = TurnJson(null),
                     ["dealVersion"] = "v2", ["playersToSetOnTable"] = new JsonArray(), ["seats"] = SeatCount, ["tableCards"] = new JsonArray(),
                     ["dealer"] = dealer, ["smallblind"] = sb, ["bigblind"] = bb, ["handbetamount"] = 0, ["potSize"] = 0, ["isTutorial"] = false,
                     ["roundsStarted"] = hands, ["tourneyStarted"] = false, ["spinAndPlayPrize"] = 0, ["playerData"] = players,
@@ -177,17 +177,24 @@ namespace GameServer
             });
         }
 
+        // What the seat may do now; with no seat (the room snapshot between hands) everything is zero.
+        JsonObject TurnJson(Seat s)
+        {
+            long cost = s == null ? 0 : Math.Min(MaxBet() - s.bet, s.chips);
+            long minRaise = s == null ? 0 : Math.Min(s.chips, MaxBet() - s.bet + Math.Max(lastRaise, bb));
+            return new JsonObject
+            {
+                ["index"] = s == null ? -1 : s.index, ["name"] = s == null ? "" : s.name, ["minRaise"] = minRaise, ["costCall"] = cost,
+                ["chipAmount"] = s == null ? 0 : s.chips, ["potAmount"] = seats.Where(x => x != null).Sum(x => x.total), ["turntime"] = TurnSeconds,
+                ["maxRaise"] = s == null ? 0 : s.chips, ["betAmount"] = s == null ? 0 : s.bet, ["raiseSteps"] = 4,
+            };
+        }
+
         void StartTurn(Seat s)
         {
             turn = s.index;
             long cost = Math.Min(MaxBet() - s.bet, s.chips);
-            long minRaise = Math.Min(s.chips, MaxBet() - s.bet + Math.Max(lastRaise, bb));
-            Send("TurnStart", new JsonObject
-            {
-                ["index"] = s.index, ["name"] = s.name, ["minRaise"] = minRaise, ["costCall"] = cost, ["chipAmount"] = s.chips,
-                ["potAmount"] = seats.Where(x => x != null).Sum(x => x.total), ["turntime"] = TurnSeconds, ["maxRaise"] = s.chips,
-                ["betAmount"] = s.bet, ["raiseSteps"] = 4,
-            });
+            Send("TurnStart", TurnJson(s));
             if (s.bot) { Act(s, Call, 0); return; }
             int token = ++turnToken;
             Later(TurnSeconds * 1000 + 2000, () => { if (running && token == turnToken && turn == s.index) Act(s, cost > 0 ? Fold : Call, 0); });

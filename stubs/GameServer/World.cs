@@ -54,7 +54,7 @@ namespace GameServer
         {
             new Saloon { Id = 101, Area = 1, Uid = "r0a1l1", Name = "Rookie Saloon", Type = "CASHGAME_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 2000, Small = 5, Big = 10 },
             new Saloon { Id = 102, Area = 1, Uid = "r0a1l2", Name = "Heads Up Saloon", Type = "HEADS_UP_SALOON", ReqLevel = 2, UnlockPrice = 10, MinBuyin = 500, MaxBuyin = 5000, Small = 25, Big = 50, Seats = 2 },
-            new Saloon { Id = 103, Area = 1, Uid = "r0a1l3", Name = "Blackjack Saloon", Type = "BLACKJACK_SALOON", ReqLevel = 1, MinBuyin = 10, MaxBuyin = 10000 },
+            new Saloon { Id = 103, Area = 1, Uid = "r0a1l3", Name = "Blackjack Saloon", Type = "BLACKJACK_SALOON", ReqLevel = 1, MinBuyin = 10, MaxBuyin = 50000 },
             new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
             new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
             new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 3, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
@@ -242,7 +242,8 @@ namespace GameServer
                 ["reqLevel"] = s.ReqLevel, ["unlockPrice"] = s.UnlockPrice, ["minBuyin"] = s.MinBuyin, ["maxBuyin"] = s.MaxBuyin,
                 ["minBet"] = s.MinBuyin, ["maxBet"] = s.MaxBuyin, ["fee"] = s.Fee, ["bigWinEvent"] = s.Type == "BIG_WIN_SALOON" ? BigWinEvent() : null,
             };
-            if (s.IsBlackjack) o["blackjackTemplate"] = new JsonObject { ["worldTemplateId"] = s.Id, ["bets"] = new JsonArray(10, 20, 50, 100, 200, 500, 1000, 2000, 5000, 10000) };
+            if (s.IsBlackjack) o["blackjackTemplate"] = new JsonObject { ["worldTemplateId"] = s.Id, ["bets"] = Arr(new[] { 10, 20, 50, 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000 }.Select((v, i) => (v, i)),
+                t => new JsonObject { ["value"] = t.v, ["image"] = t.i.ToString(), ["tableChipsImage"] = t.i.ToString() }) };
             else o["pokerTemplate"] = PokerTemplate(s);
             return o;
         }

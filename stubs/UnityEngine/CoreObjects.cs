@@ -47,8 +47,6 @@ namespace UnityEngine
         public static void DestroyObject(Object obj) { Destroy(obj); }
         internal virtual void DestroyNow() { destroyed = true; }
 
-        internal static void UnloadScene() { Frames.LoadScene(Application.loadedLevelName); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -159,19 +157,31 @@ namespace UnityEngine
             ((Behaviour)(to as Behaviour))?.CopyEnabled(from as Behaviour);
         }
 
-        static object Remap(object v, Dictionary<Object, Object> map)
+        // Unity serializes references to objects, arrays and lists, and [Serializable] plain classes by value.
+        static bool Copied(Type t) { return typeof(Object).IsAssignableFrom(t) || (t.IsClass && t.IsSerializable && t != typeof(string) && !typeof(Delegate).IsAssignableFrom(t)); }
+        static object Remap(object v, Dictionary<Object, Object> map, int depth = 0)
         {
+            if (v == null || depth > 8) return v;
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : v;
-            if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+            Type t = v.GetType();
+            if (v is Array arr && Copied(t.GetElementType()))
             {
                 var copy = (Array)arr.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (v is IList list && v.GetType().IsGenericType && typeof(Object).IsAssignableFrom(v.GetType().GetGenericArguments()[0]))
+            if (v is IList list && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
-                var copy = (IList)Activator.CreateInstance(v.GetType());
-                foreach (object e in list) copy.Add(Remap(e, map));
+                var copy = (IList)Activator.CreateInstance(t);
+                foreach (object e in list) copy.Add(Remap(e, map, depth + 1));
+                return copy;
+            }
+            if (t.IsClass && t.IsSerializable && t.Namespace?.StartsWith("System") != true && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+            {
+                object copy = Activator.CreateInstance(t);
+                for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
+                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        f.SetValue(copy, Remap(f.GetValue(v), map, depth + 1));
                 return copy;
             }
             return v;

@@ -147,7 +147,7 @@ namespace BestHTTP
         {
             if (State >= HTTPRequestStates.Finished) return;
             State = st; Response = resp; Exception = st == HTTPRequestStates.Error ? ex : null;
-            if (st != HTTPRequestStates.Finished && HTTPManager.Logger.Level <= Logger.Loglevels.Error)
+            if (st != HTTPRequestStates.Finished && st != HTTPRequestStates.Aborted && HTTPManager.Logger.Level <= Logger.Loglevels.Error)
                 Debug.LogWarning("HTTPRequest " + Uri + " " + st + (ex != null ? ": " + ex.Message : ""));
             Callback?.Invoke(this, resp);
         }

@@ -105,6 +105,7 @@ public class UIScrollView : MonoBehaviour
     public Movement movement = Movement.Horizontal;
     public float scrollWheelFactor = 0.25f;
     public UIProgressBar verticalScrollBar;
+    public Vector3 currentMomentum;
     Vector3 mStart;
     bool mHasStart;
     public bool shouldMoveHorizontally => movement == Movement.Horizontal || movement == Movement.Unrestricted;
@@ -137,7 +138,8 @@ public class UIScrollView : MonoBehaviour
         MoveRelative(mStart - transform.localPosition);
     }
     public void UpdatePosition() { UpdateScrollbars(); }
-    public void UpdateScrollbars()
+    public void UpdateScrollbars() { UpdateScrollbars(false); }
+    public void UpdateScrollbars(bool recalculateBounds)
     {
         var panel = GetComponent<UIPanel>();
         if (panel == null) return;

@@ -50,7 +50,7 @@ namespace com.norvira.unity.assets {
 			Instance.LoadAllAssetBundlesInCoroutine(onDone);
 		}
 
-		public static T GetAsset<T>(string assetName, string[] paths) where T : Object
+		public static T GetAsset<T>(string assetName, params string[] paths) where T : Object
 		{
 		
 			

@@ -6,7 +6,7 @@ namespace com.norvira.gop_tt.communications.api.services
 	/// Sends account, profile, friend, bonus and payment requests. Each reply is routed by its
 	/// "cmd" to one of the callbacks below.
 	/// </summary>
-	public class UserService : BaseService
+	public class UserService : BaseService, IUserService
 	{
 		public System.Action<JSONObject>	OnUserLoggedIn;
 		public System.Action<JSONObject>	OnUserProfileReceived;
@@ -28,7 +28,7 @@ namespace com.norvira.gop_tt.communications.api.services
 		public System.Action<JSONObject>	OnPlayerUpdate;
 		public System.Action<JSONObject>	OnStatusCollectBonus;
 		public System.Action<JSONObject>	OnCollectBonus;
-		public System.Action<int,JSONObject>		OnBuyUnlock;
+		public event System.Action<int,JSONObject>	OnBuyUnlock;
 		public System.Action<JSONObject>	OnGetGameData;
 		public System.Action<JSONObject>	OnPaymentRequestIdReceived;
 		public System.Action<JSONObject>	OnDeleteFriend;
@@ -133,7 +133,7 @@ namespace com.norvira.gop_tt.communications.api.services
 		/// Either list can name the users to look up: userIdList holds ids and providerTokenList
 		/// holds provider tokens.
 		/// </summary>
-		public void GetProfiles(JSONObject queriedUserIds, JSONObject queriedAuthenticationIds, bool includeStatistics)
+		public void GetProfiles(JSONObject queriedUserIds, JSONObject queriedAuthenticationIds, bool includeStatistics = false)
 		{
 		
 			JSONObject inputObject = new JSONObject();
