@@ -184,7 +184,7 @@ namespace GameServer
         {
             ["packageId"] = p.id, ["displayOrder"] = p.id, ["name"] = Item(p.item).Name, ["description"] = Item(p.item).Name, ["sku"] = p.sku,
             ["dollarPrice"] = p.price, ["discountPercentage"] = 0, ["imageId"] = p.id, ["currency"] = "USD", ["currencyPrice"] = p.price,
-            ["itemList"] = new JsonArray(p.item), ["tags"] = new JsonArray(3), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(1),
+            ["itemList"] = new JsonArray(p.item), ["tags"] = new JsonArray(3), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(p.sku.StartsWith("chips") ? 2 : 1),
         });
 
         public JsonArray LevelList() => Arr(Enumerable.Range(1, LevelXp.Length), l => new JsonObject

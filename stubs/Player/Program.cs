@@ -23,7 +23,12 @@ namespace Player
             config.SetVariables();
             InternetReachabilityVerifier.Url = config.apiUrl;
             Scene.Build(config.apiManagerProfile);
-            new Thread(() => { string line; while ((line = Console.ReadLine()) != null) { string l = line; Frames.Post(() => Send(l)); } }) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                var input = new System.IO.StreamReader(Console.OpenStandardInput());
+                string line;
+                while ((line = input.ReadLine()) != null) { string l = line; Frames.Post(() => Send(l)); }
+            }) { IsBackground = true }.Start();
             Frames.RunFor(seconds);
             Console.WriteLine(Frames.QuitRequested ? "Player: Application.Quit" : "Player: time is up");
             return 0;
@@ -41,12 +46,12 @@ namespace Player
             Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)).FirstOrDefault(t => t != null);
             UnityEngine.Object target = type != null ? UnityEngine.Object.FindObjectOfType(type) : null;
             if (target == null) { Debug.LogWarning("Player: no live " + typeName); return; }
-            MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
             Debug.Log("Player> " + line);
             if (m == null) { ((Component)target).SendMessage(method, arg, SendMessageOptions.RequireReceiver); return; }
             object[] ps = arg == null ? null : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
-            try { m.Invoke(target, ps); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            try { object r = m.Invoke(target, ps); if (m.ReturnType != typeof(void)) Debug.Log("Player< " + r); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
     }
 }

@@ -10,45 +10,63 @@ namespace Player
     public static class Scene
     {
         /// <summary>Adds a component as a scene would: its serialized fields are set before Awake runs.</summary>
-        public static T Create<T>(string name, Action<T> inspector = null, Transform parent = null) where T : Component
+        public static T Create<T>(string name, Action<T> inspector = null, bool active = true) where T : Component
         {
             var go = new GameObject(name);
             go.SetActive(false);
-            if (parent != null) go.transform.SetParent(parent, false);
             T c = go.AddComponent<T>();
             Fill(c);
             inspector?.Invoke(c);
-            go.SetActive(true);
+            go.SetActive(active);
             return c;
         }
 
-        /// <summary>Gives every empty object reference of a component a bare child holding that type, as a prefab's widgets would be.</summary>
-        public static void Fill(Component c)
+        /// <summary>Gives every empty object reference of a component a bare child holding that type, as a prefab's widgets
+        /// would be; the game's own components among them get theirs in turn, a few levels deep.</summary>
+        public static void Fill(Component c, int depth = 3)
         {
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(c) as UnityEngine.Object != null) continue;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector)) || f.GetValue(c) as UnityEngine.Object != null) continue;
                     Type ft = f.FieldType;
-                    if (ft == typeof(GameObject) || ft == typeof(Transform) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Assembly == typeof(UILabel).Assembly))
+                    bool widget = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(MonoBehaviour) && ft != typeof(Component) && ft != typeof(Behaviour);
+                    if (ft != typeof(GameObject) && ft != typeof(Transform) && !widget) continue;
+                    var child = new GameObject(f.Name);
+                    child.transform.SetParent(c.transform, false);
+                    if (ft == typeof(GameObject)) f.SetValue(c, child);
+                    else if (ft == typeof(Transform)) f.SetValue(c, child.transform);
+                    else
                     {
-                        var child = new GameObject(f.Name);
-                        child.transform.SetParent(c.transform, false);
-                        f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft));
+                        Component added = child.AddComponent(ft);
+                        f.SetValue(c, added);
+                        if (depth > 0 && ft.Assembly == c.GetType().Assembly) Fill(added, depth - 1);
                     }
                 }
+        }
+
+        /// <summary>Ships a bare prefab holding T under a Resources path, as the build's resources would.</summary>
+        public static T Prefab<T>(string path) where T : Component
+        {
+            var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+            Resources.Ship(path, go);
+            T c = go.AddComponent<T>();
+            Fill(c);
+            return c;
         }
 
         /// <summary>The objects of the first scene that GameRunner's start and the login screen read.</summary>
         public static void Build(string apiManagerProfile)
         {
+            Create<Camera>("Main Camera", c => c.tag = "MainCamera");
+            Prefab<LoadingOverlayComponent>("general/Loading Overlay");
             Create<ApiManager>("ApiManager", m =>
             {
                 var proxies = new List<ApiProxyConfig> { new ApiProxyConfig { apiProxyClass = m.gameObject.AddComponent<SACanvasInAppsApiProxy>(), settings = new List<KeyValuePair>() } };
                 m.ProfileLists = new List<ApiProfileList> { new ApiProfileList { Name = apiManagerProfile, StorageApiList = new List<ApiProxyConfig>(),
                     AnalyticApiList = new List<ApiProxyConfig>(), PurchageApiList = proxies, AdvertisementApiList = new List<ApiProxyConfig>(), SocialApiList = new List<ApiProxyConfig>() } };
             });
-            Create<LoadingAndLoginComponent>("Loader");
+            Create<LoadingAndLoginComponent>("Loader", null, false);
             Create<GameRunner>("GameRunner", g => { g.serverType = GameRunner.ServerType.LocalServerConfig; g.runType = GameRunner.RunType.START; });
         }
     }

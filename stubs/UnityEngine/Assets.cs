@@ -1,4 +1,4 @@
-// Stand-in for Unity's assets: Resources (nothing is shipped, so Load finds nothing), AssetBundle (the
+// Stand-in for Unity's assets: Resources (Load finds only what the host ships with Ship, else null), AssetBundle (the
 // downloaded bytes, whose Unity-built contents can't be read here), ScriptableObject, and blank textures,
 // sprites, materials, shaders and audio clips that keep the values set on them.
 using System;
@@ -10,10 +10,22 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        public static Object Load(string path) => null;
-        public static Object Load(string path, Type systemTypeInstance) => null;
-        public static T Load<T>(string path) where T : Object => null;
+        static readonly Dictionary<string, Object> shipped = new Dictionary<string, Object>();
+        /// <summary>The host ships an asset under a path; a GameObject becomes a prefab: outside the scene, never awake, copied by Instantiate.</summary>
+        public static void Ship(string path, Object asset) { shipped[path] = asset; if (asset is GameObject g) g.isAsset = true; }
+        public static Object Load(string path) => shipped.TryGetValue(path, out Object o) ? o : null;
+        public static Object Load(string path, Type systemTypeInstance) => Pick(Load(path), systemTypeInstance);
+        public static T Load<T>(string path) where T : Object => (T)Pick(Load(path), typeof(T));
+        static Object Pick(Object o, Type t) => o is GameObject g && typeof(Component).IsAssignableFrom(t) ? g.GetComponent(t) : (t.IsInstanceOfType(o) ? o : null);
         public static void UnloadUnusedAssets() { }
+        /// <summary>Every live object of the type, inactive ones included (prefabs left out).</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            var found = new List<T>();
+            foreach (GameObject go in GameObject.all.ToArray())
+                if (!go.destroyed && !go.transform.root.gameObject.isAsset) { if (go is T g) found.Add(g); found.AddRange(go.GetComponents<T>()); }
+            return found.ToArray();
+        }
     }
 
     public class AssetBundle : Object

@@ -138,7 +138,7 @@ namespace UnityEngine
             LoadedScene = pendingScene;
             pendingScene = null;
             foreach (GameObject go in GameObject.all.ToArray())
-                if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad) go.DestroyNow();
+                if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad && !go.isAsset) go.DestroyNow();
             behaviours.RemoveAll(b => b.destroyed);
             Time.LevelLoaded();
             SendToAll("OnLevelWasLoaded", 0);

@@ -192,7 +192,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        internal bool selfActive = true, keepOnLoad, creating;
+        internal bool selfActive = true, keepOnLoad, creating, isAsset;
         readonly Transform tr;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
@@ -211,7 +211,7 @@ namespace UnityEngine
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return selfActive; } }
-        public bool activeInHierarchy { get { return !destroyed && selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return !destroyed && !isAsset && selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
         [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public bool CompareTag(string t) { return tag == t; }
 

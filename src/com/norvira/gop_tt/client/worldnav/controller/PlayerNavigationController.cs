@@ -58,7 +58,7 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 		private void Awake()
 		{
 			if (loadingAndLoginComponent == null)
-				loadingAndLoginComponent = FindObjectOfType<LoadingAndLoginComponent>();
+				loadingAndLoginComponent = System.Linq.Enumerable.FirstOrDefault(Resources.FindObjectsOfTypeAll<LoadingAndLoginComponent>());
 		}
 
 		private void Start()
