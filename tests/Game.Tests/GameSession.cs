@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using com.norvira.gop_tt.client.worldnav.controller;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One game for all tests, started as stubs/Player starts it: the server stand-ins on the local config's ports,
+    /// the first scene's objects, then a guest login through the loader's Play button up to the world map.
+    /// </summary>
+    public static class GameSession
+    {
+        static bool started;
+
+        public static LoadingAndLoginComponent Loader { get; private set; }
+
+        public static bool Until(Func<bool> condition, double seconds = 10) { return Frames.RunUntil(condition, seconds); }
+
+        public static void Start()
+        {
+            if (started) return;
+            started = true;
+            Frames.FrameInterval = 0.002;
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"), "PlayerPrefs.json"));
+            PlayerPrefs.Reload();
+            var config = new LocalServerConfig();
+            config.SetVariables();
+            new GameServer.ApiServer(new Uri(config.apiUrl).Port, 9933).Start();
+            new GameServer.TableServer(9933).Start();
+            InternetReachabilityVerifier.Url = config.apiUrl;
+            Player.Scene.Build(config.apiManagerProfile);
+            Assert.True(Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.LOGIN), "login screen");
+            Loader = UnityEngine.Object.FindObjectOfType<LoadingAndLoginComponent>();
+            Loader.PlaySelected();
+            Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<AgeLockComponent>() != null && Singleton<UserGameInfo>.Instance.userId != -1), "age lock and login reply");
+            UnityEngine.Object.FindObjectOfType<AgeLockComponent>().ConfirmAge();
+            Assert.True(Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.WORLD_MAP, 20), "world map");
+        }
+    }
+}
