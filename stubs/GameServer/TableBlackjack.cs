@@ -37,7 +37,7 @@ namespace GameServer
                     int userId = p.Int("userId"), config = p.Int("chosenBetsConfig");
                     Send("UserJoined", new JsonObject
                     {
-                        ["index"] = 0, ["userId"] = userId, ["chosenBetConfig"] = config >= 1 && config <= 3 ? config : 1,
+                        ["index"] = 0, ["userId"] = userId, ["chosenBetConfig"] = config >= 1 && config <= 3 ? config : -1,
                         ["playerData"] = new JsonObject
                         {
                             ["level"] = 1, ["gender"] = "MALE", ["nickname"] = "Player " + userId,

@@ -169,7 +169,7 @@ namespace com.norvira.gop_tt.client.blackjack
 
             // The numeric id from the reply replaces gameId, so later events report the server's
             // game id.
-            string id = data["id"].n.ToString();
+            string id = data["id"].i.ToString();
             string serverIp = data["serverIp"].str;
 
             if (data["serverIp"].str != serverIp) {
@@ -199,6 +199,7 @@ namespace com.norvira.gop_tt.client.blackjack
             blackjackClient.OnUpdateAchievement += OnAchievementUpdateEvent;
             blackjackClient.OnMaintenanceMode += OnMaintenanceModeEvent;
             blackjackClient.OnSfConnectionStateReport += OnSfConnectionStateReport;
+            blackjackClient.OnConnectionLost += OnDisconnectedEvent;
             blackjackClient.OnRestartGame += RestartBlackjackGame;
 
             view.OnActionTimeout += HandleOnActionTimeout;
@@ -290,6 +291,7 @@ namespace com.norvira.gop_tt.client.blackjack
                 blackjackClient.OnUpdateAchievement -= OnAchievementUpdateEvent;
                 blackjackClient.OnMaintenanceMode -= OnMaintenanceModeEvent;
                 blackjackClient.OnSfConnectionStateReport -= OnSfConnectionStateReport;
+                blackjackClient.OnConnectionLost -= OnDisconnectedEvent;
                 blackjackClient.OnRestartGame -= RestartBlackjackGame;
                 view.OnActionTimeout -= HandleOnActionTimeout;
                 TopBarController.Instance.OnExitRoomLeavePopupEvent -= OnPlayerExits;
@@ -365,7 +367,7 @@ namespace com.norvira.gop_tt.client.blackjack
             BlackjackEventHandler.Instance.ReportSfResponseTime(seconds);
         }
 
-        protected virtual void OnDisconnectedEvent() {
+        protected virtual void OnDisconnectedEvent(string reason) {
             if (OnConnectionLost != null) OnConnectionLost();
         }
 

@@ -542,6 +542,7 @@ namespace com.norvira.gop_tt.communications.smartfox.services
 
             Singleton<AnalyticsHandler>.Instance.DeltaConnectionHandelingEvent ("ConnectionLost", "SMARTFOX", e.Params["reason"].ToString());
             Singleton<DebugLogger>.Instance.HelpshiftLog ("SMARTFOX", "OnConnectionLostEvent error:"+e.Params["reason"].ToString());
+            if (OnConnectionLost != null) OnConnectionLost (e.Params["reason"].ToString());
         }
 
 		// When you quit the application
