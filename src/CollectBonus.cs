@@ -19,7 +19,7 @@ public class CollectBonus
 		if(data.HasField("rewardClaimed"))
 		{
 			// Times arrive as strings while amounts are numeric fields.
-			rewardClaimed = (bool)data["rewardClaimed"];
+			rewardClaimed = data["rewardClaimed"].b;
 		}
 
 		if(data.HasField("collectedBonus"))

@@ -40,6 +40,7 @@ public class DailySpinButtonComponent : MonoBehaviour
 		mCurrentSpeed = mStartSpeed;
 		Singleton<SpinningWheelController>.Instance.OnInitialized += setContent;
 		Singleton<SpinningWheelController>.Instance.OnSpinningWheelFinished += setContent;
+		Singleton<SpinningWheelController>.Instance.Init();
 	}
 	
 	void setContent()

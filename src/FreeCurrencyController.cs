@@ -193,7 +193,7 @@ public class FreeCurrencyController : Singleton<FreeCurrencyController>
 		// Unsubscribes first so one share pays out at most once.
 		Singleton<FacebookManager>.Instance.OnCallBack -= FBShareCallback;
 
-		if((bool)_data.GetField("cancelled"))
+		if(_data.HasField("cancelled") && _data["cancelled"].b)
 			return;
 
 		CallClaimRewardService(((FreeCurrencyOneTimeOffer.FreeType)validatingType).ToString(), "fbshare");

@@ -291,6 +291,7 @@ public class HintsController : Singleton<HintsController>
 
 				// Clearing the flag ends the tutorial, so later hint closes no longer run steps.
 				UserGameInfo.Instance.needsTutorial = false;
+				ExternalCommunicator.Instance.userService.EndTutorial();
 				SendSFAnalyticEvent("starterFlow_EnterFirstSaloon");
 
 				break;

@@ -423,7 +423,7 @@ public class PokerGamesController : Singleton<PokerGamesController>
         if (Singleton<HintsController>.Instance.FirstTimePoker)
             screens = 1;
 
-        if (_viewId == 1)
+        if (_viewId == 1 && !_noView)
         {
             // This needs the active view id to be in pokerGames.
             int areaId = Singleton<PokerGamesController>.Instance.pokerGames[Singleton<PokerGamesController>.Instance.GetActiveViewId()].location.pokerTemplate.areaId;

@@ -1373,7 +1373,7 @@ public class ShopController : Singleton<ShopController>
 		if (!HasPlayerSeenOffer(specialOfferData.offerId))
 		{
 			string text = Localization.Get(specialOfferData.topLineNotificationLangKey);
-			TopScreenNotificationData data2 = default(TopScreenNotificationData);
+			TopScreenNotificationData data2 = new TopScreenNotificationData();
 			data2.topLine = text;
 			// Localization.Get returning the key itself means there is no translation, so the raw
 			// text sent with the offer is used instead.
@@ -1407,7 +1407,7 @@ public class ShopController : Singleton<ShopController>
 		List<ItemData> inventoryItemsWithTag = Singleton<ShopController>.Instance.GetInventoryItemsWithTag(Singleton<ShopController>.Instance.GetTagIdFromName("chest"));
 		for (int i = 0; i < inventoryItemsWithTag.Count; i++)
 		{
-			ChestRewardAnimationData data = default(ChestRewardAnimationData);
+			ChestRewardAnimationData data = new ChestRewardAnimationData();
 			data.prizeOrigin = inventoryItemsWithTag[i].name;
 			data.itemId = inventoryItemsWithTag[i].itemId;
 			data.chestType = inventoryItemsWithTag[i].animatedAssetIdentifier;

@@ -280,6 +280,7 @@ public class UserInfoDataProccessor : Singleton<UserInfoDataProccessor> {
             // this indexer throws KeyNotFoundException and the rest of the handler, including
             // loadItems, never runs.
             Singleton<PaymentVerificationManager>.Instance.storeKey = dataPakDict["google_licenseKey"].Replace(@"\", string.Empty);
+            Singleton<PaymentVerificationManager>.Instance.InitPayments(skus, Singleton<PaymentVerificationManager>.Instance.storeKey, delegate(bool success) { Debug.Log("Store loaded: " + success); });
         }
         
         if (data.HasField("userRoomInfo"))

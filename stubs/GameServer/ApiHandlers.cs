@@ -184,14 +184,14 @@ namespace GameServer
             {
                 if (World.NowS < u.SpinEnd) return Cmd("DoSpin", new JsonObject { ["spinPerformed"] = false, ["prizePool"] = new JsonArray(), ["nextInfo"] = SpinInfo(u) });
                 long[] pool = { 100, 250, 500, 750, 1000, 1500, 2500, 5000 };
-                bool jackpot = u.SpinProgress + 1 >= 5;
-                long win = pool[w.Rng.Next(pool.Length)] * (jackpot ? 3 : 1);
-                w.Credit(u, "chips", win);
+                bool jackpot = u.SpinProgress >= 5;   // the client's rule: the spin after 5 counted spins; it multiplies pool and reward itself
+                long win = pool[w.Rng.Next(pool.Length)];
+                w.Credit(u, "chips", win * (jackpot ? 3 : 1));
                 u.SpinProgress = jackpot ? 0 : u.SpinProgress + 1; if (jackpot) u.JackpotPrev = World.NowS;
                 u.SpinStart = World.NowS; u.SpinEnd = u.SpinStart + 4 * 3600;
                 return Cmd("DoSpin", new JsonObject
                 {
-                    ["spinPerformed"] = true, ["jackpotPreviousTime"] = u.JackpotPrev, ["prizePool"] = World.Arr(pool, v => new JsonObject { ["type"] = "chips", ["value"] = v * (jackpot ? 3 : 1) }),
+                    ["spinPerformed"] = true, ["jackpotPreviousTime"] = u.JackpotPrev, ["prizePool"] = World.Arr(pool, v => new JsonObject { ["type"] = "chips", ["value"] = v }),
                     ["reward"] = new JsonObject { ["type"] = "chips", ["value"] = win }, ["nextInfo"] = SpinInfo(u),
                 });
             },
@@ -263,8 +263,9 @@ namespace GameServer
                 if (it == null || !it.Gift || free != it.FreeGift) return Error("gift_not_possible", "This item cannot be gifted");
                 if (u.FreeGiftsDay != DateTime.UtcNow.ToString("yyyyMMdd")) { u.FreeGiftsDay = DateTime.UtcNow.ToString("yyyyMMdd"); u.FreeClaimed.Clear(); u.FreeGiftsSent = 0; }
                 if (free && u.FreeGiftsSent >= World.MaxDailyFreeGifts) return Error("gift_limit_reached", "No free gifts left today");
+                if (free && u.FreeGiftDay.GetValueOrDefault(to.Id) == u.FreeGiftsDay) return Error("gift_already_sent", "A free gift was already sent to this friend today");
                 if (!free && (it.PriceType == 0 ? u.Chips : u.Gold) < it.Price) return Error(it.PriceType == 0 ? "not_enough_chips" : "not_enough_gold", "Not enough to buy this gift");
-                if (free) u.FreeGiftsSent++; else if (it.PriceType == 0) u.Chips -= it.Price; else u.Gold -= it.Price;
+                if (free) { u.FreeGiftsSent++; u.FreeGiftDay[to.Id] = u.FreeGiftsDay; } else if (it.PriceType == 0) u.Chips -= it.Price; else u.Gold -= it.Price;
                 w.AddNotification(to, u, free ? "freegift" : "gift", new JsonObject { ["itemId"] = it.Id }, new JsonObject { ["item_name"] = it.Name });
                 return Cmd("SendGift", new JsonObject { ["result"] = true, ["receiverUserId"] = to.Id, ["itemId"] = it.Id, ["chips"] = u.Chips, ["gold"] = u.Gold });
             },
@@ -301,9 +302,13 @@ namespace GameServer
                 u.Challenge = null; w.Credit(u, "chips", c.min);
                 return Cmd("ThreeStrikeTournamentClaimReward", new JsonObject { ["rewards"] = new JsonArray(new JsonObject { ["type"] = "chips", ["value"] = c.min }) });
             },
-            ["v1.0/PromotionMessage/start-cooldown.json"] = (r, u) => Cmd("StartCooldown", new JsonObject { ["messageId"] = Int(r, "messageId"), ["cooldown"] = Int(r, "cooldown", 86400) }),
-            ["v1.0/Offer/check-for-offers.json"] = (r, u) => Cmd("CheckForOffers", new JsonObject { ["offer"] = null }),
-            ["v1.0/Offer/get-offer-by-id.json"] = (r, u) => Cmd("GetOfferById", new JsonObject { ["offer"] = null }),
+            ["v1.0/PromotionMessage/start-cooldown.json"] = (r, u) =>
+            {
+                if (Int(r, "cooldown", 1) == 0) u.PromoStarted.Remove(Int(r, "messageId")); else u.PromoStarted.TryAdd(Int(r, "messageId"), World.NowS);
+                return Cmd("StartCooldown", new JsonObject { ["messageId"] = Int(r, "messageId"), ["cooldown"] = u.PromoStarted.GetValueOrDefault(Int(r, "messageId")) });
+            },
+            ["v1.0/Offer/check-for-offers.json"] = (r, u) => Cmd("CheckForOffers", new JsonObject { ["offer"] = w.Offer(u) }),
+            ["v1.0/Offer/get-offer-by-id.json"] = (r, u) => Cmd("GetOfferById", new JsonObject { ["offer"] = Int(r, "offerId") == 1 ? w.Offer(u) : null }),
         };
 
         static readonly int[] RefLevels = { 5, 10 };
@@ -349,9 +354,12 @@ namespace GameServer
             return Cmd("ConnectAccountProvider", new JsonObject
             {
                 ["result"] = "chooseProfile", ["verificationToken"] = verification,
-                ["profiles"] = new JsonArray(ProfileEntry(u), ProfileEntry(w.Users[acc.userId])),
+                ["userObjects"] = new JsonArray(ChoiceEntry(u), ChoiceEntry(w.Users[acc.userId])),
             });
         }
+
+        // The choose-account popup reads each account's user fields and when it was last active.
+        JsonObject ChoiceEntry(User q) { var o = w.UserJson(q, q); o["updatedAt"] = Math.Floor(q.LastSeen / 1000); return o; }
 
         JsonObject ProfileEntry(User q) => new JsonObject
         {
@@ -383,7 +391,12 @@ namespace GameServer
             },
             ["gameStatistics"] = new JsonObject { ["badges"] = new JsonObject(), ["trophies"] = new JsonObject(), ["achievementsCompleted"] = q.AchClaimed.Values.Sum() },
             ["buddyCount"] = q.Friends.Count,
-            ["achievementList"] = w.AchievementList(q),
+            // The profile's achievement slots: each achievement at the level the player has claimed.
+            ["achievementList"] = World.Arr(w.Achievements, a => new JsonObject
+            {
+                ["achievementId"] = a.Id, ["level"] = q.AchClaimed.GetValueOrDefault(a.Id), ["completed"] = q.AchClaimed.GetValueOrDefault(a.Id) > 0,
+                ["achievementImage"] = a.Id, ["achievementLevelImage"] = 0, ["languageKeyTitle"] = "achievement_" + a.Keyword + "_" + Math.Max(1, q.AchClaimed.GetValueOrDefault(a.Id)),
+            }),
         };
 
         JsonObject Report(JsonObject r, string cmd)
@@ -417,8 +430,8 @@ namespace GameServer
             ["freeCurrencyList"] = w.FreeCurrencyList(),
             ["claimedFreeCurrency"] = w.Claimed(u),
             ["bonusCollectList"] = BonusList(u),
-            ["promotionMessages"] = new JsonArray(),
-            ["chipsGiftList"] = new JsonObject { ["1"] = "500", ["5"] = "1000", ["10"] = "2500" },
+            ["promotionMessages"] = w.Promos(u),
+            ["chipsGiftList"] = new JsonObject { ["1"] = "401", ["5"] = "401", ["10"] = "401" }, // friend level -> the gift item offered
             ["badgeList"] = new JsonArray(),
             ["skuList"] = World.Arr(w.Packages, p => p.sku),
             ["userRoomInfo"] = new JsonArray(),
@@ -482,7 +495,7 @@ namespace GameServer
         {
             code = (code ?? "").Trim().ToUpperInvariant();
             var to = receiverId > 0 ? w.Users.GetValueOrDefault(receiverId) : w.Users.Values.FirstOrDefault(x => code != "" && x.ReferrerKey == code);
-            string err = to == null ? "buddylist_user_not_found" : to == u ? "buddylist_cannot_add_self" : u.Friends.Contains(to.Id) ? "buddylist_already_friends" : null;
+            string err = to == null ? "user_not_found" : to == u ? "cannot_add_self" : u.Friends.Contains(to.Id) ? "already_friends" : null; // the client shows "buddylist_" + message
             if (err == null && !to.Notifications.Any(n => (string)n["type"] == "friendreq" && (int)n["senderUserId"] == u.Id)) w.AddNotification(to, u, "friendreq", new JsonObject());
             return new JsonObject { ["result"] = err == null, ["message"] = err ?? "", ["userName"] = to?.Nickname ?? "-", ["receiverUserId"] = to?.Id ?? 0 };
         }

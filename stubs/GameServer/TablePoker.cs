@@ -27,19 +27,26 @@ namespace GameServer
         List<int> deck;
         long buyin, boughtIn, sb, bb, lastRaise;
         int dealer = -1, turn = -1, turnToken, hands, lastActor = -1;
-        bool ready, seated, running;
+        bool ready, seated, running, away, showOffer;
+        static readonly List<Saloon> Saloons = new World().Saloons;
 
         public override void Handle(string cmd, SfsParams p)
         {
             switch (cmd)
             {
-                case "readyToSit": ReadyToSit(p.Long("buyin"), p.Int("userId")); break;
+                case "readyToSit": ReadyToSit(p.Long("buyin"), p.Int("userId"), p.Str("locationUid")); break;
                 case "requestSeat": TakeSeat(); break;
                 case "requestMove":
                     int action = p.Int("action");
                     if (running && turn == Me && action >= Call && action <= Fold) Act(seats[Me], action, p.Long("value"));
                     break;
                 case "requestLeaveCurrentGame": Leave(); break;
+                case "requestPause": if (seated) Away(p.Bool("mode")); break;
+                case "imBack": if (seated) Away(false); break;
+                case "requestShowOrHide":
+                    if (showOffer && p.Bool("show")) Send("player_cards_revealed", new JsonObject { ["index"] = Me, ["name"] = seats[Me].name, ["cards"] = Cards(seats[Me].cards) });
+                    showOffer = false;
+                    break;
                 case "exitPopup": Send("ExitRoomRequest", new JsonObject { ["moneydiff"] = seated ? seats[Me].chips - boughtIn : 0 }); break;
                 case "doRebuy":
                     if (!seated || seats[Me].chips > 0) break;
@@ -56,13 +63,14 @@ namespace GameServer
             }
         }
 
-        void ReadyToSit(long amount, int userId)
+        void ReadyToSit(long amount, int userId, string uid)
         {
             if (ready) return;
             ready = true;
             buyin = amount > 0 ? amount : 1000;
-            bb = Math.Max(2, buyin / 50 / 2 * 2);
-            sb = bb / 2;
+            Saloon saloon = Saloons.FirstOrDefault(x => x.Uid == uid);
+            bb = saloon != null ? saloon.Big : Math.Max(2, buyin / 50 / 2 * 2);
+            sb = saloon != null ? saloon.Small : bb / 2;
             lastRaise = bb;
             seats[Me] = new Seat { index = Me, userId = userId, name = "Player " + userId };
             seats[2] = new Seat { index = 2, userId = -1, name = "Bill", bot = true, chips = buyin };
@@ -126,6 +134,7 @@ namespace GameServer
             foreach (Seat s in Taken()) if (s.bot && s.chips == 0) s.chips = buyin;
             if (seats[Me].chips == 0) { Send("onRebuyStatus", new JsonObject { ["cooldownTime"] = 0 }); return; }
             running = true;
+            showOffer = false;
             hands++;
             board.Clear();
             deck = Shuffled(1);
@@ -196,8 +205,9 @@ namespace GameServer
             long cost = Math.Min(MaxBet() - s.bet, s.chips);
             Send("TurnStart", TurnJson(s));
             if (s.bot) { Act(s, Call, 0); return; }
+            if (away) { Act(s, cost > 0 ? Fold : Call, 0); return; }
             int token = ++turnToken;
-            Later(TurnSeconds * 1000 + 2000, () => { if (running && token == turnToken && turn == s.index) Act(s, cost > 0 ? Fold : Call, 0); });
+            Later(TurnSeconds * 1000 + 2000, () => { if (running && token == turnToken && turn == s.index) { Away(true); Act(s, cost > 0 ? Fold : Call, 0); } });
         }
 
         void Act(Seat s, int action, long value)
@@ -317,7 +327,19 @@ namespace GameServer
                 ["playersChipsValue"] = chipsValue, ["players"] = players, ["handResult"] = result, ["tableCards"] = Cards(board), ["roundsStarted"] = hands,
             });
             foreach (Seat s in all) { s.inHand = false; s.total = s.bet = 0; }
+            // A hand won without a showdown lets its winner choose to show the cards.
+            showOffer = premature && alive[0].index == Me;
+            if (showOffer) Send("showorhidecards", new JsonObject { ["index"] = Me, ["name"] = seats[Me].name, ["time"] = 3 });
             Later(5000, StartHand);
+        }
+
+        // Sitting out: the seat's turns are played at once (check or fold) until the player is back.
+        void Away(bool on)
+        {
+            if (away == on) return;
+            away = on;
+            Send(on ? "playerIsAway" : "playerIsBack", new JsonObject { ["playerGopId"] = seats[Me].userId, ["seatIndex"] = Me, ["name"] = seats[Me].name });
+            if (on && running && turn == Me) Act(seats[Me], MaxBet() > seats[Me].bet ? Fold : Call, 0);
         }
 
         void Leave()

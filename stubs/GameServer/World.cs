@@ -42,6 +42,9 @@ namespace GameServer
         public Dictionary<string, int> FreeClaimed = new Dictionary<string, int>();
         public Dictionary<int, double> BigWinCooldown = new Dictionary<int, double>();
         public HashSet<string> Coupons = new HashSet<string>();
+        public Dictionary<int, string> FreeGiftDay = new Dictionary<int, string>(); // friend id -> day a free gift was last sent
+        public Dictionary<int, double> PromoStarted = new Dictionary<int, double>();
+        public double OfferStart;
         public JsonNode Engagement;
         public string ReferrerKey => "GOP" + Id;
         public int Reports;
@@ -140,9 +143,9 @@ namespace GameServer
             ["gender"] = u.Gender, ["facebookId"] = "", ["avatar"] = "", ["isElite"] = 0, ["isDeveloper"] = 0, ["country"] = "",
             ["level"] = u.Level, ["gold"] = u.Gold, ["chips"] = u.Chips, ["xp"] = u.Xp, ["chatBanned"] = false, ["userSegment"] = 0,
             ["referrerKey"] = u.ReferrerKey, ["usedReferralCode"] = u.ReferredBy != 0, ["createdAt"] = u.Created, ["looks"] = Looks(u),
-            ["onlineStatus"] = NowMs - u.LastSeen < 120000 ? "online" : "offline",
+            ["onlineStatus"] = NowMs - u.LastSeen >= 120000 ? "offline" : u.CurrentGame != "" ? "online_public_poker" : "online",
             ["friendRelation"] = viewer != null && viewer.Friends.Contains(u.Id) ? "friend" : "none",
-            ["freeGiftSent"] = 0,
+            ["freeGiftSent"] = viewer != null && viewer.FreeGiftDay.GetValueOrDefault(u.Id) == DateTime.UtcNow.ToString("yyyyMMdd") ? 1 : 0,
         };
 
         public JsonObject ItemJson(Item i)
@@ -165,9 +168,9 @@ namespace GameServer
         public JsonArray Discounts() => new JsonArray(new JsonObject
         {
             ["itemId"] = 103, ["desc"] = "Top Hat sale", ["discountIndicator"] = "sale", ["orgPrice"] = 5000, ["newPrice"] = 4000,
-            ["percentage"] = 20, ["newAmount"] = 1, ["bestDeal"] = true, ["startDate"] = SaleStart, ["endDate"] = SaleStart + 7 * 86400,
+            ["percentage"] = 20, ["newAmount"] = 1, ["bestDeal"] = true, ["startDate"] = SaleStart - 86400, ["endDate"] = SaleStart + 7 * 86400,
         });
-        public readonly double SaleStart = NowS;
+        public readonly double SaleStart = NowS; // start times go out a day earlier: the client reads them as floats (to 128 s)
         public int PriceOf(Item i) => i.Id == 103 && NowS < SaleStart + 7 * 86400 ? 4000 : i.Price;
 
         public JsonArray Categories() => new JsonArray(
@@ -184,12 +187,37 @@ namespace GameServer
         {
             ["packageId"] = p.id, ["displayOrder"] = p.id, ["name"] = Item(p.item).Name, ["description"] = Item(p.item).Name, ["sku"] = p.sku,
             ["dollarPrice"] = p.price, ["discountPercentage"] = 0, ["imageId"] = p.id, ["currency"] = "USD", ["currencyPrice"] = p.price,
-            ["itemList"] = new JsonArray(p.item), ["tags"] = new JsonArray(3), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(p.sku.StartsWith("chips") ? 2 : 1),
+            ["itemList"] = new JsonArray(p.item), ["tags"] = PackageTags(p.sku), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(p.sku.StartsWith("chips") ? 2 : 1),
         });
+
+        // Package tags are names (the client reads strings): its shop tab, and the chips packs also answer the revenge offer.
+        static JsonArray PackageTags(string sku) => sku.StartsWith("chips") ? new JsonArray("chips", "chipsShopPackage", "revengePackage") : new JsonArray("gold", "goldShopPackage");
+
+        // One promo that hands out a coupon, and one direct-purchase deal on the big chips pack whose timer the client starts.
+        public JsonArray Promos(User u) => new JsonArray(
+            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME",
+                ["priority"] = 2, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["conditions"] = new JsonObject { ["showInPoker"] = true }, ["languageKeyButtonText"] = "promo_claim" },
+            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"),
+                ["priority"] = 1, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["duration"] = 86400, ["cooldown"] = u.PromoStarted.GetValueOrDefault(2), ["conditions"] = new JsonObject() });
+
+        // The special offer: the 50,000 chips item as its own pack, for an hour from the first time the client asks.
+        public JsonObject Offer(User u)
+        {
+            if (u.OfferStart == 0) u.OfferStart = NowS;
+            if (NowS - u.OfferStart >= 3600) return null;
+            return new JsonObject
+            {
+                ["offerId"] = 1, ["type"] = "SPECIAL", ["referenceText"] = "chips_offer", ["title"] = "Special offer", ["topLineNotification"] = "A special chips offer!",
+                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"),
+                ["packageData"] = new JsonObject { ["packageId"] = 5, ["sku"] = "chips_50000_offer", ["dollarPrice"] = "9.99", ["currencyPrice"] = "9.99", ["currency"] = "USD",
+                    ["itemList"] = new JsonArray(2), ["tags"] = new JsonArray("specialOffer"), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(2) },
+            };
+        }
 
         public JsonArray LevelList() => Arr(Enumerable.Range(1, LevelXp.Length), l => new JsonObject
         {
-            ["levelId"] = l, ["xpNeeded"] = LevelXp[l - 1], ["levelName"] = "Level " + l, ["image"] = l,
+            ["levelId"] = l, ["xpNeeded"] = l < LevelXp.Length ? LevelXp[l] - LevelXp[l - 1] : 1000, // xp from this level to the next (the client counts from 0 at each level)
+            ["levelName"] = "Level " + l, ["image"] = l,
             ["rewardList"] = new JsonArray(new JsonObject { ["type"] = "chips", ["value"] = 1000 * l }),
         });
 
@@ -267,7 +295,8 @@ namespace GameServer
         {
             ["VIDEOCHIPS_REWARD"] = new JsonObject { ["VIDEOCHIPS_REWARD"] = "500", ["VIDEOCHIPS_REWARD_MAX"] = "5" },
             ["VIDEOGOLD_REWARD"] = new JsonObject { ["VIDEOGOLD_REWARD"] = "2", ["VIDEOGOLD_REWARD_MAX"] = "3" },
-            ["FACEBOOK_LIKE"] = new JsonObject { ["FACEBOOK_LIKE"] = "1000", ["FACEBOOK_LIKE_MAX"] = "1" },
+            ["LIKEUS_REWARD"] = new JsonObject { ["LIKEUS_REWARD"] = "1000", ["LIKEUS_REWARD_MAX"] = "1" },
+            ["RATEUS_REWARD"] = new JsonObject { ["RATEUS_REWARD"] = "1000", ["RATEUS_REWARD_MAX"] = "1" },
         };
 
         public JsonObject Claimed(User u) { var o = new JsonObject(); foreach (var p in u.FreeClaimed) o[p.Key] = p.Value; return o; }

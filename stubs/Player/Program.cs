@@ -46,11 +46,12 @@ namespace Player
             Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)).FirstOrDefault(t => t != null);
             UnityEngine.Object target = type != null ? UnityEngine.Object.FindObjectOfType(type) : null;
             if (target == null) { Debug.LogWarning("Player: no live " + typeName); return; }
+            int given = arg == null ? 0 : 1;
             MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= given && x.GetParameters().Skip(given).All(p => p.IsOptional));
             Debug.Log("Player> " + line);
             if (m == null) { ((Component)target).SendMessage(method, arg, SendMessageOptions.RequireReceiver); return; }
-            object[] ps = arg == null ? null : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
+            object[] ps = m.GetParameters().Select((p, i) => i < given ? Convert.ChangeType(arg, p.ParameterType, System.Globalization.CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
             try { object r = m.Invoke(target, ps); if (m.ReturnType != typeof(void)) Debug.Log("Player< " + r); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
     }

@@ -55,11 +55,32 @@ namespace Player
             return c;
         }
 
+        /// <summary>Ships a bare prefab made of named children ("name" or "name:Widget") that its users look up by name.</summary>
+        static GameObject Bare(string path, params string[] children)
+        {
+            var go = new GameObject(path);
+            Resources.Ship(path, go);
+            foreach (string c in children)
+            {
+                string[] part = c.Split(':');
+                var child = new GameObject(part[0]);
+                child.transform.SetParent(go.transform, false);
+                if (part.Length > 1) child.AddComponent(typeof(UILabel).Assembly.GetType(part[1]));
+            }
+            return go;
+        }
+
         /// <summary>The objects of the first scene that GameRunner's start and the login screen read.</summary>
         public static void Build(string apiManagerProfile)
         {
             Create<Camera>("Main Camera", c => c.tag = "MainCamera");
             Prefab<LoadingOverlayComponent>("general/Loading Overlay");
+            Bare("LoadingIndicator", "Sprite - Loader:UISprite", "Label - Message Result:UILabel", "Label - Message Loading:UILabel");
+            GameObject hints = Bare("Hints", "InputBlocker", "Holder - Hints");
+            var enterArea = new GameObject("EnterArea");
+            enterArea.transform.SetParent(hints.transform.Find("Holder - Hints"), false);
+            enterArea.AddComponent<HintBase>().Name = "EnterArea";
+            hints.AddComponent<HintsView>();
             Create<ApiManager>("ApiManager", m =>
             {
                 var proxies = new List<ApiProxyConfig> { new ApiProxyConfig { apiProxyClass = m.gameObject.AddComponent<SACanvasInAppsApiProxy>(), settings = new List<KeyValuePair>() } };

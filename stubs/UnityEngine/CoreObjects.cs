@@ -250,7 +250,9 @@ namespace UnityEngine
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
-            var c = (Component)Activator.CreateInstance(type, true);
+            // A script with no parameterless constructor still gets created; its constructor runs with default arguments.
+            ConstructorInfo ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(k => k.GetParameters().Length).First();
+            var c = (Component)ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
             Attach(c);
             if (!creating && activeInHierarchy && c is MonoBehaviour mb) mb.HierarchyActivated();
             return c;

@@ -34,6 +34,7 @@ public class UIGrid : MonoBehaviour
         Place(list);
         return true;
     }
+    void Start() { Reposition(); }
     public void Reposition() { Place(GetChildList()); }
     void Place(List<Transform> list)
     {

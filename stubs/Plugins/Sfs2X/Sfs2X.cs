@@ -245,7 +245,7 @@ namespace Sfs2X.Entities.Data
 			foreach (KeyValuePair<string, object> kv in data)
 			{
 				object v = kv.Value;
-				if (v is string s) o[kv.Key] = new JsonArray("s", s);
+				if (v is string || v == null) o[kv.Key] = new JsonArray("s", (string)v);
 				else if (v is int i) o[kv.Key] = new JsonArray("i", i);
 				else if (v is long l) o[kv.Key] = new JsonArray("l", l);
 				else if (v is double d) o[kv.Key] = new JsonArray("d", d);

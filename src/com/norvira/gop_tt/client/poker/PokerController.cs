@@ -136,6 +136,7 @@ namespace com.norvira.gop_tt.client.poker
             this.isPlayNow = _isPlayNow;
             this.PrivacyLevel = _privacyLevel;
             this.retryAttemped = _retryAttemped;
+            this.noView = _noView;
 
             if(location.type == Location.LocationType.BIG_WIN_SALOON)
             {
@@ -608,7 +609,8 @@ namespace com.norvira.gop_tt.client.poker
                     callId = Singleton<ExternalCommunicator>.Instance.pokerService.JoinGame(gameId, selectedBuyin);
                 }
 
-                if (retryAttemped) view.GUIManager.LoadingIndicator.StartLoading(callId, Localization.Get("reconnection_gameserver"), 3f, string.Empty, -1);
+                if (noView) { }
+                else if (retryAttemped) view.GUIManager.LoadingIndicator.StartLoading(callId, Localization.Get("reconnection_gameserver"), 3f, string.Empty, -1);
                 else view.GUIManager.LoadingIndicator.StartLoading(callId, Localization.Get("searching_game"), 3f, string.Empty, -1);
             
         }
@@ -672,7 +674,8 @@ namespace com.norvira.gop_tt.client.poker
             {
                 return;
             }
-            if (retryAttemped) view.GUIManager.LoadingIndicator.StartLoading(-1, Localization.Get("reconnection_gameserver"), 3f, string.Empty, -1);
+            if (noView) { }
+            else if (retryAttemped) view.GUIManager.LoadingIndicator.StartLoading(-1, Localization.Get("reconnection_gameserver"), 3f, string.Empty, -1);
             else view.GUIManager.LoadingIndicator.StartLoading(-1, Localization.Get("connection_gameserver"), 3f, string.Empty, -1);
 
             string gameId = data["id"].n.ToString();
@@ -837,6 +840,7 @@ namespace com.norvira.gop_tt.client.poker
         /// </summary>
         public void OnSfConnectionStateReport(BaseClientServerServiceComponent.ConnectionState connectionState)
         {
+            if (noView) return;
             if (connectionState == BaseClientServerServiceComponent.ConnectionState.DISCONNECTED)
             {
                 view.GUIManager.ShowPokerSessionStatus(Localization.Get("poker_disconnected_bottom_text"));
@@ -847,6 +851,7 @@ namespace com.norvira.gop_tt.client.poker
 
         public void OnResponseTimeEvent(float value)
         {
+            if (noView) return;
             Singleton<PokerEventHandler>.Instance.GetPokerEvents(mView.transform.GetInstanceID()).ReportSfResponseTime(value);
         }
 
@@ -933,7 +938,7 @@ namespace com.norvira.gop_tt.client.poker
                 // The location is dropped here, so members that read location must not run after
                 // the session is destroyed.
                 _location = null;
-                view.GUIManager.LoadingIndicator.FinishLoading();
+                if (!noView) view.GUIManager.LoadingIndicator.FinishLoading();
             }
         }
 
@@ -1896,6 +1901,8 @@ namespace com.norvira.gop_tt.client.poker
                 // renaming its addAction string too.
                 MethodInfo doIt = typeof(PokerController).GetMethod(currentAction.function);
                 doIt.Invoke(this, new JSONObject[] { currentAction.data });
+                // With no view nothing else presents the action, so it is finished here.
+                if (noView) actionFinished();
             }
         }
 

@@ -498,6 +498,7 @@ namespace com.norvira.gop_tt.communications.api {
 				tokenVerficationLoaderSet = false;
 				Singleton<TopBarController>.Instance.ToggleLoading(false);
 				tokenState = TokenState.ACTIVE;
+				ConnectionManager.Instance.ResetTokenExpiringTime();
 				NetworkLog("token expired time hit on client - tokenState = TokenState.ACTIVE");
 				Singleton<AnalyticsHandler>.Instance.DeltaConnectionHandelingEvent(InternetReachabilityVerifier.Instance.status.ToString(), "PHP", "WWWRe-AutenticationPending - AuthenticationComplete", tokenVerficationTimer, lastServiceCalled);
 			}

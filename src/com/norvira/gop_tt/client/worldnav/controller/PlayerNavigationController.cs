@@ -64,6 +64,7 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 		private void Start()
 		{
 			Singleton<ExternalCommunicator>.Instance.userService.OnFriendsGameReceived += OnFriendsGameReceived;
+			Singleton<ExternalCommunicator>.Instance.pokerService.OnPlayGameNow += OnPlayNow;
 			Singleton<ExternalCommunicator>.Instance.errorService.OnErrorReceived += OnError;
 			Singleton<UserInfoDataProccessor>.Instance.OnGameDataLoadComplete += OnGameDataLoaded;
 			Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += OnAllGameSessionsEnded;
@@ -214,6 +215,7 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			mState = STATE.WORLD_MAP;
 
 			Singleton<UnlockedFeatureController>.Instance.Init();
+			Singleton<HintsController>.Instance.Init();
 
 			if (areaHolder == null)
 				areaHolder = FindObjectOfType<AreaHolderComponent>();
@@ -462,6 +464,19 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			}
 
 			PreSelectGameAndLoadPoker(saloonId, gameId);
+		}
+
+		/// <summary>The play-now reply seats the player: { "id" (gameId), "locationId" (saloonId), "buyin" }; that game is joined.</summary>
+		private void OnPlayNow(JSONObject data)
+		{
+			Location location = GetLocationByUid(GetLocationIdBySaloonId((int)data["locationId"].n));
+			if (location == null)
+				return;
+
+			selectedLocation = location;
+			mState = STATE.POKER;
+			Singleton<UserGameInfo>.Instance.lastSaloonJoined = location.uid;
+			Singleton<PokerGamesController>.Instance.StartPokerGame(((long)data["id"].n).ToString(), location.uid, true, 0);
 		}
 
 		/// <summary>Invites a friend to the game the player sits in.</summary>

@@ -15,7 +15,7 @@ namespace com.norvira.gop_tt.client.worldnav.model {
 			SPIN_AND_PLAY_SALOON, THREE_STRIKE_CHALLENGE_SALOON, BIG_WIN_SALOON, BLACKJACK_SALOON, STORE
 		}
 
-		/// <summary>FULL_ACCESS by level, ADVANCE_ACCESS bought early with gold; the rest are closed.</summary>
+		/// <summary>FULL_ACCESS by level or bought early with gold (what the popups let the player play); the rest are closed.</summary>
 		public enum ACCESS_FLAG { NO_ACCESS, ADVANCE_ACCESS, FULL_ACCESS, NO_ACCES_COMINGSOON, NO_ACCES_MAINTENANCE }
 
 		public int index;
@@ -91,7 +91,7 @@ namespace com.norvira.gop_tt.client.worldnav.model {
 
 		/// <summary>
 		/// Works out the access flag in this order: maintenance, coming soon, level (or all saloons
-		/// unlocked), bought with gold, else no access. Returns whether the location can be entered.
+		/// unlocked, or bought with gold), else no access. Returns whether the location can be entered.
 		/// </summary>
 		public bool checkLocationAccess() {
 			ACCESS_FLAG previous = accessFlag;
@@ -101,10 +101,8 @@ namespace com.norvira.gop_tt.client.worldnav.model {
 				accessFlag = ACCESS_FLAG.NO_ACCES_MAINTENANCE;
 			} else if (comingSoon || (locationState != null && locationState.state == LocationState.StateTypes.COMING_SOON)) {
 				accessFlag = ACCESS_FLAG.NO_ACCES_COMINGSOON;
-			} else if (user.AllSaloonsUnlocked || user.level >= reqLevel) {
+			} else if (user.AllSaloonsUnlocked || user.level >= reqLevel || user.IsLocationInUnlockList(saloonId)) {
 				accessFlag = ACCESS_FLAG.FULL_ACCESS;
-			} else if (user.IsLocationInUnlockList(saloonId)) {
-				accessFlag = ACCESS_FLAG.ADVANCE_ACCESS;
 			} else {
 				accessFlag = ACCESS_FLAG.NO_ACCESS;
 			}

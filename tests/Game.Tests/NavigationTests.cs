@@ -1,0 +1,235 @@
+using System;
+using com.norvira.gop_tt.client.game.state;
+using com.norvira.gop_tt.client.worldnav.controller;
+using com.norvira.gop_tt.client.worldnav.model;
+using com.norvira.gop_tt.communications.api;
+using com.norvira.gop_tt.communications.api.services;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Start and log in, world map and unlocks, play now, the tutorial, and the top bar's rewards.</summary>
+    public class NavigationTests
+    {
+        static UserGameInfo User => Singleton<UserGameInfo>.Instance;
+        static ExternalCommunicator Api => Singleton<ExternalCommunicator>.Instance;
+        static PlayerNavigationController Nav => Singleton<PlayerNavigationController>.Instance;
+
+        public NavigationTests()
+        {
+            GameSession.Start();
+        }
+
+        static SaloonInfoDialogueComponent SaloonInfo(string uid)
+        {
+            var popup = Player.Scene.Create<SaloonInfoDialogueComponent>("SaloonInfo", p => p.gameObject.AddComponent<LoadingIndicator>());
+            popup.Init(Nav.GetLocationByUid(uid));
+            return popup;
+        }
+
+        // Job 1: once the login token is older than 75 s the client checks it with a heartbeat, which renews its age.
+        [Fact]
+        public void AnAgedTokenIsCheckedWithAHeartbeat()
+        {
+            bool beat = false;
+            Action<JSONObject> seen = d => beat = d["result"].b;
+            Api.userService.OnHeartbeatComplete += seen;
+            TimeManager clock = Singleton<TimeManager>.Instance;
+            clock.serverTime -= 100000;
+            ConnectionManager.Instance.ResetTokenExpiringTime(); // a token set 100 s ago
+            clock.serverTime += 100000;
+            bool ok = GameSession.Until(() => beat, 8);
+            Api.userService.OnHeartbeatComplete -= seen;
+            Assert.True(ok);
+            Assert.True(ConnectionManager.Instance.GetTokenExpireTime() < 5); // checked afresh, not again on the next frame
+        }
+
+        // Job 2: an area label opens its area; a locked saloon's popup buys the unlock with gold and then offers play.
+        [Fact]
+        public void AnAreaOpensAndALockedSaloonIsUnlockedWithGold()
+        {
+            Nav.HandleRegionAreaSelected(PlayerNavigationController.data.GetAreaByUID("r0a1"));
+            Assert.Equal(PlayerNavigationController.STATE.AREA_MAP, PlayerNavigationController.GetState());
+            Assert.Equal("r0a1", User.lastAreaJoined);
+            Nav.HandleOnAreaMapBackButtonPressed();
+            Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
+
+            var popup = SaloonInfo("r0a1l2");
+            Assert.True(popup.unlockButton.activeSelf);
+            long gold = User.gold;
+            popup.UnlockPressed();
+            Assert.True(GameSession.Until(() => popup.playButton.activeSelf));
+            Assert.Equal(gold - popup.location.unlockPrice, User.gold);
+            Assert.True(User.IsLocationInUnlockList(popup.location.saloonId));
+            popup.Close();
+        }
+
+        // Job 2's mistake: too little gold sends no unlock and spends nothing.
+        [Fact]
+        public void UnlockingWithTooLittleGoldSendsNothing()
+        {
+            var popup = SaloonInfo("r0a2l1");
+            long held = User.gold;
+            User.gold = popup.location.unlockPrice - 1;
+            try
+            {
+                int queued = Api.GetCmdQueue().Count;
+                popup.UnlockPressed();
+                GameSession.Until(() => false, 0.3);
+                Assert.Equal(popup.location.unlockPrice - 1, User.gold);
+                Assert.Equal(queued, Api.GetCmdQueue().Count);
+                Assert.False(popup.playButton.activeSelf);
+            }
+            finally
+            {
+                User.gold = held;
+                popup.Close();
+            }
+        }
+
+        // Job 4: the play-now button asks the server for a seat from the player's chips; too few for any table is refused and
+        // no game starts. (A seat starts the game with the view, which throws here while the table's prefabs are not written.)
+        [Fact]
+        public void PlayNowWithTooFewChipsForAnyTableIsRefused()
+        {
+            long chips = User.chips;
+            User.chips = 50;
+            string refused = null;
+            Action<ErrorMessageObject> error = e => refused = e.MessageKey;
+            Api.errorService.OnErrorReceived += error;
+            var button = Player.Scene.Create<PlayNowButtonComponent>("PlayNow");
+            button.PressedPlayNow();
+            bool ok = GameSession.Until(() => refused != null);
+            Api.errorService.OnErrorReceived -= error;
+            User.chips = chips;
+            UnityEngine.Object.Destroy(button.gameObject);
+            Assert.True(ok);
+            Assert.Equal("not_enough_chips", refused);
+            Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
+        }
+
+        // Job 23: the starter flow holds the chips back, opens the first area, and its end is told to the server.
+        [Fact]
+        public void TheTutorialHoldsChipsBackOpensTheAreaAndEndsOnTheServer()
+        {
+            long chips = User.chips;
+            User.needsTutorial = true;
+            bool ended = false;
+            Action<JSONObject> seen = d => ended = true;
+            Api.userService.OnEndTutorial += seen;
+            HintsController hints = Singleton<HintsController>.Instance;
+            hints.Init();
+            hints.StartTutorial();
+            Assert.True(GameSession.Until(() => User.chips == 0 && hints.HoldedBackChips == chips));
+            hints.HintClosed("EnterBeginnersLake");
+            Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.AREA_MAP, 3));
+            hints.HintClosed("PlayPoker");
+            bool ok = GameSession.Until(() => ended);
+            Api.userService.OnEndTutorial -= seen;
+            User.chips = chips;
+            Nav.HandleOnAreaMapBackButtonPressed();
+            Assert.True(ok);
+            Assert.False(hints.IsTutorialActive());
+        }
+
+        // Job 24: xp past the level's need raises the level, carries the rest over and pays the level's reward through the top bar.
+        [Fact]
+        public void XpPastTheLevelsNeedLevelsUpAndPaysTheReward()
+        {
+            int level = User.level;
+            long chips = User.chips, xp = User.xp;
+            long reserved = 0, shown = 0;
+            TopBarController.ReserveValueEvent reserve = (type, v) => { if (type == "chips") reserved += v; };
+            UserGameInfo.GoldChipsXpDelegate effect = (g, c, x, i, p, t, m, icon, s, skip) => { if (icon == "effectTypeLevelUp") shown += c; };
+            Singleton<TopBarController>.Instance.OnReserveValueEvent += reserve;
+            User.OnGoldChipsXpChanged += effect;
+            User.xp = User.xpNeeded + 7;
+            Singleton<TopBarController>.Instance.OnReserveValueEvent -= reserve;
+            User.OnGoldChipsXpChanged -= effect;
+            Assert.Equal(level + 1, User.level);
+            Assert.Equal(7, User.xp);
+            Assert.True(shown > 0);
+            Assert.Equal(shown, reserved);
+            Assert.Equal(chips + shown, User.chips);
+            User.level = level; User.chips = chips; User.xp = xp;
+        }
+
+        static Location Saloon(string extra = "") => new Location(new JSONObject("{\"uid\":\"t1\",\"saloonId\":777,\"type\":\"CASHGAME_SALOON\",\"reqLevel\":50" + extra + "}"));
+
+        [Theory]
+        [InlineData("", false, Location.ACCESS_FLAG.NO_ACCESS)]
+        [InlineData("", true, Location.ACCESS_FLAG.FULL_ACCESS)]
+        [InlineData(",\"reqLevel\":1", false, Location.ACCESS_FLAG.FULL_ACCESS)]
+        [InlineData(",\"comingSoon\":true,\"reqLevel\":1", false, Location.ACCESS_FLAG.NO_ACCES_COMINGSOON)]
+        [InlineData(",\"type\":\"NEW_GAME\",\"reqLevel\":1", false, Location.ACCESS_FLAG.NO_ACCES_COMINGSOON)]
+        public void AccessComesFromLevelPurchaseOrTheSaloonsState(string extra, bool bought, Location.ACCESS_FLAG expected)
+        {
+            Location saloon = Saloon(extra);
+            if (bought) User.unlockedLocations.Add(777);
+            bool open = saloon.checkLocationAccess();
+            User.unlockedLocations.Remove(777);
+            Assert.Equal(expected, saloon.accessFlag);
+            Assert.Equal(expected == Location.ACCESS_FLAG.FULL_ACCESS, open);
+        }
+
+        [Fact]
+        public void MaintenanceClosesEvenAnOpenSaloon()
+        {
+            Location saloon = Saloon(",\"reqLevel\":1");
+            saloon.locationState = new LocationState(new JSONObject("{\"uid\":\"t1\",\"state\":\"MAINTENANCE\"}"));
+            Assert.False(saloon.checkLocationAccess());
+            Assert.Equal(Location.ACCESS_FLAG.NO_ACCES_MAINTENANCE, saloon.accessFlag);
+        }
+
+        [Theory]
+        [InlineData(999, "999")]
+        [InlineData(12500, "12.5K")]
+        [InlineData(999999, "999.9K")]
+        [InlineData(2500000, "2.5M")]
+        [InlineData(3000000000, "3B")]
+        public void ShortNumbersCutToOneDecimalOfTheirUnit(long value, string text)
+        {
+            Assert.Equal(text, UITools.ShortFormatNumber(value, 1000));
+        }
+
+        [Fact]
+        public void TopBarAmountsAndTimesAreFormatted()
+        {
+            Assert.Equal("$1,234,567", UITools.StringFormatCurrency(1234567));
+            Assert.Equal("27:04:05", UITools.FormatTimeSeconds(27 * 3600 + 245));
+            Assert.Equal("00:00:00", UITools.FormatTimeSeconds(-5));
+            Assert.Equal("2d 03:04:05", UITools.FormatTimeDays(2 * 86400 + 3 * 3600 + 245));
+        }
+
+        [Fact]
+        public void TheConfigIsPickedByServerTypeAndAnUnknownOneIsRefused()
+        {
+            var config = new GameObject("YConfigTest").AddComponent<YConfig>();
+            config.InitWithServerType(GameRunner.ServerType.LocalServerConfig.ToString());
+            Assert.IsType<LocalServerConfig>(config.Config);
+            Assert.StartsWith("http://127.0.0.1:", config.Config.apiUrl);
+            config.InitWithServerType(GameRunner.ServerType.LiveServerConfig.ToString());
+            Assert.IsType<WebPlayerStandaloneLiveServerConfig>(config.Config);
+            Assert.Throws<ArgumentException>(() => config.InitWithServerType(GameRunner.ServerType.AcceptServerConfig.ToString()));
+            UnityEngine.Object.Destroy(config.gameObject);
+        }
+
+        class StateA : RunState { public static int begun, ended; protected override void Begin() { begun++; } protected override void End() { ended++; } }
+        class StateB : RunState { }
+
+        [Fact]
+        public void DoneEndsTheCurrentStateAndStartsTheNextOnce()
+        {
+            RunState.nextState = typeof(StateA);
+            RunState.Done();
+            Assert.IsType<StateA>(RunState.current);
+            RunState.nextState = typeof(StateB);
+            RunState.Done();
+            Assert.IsType<StateB>(RunState.current);
+            Assert.Equal((1, 1), (StateA.begun, StateA.ended));
+            RunState.Done();
+            Assert.Null(RunState.current);
+        }
+    }
+}

@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.Linq;
+using com.norvira.unity.assets;
+using com.norvira.utility;
+using UnityEngine;
+using Xunit;
+using BundleEntry = com.norvira.unity.assets.AssetBundleEntry;
+
+namespace Game.Tests
+{
+    /// <summary>Settings (language, sound, account connect), sharing and rating, asset bundles, sound and push.</summary>
+    public class SettingsTests
+    {
+        public SettingsTests()
+        {
+            GameSession.Start();
+            if (Resources.Load("popupmanager/BackgroundBlocker") == null)
+            {
+                var blocker = Player.Scene.Prefab<UIEventTrigger>("popupmanager/BackgroundBlocker");
+                blocker.gameObject.AddComponent<UIPanel>();
+            }
+            Singleton<PopupManager>.Instance.Init();
+        }
+
+        static T Popup<T>(string name, Action<T> inspector = null) where T : PopupBase
+        {
+            Singleton<PopupManager>.Instance.CloseAllPopups(); // popups that other tests left open would queue this one behind them
+            T p = Player.Scene.Create<T>(name, c => { c.PopupName = name; c.ShowInTutorial = c.ShowInPoker = c.ShowInShop = true; inspector?.Invoke(c); }, false);
+            Singleton<PopupManager>.Instance.AddPopups(new System.Collections.Generic.List<PopupBase> { p });
+            return p;
+        }
+
+        /// <summary>The settings row prefab, with the toggle its button carries.</summary>
+        static GameObject SettingsRowPrefab()
+        {
+            var row = Player.Scene.Prefab<SettingsInfoComponent>("test/SettingsInfo");
+            Player.Scene.Fill(row.button.gameObject.AddComponent<ToggleButtonComponent>());
+            return row.gameObject;
+        }
+
+        [Fact]
+        public void SettingsMenuLaysOutItsRowsTogglesSoundAndSavesItWhenItsCloseTweenEnds()
+        {
+            var menu = Popup<SettingsDialogueContainerComponent>("SettingsMenu", c => { c.SettingsInfo = SettingsRowPrefab(); c.Animated = true; c.UseBlocker = true; c.SettingsGrid.arrangement = UIGrid.Arrangement.Vertical; c.SettingsGrid.cellHeight = 80; });
+            bool muted = Singleton<SoundEngine>.Instance.MuteSFX;
+            Singleton<PopupManager>.Instance.AddToQueue("SettingsMenu");
+            Assert.True(GameSession.Until(() => menu.SettingsGrid.transform.childCount > 0));
+            GameSession.Until(() => false, 0.2);
+
+            var rows = menu.SettingsGrid.GetChildList();
+            Assert.Equal("001 - Email Connect", rows[0].name);
+            Assert.Equal(new[] { 0f, -80f, -160f }, rows.Take(3).Select(r => r.localPosition.y));
+            rows.Single(r => r.name.EndsWith(" - Sound")).GetComponent<SettingsInfoComponent>().ButtonPressed();
+            Assert.Equal(!muted, Singleton<SoundEngine>.Instance.MuteSFX);
+            Assert.Equal(muted ? 1f : 0f, NGUITools.soundVolume);
+
+            menu.ClosePressed();
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.True(GameSession.Until(() => !menu.gameObject.activeSelf, 3), "close tween ends in onPopupCloseComplete");
+            Assert.Equal(muted ? 0 : 1, PlayerPrefs.GetInt("MuteSound"));
+            Singleton<SoundEngine>.Instance.MuteSFX = muted;
+            Singleton<SoundEngine>.Instance.SaveSoundData();
+        }
+
+        [Fact]
+        public void ChosenLanguageIsAppliedKeptInPlayerPrefsAndAnnounced()
+        {
+            string before = Localization.language;
+            var row = Player.Scene.Prefab<SelectLanguageInfoComponent>("test/SelectLanguageInfo");
+            var dialog = Popup<SelectLanguageDialogueComponent>("SelectLanguagePopup", c => c.SelectLanguageInfo = row.gameObject);
+            int announced = 0;
+            Action count = () => announced++;
+            Singleton<UserGameInfo>.Instance.OnLanguageChanged += count;
+            try
+            {
+                Singleton<PopupManager>.Instance.AddToQueue("SelectLanguagePopup", null, true);
+                var shown = dialog.Grid.GetComponentsInChildren<SelectLanguageInfoComponent>();
+                Assert.Equal(Localization.knownLanguages.Count(l => l != "#"), shown.Length);
+                Assert.True(shown[0].CheckMark.activeSelf);
+
+                dialog.SelectedLanguageKey = "DE";
+                dialog.RefreshList();
+                Assert.False(shown[0].CheckMark.activeSelf);
+                dialog.ButtonPressedOke();
+                Assert.Equal("DE", Localization.language);
+                Assert.Equal("DE", PlayerPrefs.GetString("Language"));
+                Assert.Equal(1, announced);
+                Assert.False(dialog.gameObject.activeSelf);
+            }
+            finally
+            {
+                Singleton<UserGameInfo>.Instance.OnLanguageChanged -= count;
+                Localization.language = before;
+                PlayerPrefs.SetString("Language", before);
+            }
+        }
+
+        [Fact]
+        public void FacebookConnectFromSettingsAnswersNotLoggedInAndCanBeTriedAgain()
+        {
+            int errors = 0;
+            Action<string> count = e => errors++;
+            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError += count;
+            try
+            {
+                Singleton<SettingsController>.Instance.ConnectFacebook();
+                Assert.True(GameSession.Until(() => errors == 1));
+                Singleton<SettingsController>.Instance.ConnectFacebook();
+                Assert.True(GameSession.Until(() => errors == 2), "a failed connect lets the button start again");
+                Assert.Equal(string.Empty, Singleton<ConnectAccountController>.Instance.lastConnectProvider);
+            }
+            finally { Singleton<UserFacebookAuthentication>.Instance.OnFacebookError -= count; }
+        }
+
+        [Fact]
+        public void ShareImageGetsTheScreenshotShowsThePlaceholderAndWithoutFacebookStartsTheConnect()
+        {
+            var share = Popup<ShareImageComponent>("ShareImagePopup");
+            var tex = new Texture2D(4, 4);
+            Singleton<TopBarController>.Instance.OpenShareImageDialog(tex, "");
+            Assert.True(GameSession.Until(() => share.imageTextureHolder.mainTexture == tex));
+            Assert.False(share.gameObject.activeSelf, "this build has its Facebook buttons disabled");
+            Assert.Equal("fbimageshare_message", share.messageLabel.text);
+            share.SelectInputField();
+            Assert.Equal("", share.messageLabel.text);
+
+            int errors = 0;
+            Action<string> count = e => errors++;
+            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError += count;
+            share.ShareImage();
+            Assert.True(GameSession.Until(() => errors == 1), "not connected: the share starts the Facebook connect, which is refused");
+            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError -= count;
+            share.Close();
+        }
+
+        [Theory]
+        [InlineData(true, 2)]
+        [InlineData(false, 1)]
+        public void RatingCountsTheAnswerAndClosesThePopup(bool rateNow, int timesShown)
+        {
+            PlayerPrefs.DeleteKey("timesRateShown");
+            var rate = Player.Scene.Create<RateGameComponent>("RateGamePopup");
+            Assert.Equal("rateus_content1", rate.Message.text);
+            Assert.False(rate.CustomCheck(), "not offered on the standalone build");
+            if (rateNow) rate.RateUsPressed(); else rate.ClosePressed();
+            Assert.Equal(timesShown, Singleton<ApplicationManager>.Instance.TimesRateShown);
+            Assert.False(rate.gameObject.activeSelf);
+            PlayerPrefs.DeleteKey("timesRateShown");
+            UnityEngine.Object.Destroy(rate.gameObject);
+        }
+
+        [Fact]
+        public void AssetBundleSourcesDownloadOnceAreCachedByVersionAndAFailureStillCompletes()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "bundles-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string good = new Uri(Path.Combine(dir, "gopassets.gopasset")).AbsoluteUri, missing = new Uri(Path.Combine(dir, "hats.gopasset")).AbsoluteUri;
+            File.WriteAllBytes(new Uri(good).LocalPath, new byte[] { 1, 2, 3 });
+            try
+            {
+                AssetBundleController.AddSource(good, 7);
+                AssetBundleController.AddSource(missing, 7);
+                AssetBundleController.AddSource(new Uri(Path.Combine(dir, "x", "gopassets.gopasset")).AbsoluteUri, 8);
+                var entries = AssetBundleController.transform.GetComponentsInChildren<BundleEntry>();
+                bool done = false;
+                AssetBundleController.PreloadAll(() => done = true);
+                Assert.True(GameSession.Until(() => done), "completes though one source failed");
+                var loaded = entries.First(e => e.url == good);
+                Assert.True(loaded.isLoaded);
+                Assert.False(loaded.wasCachedDownload);
+                Assert.True(Caching.IsVersionCached(good, 7));
+                Assert.False(entries.First(e => e.url == missing).isLoaded);
+                Assert.Equal((1f + 0.99f) / 2, AssetBundleController.loadProgress, 3);
+                Assert.Null(AssetBundleController.GetAsset<Texture>("298", "ex_assets/Blackjack/"));
+
+                Singleton<AssetBundleController>.Instance.UnloadAllAssetBundles();
+                AssetBundleController.AddSource(good, 7);
+                var again = AssetBundleController.transform.GetComponentsInChildren<BundleEntry>().Last();
+                done = false;
+                AssetBundleController.PreloadAll(() => done = true);
+                Assert.True(GameSession.Until(() => done));
+                Assert.True(again.wasCachedDownload, "the same version comes from the cache");
+            }
+            finally
+            {
+                Singleton<AssetBundleController>.Instance.UnloadAllAssetBundles();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void SoundMutesPlayingSourcesAndTheSavedSettingsAreReadOnTheNextStart()
+        {
+            var clip = Player.Scene.Prefab<AudioClipSettings>("test/Sounds/plop");
+            clip.gameObject.AddComponent<AudioSource>();
+            clip.clipCollection = new System.Collections.Generic.List<AudioClip> { new AudioClip { length = 5f } };
+            var sound = Singleton<SoundEngine>.Instance;
+            bool sfx = sound.MuteSFX, music = sound.MuteMusic;
+            sound.LoadAudioResources(new[] { "test/Sounds/plop", "test/Sounds/none" });
+            sound.PlayAudioFromResource("plop");
+            sound.PlayAudioFromResource("none");
+            var source = sound.transform.Find("plop").GetComponent<AudioSource>();
+            Assert.True(source.isPlaying);
+
+            sound.MuteSFX = true;
+            sound.MuteMusic = false;
+            Assert.True(source.mute);
+            sound.MuteAudio = true;
+            Assert.Equal(0f, AudioListener.volume);
+            sound.MuteAudio = false;
+            sound.SaveSoundData();
+            var next = new GameObject("next start").AddComponent<SoundEngine>();
+            Assert.True(next.MuteSFX);
+            Assert.False(next.MuteMusic);
+            UnityEngine.Object.Destroy(next.gameObject);
+            sound.MuteSFX = sfx;
+            sound.MuteMusic = music;
+            sound.SaveSoundData();
+
+            Assert.Equal(string.Empty, Singleton<PushWooshHandler>.Instance.getPushToken());
+        }
+    }
+}
