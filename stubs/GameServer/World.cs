@@ -28,7 +28,7 @@ namespace GameServer
 
     public sealed class User
     {
-        public int Id, Gold = 20, Level = 1, Hat, Shirt = 201, Pin, PushFriends = 1, ReferredBy, SpinProgress, FreeGiftsSent;
+        public int Id, Gold = 100, Level = 1, Hat, Shirt = 201, Pin, PushFriends = 1, ReferredBy, SpinProgress, FreeGiftsSent;
         public long Chips = 20000, Xp;
         public string DeviceId, Token, Nickname, Gender = "male", Email = "", Affiliate = "", FreeGiftsDay = "", Challenge;
         public bool NeedsTutorial = true, IsNew = true;

@@ -259,6 +259,7 @@ namespace Game.Tests
             promos.CheckPromosAndAddToQueue();
             Assert.Equal(queued, promos.messagesAddedToQueue.Count);
             Assert.Empty(promos.GetPromoShopList()); // the deal shows in the shop once its timer runs
+            Singleton<PopupManager>.Instance.RemoveFromQByTag("default"); // no bare promo left to pop up after other tests' popups
         }
     }
 }
