@@ -145,15 +145,9 @@ namespace UnityEngine
 
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
-            {
+            for (Type t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
-                    if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
-                    f.SetValue(to, Remap(f.GetValue(from), map));
-                }
-            }
+                    if (!(f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine")) f.SetValue(to, Remap(f.GetValue(from), map));
             ((Behaviour)(to as Behaviour))?.CopyEnabled(from as Behaviour);
         }
 

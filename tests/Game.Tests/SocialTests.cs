@@ -16,16 +16,6 @@ namespace Game.Tests
         public SocialTests()
         {
             GameSession.Start();
-            if (Resources.Load<Transform>("LoadingIndicator") != null) return;
-            var loader = new GameObject("LoadingIndicator"); // the spinner prefab that LoadingIndicator clones
-            loader.AddComponent<UIWidget>();
-            foreach (string part in new[] { "Sprite - Loader", "Label - Message Result", "Label - Message Loading" })
-            {
-                var go = new GameObject(part);
-                go.transform.SetParent(loader.transform, false);
-                if (part.StartsWith("Sprite")) go.AddComponent<UISprite>(); else go.AddComponent<UILabel>();
-            }
-            Resources.Ship("LoadingIndicator", loader);
         }
 
         static UserGameInfo User => Singleton<UserGameInfo>.Instance;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace com.norvira.gop_tt.client.worldnav.model {
@@ -65,28 +66,14 @@ namespace com.norvira.gop_tt.client.worldnav.model {
 			maxBuyin = Num(_data, "maxBuyin", pokerTemplate != null ? pokerTemplate.maxBuyInValue : 0);
 
 			// Blackjack limits default to the template's smallest and largest bet.
-			long lowBet = 0, highBet = 0;
-			if (blackjackTemplate != null && blackjackTemplate.bets.Count > 0) {
-				lowBet = long.MaxValue;
-				foreach (BlackjackBet bet in blackjackTemplate.bets) {
-					lowBet = System.Math.Min(lowBet, bet.value);
-					highBet = System.Math.Max(highBet, bet.value);
-				}
-			}
-			minBet = Num(_data, "minBet", lowBet);
-			maxBet = Num(_data, "maxBet", highBet);
+			bool bets = blackjackTemplate != null && blackjackTemplate.bets.Count > 0;
+			minBet = Num(_data, "minBet", bets ? blackjackTemplate.bets.Min(b => (long)b.value) : 0);
+			maxBet = Num(_data, "maxBet", bets ? blackjackTemplate.bets.Max(b => (long)b.value) : 0);
 
 			// Spin & play buy-ins default to the range of the template's sub-configs.
-			long lowSpin = 0, highSpin = 0;
-			if (pokerTemplate != null && pokerTemplate.spinAndPlayConfigs.Count > 0) {
-				lowSpin = long.MaxValue;
-				foreach (SpinAndPlayConfig config in pokerTemplate.spinAndPlayConfigs) {
-					lowSpin = System.Math.Min(lowSpin, config.buyin);
-					highSpin = System.Math.Max(highSpin, config.buyin);
-				}
-			}
-			spinPlayMinBuyin = Num(_data, "spinPlayMinBuyin", lowSpin);
-			spinPlayMaxBuyin = Num(_data, "spinPlayMaxBuyin", highSpin);
+			bool spins = pokerTemplate != null && pokerTemplate.spinAndPlayConfigs.Count > 0;
+			spinPlayMinBuyin = Num(_data, "spinPlayMinBuyin", spins ? pokerTemplate.spinAndPlayConfigs.Min(c => c.buyin) : 0);
+			spinPlayMaxBuyin = Num(_data, "spinPlayMaxBuyin", spins ? pokerTemplate.spinAndPlayConfigs.Max(c => c.buyin) : 0);
 		}
 
 		/// <summary>
