@@ -1,6 +1,8 @@
 // A plain Texas hold'em cash table for one client and two seats played by the server (they check or call):
 // shuffled cards, blinds, turns, the client's moves, side pots and a showdown decided by hand rank.
 // Move types: 3 check/call (also the blinds), 4 bet/raise, 5 fold - the action codes the client sends in requestMove.
+// In a sit & go or spin & play saloon the table is a tournament: everyone starts with the same chips for the buy-in and
+// fee, blinds rise, busted seats leave with their place, and the player's place and prize end it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,16 +20,18 @@ namespace GameServer
             public int index, userId;
             public string name;
             public bool bot, inHand, folded, allIn, acted;
-            public long chips, bet, total;
+            public long chips, bet, total, start;
             public List<int> cards = new List<int>();
         }
 
         readonly Seat[] seats = new Seat[SeatCount];
         readonly List<int> board = new List<int>();
         List<int> deck;
-        long buyin, boughtIn, sb, bb, lastRaise;
+        long buyin, boughtIn, sb, bb, lastRaise, spinPrize;
         int dealer = -1, turn = -1, turnToken, hands, lastActor = -1;
-        bool ready, seated, running, away, showOffer;
+        bool ready, seated, running, away, showOffer, finished;
+        Saloon saloon;
+        DateTime started;
         static readonly List<Saloon> Saloons = new World().Saloons;
 
         public override void Handle(string cmd, SfsParams p)
@@ -68,13 +72,14 @@ namespace GameServer
             if (ready) return;
             ready = true;
             buyin = amount > 0 ? amount : 1000;
-            Saloon saloon = Saloons.FirstOrDefault(x => x.Uid == uid);
+            saloon = Saloons.FirstOrDefault(x => x.Uid == uid);
             bb = saloon != null ? saloon.Big : Math.Max(2, buyin / 50 / 2 * 2);
             sb = saloon != null ? saloon.Small : bb / 2;
             lastRaise = bb;
+            long stack = Tourney ? World.TourneyChips : buyin;
             seats[Me] = new Seat { index = Me, userId = userId, name = "Player " + userId };
-            seats[2] = new Seat { index = 2, userId = -1, name = "Bill", bot = true, chips = buyin };
-            seats[4] = new Seat { index = 4, userId = -2, name = "Annie", bot = true, chips = buyin };
+            seats[2] = new Seat { index = 2, userId = -1, name = "Bill", bot = true, chips = stack };
+            seats[4] = new Seat { index = 4, userId = -2, name = "Annie", bot = true, chips = stack };
             JsonArray players = new JsonArray(PlayerJson(seats[2], 0), PlayerJson(seats[4], 0));
             Send("initRoom", new JsonObject
             {
@@ -84,7 +89,7 @@ namespace GameServer
                     ["setPlayerInTurnIndex"] = -1, ["setPlayerInTurnTime"] = 0, ["rematchCost"] = 0, ["turnInfo"] = TurnJson(null),
                     ["dealVersion"] = "v2", ["playersToSetOnTable"] = new JsonArray(), ["seats"] = SeatCount, ["tableCards"] = new JsonArray(),
                     ["dealer"] = dealer, ["smallblind"] = sb, ["bigblind"] = bb, ["handbetamount"] = 0, ["potSize"] = 0, ["isTutorial"] = false,
-                    ["roundsStarted"] = hands, ["tourneyStarted"] = false, ["spinAndPlayPrize"] = 0, ["playerData"] = players,
+                    ["roundsStarted"] = hands, ["tourneyStarted"] = Tourney && hands > 0, ["spinAndPlayPrize"] = spinPrize, ["playerData"] = players,
                 },
             });
         }
@@ -93,8 +98,15 @@ namespace GameServer
         {
             if (!ready || seated) return;
             seated = true;
-            seats[Me].chips = buyin; boughtIn = buyin;
-            Send("UserJoined", PlayerJson(seats[Me], buyin));
+            seats[Me].chips = Tourney ? World.TourneyChips : buyin; boughtIn = seats[Me].chips;
+            Send("UserJoined", PlayerJson(seats[Me], buyin + (Tourney ? saloon.Fee : 0)));
+            if (saloon?.Type == "SPIN_AND_PLAY_SALOON")
+            {
+                int draw = Random.Shared.Next(100), multi = World.SpinPrizes.First(x => (draw -= x.chance) < 0).multi;
+                spinPrize = buyin * multi;
+                Send("spin_and_play_spin", new JsonObject { ["prize"] = spinPrize, ["place"] = -1, ["prizeConfig"] = SpinConfig() });
+            }
+            started = DateTime.UtcNow;
             if (!running) Later(1000, StartHand);
         }
 
@@ -115,6 +127,13 @@ namespace GameServer
             };
         }
 
+        bool Tourney { get { return saloon != null && saloon.IsTourney; } }
+
+        JsonArray SpinConfig()
+        {
+            return World.Arr(World.SpinPrizes, x => new JsonObject { ["multi"] = x.multi, ["prize"] = buyin * x.multi, ["chance"] = x.chance });
+        }
+
         IEnumerable<Seat> Taken() { return seats.Where(s => s != null && (s.bot || seated)); }
         IEnumerable<Seat> Alive() { return seats.Where(s => s != null && s.inHand && !s.folded); }
 
@@ -130,15 +149,20 @@ namespace GameServer
 
         void StartHand()
         {
-            if (running || !seated) return;
-            foreach (Seat s in Taken()) if (s.bot && s.chips == 0) s.chips = buyin;
+            if (running || !seated || finished) return;
+            if (Tourney)
+            {
+                int level = Math.Min(hands / 2, World.BlindLevels - 1);
+                sb = saloon.Small << level; bb = saloon.Big << level;
+            }
+            else foreach (Seat s in Taken()) if (s.bot && s.chips == 0) s.chips = buyin;
             if (seats[Me].chips == 0) { Send("onRebuyStatus", new JsonObject { ["cooldownTime"] = 0 }); return; }
             running = true;
             showOffer = false;
             hands++;
             board.Clear();
             deck = Shuffled(1);
-            foreach (Seat s in Taken()) { s.inHand = true; s.folded = s.allIn = s.acted = false; s.bet = s.total = 0; s.cards.Clear(); }
+            foreach (Seat s in Taken()) { s.inHand = true; s.folded = s.allIn = s.acted = false; s.bet = s.total = 0; s.start = s.chips; s.cards.Clear(); }
             dealer = Next(dealer, s => s.inHand);
             bool headsUp = Alive().Count() == 2;
             int small = headsUp ? dealer : Next(dealer, s => s.inHand), big = Next(small, s => s.inHand);
@@ -330,7 +354,33 @@ namespace GameServer
             // A hand won without a showdown lets its winner choose to show the cards.
             showOffer = premature && alive[0].index == Me;
             if (showOffer) Send("showorhidecards", new JsonObject { ["index"] = Me, ["name"] = seats[Me].name, ["time"] = 3 });
+            if (Tourney) Eliminate();
             Later(5000, StartHand);
+        }
+
+        // Seats left without chips are out; those busted in the same hand are placed by the chips they began it with.
+        // The player's own place (or the last seat standing) ends the tournament with its result and prize.
+        void Eliminate()
+        {
+            List<Seat> left = Taken().Where(s => s.chips > 0).ToList();
+            List<Seat> busted = Taken().Where(s => s.chips == 0).OrderByDescending(s => s.start).ThenBy(s => s.bot).ToList();
+            for (int i = 0; i < busted.Count; i++)
+            {
+                Seat s = busted[i];
+                if (!s.bot) { Result(left.Count + i); continue; }
+                seats[s.index] = null;
+                Send("UserLeft", new JsonObject { ["index"] = s.index, ["reason"] = "busted", ["name"] = s.name, ["finalposition"] = left.Count + i, ["type"] = "tournament", ["chipsLeft"] = 0, ["chipsResult"] = 0 });
+            }
+            if (left.Count == 1 && left[0].index == Me) Result(0);
+        }
+
+        void Result(int place)
+        {
+            finished = true;
+            bool spin = saloon.Type == "SPIN_AND_PLAY_SALOON";
+            long prize = spin ? (place == 0 ? spinPrize : 0) : place < World.PrizeShares.Length ? buyin * 3 * World.PrizeShares[place] / 100 : 0;
+            if (spin) Send("spin_and_play_results", new JsonObject { ["prize"] = prize, ["place"] = place, ["prizeConfig"] = SpinConfig() });
+            else Send("sit_n_go_results", new JsonObject { ["place"] = place, ["prize"] = prize, ["badgeProgressionMade"] = place == 0, ["tournamentDuration"] = (int)(DateTime.UtcNow - started).TotalSeconds });
         }
 
         // Sitting out: the seat's turns are played at once (check or fold) until the player is back.
@@ -351,8 +401,8 @@ namespace GameServer
             me.inHand = false;
             Send("UserLeft", new JsonObject
             {
-                ["index"] = Me, ["reason"] = "leave", ["name"] = me.name, ["finalposition"] = 0, ["type"] = "cashgame",
-                ["chipsLeft"] = me.chips, ["chipsResult"] = me.chips - boughtIn,
+                ["index"] = Me, ["reason"] = "leave", ["name"] = me.name, ["finalposition"] = Tourney ? Taken().Count() : 0, ["type"] = Tourney ? "tournament" : "cashgame",
+                ["chipsLeft"] = Tourney ? 0 : me.chips, ["chipsResult"] = Tourney ? 0 : me.chips - boughtIn,
             });
             me.chips = 0;
         }

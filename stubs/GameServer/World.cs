@@ -12,6 +12,7 @@ namespace GameServer
         public string Uid, Name, Type;
         public bool IsBlackjack => Type == "BLACKJACK_SALOON";
         public bool IsPoker => !IsBlackjack && Type != "STORE";
+        public bool IsTourney => Type == "SIT_N_GO_TOURNAMENT_SALOON" || Type == "SPIN_AND_PLAY_SALOON";
     }
 
     public sealed class Item
@@ -53,6 +54,11 @@ namespace GameServer
     public sealed class World
     {
         public const string RegionHash = "world-1", ItemHash = "items-1";
+        // Tournaments: three seats start with these chips, blinds double every two hands up to the last level; a sit & go
+        // pays these percents of the buy-ins by place, a spin & play pays its winner the buy-in times a multiplier drawn by chance.
+        public const int TourneyChips = 1500, BlindLevels = 5;
+        public static readonly int[] PrizeShares = { 60, 30, 10 };
+        public static readonly (int multi, int chance)[] SpinPrizes = { (2, 75), (4, 20), (10, 5) };
         public readonly List<Saloon> Saloons = new List<Saloon>
         {
             new Saloon { Id = 101, Area = 1, Uid = "r0a1l1", Name = "Rookie Saloon", Type = "CASHGAME_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 2000, Small = 5, Big = 10 },
@@ -60,7 +66,8 @@ namespace GameServer
             new Saloon { Id = 103, Area = 1, Uid = "r0a1l3", Name = "Blackjack Saloon", Type = "BLACKJACK_SALOON", ReqLevel = 1, MinBuyin = 10, MaxBuyin = 50000 },
             new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
             new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
-            new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 3, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
+            new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 1, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
+            new Saloon { Id = 204, Area = 2, Uid = "r0a2l4", Name = "Spin & Play Saloon", Type = "SPIN_AND_PLAY_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 5000, Small = 10, Big = 20 },
         };
         public readonly List<Item> Items = new List<Item>
         {
@@ -255,11 +262,13 @@ namespace GameServer
             ["worldTemplateId"] = s.Id, ["description"] = s.Name, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["areaId"] = s.Area,
             ["minBuyInValue"] = s.MinBuyin, ["minBuyInType"] = "chips", ["maxBuyInValue"] = s.MaxBuyin, ["maxBuyInType"] = "chips",
             ["seatCount"] = s.Seats, ["userDecisionTime"] = 20, ["maxBotCount"] = s.Seats - 1, ["xpMultiplier"] = 1, ["rake"] = 0, ["rakeDivider"] = 100,
-            ["feeCostValue"] = s.Fee, ["feeCostType"] = "chips", ["blindRaiseAfterSeconds"] = s.Fee > 0 ? 120 : 0, ["unlockPrice"] = s.UnlockPrice,
-            ["minPlayersRequired"] = s.Fee > 0 ? 3 : 2, ["averageWaitTime"] = 10, ["playNowBrLow"] = s.MinBuyin, ["playNowBrHigh"] = s.MaxBuyin * 5,
-            ["tournamentStartingChips"] = s.Fee > 0 ? 1500 : 0, ["privateGameOption"] = 1, ["maxTablesForMultitable"] = 4,
-            ["prizeDistribution"] = s.Fee > 0 ? new JsonArray(1800, 900, 300) : new JsonArray(),
-            ["blindLevels"] = Arr(Enumerable.Range(0, s.Fee > 0 ? 5 : 1), i => new JsonObject { ["smallBlind"] = s.Small << i, ["bigBlind"] = s.Big << i }),
+            ["feeCostValue"] = s.Fee, ["feeCostType"] = "chips", ["blindRaiseAfterSeconds"] = s.IsTourney ? 120 : 0, ["unlockPrice"] = s.UnlockPrice,
+            ["minPlayersRequired"] = s.IsTourney ? 3 : 2, ["averageWaitTime"] = 10, ["playNowBrLow"] = s.MinBuyin, ["playNowBrHigh"] = s.MaxBuyin * 5,
+            ["tournamentStartingChips"] = s.IsTourney ? TourneyChips : 0, ["privateGameOption"] = 1, ["maxTablesForMultitable"] = 4,
+            ["prizeDistribution"] = Arr(s.Type == "SIT_N_GO_TOURNAMENT_SALOON" ? PrizeShares : new int[0], p => JsonValue.Create(s.MinBuyin * 3 * p / 100)),
+            ["blindLevels"] = Arr(Enumerable.Range(0, s.IsTourney ? BlindLevels : 1), i => new JsonObject { ["smallBlind"] = s.Small << i, ["bigBlind"] = s.Big << i }),
+            ["spinAndPlaySubConfig"] = Arr(s.Type == "SPIN_AND_PLAY_SALOON" ? new[] { 100, 500, 1000, 5000 } : new int[0],
+                b => new JsonObject { ["buyin"] = b, ["maxPrize"] = b * SpinPrizes.Max(x => x.multi) }),
         };
 
         JsonObject LocationJson(Saloon s, int index)

@@ -15,6 +15,7 @@ namespace Game.Tests
     public class PokerTableTests
     {
         const string Rookie = "r0a1l1"; // cash game, buy-in 100..2000, blinds 5/10, five seats
+        const string SitNGo = "r0a2l3", SpinAndPlay = "r0a2l4"; // tournaments: buy-in 1000 + fee 100; buy-ins 100..5000
 
         public PokerTableTests() { GameSession.Start(); }
 
@@ -155,6 +156,66 @@ namespace Game.Tests
             Frames.Run(20);
             Assert.Single(boards);
             Assert.True(boards[0]["leaderboard"].HasField("entries"));
+        }
+
+        // Sit & Go (job 5) joined as StartPokerGame joins it: the buy-in and the fee are taken, the first hand starts the
+        // tournament, and leaving it gives no chips back.
+        [Fact]
+        public void SitAndGoTakesTheBuyinAndFeeAndItsFirstHandStartsTheTournament()
+        {
+            long chips = Singleton<UserGameInfo>.Instance.chips;
+            PokerController pc = Join(SitNGo);
+            Assert.Equal(chips - 1100, Singleton<UserGameInfo>.Instance.chips);
+            Assert.True(GameSession.Until(() => pc.isTournyStarted, 10), "tournament started");
+            Leave(pc);
+            Assert.Equal(chips - 1100, Singleton<UserGameInfo>.Instance.chips);
+        }
+
+        // Plays a tournament through the table's client service, all-in at every turn, to the player's result.
+        static JSONObject PlayTournament(string uid, long buyin, out JSONObject spin)
+        {
+            JSONObject result = null, spun = null;
+            int me = -1;
+            PokerClientServerServiceComponent svc = Singleton<SmartFoxClientServerCommunicator>.Instance.CreatePokerService("test-" + System.Guid.NewGuid(), "127.0.0.1", Singleton<UserGameInfo>.Instance.userId);
+            svc.OnSfResponseTime += v => { };
+            svc.OnRoomJoined += () => svc.SendReadyToSit(buyin, "", uid, uid, "1");
+            svc.OnInitGameStateData += d => { me = new PokerRoomData(d).seatIndex; svc.RequestSeat(0); };
+            svc.OnPlayersTurnStart += d => { var t = new PokerTurnStartData(d); if (t.index == me) svc.SubmitUserDecision(4, t.maxRaise); };
+            svc.OnSitNGoResult += d => result = d;
+            svc.OnSpinAndPlayResult += d => result = d;
+            svc.OnSpinAndPlaySpin += d => spun = d;
+            Assert.True(GameSession.Until(() => result != null, 90), "tournament result");
+            Singleton<SmartFoxClientServerCommunicator>.Instance.DestroySmartfoxService(svc);
+            spin = spun;
+            return result;
+        }
+
+        // The result popups as the table view opens them: a sit & go pays the first two places their share of the prize
+        // pool, a spin & play pays its winner the prize drawn on the wheel before the first hand.
+        [Fact]
+        public void TournamentResultsPayThePlaceThePopupShows()
+        {
+            var table = new GameObject("PokerView_7");
+            PokerEventHandler.Instance.AddPokerEvents(table.transform.GetInstanceID(), 7);
+            Location sng = PlayerNavigationController.Instance.GetLocationByUid(SitNGo), spin = PlayerNavigationController.Instance.GetLocationByUid(SpinAndPlay);
+            Assert.Equal(new long[] { 1800, 900 }, new[] { sng.getPrize(0), sng.getPrize(1) });
+
+            SitNGoResultData result = new SitNGoResultData(PlayTournament(SitNGo, 1000, out _));
+            long[] paid = { 1800, 900, 0 };
+            Assert.Equal(paid[result.place], result.prize);
+            long chips = Singleton<UserGameInfo>.Instance.chips;
+            Player.Scene.Create<SitNGoPopupComponent>("SitNGo", c => c.transform.SetParent(table.transform)).Init(result, sng);
+            Assert.Equal(chips + paid[result.place], Singleton<UserGameInfo>.Instance.chips);
+
+            JSONObject wheel;
+            SpinAndPlaySpinData won = new SpinAndPlaySpinData(PlayTournament(SpinAndPlay, 500, out wheel));
+            SpinAndPlaySpinData drawn = new SpinAndPlaySpinData(wheel);
+            Assert.Contains(drawn.prizes, p => p.prize == drawn.prize && p.prize == 500 * p.multi);
+            Assert.Equal(won.place == 0 ? drawn.prize : 0, won.prize);
+            chips = Singleton<UserGameInfo>.Instance.chips;
+            Player.Scene.Create<SpinAndPlayPopupComponent>("SpinAndPlay", c => c.transform.SetParent(table.transform)).Init(spin, won.prize, won.place);
+            Assert.Equal(chips + (long)won.prize, Singleton<UserGameInfo>.Instance.chips);
+            Object.Destroy(table);
         }
 
         // The raise button's limits: the least raise on a first confirm, the whole stack at once when the least
