@@ -1,6 +1,7 @@
 // Stand-in for the Unity player. Starts the game's server stand-ins (unless --no-server), builds the first scene,
 // runs frames until Application.Quit or the seconds given, and sends each typed line "Type.Method [argument]"
-// from standard input to the live object of that type, as a button's click or SendMessage would.
+// ("Type.Method arg1 arg2" for several parameters) from standard input to the live object of that type, as a button's
+// click or SendMessage would.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -46,12 +47,15 @@ namespace Player
             Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)).FirstOrDefault(t => t != null);
             UnityEngine.Object target = type != null ? UnityEngine.Object.FindObjectOfType(type) : null;
             if (target == null) { Debug.LogWarning("Player: no live " + typeName); return; }
-            int given = arg == null ? 0 : 1;
-            MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= given && x.GetParameters().Skip(given).All(p => p.IsOptional));
+            // One parameter takes the whole rest of the line; more take its words in turn ("" for an empty string).
+            string[] args = arg == null ? new string[0] : arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => w == "\"\"" ? "" : w).ToArray();
+            MethodInfo[] ms = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            Func<int, MethodInfo> fits = n => ms.FirstOrDefault(x => x.Name == method && x.GetParameters().Length >= n && x.GetParameters().Skip(n).All(p => p.IsOptional));
+            MethodInfo m = fits(args.Length);
+            if (m == null && args.Length > 1 && (m = fits(1)) != null) args = new[] { arg };
             Debug.Log("Player> " + line);
             if (m == null) { ((Component)target).SendMessage(method, arg, SendMessageOptions.RequireReceiver); return; }
-            object[] ps = m.GetParameters().Select((p, i) => i < given ? Convert.ChangeType(arg, p.ParameterType, System.Globalization.CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
+            object[] ps = m.GetParameters().Select((p, i) => i < args.Length ? Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
             try { object r = m.Invoke(target, ps); if (m.ReturnType != typeof(void)) Debug.Log("Player< " + r); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
     }
