@@ -2,6 +2,7 @@
 // and login path read, with the values the inspector would give them and bare widgets for their references.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -70,6 +71,31 @@ namespace Player
             return go;
         }
 
+        /// <summary>Gives a prefab its parts: "Field.Field/Child:Type" adds Type (and its widgets) to the object that the fields
+        /// lead to, or to its named child; without ":Type" the child is left bare. A leading "^" makes the object a prefab of
+        /// its own that the field refers to, as the effects and screens that the game clones are.</summary>
+        static void Parts(GameObject go, params string[] parts)
+        {
+            foreach (string p in parts)
+            {
+                string[] part = p.TrimStart('^').Split(':'), path = part[0].Split('/');
+                GameObject at = go;
+                foreach (string name in path[0].Split('.', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    object held = at.GetComponents<Component>().Select(k => k.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(k)).First(v => v != null);
+                    at = held as GameObject ?? ((Component)held).gameObject;
+                }
+                foreach (string name in path.Skip(1))
+                {
+                    Transform child = at.transform.Find(name);
+                    if (child == null) { child = new GameObject(name).transform; child.SetParent(at.transform, false); }
+                    at = child.gameObject;
+                }
+                if (part.Length > 1) Fill(at.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(part[1])).First(t => t != null)));
+                if (p.StartsWith("^")) { Resources.Ship(go.name + "/" + part[0], at); at.transform.SetParent(null, false); }
+            }
+        }
+
         /// <summary>The objects of the first scene that GameRunner's start and the login screen read.</summary>
         public static void Build(string apiManagerProfile)
         {
@@ -81,6 +107,16 @@ namespace Player
             enterArea.transform.SetParent(hints.transform.Find("Holder - Hints"), false);
             enterArea.AddComponent<HintBase>().Name = "EnterArea";
             hints.AddComponent<HintsView>();
+            Parts(Prefab<TopBarComponent>("topbar/Top Bar").gameObject, "/FacebookInviteBlocker:FacebookInviteFriendsBlocker", "/Popups",
+                "ChipsButton:ChipsButtonComponent", "GoldButton:GoldButtonComponent", "XpButton:XpButtonComponent", "AchievementButton:AchievementButtonComponent",
+                "InventoryButton:InventoryButtonComponent", "MessageButton:MessageButtonComponent", "PlaySitNGoButton:PlayNowButtonComponent",
+                "QuickNavButton:QuickNavButtonComponent", "QuickNavButton/Sprite - Arrow Left", "QuickNavButton/Sprite - Arrow Right", "QuickNavButton/Label - Area Name:UILabel",
+                "SaleIndicator:SaleIndicatorComponent", "SaleIndicator.timeDisplay:UILabel", "TableSwitchButtons:TablesSwitchComponent", "uiCamera:UnityEngine.Camera",
+                "^GoldChipsXpEffectGameObject:GoldChipsXpEffect", "GoldChipsXpEffectGameObject.effectIcon:UISprite", "^GoldChipsXpEffectGameObject.effectIcon:EffectIcon",
+                "GoldChipsXpEffectGameObject.splashIcon:UISprite", "^GoldChipsXpEffectGameObject.splashIcon:SplashIcon", "GoldChipsXpEffectGameObject.splashIcon.particles:UnityEngine.ParticleSystem",
+                "^GoldChipsXpEffectGameObject.effectAmountLabel:UILabel", "^GoldChipsXpEffectGameObject.infoObject:InfoObject", "GoldChipsXpEffectGameObject.itemIcon:UITexture", "^GoldChipsXpEffectGameObject.itemIcon:EffectItem",
+                "GoldChipsXpEffectGameObject.spriteIcon:UISprite", "^GoldChipsXpEffectGameObject.spriteIcon:EffectSprite",
+                "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
             Create<ApiManager>("ApiManager", m =>
             {
                 var proxies = new List<ApiProxyConfig> { new ApiProxyConfig { apiProxyClass = m.gameObject.AddComponent<SACanvasInAppsApiProxy>(), settings = new List<KeyValuePair>() } };

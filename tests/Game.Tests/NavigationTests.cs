@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using com.norvira.gop_tt.client.game.state;
 using com.norvira.gop_tt.client.worldnav.controller;
 using com.norvira.gop_tt.client.worldnav.model;
@@ -144,7 +145,11 @@ namespace Game.Tests
             UserGameInfo.GoldChipsXpDelegate effect = (g, c, x, i, p, t, m, icon, s, skip) => { if (icon == "effectTypeLevelUp") shown += c; };
             Singleton<TopBarController>.Instance.OnReserveValueEvent += reserve;
             User.OnGoldChipsXpChanged += effect;
+            ChipsButtonComponent bar = UnityEngine.Object.FindObjectOfType<ChipsButtonComponent>(); // the top bar started at world entry
+            string before = bar.amountLabel.text;
             User.xp = User.xpNeeded + 7;
+            Assert.Equal(before, bar.amountLabel.text); // held back until the reward's coins land
+            Assert.True(GameSession.Until(() => bar.amountLabel.text == UITools.StringFormatCurrency(long.Parse(new string(before.Where(char.IsDigit).ToArray())) + shown), 10), "reward shown on the bar");
             Singleton<TopBarController>.Instance.OnReserveValueEvent -= reserve;
             User.OnGoldChipsXpChanged -= effect;
             Assert.Equal(level + 1, User.level);

@@ -216,6 +216,8 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 
 			Singleton<UnlockedFeatureController>.Instance.Init();
 			Singleton<HintsController>.Instance.Init();
+			Singleton<TopBarController>.Instance.InitTopbar();
+			Singleton<TopBarController>.Instance.StartTopbar();
 
 			if (areaHolder == null)
 				areaHolder = FindObjectOfType<AreaHolderComponent>();
