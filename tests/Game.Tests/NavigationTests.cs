@@ -107,6 +107,9 @@ namespace Game.Tests
             UnityEngine.Object.Destroy(button.gameObject);
             Assert.True(ok);
             Assert.Equal("not_enough_chips", refused);
+            DefaultDialogue shown = UnityEngine.Object.FindObjectOfType<DefaultDialogue>(); // the scene's message popup tells it
+            Assert.Equal(Localization.Get("not_enough_chips"), shown.MessageLabel.text);
+            shown.gameObject.SetActive(false);
             Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
         }
 
