@@ -24,6 +24,7 @@ namespace Player
             config.SetVariables();
             InternetReachabilityVerifier.Url = config.apiUrl;
             Scene.Build(config.apiManagerProfile);
+            Frames.SceneLoaded += name => Scene.Build(config.apiManagerProfile); // the restart and logout scenes lead back to the start
             new Thread(() =>
             {
                 var input = new System.IO.StreamReader(Console.OpenStandardInput());

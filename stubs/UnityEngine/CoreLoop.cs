@@ -129,9 +129,10 @@ namespace UnityEngine
         }
 
         /// <summary>Loading a scene: at the end of the frame every object not kept by DontDestroyOnLoad is destroyed.
-        /// No scene files exist here, so nothing new is loaded.</summary>
+        /// No scene files exist here: the host builds the scene's objects itself when told by SceneLoaded.</summary>
         public static void LoadScene(string name) { pendingScene = name ?? ""; }
         public static string LoadedScene { get; private set; } = "";
+        public static event Action<string> SceneLoaded;
 
         static void FinishSceneLoad()
         {
@@ -142,6 +143,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
             Time.LevelLoaded();
             SendToAll("OnLevelWasLoaded", 0);
+            SceneLoaded?.Invoke(LoadedScene);
         }
 
         /// <summary>Destroys every object and clears the loop's queues (tests start from an empty world).</summary>

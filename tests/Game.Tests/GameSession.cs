@@ -33,6 +33,7 @@ namespace Game.Tests
             new GameServer.TableServer(9933).Start();
             InternetReachabilityVerifier.Url = config.apiUrl;
             Player.Scene.Build(config.apiManagerProfile);
+            Frames.SceneLoaded += name => Player.Scene.Build(config.apiManagerProfile); // as the Player: a restart leads back to the start
             Assert.True(Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.LOGIN), "login screen");
             Loader = UnityEngine.Object.FindObjectOfType<LoadingAndLoginComponent>();
             Loader.PlaySelected();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using com.norvira.gop_tt.client.worldnav.controller;
 using com.norvira.unity.assets;
 using com.norvira.utility;
 using UnityEngine;
@@ -111,6 +112,26 @@ namespace Game.Tests
                 Assert.Equal(string.Empty, Singleton<ConnectAccountController>.Instance.lastConnectProvider);
             }
             finally { Singleton<UserFacebookAuthentication>.Instance.OnFacebookError -= count; }
+        }
+
+        // Jobs 19 and 1: an e-mail account registered from its popup is connected to the player, the game restarts
+        // and logs in with it; a malformed address is refused first.
+        [Fact]
+        public void AnEMailAccountIsRegisteredConnectedAndTheRestartLogsInWithIt()
+        {
+            long id = Singleton<UserGameInfo>.Instance.userId;
+            var popup = Popup<LoginOrCreateAccountComponent>("LoginOrRegisterPopup", c => c.password.gameObject.AddComponent<UIInput>());
+            Singleton<ConnectAccountController>.Instance.OpenEmailLogin();
+            Assert.True(GameSession.Until(() => popup.gameObject.activeSelf), "e-mail popup");
+            popup.email.text = "no-address"; popup.password.text = "secret";
+            popup.Register();
+            Assert.True(GameSession.Until(() => popup.errorText.text == Localization.Get("register_error_email")), "refused");
+            popup.email.text = "ann" + Guid.NewGuid().ToString("N") + "@example.com";
+            popup.Register();
+            Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() != PlayerNavigationController.STATE.WORLD_MAP), "restarted");
+            Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.WORLD_MAP, 20), "logged in by e-mail");
+            Assert.Equal(id, Singleton<UserGameInfo>.Instance.userId);
+            Assert.Equal("orange", Singleton<UserGameInfo>.Instance.getUserData("general", false)["lastlogin"].str);
         }
 
         [Fact]
