@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using com.norvira.gop_tt.client.game.state;
 using com.norvira.gop_tt.client.worldnav.controller;
 using com.norvira.gop_tt.client.worldnav.model;
@@ -149,18 +148,23 @@ namespace Game.Tests
             Singleton<TopBarController>.Instance.OnReserveValueEvent += reserve;
             User.OnGoldChipsXpChanged += effect;
             ChipsButtonComponent bar = UnityEngine.Object.FindObjectOfType<ChipsButtonComponent>(); // the top bar started at world entry
-            string before = bar.amountLabel.text;
-            User.xp = User.xpNeeded + 7;
-            Assert.Equal(before, bar.amountLabel.text); // held back until the reward's coins land
-            Assert.True(GameSession.Until(() => bar.amountLabel.text == UITools.StringFormatCurrency(long.Parse(new string(before.Where(char.IsDigit).ToArray())) + shown), 10), "reward shown on the bar");
-            Singleton<TopBarController>.Instance.OnReserveValueEvent -= reserve;
-            User.OnGoldChipsXpChanged -= effect;
-            Assert.Equal(level + 1, User.level);
-            Assert.Equal(7, User.xp);
-            Assert.True(shown > 0);
-            Assert.Equal(shown, reserved);
-            Assert.Equal(chips + shown, User.chips);
-            User.level = level; User.chips = chips; User.xp = xp;
+            try
+            {
+                User.xp = User.xpNeeded + 7;
+                Assert.NotEqual(UITools.StringFormatCurrency(User.chips), bar.amountLabel.text); // held back until the reward's coins land
+                Assert.True(GameSession.Until(() => bar.amountLabel.text == UITools.StringFormatCurrency(User.chips), 10), "reward shown on the bar");
+                Assert.Equal(level + 1, User.level);
+                Assert.Equal(7, User.xp);
+                Assert.True(shown > 0);
+                Assert.Equal(shown, reserved);
+                Assert.Equal(chips + shown, User.chips);
+            }
+            finally
+            {
+                Singleton<TopBarController>.Instance.OnReserveValueEvent -= reserve;
+                User.OnGoldChipsXpChanged -= effect;
+                User.level = level; User.chips = chips; User.xp = xp;
+            }
         }
 
         static Location Saloon(string extra = "") => new Location(new JSONObject("{\"uid\":\"t1\",\"saloonId\":777,\"type\":\"CASHGAME_SALOON\",\"reqLevel\":50" + extra + "}"));

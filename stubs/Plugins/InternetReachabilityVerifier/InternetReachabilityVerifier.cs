@@ -48,7 +48,6 @@ public class InternetReachabilityVerifier : MonoBehaviour
     {
         if (_instance != null && _instance != this) { Destroy(this); return; }
         _instance = this;
-        DontDestroyOnLoad(gameObject);
     }
 
     void Update()
