@@ -61,13 +61,7 @@ namespace Player
         {
             var go = new GameObject(path);
             Resources.Ship(path, go);
-            foreach (string c in children)
-            {
-                string[] part = c.Split(':');
-                var child = new GameObject(part[0]);
-                child.transform.SetParent(go.transform, false);
-                if (part.Length > 1) child.AddComponent(typeof(UILabel).Assembly.GetType(part[1]));
-            }
+            Parts(go, children.Select(c => "/" + c).ToArray());
             return go;
         }
 

@@ -57,7 +57,17 @@ namespace Game.Tests
             Assert.Equal(chips - 2000 + myStack, Singleton<UserGameInfo>.Instance.chips);
         }
 
-        // The table's client service as PokerController wires it, with the decisions a player's buttons send:
+        // The table's client service as PokerController wires it, seated with the buy-in at the saloon's table.
+        static PokerClientServerServiceComponent Seat(string uid, long buyin, System.Action<int> seated)
+        {
+            PokerClientServerServiceComponent svc = Singleton<SmartFoxClientServerCommunicator>.Instance.CreatePokerService("test-" + System.Guid.NewGuid(), "127.0.0.1", Singleton<UserGameInfo>.Instance.userId);
+            svc.OnSfResponseTime += v => { };
+            svc.OnRoomJoined += () => svc.SendReadyToSit(buyin, "", uid, uid, "1");
+            svc.OnInitGameStateData += d => { seated(new PokerRoomData(d).seatIndex); svc.RequestSeat(0); };
+            return svc;
+        }
+
+        // The service with the decisions a player's buttons send:
         // raise, then call or check to the showdown; fold in the next hand.
         [Fact]
         public void ServicePlaysRaiseCallAndFoldAndTheShowdownHandMatchesTheOddsCalculator()
@@ -66,10 +76,7 @@ namespace Game.Tests
             var myMoves = new List<PokerMoveData>();
             var wins = new List<PokerDevideWinningsData>();
             PokerCardsData deal = null;
-            PokerClientServerServiceComponent svc = Singleton<SmartFoxClientServerCommunicator>.Instance.CreatePokerService("test-" + System.Guid.NewGuid(), "127.0.0.1", Singleton<UserGameInfo>.Instance.userId);
-            svc.OnSfResponseTime += v => { };
-            svc.OnRoomJoined += () => svc.SendReadyToSit(2000, "", "Rookie Saloon", Rookie, "1");
-            svc.OnInitGameStateData += d => { me = new PokerRoomData(d).seatIndex; svc.RequestSeat(0); };
+            PokerClientServerServiceComponent svc = Seat(Rookie, 2000, seat => me = seat);
             svc.OnDealPlayerCards += d => deal = new PokerCardsData(d);
             svc.OnPlayerMove += d => { var m = new PokerMoveData(d); if (m.index == me) myMoves.Add(m); };
             svc.OnDevideWinnings += d => wins.Add(new PokerDevideWinningsData(d));
@@ -176,10 +183,7 @@ namespace Game.Tests
         {
             JSONObject result = null, spun = null;
             int me = -1;
-            PokerClientServerServiceComponent svc = Singleton<SmartFoxClientServerCommunicator>.Instance.CreatePokerService("test-" + System.Guid.NewGuid(), "127.0.0.1", Singleton<UserGameInfo>.Instance.userId);
-            svc.OnSfResponseTime += v => { };
-            svc.OnRoomJoined += () => svc.SendReadyToSit(buyin, "", uid, uid, "1");
-            svc.OnInitGameStateData += d => { me = new PokerRoomData(d).seatIndex; svc.RequestSeat(0); };
+            PokerClientServerServiceComponent svc = Seat(uid, buyin, seat => me = seat);
             svc.OnPlayersTurnStart += d => { var t = new PokerTurnStartData(d); if (t.index == me) svc.SubmitUserDecision(4, t.maxRaise); };
             svc.OnSitNGoResult += d => result = d;
             svc.OnSpinAndPlayResult += d => result = d;
