@@ -23,7 +23,7 @@ namespace Player
         }
 
         /// <summary>Gives every empty object reference of a component a bare child holding that type, as a prefab's widgets
-        /// would be; the game's own components among them get theirs in turn, a few levels deep.</summary>
+        /// would be, and every empty array none; the game's own components among them get theirs in turn, a few levels deep.</summary>
         public static void Fill(Component c, int depth = 3)
         {
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -31,6 +31,7 @@ namespace Player
                 {
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(HideInInspector)) || f.GetValue(c) as UnityEngine.Object != null) continue;
                     Type ft = f.FieldType;
+                    if (ft.IsArray && f.GetValue(c) == null) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; } // serialized arrays are never null
                     bool widget = typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(MonoBehaviour) && ft != typeof(Component) && ft != typeof(Behaviour);
                     if (ft != typeof(GameObject) && ft != typeof(Transform) && !widget) continue;
                     var child = new GameObject(f.Name);

@@ -165,6 +165,38 @@ namespace Game.Tests
             Assert.True(boards[0]["leaderboard"].HasField("entries"));
         }
 
+        // Choosing the buy-in (job 3), as the table view opens its popup: the last buy-in kept for the saloon is offered,
+        // stepped down to what the player can afford, and Play sends the chosen amount; too few chips offer the shop.
+        [Fact]
+        public void TheBuyinPopupOffersTheLastBuyinWithinTheChipsAndSendsTheChosenOne()
+        {
+            var table = new GameObject("PokerView_8");
+            PokerEventHandler.Instance.AddPokerEvents(table.transform.GetInstanceID(), 8);
+            var sent = new List<long>();
+            PokerEventHandler.Instance.GetPokerEvents(table.transform.GetInstanceID()).OnSelectBuyinPopupPlayEvent += (buyin, privacy) => sent.Add(buyin);
+            SelectBuyinDialogComponent popup = Player.Scene.Create<SelectBuyinDialogComponent>("SelectBuyin", c => c.transform.SetParent(table.transform), false);
+            long chips = Singleton<UserGameInfo>.Instance.chips;
+            try
+            {
+                popup.init(100, 2000, 10, Rookie);
+                popup.slider.value = 9f / 19; // the slider's step for 1000
+                popup.UpdateValue();
+                popup.OnPlay();
+                popup.init(100, 2000, 10, Rookie);
+                Assert.Equal(UITools.StringFormatCurrency(1000), popup.selectedBuyinLabel.text); // kept for the saloon
+                Singleton<UserGameInfo>.Instance.chips = 750;
+                popup.init(100, 2000, 10, Rookie);
+                Assert.Equal(UITools.StringFormatCurrency(700), popup.selectedBuyinLabel.text);
+                Assert.True(popup.playBtn.gameObject.activeSelf);
+                Singleton<UserGameInfo>.Instance.chips = 50;
+                popup.init(100, 2000, 10, Rookie);
+                Assert.True(popup.getChipsBtn.gameObject.activeSelf);
+                Assert.False(popup.playBtn.gameObject.activeSelf);
+                Assert.Equal(new long[] { 1000 }, sent.ToArray());
+            }
+            finally { Singleton<UserGameInfo>.Instance.chips = chips; Object.Destroy(table); }
+        }
+
         // Sit & Go (job 5) joined as StartPokerGame joins it: the buy-in and the fee are taken, the first hand starts the
         // tournament, and leaving it gives no chips back.
         [Fact]
