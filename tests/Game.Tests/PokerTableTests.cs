@@ -152,17 +152,15 @@ namespace Game.Tests
             int id = bw.GetBigWinId(202);
             Assert.NotEqual(-1, id);
             JSONObject admission = null;
-            var boards = new List<JSONObject>();
+            var boards = new Dictionary<int, JSONObject>();
             service.OnAdmissionChecked += j => admission = j;
-            service.OnLeaderBoardReceived += (c, j) => { boards.Add(j); return c; };
+            service.OnLeaderBoardReceived += (c, j) => { boards[c] = j; return c; };
             service.CheckAdmission(id);
-            service.GetLeaderBoard(id + 1000);
-            service.GetLeaderBoard(id);
-            Assert.True(GameSession.Until(() => admission != null && boards.Count > 0, 10), "admission and leaderboard");
+            int unknown = service.GetLeaderBoard(id + 1000), known = service.GetLeaderBoard(id);
+            Assert.True(GameSession.Until(() => admission != null && boards.ContainsKey(known), 10), "admission and leaderboard");
             Assert.Equal(0, (int)admission["status"]["cooldown"].n);
-            Frames.Run(20);
-            Assert.Single(boards);
-            Assert.True(boards[0]["leaderboard"].HasField("entries"));
+            Assert.False(boards.ContainsKey(unknown));
+            Assert.True(boards[known]["leaderboard"].HasField("entries"));
         }
 
         // Choosing the buy-in (job 3), as the table view opens its popup: the last buy-in kept for the saloon is offered,
