@@ -100,7 +100,7 @@ namespace GameServer
             seated = true;
             seats[Me].chips = Tourney ? World.TourneyChips : buyin; boughtIn = seats[Me].chips;
             Send("UserJoined", PlayerJson(seats[Me], buyin + (Tourney ? saloon.Fee : 0)));
-            if (saloon?.Type == "SPIN_AND_PLAY_SALOON")
+            if (Spin)
             {
                 int draw = Random.Shared.Next(100), multi = World.SpinPrizes.First(x => (draw -= x.chance) < 0).multi;
                 spinPrize = buyin * multi;
@@ -128,6 +128,7 @@ namespace GameServer
         }
 
         bool Tourney { get { return saloon != null && saloon.IsTourney; } }
+        bool Spin { get { return saloon != null && saloon.Type == "SPIN_AND_PLAY_SALOON"; } }
 
         JsonArray SpinConfig()
         {
@@ -377,9 +378,8 @@ namespace GameServer
         void Result(int place)
         {
             finished = true;
-            bool spin = saloon.Type == "SPIN_AND_PLAY_SALOON";
-            long prize = spin ? (place == 0 ? spinPrize : 0) : place < World.PrizeShares.Length ? buyin * 3 * World.PrizeShares[place] / 100 : 0;
-            if (spin) Send("spin_and_play_results", new JsonObject { ["prize"] = prize, ["place"] = place, ["prizeConfig"] = SpinConfig() });
+            long prize = Spin ? (place == 0 ? spinPrize : 0) : place < World.PrizeShares.Length ? buyin * 3 * World.PrizeShares[place] / 100 : 0;
+            if (Spin) Send("spin_and_play_results", new JsonObject { ["prize"] = prize, ["place"] = place, ["prizeConfig"] = SpinConfig() });
             else Send("sit_n_go_results", new JsonObject { ["place"] = place, ["prize"] = prize, ["badgeProgressionMade"] = place == 0, ["tournamentDuration"] = (int)(DateTime.UtcNow - started).TotalSeconds });
         }
 
