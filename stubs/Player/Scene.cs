@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Player
 {
-    public static class Scene
+    public static partial class Scene
     {
         /// <summary>Adds a component as a scene would: its serialized fields are set before Awake runs.</summary>
         public static T Create<T>(string name, Action<T> inspector = null, bool active = true) where T : Component
