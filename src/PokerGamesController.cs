@@ -77,6 +77,7 @@ public class PokerGamesController : Singleton<PokerGamesController>
         // becomes the base that ActivateView offsets.
         mPokerSessionCam = NGUITools.FindCameraForLayer(12);//find the poker session cam
         mPokerSessionCamPosition = mPokerSessionCam.transform.localPosition;
+        PreLoadPokerUI();
     }
 
     public void PreLoadPokerUI()

@@ -1,4 +1,5 @@
-// A plain Texas hold'em cash table for one client and two seats played by the server (they check or call):
+// A plain Texas hold'em cash table for one client and two seats played by the server (they check or call, and at a cash
+// table fold rather than put in more than half their chips):
 // shuffled cards, blinds, turns, the client's moves, side pots and a showdown decided by hand rank.
 // Move types: 3 check/call (also the blinds), 4 bet/raise, 5 fold - the action codes the client sends in requestMove.
 // In a sit & go or spin & play saloon the table is a tournament: everyone starts with the same chips for the buy-in and
@@ -229,7 +230,7 @@ namespace GameServer
             turn = s.index;
             long cost = Math.Min(MaxBet() - s.bet, s.chips);
             Send("TurnStart", TurnJson(s));
-            if (s.bot) { Act(s, Call, 0); return; }
+            if (s.bot) { Act(s, !Tourney && cost * 2 > s.chips ? Fold : Call, 0); return; }
             if (away) { Act(s, cost > 0 ? Fold : Call, 0); return; }
             int token = ++turnToken;
             Later(TurnSeconds * 1000 + 2000, () => { if (running && token == turnToken && turn == s.index) { Away(true); Act(s, cost > 0 ? Fold : Call, 0); } });
@@ -345,6 +346,9 @@ namespace GameServer
                 result.Add(entry());
             }
             foreach (Seat s in Taken()) chipsValue.Add(new JsonObject { ["index"] = s.index, ["chipsLeft"] = s.chips });
+            // A hand won without a showdown lets its winner choose to show the cards while they are still on the table.
+            showOffer = premature && alive[0].index == Me;
+            if (showOffer) Send("showorhidecards", new JsonObject { ["index"] = Me, ["name"] = seats[Me].name, ["time"] = 3 });
             Send("devide_win", new JsonObject
             {
                 ["num_winners"] = wins.Count(w => w.Value.Count > 0), ["MaxBettingPlayerGetsBack"] = returned, ["name"] = room, ["timeToShowWin"] = 3,
@@ -352,9 +356,6 @@ namespace GameServer
                 ["playersChipsValue"] = chipsValue, ["players"] = players, ["handResult"] = result, ["tableCards"] = Cards(board), ["roundsStarted"] = hands,
             });
             foreach (Seat s in all) { s.inHand = false; s.total = s.bet = 0; }
-            // A hand won without a showdown lets its winner choose to show the cards.
-            showOffer = premature && alive[0].index == Me;
-            if (showOffer) Send("showorhidecards", new JsonObject { ["index"] = Me, ["name"] = seats[Me].name, ["time"] = 3 });
             if (Tourney) Eliminate();
             Later(5000, StartHand);
         }

@@ -95,6 +95,7 @@ namespace Player
         public static void Build(string apiManagerProfile)
         {
             Create<Camera>("Main Camera", c => c.tag = "MainCamera");
+            BuildTables();
             Prefab<LoadingOverlayComponent>("general/Loading Overlay");
             Bare("LoadingIndicator", "Sprite - Loader:UISprite", "Label - Message Result:UILabel", "Label - Message Loading:UILabel");
             GameObject hints = Bare("Hints", "InputBlocker", "Holder - Hints");
@@ -112,6 +113,7 @@ namespace Player
                 "^GoldChipsXpEffectGameObject.effectAmountLabel:UILabel", "^GoldChipsXpEffectGameObject.infoObject:InfoObject", "GoldChipsXpEffectGameObject.itemIcon:UITexture", "^GoldChipsXpEffectGameObject.itemIcon:EffectItem",
                 "GoldChipsXpEffectGameObject.spriteIcon:UISprite", "^GoldChipsXpEffectGameObject.spriteIcon:EffectSprite",
                 "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
+            TableSwitchButtons(Resources.Load<TopBarComponent>("topbar/Top Bar").TableSwitchButtons);
             DefaultDialogue message = Prefab<DefaultDialogue>("general/Message Popup");
             Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
             Create<ApiManager>("ApiManager", m =>
