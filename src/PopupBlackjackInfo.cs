@@ -21,6 +21,8 @@ public class PopupBlackjackInfo : PopupBase {
 
 	public override void CustomStart(object _object = null) {
 		mLocation = (Location)_object;
+		// Each opening gets its own stakes, as the popup is shown again at the next visit.
+		mRookieBets = new List<BlackjackBet>(); mNoviceBets = new List<BlackjackBet>(); mExpertBets = new List<BlackjackBet>();
 		// The template needs at least 11 bets. Bet 3 is both the top rookie stake and the bottom
 		// novice stake.
 		mRookieBets.Add(mLocation.blackjackTemplate.bets[0]);

@@ -101,7 +101,7 @@ public class TablesSwitchComponent : MonoBehaviour
             if (newAreaId != 0)
             {
                 Location[] locationsData = PlayerNavigationController.Instance.GetLocationsByAreaId(newAreaId);
-                object options = new object[] { _viewId, locationsData };
+                object options = new object[] { _viewId, new List<Location>(locationsData) };
                 PopupManager.Instance.AddToQueue("SaloonSelectPopup", options);
             }
             else

@@ -113,7 +113,7 @@ namespace Player
                 "GoldChipsXpEffectGameObject.spriteIcon:UISprite", "^GoldChipsXpEffectGameObject.spriteIcon:EffectSprite",
                 "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
             DefaultDialogue message = Prefab<DefaultDialogue>("general/Message Popup");
-            Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
+            Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; l.PopupList = Popups(); Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
             Create<ApiManager>("ApiManager", m =>
             {
                 var proxies = new List<ApiProxyConfig> { new ApiProxyConfig { apiProxyClass = m.gameObject.AddComponent<SACanvasInAppsApiProxy>(), settings = new List<KeyValuePair>() } };

@@ -97,13 +97,11 @@ namespace Game.Tests
             table.OnInitRoundAction += d => events.Add("init_round");
             table.OnNextActionAction += d => events.Add("next_action");
             table.OnEndRoundAction += d => { events.Add("end_round"); lastRound = d; };
-            var popup = Scene.Create<PopupBlackjackInfo>("BlackjackInfoPopup", p => p.Buttons = new[] { "rookie", "novice", "expert" }
-                .Select(n => Scene.Create<PopupBlackjackButton>(n, b => { b.ProfileName = n; b.transform.SetParent(p.transform, false); }).gameObject).ToArray());
-            popup.CustomStart(Saloon);
+            PopupBlackjackInfo popup = null;
+            Assert.True(GameSession.Until(() => (popup = Live<PopupBlackjackInfo>()) != null), "the saloon's info popup");
             popup.Buttons[stakes].GetComponent<PopupBlackjackButton>().ButtonPressed();
             Games.chosenBetsConfig = betsConfig;
             popup.ButtonPlayPressed();
-            UnityEngine.Object.Destroy(popup.gameObject);
             Assert.True(GameSession.Until(() => events.Contains("ask_bet")), "seated and asked to bet");
         }
 

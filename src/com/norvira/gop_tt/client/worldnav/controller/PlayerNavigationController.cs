@@ -218,6 +218,7 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<HintsController>.Instance.Init();
 			Singleton<TopBarController>.Instance.InitTopbar();
 			Singleton<TopBarController>.Instance.StartTopbar();
+			Singleton<PopupManager>.Instance.Init();
 
 			if (areaHolder == null)
 				areaHolder = FindObjectOfType<AreaHolderComponent>();
