@@ -115,7 +115,7 @@ namespace Player
                 "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
             TableSwitchButtons(Resources.Load<TopBarComponent>("topbar/Top Bar").TableSwitchButtons);
             DefaultDialogue message = Prefab<DefaultDialogue>("general/Message Popup");
-            Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
+            Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; l.PopupList = Popups(); Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
             Create<ApiManager>("ApiManager", m =>
             {
                 var proxies = new List<ApiProxyConfig> { new ApiProxyConfig { apiProxyClass = m.gameObject.AddComponent<SACanvasInAppsApiProxy>(), settings = new List<KeyValuePair>() } };
