@@ -414,6 +414,8 @@ public class UserInfoDataProccessor : Singleton<UserInfoDataProccessor> {
                 navData = new NavData(new JSONObject(GetRegionListCache(), -2, false, false, false));
             }
             PlayerNavigationController.data = navData;
+            Singleton<BigWinEventController>.Instance.InitBigWinData(data);
+            Singleton<BigWinEventController>.Instance.Init();
         }     
         // OnGameDataLoadComplete must have a subscriber before loading starts. Invoking a null
         // delegate throws here, after the done flag is already set.

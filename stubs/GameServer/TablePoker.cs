@@ -1,5 +1,5 @@
-// A plain Texas hold'em cash table for one client and two seats played by the server (they check or call, and at a cash
-// table fold rather than put in more than half their chips):
+// A plain Texas hold'em cash table for one client and two seats played by the server (one at a heads-up saloon; they check
+// or call, and at a cash table fold rather than put in more than half their chips):
 // shuffled cards, blinds, turns, the client's moves, side pots and a showdown decided by hand rank.
 // Move types: 3 check/call (also the blinds), 4 bet/raise, 5 fold - the action codes the client sends in requestMove.
 // In a sit & go or spin & play saloon the table is a tournament: everyone starts with the same chips for the buy-in and
@@ -79,16 +79,18 @@ namespace GameServer
             lastRaise = bb;
             long stack = Tourney ? World.TourneyChips : buyin;
             seats[Me] = new Seat { index = Me, userId = userId, name = "Player " + userId };
-            seats[2] = new Seat { index = 2, userId = -1, name = "Bill", bot = true, chips = stack };
-            seats[4] = new Seat { index = 4, userId = -2, name = "Annie", bot = true, chips = stack };
-            JsonArray players = new JsonArray(PlayerJson(seats[2], 0), PlayerJson(seats[4], 0));
+            // A heads-up saloon seats one plain seat beside the player, any other two.
+            int[] bots = Seats == 2 ? new[] { 1 } : new[] { 2, 4 };
+            for (int b = 0; b < bots.Length; b++)
+                seats[bots[b]] = new Seat { index = bots[b], userId = -1 - b, name = b == 0 ? "Bill" : "Annie", bot = true, chips = stack };
+            JsonArray players = new JsonArray(bots.Select(b => (JsonNode)PlayerJson(seats[b], 0)).ToArray());
             Send("initRoom", new JsonObject
             {
                 ["name"] = room, ["seatIndex"] = Me,
                 ["initRoomData"] = new JsonObject
                 {
                     ["setPlayerInTurnIndex"] = -1, ["setPlayerInTurnTime"] = 0, ["rematchCost"] = 0, ["turnInfo"] = TurnJson(null),
-                    ["dealVersion"] = "v2", ["playersToSetOnTable"] = new JsonArray(), ["seats"] = SeatCount, ["tableCards"] = new JsonArray(),
+                    ["dealVersion"] = "v2", ["playersToSetOnTable"] = new JsonArray(), ["seats"] = Seats, ["tableCards"] = new JsonArray(),
                     ["dealer"] = dealer, ["smallblind"] = sb, ["bigblind"] = bb, ["handbetamount"] = 0, ["potSize"] = 0, ["isTutorial"] = false,
                     ["roundsStarted"] = hands, ["tourneyStarted"] = Tourney && hands > 0, ["spinAndPlayPrize"] = spinPrize, ["playerData"] = players,
                 },
@@ -122,12 +124,13 @@ namespace GameServer
                 ["playerData"] = new JsonObject
                 {
                     ["facebookId"] = "", ["gopId"] = s.userId, ["level"] = 1, ["chipsBank"] = s.chips, ["nickname"] = s.name, ["email"] = "",
-                    ["gender"] = s.bot && s.index == 4 ? "FEMALE" : "MALE", ["firstname"] = s.name, ["lastname"] = "", ["avatarUrl"] = "",
+                    ["gender"] = s.name == "Annie" ? "FEMALE" : "MALE", ["firstname"] = s.name, ["lastname"] = "", ["avatarUrl"] = "",
                     ["looks"] = new JsonObject { ["hatId"] = -1, ["shirtId"] = -1, ["pinId"] = -1 },
                 },
             };
         }
 
+        int Seats { get { return saloon != null ? saloon.Seats : SeatCount; } }
         bool Tourney { get { return saloon != null && saloon.IsTourney; } }
         bool Spin { get { return saloon != null && saloon.Type == "SPIN_AND_PLAY_SALOON"; } }
 
@@ -141,9 +144,9 @@ namespace GameServer
 
         int Next(int from, Func<Seat, bool> ok)
         {
-            for (int i = 1; i <= SeatCount; i++)
+            for (int i = 1; i <= Seats; i++)
             {
-                Seat s = seats[(from + i + SeatCount) % SeatCount];
+                Seat s = seats[(from + i + Seats) % Seats];
                 if (s != null && ok(s)) return s.index;
             }
             return -1;
@@ -170,7 +173,7 @@ namespace GameServer
             int small = headsUp ? dealer : Next(dealer, s => s.inHand), big = Next(small, s => s.inHand);
 
             JsonArray chips = new JsonArray();
-            for (int i = 0; i < SeatCount; i++) chips.Add(seats[i] != null && seats[i].inHand ? seats[i].chips : 0);
+            for (int i = 0; i < Seats; i++) chips.Add(seats[i] != null && seats[i].inHand ? seats[i].chips : 0);
             Send("newHandStarted", new JsonObject { ["roundsStarted"] = hands, ["playerChips"] = chips });
             Send("dealer_index", new JsonObject { ["dealer_index"] = dealer });
             Put(seats[small], sb, Call, 0);

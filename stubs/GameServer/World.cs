@@ -65,7 +65,7 @@ namespace GameServer
             new Saloon { Id = 102, Area = 1, Uid = "r0a1l2", Name = "Heads Up Saloon", Type = "HEADS_UP_SALOON", ReqLevel = 2, UnlockPrice = 10, MinBuyin = 500, MaxBuyin = 5000, Small = 25, Big = 50, Seats = 2 },
             new Saloon { Id = 103, Area = 1, Uid = "r0a1l3", Name = "Blackjack Saloon", Type = "BLACKJACK_SALOON", ReqLevel = 1, MinBuyin = 10, MaxBuyin = 50000 },
             new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
-            new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
+            new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
             new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 1, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
             new Saloon { Id = 204, Area = 2, Uid = "r0a2l4", Name = "Spin & Play Saloon", Type = "SPIN_AND_PLAY_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 5000, Small = 10, Big = 20 },
         };
@@ -95,7 +95,9 @@ namespace GameServer
         };
         public readonly Dictionary<string, int[]> CouponItems = new Dictionary<string, int[]> { ["WELCOME"] = new[] { 1 }, ["GOLDRUSH"] = new[] { 3, 101 } };
         public readonly (int id, string ident, int fee, long min, long max)[] Challenges = { (1, "rookie", 5, 1000, 20000), (2, "royal", 20, 10000, 200000) };
-        public const int BigWinId = 1, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
+        // The Big Win event's dress code: hats with its tag.
+        public static readonly int[] BigWinHats = { 101, 102 };
+        public const int BigWinId = 1, BigWinHatTag = 4, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
         public static readonly long[] LevelXp = { 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500 };
 
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
@@ -163,7 +165,7 @@ namespace GameServer
                 ["gender"] = "both", ["shopActive"] = i.Shop, ["shopPriceValue"] = i.Price, ["shopPriceType"] = i.PriceType, ["image"] = i.Id,
                 ["canBeGifted"] = i.Gift, ["isFreeGift"] = i.FreeGift, ["languageKeyName"] = "item_name_" + i.Id,
                 ["languageKeyDescription"] = "item_desc_" + i.Id, ["animatedAssetIdentifier"] = "",
-                ["tags"] = new JsonArray(i.Type == "appearance" ? 1 : i.Type == "chest" ? 2 : 3),
+                ["tags"] = new JsonArray(new JsonNode[] { i.Type == "appearance" ? 1 : i.Type == "chest" ? 2 : 3 }.Concat(BigWinHats.Contains(i.Id) ? new JsonNode[] { BigWinHatTag } : new JsonNode[0]).ToArray()),
             };
             if (i.Type == "currency") o["currencyType"] = i.Sub;
             if (i.Type == "appearance") o["appearanceType"] = i.Sub;
@@ -188,7 +190,8 @@ namespace GameServer
         public JsonArray Tags() => new JsonArray(
             new JsonObject { ["tagId"] = 1, ["name"] = "hat", ["description"] = "Hats", ["image"] = 1 },
             new JsonObject { ["tagId"] = 2, ["name"] = "chest", ["description"] = "Chests", ["image"] = 2 },
-            new JsonObject { ["tagId"] = 3, ["name"] = "currency", ["description"] = "Chips and gold", ["image"] = 3 });
+            new JsonObject { ["tagId"] = 3, ["name"] = "currency", ["description"] = "Chips and gold", ["image"] = 3 },
+            new JsonObject { ["tagId"] = BigWinHatTag, ["name"] = "bigwin_hat", ["description"] = "Big Win dress code", ["image"] = 4 });
 
         public JsonArray PackageList() => Arr(Packages, p => new JsonObject
         {
@@ -252,7 +255,7 @@ namespace GameServer
 
         public JsonObject BigWinEvent() => new JsonObject
         {
-            ["bigwinEventId"] = BigWinId, ["locationId"] = 202, ["name"] = "Big Win", ["dressCode"] = "hat", ["allowedHats"] = 101,
+            ["bigwinEventId"] = BigWinId, ["locationId"] = 202, ["name"] = "Big Win", ["dressCode"] = "hat", ["allowedHats"] = BigWinHatTag,
             ["languageKeyDressCode"] = "bigwin_dresscode_hat", ["duration"] = 3600, ["startTime"] = (int)(NowS - NowS % 3600), ["image"] = 1,
             ["cooldownTime"] = 600, ["cooldownSkipPrice"] = BigWinSkipPrice, ["goldPrize"] = 50, ["processingStatus"] = "running", ["currentStack"] = 100000,
         };

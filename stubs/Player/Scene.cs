@@ -113,7 +113,7 @@ namespace Player
                 "^GoldChipsXpEffectGameObject.effectAmountLabel:UILabel", "^GoldChipsXpEffectGameObject.infoObject:InfoObject", "GoldChipsXpEffectGameObject.itemIcon:UITexture", "^GoldChipsXpEffectGameObject.itemIcon:EffectItem",
                 "GoldChipsXpEffectGameObject.spriteIcon:UISprite", "^GoldChipsXpEffectGameObject.spriteIcon:EffectSprite",
                 "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
-            TableSwitchButtons(Resources.Load<TopBarComponent>("topbar/Top Bar").TableSwitchButtons);
+            TopBarTables(Resources.Load<TopBarComponent>("topbar/Top Bar"));
             DefaultDialogue message = Prefab<DefaultDialogue>("general/Message Popup");
             Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; l.PopupList = Popups(); Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
             Create<ApiManager>("ApiManager", m =>

@@ -7,8 +7,15 @@ namespace Player
 {
     public static partial class Scene
     {
+        // The parts that both table GUIs hold: the general UI with its dialogs, the players' info boxes, bets and pot.
         static readonly string[] InfoParts =
         {
+            "GeneralUI:GeneralUIManager", "GeneralUI.ButtonRebuy:GUIButtonPerkRebuy", "GeneralUI.InfoShowHideCards:TimerComponent",
+            "GeneralUI.Spinningwheel.spinningWheel:UIWidget", "GeneralUI.Spinningwheel.spinningWheel:SpinAndPlayWheel",
+            "^GeneralUI.Spinningwheel.spinningWheel.PrizeLabel:SpinningWheelPrize", "GeneralUI.Spinningwheel.prizeDisplay:UIWidget",
+            "GeneralUI.Spinningwheel.particles:SpinAndPlayParticles", "^GeneralUI.Spinningwheel.particles.Particle:SpinAndPlayParticle",
+            "GeneralUI.SaloonInfo:LoadingIndicator", "GeneralUI.SaloonInfoRoyalPoker:LoadingIndicator", "GeneralUI.SaloonInfoPushFold:LoadingIndicator",
+            "GeneralUI.SaloonInfoBigWin:LoadingIndicator", "GeneralUI.SaloonInfoBigWin.StartsTimeLabel:LocationTimer", "GeneralUI.SitNGoPopup:LoadingIndicator",
             "PlayerInfoUI:PlayerInfoManager", "^PlayerInfoUI.PlayerInfoBox:GUIElementPlayerInfo", "PlayerInfoUI.PlayerInfoBox.turnStatusOutline:UISprite",
             "BetInfoUI:BetInfoManager", "^BetInfoUI.BetInfo:GUIElementBetInfo", "BetInfoUI.BetInfo:UIFollowTarget", "^BetInfoUI.PotInfo:GUIElementPotInfo",
         };
@@ -32,12 +39,6 @@ namespace Player
                 "ChatUI.chatMessageComponent.suggestionHolder:UnityEngine.BoxCollider",
                 "ShowHideUI:ShowHideUIManager", "ShowHideUI.ButtonShowCards:GUIButtonShowCards", "ShowHideUI.ButtonHideCards:GUIButtonHideCards",
                 "SitOutUI:SitOutManager", "SitOutUI.ButtonSitOut:GUIButtonImBack", "TopLayer/ButtonLeave:UIWidget", "TopLayer/ButtonLeave:GUIButtonLeave", "TopLayer/ButtonChat:GUIButtonChat",
-                "GeneralUI:GeneralUIManager", "GeneralUI.ButtonRebuy:GUIButtonPerkRebuy", "GeneralUI.InfoShowHideCards:TimerComponent",
-                "GeneralUI.Spinningwheel.spinningWheel:UIWidget", "GeneralUI.Spinningwheel.spinningWheel:SpinAndPlayWheel",
-                "^GeneralUI.Spinningwheel.spinningWheel.PrizeLabel:SpinningWheelPrize", "GeneralUI.Spinningwheel.prizeDisplay:UIWidget",
-                "GeneralUI.Spinningwheel.particles:SpinAndPlayParticles", "^GeneralUI.Spinningwheel.particles.Particle:SpinAndPlayParticle",
-                "GeneralUI.SaloonInfo:LoadingIndicator", "GeneralUI.SaloonInfoRoyalPoker:LoadingIndicator", "GeneralUI.SaloonInfoPushFold:LoadingIndicator",
-                "GeneralUI.SaloonInfoBigWin:LoadingIndicator", "GeneralUI.SitNGoPopup:LoadingIndicator",
                 "ChatInfoUI:ChatInfoManager", "^ChatInfoUI.ChatInfo:ChatDialogComponent", "ChatInfoUI.ChatInfo.suggestionHolder:UnityEngine.BoxCollider" }).ToArray());
             Dialogs(poker.GeneralUI);
             Prefab<CharactersManager>("pokerroom/managers/Manager - Characters");
@@ -54,9 +55,10 @@ namespace Player
             Parts(Prefab<CardComponent>("pokerroom/objects/Card").gameObject, "Highlight:UnityEngine.SpriteRenderer", "Shadow:UnityEngine.SpriteRenderer", "Overlay:UnityEngine.SpriteRenderer");
             Prefab<ChipsComponent>("pokerroom/objects/Chips");
             Bare("pokerroom/objects/ButtonDealer");
+            foreach (ChatMessageData emoticon in ChatDataConfig.getEmoticons()) Prefab<Spine.Unity.SkeletonAnimation>("emoticons/prefabs/" + emoticon.chatId);
 
             BlackjackGUIManager blackjack = Prefab<BlackjackGUIManager>("blackjack/gui/Blackjack UI");
-            Parts(blackjack.gameObject, InfoParts.Concat(new[] { "GeneralUI:GeneralUIManager", "BetUI:BetBarManager", "BetUI.betInfo/Label - Amount:UILabel",
+            Parts(blackjack.gameObject, InfoParts.Concat(new[] { "BetUI:BetBarManager", "BetUI.betInfo/Label - Amount:UILabel",
                 "OptionsUI:OptionBarManager", "TopLayer/ButtonLeave:GUIButtonBjLeave", "CardsInfoUI:CardsInfoManager", "^CardsInfoUI.CardsInfoObject:GUIElementCardsInfo",
                 "CardsStatusInfoUI:CardsStatusManager", "^CardsStatusInfoUI.StatusInfo:GUIElementCardsStatusInfo" }).ToArray());
             Dialogs(blackjack.GeneralUI);
@@ -78,14 +80,17 @@ namespace Player
                 dialog.gameObject.SetActive(false);
         }
 
-        /// <summary>The Top Bar's table switch buttons, one per table view, each showing that seat's two cards.</summary>
-        static void TableSwitchButtons(GameObject holder)
+        /// <summary>The Top Bar's table parts: the quick seat and sit & go play buttons, and the table switch buttons, one per table
+        /// view, each showing that seat's two cards.</summary>
+        static void TopBarTables(TopBarComponent bar)
         {
+            Parts(bar.gameObject, "PlayNowButton:PlayNowButtonComponent");
+            bar.PlaySitNGoButton.GetComponent<PlayNowButtonComponent>().type = PlayNowButtonComponent.PlayNowType.SITNGO;
             for (int id = 1; id <= 4; id++)
             {
-                string button = "/Table" + id;
-                Parts(holder, button + ":TableSwitchButton", button + "/Card1:UI2DSprite", button + "/Card1:CardGUIComponent", button + "/Card2:UI2DSprite", button + "/Card2:CardGUIComponent");
-                TableSwitchButton b = holder.transform.Find("Table" + id).GetComponent<TableSwitchButton>();
+                string button = "TableSwitchButtons/Table" + id;
+                Parts(bar.gameObject, button + ":TableSwitchButton", button + "/Card1:UI2DSprite", button + "/Card1:CardGUIComponent", button + "/Card2:UI2DSprite", button + "/Card2:CardGUIComponent");
+                TableSwitchButton b = bar.TableSwitchButtons.transform.Find("Table" + id).GetComponent<TableSwitchButton>();
                 b.ButtonId = id;
                 b.Cards = b.GetComponentsInChildren<CardGUIComponent>(true).ToList();
             }

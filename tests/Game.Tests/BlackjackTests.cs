@@ -16,7 +16,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Blackjack (job 7): the saloon is chosen (PlayerNavigationController), the info popup picks the stakes, and BlackjackController
-    /// plays the table server stand-in's events through BlackjackViewComponent, whose prefabs are shipped bare here.
+    /// plays the table server stand-in's events through BlackjackViewComponent and the scene's bare Blackjack UI.
     /// </summary>
     public class BlackjackTests : IDisposable
     {
@@ -35,33 +35,6 @@ namespace Game.Tests
             GameSession.Start();
             if (shipped) return;
             shipped = true;
-            Resources.Ship("ex_assets/SaloonBackdrops/r0a1l3_backdrop", new GameObject("backdrop"));
-            var positions = new GameObject("BlackjackPositions");
-            foreach (string p in new[] { "1/Seat1/Bet", "1/Seat1/InfoBox", "1/Seat1/Card", "1/Seat1/CardsInfo", "1/Dealer/DealerCard", "1/Dealer/DealerCardsInfo", "1/BetGather" }
-                .Concat(Enumerable.Range(1, 4).SelectMany(i => new[] { "Card", "Bet", "CardsInfo" }.Select(n => "1/Seat1/Split/" + n + i))))
-                Path(positions.transform, p);
-            Resources.Ship("blackjack/managers/BlackjackPositions", positions);
-            var gui = Scene.Prefab<BlackjackGUIManager>("blackjack/gui/Blackjack UI");
-            Part<GeneralUIManager>(gui.GeneralUI);
-            Path(Part<BetBarManager>(gui.BetUI).betInfo, "Label - Amount").gameObject.AddComponent<UILabel>();
-            Part<OptionBarManager>(gui.OptionsUI);
-            Part<GUIElementPlayerInfo>(Part<PlayerInfoManager>(gui.PlayerInfoUI).PlayerInfoBox);
-            var bets = Part<BetInfoManager>(gui.BetInfoUI);
-            Part<GUIElementBetInfo>(bets.BetInfo).gameObject.AddComponent<UIFollowTarget>();
-            Part<GUIElementPotInfo>(bets.PotInfo);
-            Part<GUIElementCardsInfo>(Part<CardsInfoManager>(gui.CardsInfoUI).CardsInfoObject);
-            Part<GUIElementCardsStatusInfo>(Part<CardsStatusManager>(gui.CardsStatusInfoUI).StatusInfo);
-            Scene.Prefab<BjCharactersManager>("blackjack/managers/Manager - BjCharacters");
-            Scene.Prefab<BjChipsManager>("blackjack/managers/Manager - BjChips");
-            Scene.Prefab<BjCardsManager>("blackjack/managers/Manager - BjCards");
-            var character = Scene.Prefab<CharacterComponent>("pokerroom/objects/Character");
-            foreach (Transform arms in new[] { character.ArmsMale, character.ArmsFemale, character.ArmsDealer })
-                foreach (string arm in new[] { "arm_left", "arm_right" }) Path(arms, arm).gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
-            var card = Scene.Prefab<CardComponent>("pokerroom/objects/Card");
-            card.cards = new Sprite[0];
-            foreach (Transform t in new[] { card.Highlight, card.Shadow, card.Overlay }) t.gameObject.AddComponent<SpriteRenderer>();
-            Scene.Prefab<BjChipsComponent>("blackjack/objects/BjChips");
-            Resources.Ship("ex_assets/Hats/124", new Texture2D(4, 4));
             // Nothing in src calls AnalyticsHandler.Init, so the DeltaDNA session id that SendReadyToSit puts on the wire
             // would be null: start analytics as the game's start would.
             if (DeltaDNA.DDNA.Instance.SessionID == null)
@@ -70,19 +43,6 @@ namespace Game.Tests
                 Singleton<AnalyticsHandler>.Instance.Init(ok => { });
             }
         }
-
-        static Transform Path(Transform root, string path)
-        {
-            foreach (string name in path.Split('/'))
-            {
-                Transform next = root.Find(name);
-                if (next == null) { next = new GameObject(name).transform; next.SetParent(root, false); }
-                root = next;
-            }
-            return root;
-        }
-
-        static T Part<T>(GameObject go) where T : Component { T c = go.AddComponent<T>(); Scene.Fill(c); return c; }
 
         static T Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
