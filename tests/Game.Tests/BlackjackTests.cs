@@ -8,7 +8,6 @@ using com.norvira.gop_tt.client.worldnav.model;
 using com.norvira.gop_tt.communications.smartfox.services;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
-using Player;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +20,6 @@ namespace Game.Tests
     public class BlackjackTests : IDisposable
     {
         const int SaloonId = 103;
-        static bool shipped;
         BlackjackController table;
         readonly List<string> events = new List<string>();
         EndRoundData lastRound;
@@ -33,15 +31,6 @@ namespace Game.Tests
         public BlackjackTests()
         {
             GameSession.Start();
-            if (shipped) return;
-            shipped = true;
-            // Nothing in src calls AnalyticsHandler.Init, so the DeltaDNA session id that SendReadyToSit puts on the wire
-            // would be null: start analytics as the game's start would.
-            if (DeltaDNA.DDNA.Instance.SessionID == null)
-            {
-                Scene.Prefab<GoogleAnalyticsV4>("googleanalytics/GAv4");
-                Singleton<AnalyticsHandler>.Instance.Init(ok => { });
-            }
         }
 
         static T Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
@@ -65,15 +54,16 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => events.Contains("ask_bet")), "seated and asked to bet");
         }
 
-        /// <summary>Leaves as the back button and the exit popup's leave button do; returns the server's money difference.</summary>
+        /// <summary>Leaves through the table's leave button and the exit popup; returns the server's money difference.</summary>
         double? Leave()
         {
             if (table == null || !Games.playingBlackjack) return null;
             double? moneyDiff = null;
             Live<BlackjackClientServerServiceComponent>().OnExitRoomRequest += d => moneyDiff = d["moneydiff"].d;
-            Singleton<BlackjackEventHandler>.Instance.LeaveRoom();
-            Assert.True(GameSession.Until(() => moneyDiff != null), "exit request answered");
-            Singleton<TopBarController>.Instance.OnExitRoomLeavePopup(false, 0);
+            Live<GUIButtonBjLeave>().ButtonPressed();
+            ExitSaloonComponent exit = null;
+            Assert.True(GameSession.Until(() => moneyDiff != null && (exit = Live<ExitSaloonComponent>()) != null), "exit popup");
+            exit.OnExitFunction();
             Assert.True(GameSession.Until(() => !Games.playingBlackjack && Live<BlackjackController>() == null), "left the table");
             return moneyDiff;
         }

@@ -12,6 +12,10 @@ using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>
+    /// Poker tables (jobs 3 to 6 and 8) opened from the saloon door and played through the scene's bare table views: the
+    /// buy-in and tournament popups, the action buttons, the seat's info box, bets, pot and cards.
+    /// </summary>
     public class PokerTableTests
     {
         const string Rookie = "r0a1l1"; // cash game, buy-in 100..2000, blinds 5/10, five seats
@@ -19,52 +23,117 @@ namespace Game.Tests
 
         public PokerTableTests() { GameSession.Start(); }
 
-        // Joins a saloon's table as StartPokerGame does, without a view (the table's prefabs are not written).
-        static PokerController Join(string uid)
+        static UserGameInfo User => Singleton<UserGameInfo>.Instance;
+
+        static T Live<T>() where T : Object => Object.FindObjectOfType<T>();
+
+        static T Shown<T>(string what, double seconds = 10) where T : Object
+        {
+            T found = null;
+            Assert.True(GameSession.Until(() => (found = Live<T>()) != null, seconds), what);
+            return found;
+        }
+
+        // Opens a saloon from its door, as the map's saloon label does: the table and its first popup.
+        static PokerController Open(string uid)
         {
             var before = Object.FindObjectsOfType<PokerController>().ToList();
-            Singleton<PokerGamesController>.Instance.StartPokerGame(string.Empty, uid, false, 0, 1, 0, true);
-            PokerController pc = Object.FindObjectsOfType<PokerController>().First(c => !before.Contains(c));
-            Assert.True(GameSession.Until(() => pc.ActiveUsers.ContainsValue((int)Singleton<UserGameInfo>.Instance.userId), 10), "seated");
+            PlayerNavigationController.Instance.OpenPokerSaloon(uid);
+            Frames.Step();
+            return Object.FindObjectsOfType<PokerController>().First(c => !before.Contains(c));
+        }
+
+        static void Seated(PokerController pc) =>
+            Assert.True(GameSession.Until(() => pc.ActiveUsers.ContainsValue((int)User.userId), 10), "seated");
+
+        // Takes a seat with the buy-in popup's Play; gives the name the table shows on the player's info box.
+        static PokerController Join(string uid, out string name)
+        {
+            PokerController pc = Open(uid);
+            string seatName = null;
+            pc.OnUserJoined += p => { if (p.phpId == User.userId) seatName = p.playerName; };
+            Shown<SelectBuyinDialogComponent>("buy-in popup").OnPlay();
+            Seated(pc);
+            Assert.True(GameSession.Until(() => seatName != null), "the player's seat shown");
+            name = seatName;
             return pc;
         }
 
-        static void Leave(PokerController pc)
+        static GUIElementPlayerInfo InfoBox(string name) =>
+            Object.FindObjectsOfType<GUIElementPlayerInfo>().FirstOrDefault(b => b.nickname.text == name);
+
+        // Waits for the player's turn: the turn buttons show.
+        static void MyTurn(double seconds = 30) => Shown<GUIButtonFold>("the player's turn", seconds);
+
+        // Leaves through the table's leave button and the exit popup; returns the chips the server gives back beyond the buy-in.
+        static double Leave(PokerController pc)
         {
-            var left = new List<PokerPlayerRemoveData>();
-            pc.OnUserLeft += d => left.Add(d);
-            pc.HandleForceLeave();
-            Assert.True(GameSession.Until(() => left.Count > 0, 10), "left the table");
-            pc.DestroySession();
-            Object.Destroy(pc.gameObject);
-            Frames.Step();
+            double? moneyDiff = null;
+            pc.pokerClient.OnExitRoomRequest += d => moneyDiff = d["moneydiff"].n;
+            Live<GUIButtonLeave>().ButtonPressed();
+            Shown<ExitSaloonComponent>("exit popup").OnExitFunction();
+            Gone("left the table");
+            return moneyDiff.Value;
         }
 
+        // The table is closed and its view gone.
+        static void Gone(string what) =>
+            Assert.True(GameSession.Until(() => !Singleton<PokerGamesController>.Instance.playingPoker && Live<PokerViewComponent>() == null, 10), what);
+
+        static string Money(long amount) => UITools.StringFormatCurrency(amount);
+
+        // Job 3: the table shows the dealt cards, the blinds' bets and the pot; a raise, calls to the showdown and a fold in the
+        // next hand are sent by the turn buttons; leaving gives the stack back.
         [Fact]
-        public void JoinTakesTheBuyinPlaysToTheEndOfTheRoundAndLeavingGivesTheChipsBack()
+        public void TheTablePlaysThroughItsButtonsAndLeavingGivesTheStackBack()
         {
-            long chips = Singleton<UserGameInfo>.Instance.chips;
-            PokerController pc = Join(Rookie);
-            Assert.Equal(chips - 2000, Singleton<UserGameInfo>.Instance.chips); // no view: the saloon's max buy-in
-            var moves = new List<PokerMoveData>();
+            long chips = User.chips;
+            PokerController pc = Open(Rookie);
+            string name = null;
+            pc.OnUserJoined += p => { if (p.phpId == User.userId) name = p.playerName; };
+            PokerCardsData deal = null;
+            var myMoves = new List<PokerMoveData>();
             var wins = new List<PokerDevideWinningsData>();
-            pc.OnMove += m => moves.Add(m);
+            PokerTurnStartData turn = null;
+            pc.OnDealCards += d => deal = deal ?? d;
+            pc.OnTurnStart += t => { if (t.index == pc.playerSeatIndex) turn = turn ?? t; };
+            pc.OnMove += m => { if (m.index == pc.playerSeatIndex) myMoves.Add(m); };
             pc.OnDevideWin += w => wins.Add(w);
-            Assert.True(GameSession.Until(() => wins.Count > 0, 30), "end of the round");
-            Assert.Contains(moves, m => m.index == pc.playerSeatIndex); // the controller's own no-view decision
-            long myStack = wins[0].valueUpdatePlayer.First(v => v.index == pc.playerSeatIndex).chipsLeft;
-            Leave(pc);
-            Assert.Equal(chips - 2000 + myStack, Singleton<UserGameInfo>.Instance.chips);
-        }
+            SelectBuyinDialogComponent buyin = Shown<SelectBuyinDialogComponent>("buy-in popup");
+            string offered = buyin.selectedBuyinLabel.text;
+            buyin.OnPlay();
+            Seated(pc);
+            long bought = chips - User.chips;
+            Assert.Equal(offered, Money(bought));
 
-        // The table's client service as PokerController wires it, seated with the buy-in at the saloon's table.
-        static PokerClientServerServiceComponent Seat(string uid, long buyin, System.Action<int> seated)
-        {
-            PokerClientServerServiceComponent svc = Singleton<SmartFoxClientServerCommunicator>.Instance.CreatePokerService("test-" + System.Guid.NewGuid(), "127.0.0.1", Singleton<UserGameInfo>.Instance.userId);
-            svc.OnSfResponseTime += v => { };
-            svc.OnRoomJoined += () => svc.SendReadyToSit(buyin, "", uid, uid, "1");
-            svc.OnInitGameStateData += d => { seated(new PokerRoomData(d).seatIndex); svc.RequestSeat(0); };
-            return svc;
+            MyTurn();
+            Location rookie = PlayerNavigationController.Instance.GetLocationByUid(Rookie);
+            long bb = rookie.getBlindByTypeAndLevel(Blind.TYPE_BIG_BLIND, 0).amount;
+            Assert.Equal(deal.cards.Select(c => (c.suitNumber, c.valueNumber)).OrderBy(c => c),
+                Object.FindObjectsOfType<CardComponent>().Where(c => c.isMe).Select(c => (c.suit, c.value)).OrderBy(c => c));
+            Assert.Contains(Money(bb), Object.FindObjectsOfType<GUIElementBetInfo>().Select(b => b.amountLabel.text));
+            Assert.Equal(Money(turn.potAmount), Live<GUIElementPotInfo>().amount.text);
+            string odds = Localization.Get(Singleton<ChanceCalculatorProxy>.Instance.GetBestHand(deal.cards, new List<PokerCard>())).ToUpper();
+            Assert.True(GameSession.Until(() => InfoBox(name).handValueIndicator.text == odds), "hand odds shown");
+
+            GUIButtonRaise raise = Live<GUIButtonRaise>();
+            raise.ButtonPressed();
+            raise.ChangeValue(); // the slider's change, as the prefab wires it
+            raise.ButtonPressed();
+            Assert.True(GameSession.Until(() => myMoves.Any(m => m.type == 4)), "raised");
+            while (wins.Count == 0)
+            {
+                Assert.True(GameSession.Until(() => wins.Count > 0 || Live<GUIButtonCallCheck>() != null, 30), "a turn or the end of the round");
+                if (wins.Count == 0) Live<GUIButtonCallCheck>().ButtonPressed();
+            }
+            long stack = wins[0].valueUpdatePlayer.First(v => v.index == pc.playerSeatIndex).chipsLeft;
+            Assert.True(GameSession.Until(() => InfoBox(name).chips.text == Money(stack)), "the stack shown");
+
+            MyTurn();
+            Live<GUIButtonFold>().ButtonPressed();
+            Assert.True(GameSession.Until(() => myMoves.Any(m => m.type == 5)), "folded");
+            double back = Leave(pc);
+            Assert.Equal(chips + (long)back, User.chips);
         }
 
         // The service with the decisions a player's buttons send:
@@ -105,36 +174,87 @@ namespace Game.Tests
             Assert.Equal(HandNames.GetHandNameByNumber(me0.handTypeInt), best);
             Singleton<SmartFoxClientServerCommunicator>.Instance.DestroySmartfoxService(svc);
         }
-        [Fact]
-        public void SitOutAndImBackAtTheTable()
+
+        // The table's client service as PokerController wires it, seated with the buy-in at the saloon's table.
+        static PokerClientServerServiceComponent Seat(string uid, long buyin, System.Action<int> seated)
         {
-            PokerController pc = Join(Rookie);
-            var away = new List<PokerPlayerAwayData>();
+            PokerClientServerServiceComponent svc = Singleton<SmartFoxClientServerCommunicator>.Instance.CreatePokerService("test-" + System.Guid.NewGuid(), "127.0.0.1", Singleton<UserGameInfo>.Instance.userId);
+            svc.OnSfResponseTime += v => { };
+            svc.OnRoomJoined += () => svc.SendReadyToSit(buyin, "", uid, uid, "1");
+            svc.OnInitGameStateData += d => { seated(new PokerRoomData(d).seatIndex); svc.RequestSeat(0); };
+            return svc;
+        }
+
+        // A missed turn sits the player out, and the I'm back button brings the seat back.
+        [Fact]
+        public void AMissedTurnSitsOutAndImBackReturns()
+        {
+            PokerController pc = Join(Rookie, out _);
             var back = new List<PokerPlayerAwayData>();
-            pc.OnPlayerIsAway += d => away.Add(d);
             pc.OnPlayerIsBack += d => back.Add(d);
-            pc.HandleOnPauzeGame(true);
-            Assert.True(GameSession.Until(() => away.Count == 1, 10), "sitting out");
-            pc.HandleOnPlayerAction(8, 0); // the I'm back button
-            Assert.True(GameSession.Until(() => back.Count == 1, 10), "back");
+            MyTurn();
+            Shown<GUIButtonImBack>("sitting out", 25).ButtonPressedImBack();
+            Assert.True(GameSession.Until(() => back.Count == 1 && Live<GUIButtonImBack>() == null, 10), "back");
             Assert.Equal(pc.playerSeatIndex, back[0].seatIndex);
             Leave(pc);
         }
 
-        // Table chat (job 8): an emoticon goes round the table to the seat's chat; a chat type the client
-        // doesn't know is dropped.
+        // A hand won without a showdown offers to show the cards: Show reveals them to the table, Hide keeps them hidden.
         [Fact]
-        public void EmoticonSentAtTheTableComesBackToTheSeat()
+        public void AHandWonWithoutAShowdownOffersToShowOrHideTheCards()
         {
-            PokerController pc = Join(Rookie);
+            PokerController pc = Join(Rookie, out _);
+            var revealed = new List<PokerCardsRevealedData>();
+            pc.OnPlayerCardsRevealed += d => revealed.Add(d);
+            foreach (bool show in new[] { true, false })
+            {
+                MyTurn();
+                Live<GUIButtonRaise>().ButtonAllInPressed();
+                Live<GUIButtonRaise>().ButtonPressed(); // confirm: the plain seats fold to it
+                if (show) Shown<GUIButtonShowCards>("show or hide offer").ButtonPressed();
+                else Shown<GUIButtonHideCards>("show or hide offer").ButtonPressed();
+                Assert.True(GameSession.Until(() => Live<GUIButtonShowCards>() == null), "offer closed");
+            }
+            Assert.True(GameSession.Until(() => revealed.Any(r => r.index == pc.playerSeatIndex), 10), "shown");
+            Assert.False(GameSession.Until(() => revealed.Count(r => r.index == pc.playerSeatIndex) > 1, 2), "hidden");
+            Leave(pc);
+        }
+
+        // Table chat (job 8): an emoticon chosen in the chat menu goes round the table to the seat's balloon; a chat type the
+        // client doesn't know is dropped.
+        [Fact]
+        public void EmoticonFromTheChatMenuShowsAtTheSeat()
+        {
+            PokerController pc = Join(Rookie, out _);
             var got = new List<(int seat, ChatMessageData msg)>();
             pc.OnPlayerChatRecieved += (sender, msg, seat, nick) => got.Add((seat, msg));
-            pc.pokerClient.SendEmotionMessage("emoticon_angel", "EMOTICON", pc.playerSeatIndex);
+            Live<GUIButtonChat>().ButtonPressed();
+            ChatScreen menu = Shown<ChatScreen>("chat menu");
+            Frames.Step(); // a click comes a frame after the menu opens, once its Start has placed it
+            menu.emoticonButtonPressed();
+            menu.GetComponentsInChildren<ChatDialogComponent>().First(c => c.name == "emoticon_angel").MessagePressed();
             pc.pokerClient.SendEmotionMessage("howdy", "NO_SUCH_TYPE", pc.playerSeatIndex);
-            pc.pokerClient.SendEmotionMessage("emoticon_angry", "EMOTICON", pc.playerSeatIndex);
-            Assert.True(GameSession.Until(() => got.Count == 2, 10), "emoticons");
-            Assert.Equal(new[] { "emoticon_angel", "emoticon_angry" }, got.Select(g => g.msg.chatId).ToArray());
-            Assert.All(got, g => Assert.Equal(pc.playerSeatIndex, g.seat));
+            Assert.True(GameSession.Until(() => Object.FindObjectsOfType<ChatDialogComponent>().Any(c => c.inPoker && c.isActive && c.name.EndsWith("emoticon_angel")), 10), "balloon");
+            Assert.Equal(new[] { (pc.playerSeatIndex, "emoticon_angel") }, got.Select(g => (g.seat, g.msg.chatId)).ToArray());
+            Leave(pc);
+        }
+
+        // Play now (job 4): the top bar's quick-seat button asks the server for a table that the chips allow, which opens with
+        // its buy-in popup. (The button is pressed though the top bar hides it while the guest's tutorial is pending.)
+        [Fact]
+        public void PlayNowOpensATableTheChipsAllow()
+        {
+            var before = Object.FindObjectsOfType<PokerController>().ToList();
+            int named = -1;
+            System.Action<JSONObject> reply = d => named = (int)d["locationId"].n;
+            Singleton<ExternalCommunicator>.Instance.pokerService.OnPlayGameNow += reply;
+            Singleton<TopBarController>.Instance.TopBarComponent.PlayNowButton.GetComponent<PlayNowButtonComponent>().PressedPlayNow();
+            Shown<SelectBuyinDialogComponent>("the table's buy-in popup").OnPlay();
+            Singleton<ExternalCommunicator>.Instance.pokerService.OnPlayGameNow -= reply;
+            PokerController pc = Object.FindObjectsOfType<PokerController>().First(c => !before.Contains(c));
+            Seated(pc);
+            Assert.Equal(named, pc.saloonId);
+            Assert.Equal(Location.LocationType.CASHGAME_SALOON, pc.location.type);
             Leave(pc);
         }
 
@@ -163,112 +283,120 @@ namespace Game.Tests
             Assert.True(boards[known]["leaderboard"].HasField("entries"));
         }
 
-        // Choosing the buy-in (job 3), as the table view opens its popup: the last buy-in kept for the saloon is offered,
-        // stepped down to what the player can afford, and Play sends the chosen amount; too few chips offer the shop.
+        // Choosing the buy-in (job 3) in the table's popup: the last buy-in kept for the saloon is offered, stepped down to
+        // what the player can afford, and Play sends the chosen amount; too few chips offer the shop.
         [Fact]
         public void TheBuyinPopupOffersTheLastBuyinWithinTheChipsAndSendsTheChosenOne()
         {
-            var table = new GameObject("PokerView_8");
-            PokerEventHandler.Instance.AddPokerEvents(table.transform.GetInstanceID(), 8);
-            var sent = new List<long>();
-            PokerEventHandler.Instance.GetPokerEvents(table.transform.GetInstanceID()).OnSelectBuyinPopupPlayEvent += (buyin, privacy) => sent.Add(buyin);
-            SelectBuyinDialogComponent popup = Player.Scene.Create<SelectBuyinDialogComponent>("SelectBuyin", c => c.transform.SetParent(table.transform), false);
-            long chips = Singleton<UserGameInfo>.Instance.chips;
+            long chips = User.chips;
             try
             {
-                popup.init(100, 2000, 10, Rookie);
+                PokerController pc = Open(Rookie);
+                SelectBuyinDialogComponent popup = Shown<SelectBuyinDialogComponent>("buy-in popup");
                 popup.slider.value = 9f / 19; // the slider's step for 1000
                 popup.UpdateValue();
                 popup.OnPlay();
-                popup.init(100, 2000, 10, Rookie);
-                Assert.Equal(UITools.StringFormatCurrency(1000), popup.selectedBuyinLabel.text); // kept for the saloon
-                Singleton<UserGameInfo>.Instance.chips = 750;
-                popup.init(100, 2000, 10, Rookie);
-                Assert.Equal(UITools.StringFormatCurrency(700), popup.selectedBuyinLabel.text);
-                Assert.True(popup.playBtn.gameObject.activeSelf);
-                Singleton<UserGameInfo>.Instance.chips = 50;
-                popup.init(100, 2000, 10, Rookie);
-                Assert.True(popup.getChipsBtn.gameObject.activeSelf);
-                Assert.False(popup.playBtn.gameObject.activeSelf);
-                Assert.Equal(new long[] { 1000 }, sent.ToArray());
+                Seated(pc);
+                Assert.Equal(chips - 1000, User.chips);
+                Leave(pc);
+                foreach (long held in new long[] { User.chips, 750, 50 })
+                {
+                    User.chips = held;
+                    Open(Rookie);
+                    popup = Shown<SelectBuyinDialogComponent>("buy-in popup");
+                    if (held >= 1000) Assert.Equal(Money(1000), popup.selectedBuyinLabel.text); // kept for the saloon
+                    else if (held >= 100) Assert.Equal(Money(700), popup.selectedBuyinLabel.text);
+                    Assert.Equal(held >= 100, popup.playBtn.gameObject.activeSelf);
+                    Assert.Equal(held < 100, popup.getChipsBtn.gameObject.activeSelf);
+                    popup.OnExitFunction(); // the empty table stays until its leave button
+                    Live<GUIButtonLeave>().ButtonPressed();
+                    Gone("closed");
+                }
             }
-            finally { Singleton<UserGameInfo>.Instance.chips = chips; Object.Destroy(table); }
+            finally { User.chips = chips; }
         }
 
-        // Sit & Go (job 5) joined as StartPokerGame joins it: the buy-in and the fee are taken, the first hand starts the
-        // tournament, and leaving it gives no chips back.
+        // Plays the player's turns all-in through the raise button until the tournament's result comes.
+        static void AllInToTheResult(System.Func<bool> over)
+        {
+            while (!over())
+            {
+                Assert.True(GameSession.Until(() => over() || Live<GUIButtonRaise>() != null, 60), "a turn or the result");
+                if (over()) break;
+                GUIButtonRaise raise = Live<GUIButtonRaise>();
+                raise.ButtonAllInPressed();
+                if (Live<GUIButtonRaise>() != null) raise.ButtonPressed();
+            }
+        }
+
+        // Sit & Go (job 5) from its popup: the buy-in and the fee are taken, the tournament is played to its result popup,
+        // which pays the first two places their share of the prize pool.
         [Fact]
-        public void SitAndGoTakesTheBuyinAndFeeAndItsFirstHandStartsTheTournament()
+        public void SitAndGoFromItsPopupToTheResultPaysThePlace()
         {
-            long chips = Singleton<UserGameInfo>.Instance.chips;
-            PokerController pc = Join(SitNGo);
-            Assert.Equal(chips - 1100, Singleton<UserGameInfo>.Instance.chips);
-            Assert.True(GameSession.Until(() => pc.isTournyStarted, 10), "tournament started");
-            Leave(pc);
-            Assert.Equal(chips - 1100, Singleton<UserGameInfo>.Instance.chips);
-        }
-
-        // Plays a tournament through the table's client service, all-in at every turn, to the player's result.
-        static JSONObject PlayTournament(string uid, long buyin, out JSONObject spin)
-        {
-            JSONObject result = null, spun = null;
-            int me = -1;
-            PokerClientServerServiceComponent svc = Seat(uid, buyin, seat => me = seat);
-            svc.OnPlayersTurnStart += d => { var t = new PokerTurnStartData(d); if (t.index == me) svc.SubmitUserDecision(4, t.maxRaise); };
-            svc.OnSitNGoResult += d => result = d;
-            svc.OnSpinAndPlayResult += d => result = d;
-            svc.OnSpinAndPlaySpin += d => spun = d;
-            Assert.True(GameSession.Until(() => result != null, 90), "tournament result");
-            Singleton<SmartFoxClientServerCommunicator>.Instance.DestroySmartfoxService(svc);
-            spin = spun;
-            return result;
-        }
-
-        // The result popups as the table view opens them: a sit & go pays the first two places their share of the prize
-        // pool, a spin & play pays its winner the prize drawn on the wheel before the first hand.
-        [Fact]
-        public void TournamentResultsPayThePlaceThePopupShows()
-        {
-            var table = new GameObject("PokerView_7");
-            PokerEventHandler.Instance.AddPokerEvents(table.transform.GetInstanceID(), 7);
-            Location sng = PlayerNavigationController.Instance.GetLocationByUid(SitNGo), spin = PlayerNavigationController.Instance.GetLocationByUid(SpinAndPlay);
+            Location sng = PlayerNavigationController.Instance.GetLocationByUid(SitNGo);
             Assert.Equal(new long[] { 1800, 900 }, new[] { sng.getPrize(0), sng.getPrize(1) });
-
-            SitNGoResultData result = new SitNGoResultData(PlayTournament(SitNGo, 1000, out _));
+            long chips = User.chips;
+            PokerController pc = Open(SitNGo);
+            Shown<SitNGoPopupComponent>("sit & go popup").OnPlay();
+            Seated(pc);
+            Assert.Equal(chips - 1100, User.chips);
+            SitNGoResultData result = null;
+            pc.pokerClient.OnSitNGoResult += d => result = new SitNGoResultData(d);
+            AllInToTheResult(() => result != null);
+            SitNGoPopupComponent popup = Shown<SitNGoPopupComponent>("result popup", 20);
             long[] paid = { 1800, 900, 0 };
             Assert.Equal(paid[result.place], result.prize);
-            long chips = Singleton<UserGameInfo>.Instance.chips;
-            Player.Scene.Create<SitNGoPopupComponent>("SitNGo", c => c.transform.SetParent(table.transform)).Init(result, sng);
-            Assert.Equal(chips + paid[result.place], Singleton<UserGameInfo>.Instance.chips);
-
-            JSONObject wheel;
-            SpinAndPlaySpinData won = new SpinAndPlaySpinData(PlayTournament(SpinAndPlay, 500, out wheel));
-            SpinAndPlaySpinData drawn = new SpinAndPlaySpinData(wheel);
-            Assert.Contains(drawn.prizes, p => p.prize == drawn.prize && p.prize == 500 * p.multi);
-            Assert.Equal(won.place == 0 ? drawn.prize : 0, won.prize);
-            chips = Singleton<UserGameInfo>.Instance.chips;
-            Player.Scene.Create<SpinAndPlayPopupComponent>("SpinAndPlay", c => c.transform.SetParent(table.transform)).Init(spin, won.prize, won.place);
-            Assert.Equal(chips + (long)won.prize, Singleton<UserGameInfo>.Instance.chips);
-            Object.Destroy(table);
+            Assert.True(GameSession.Until(() => User.chips == chips - 1100 + paid[result.place]), "prize paid");
+            popup.OnExit();
+            Gone("left");
+            Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
         }
 
-        // The raise button's limits: the least raise on a first confirm, the whole stack at once when the least
-        // raise already takes it.
-        [Theory]
-        [InlineData(20, 500, 20)]
-        [InlineData(600, 500, 500)]
-        public void RaiseButtonSendsTheLeastRaiseOrAllIn(long minRaise, long chips, long sent)
+        // Spin & Play (job 5): the popup's buy-in is taken, the wheel draws the prize before the first hand, and the result
+        // popup pays the winner that prize.
+        [Fact]
+        public void SpinAndPlaySpinsTheWheelAndPaysItsPrizeToTheWinner()
         {
-            GUIButtonRaise button = Player.Scene.Create<GUIButtonRaise>("Raise");
-            PokerEventHandler.Instance.AddPokerEvents(button.transform.root.GetInstanceID(), 99);
+            long chips = User.chips;
+            PokerController pc = Open(SpinAndPlay);
+            Shown<SpinAndPlayPopupComponent>("spin & play popup").Play();
+            long buyin = User.lastSelectedSpinAndPlayBuyin;
+            Seated(pc);
+            Assert.Equal(chips - buyin, User.chips);
+            SpinAndPlaySpinData drawn = null, won = null;
+            pc.pokerClient.OnSpinAndPlaySpin += d => drawn = new SpinAndPlaySpinData(d);
+            pc.pokerClient.OnSpinAndPlayResult += d => won = new SpinAndPlaySpinData(d);
+            Assert.True(GameSession.Until(() => drawn != null && Live<SpinningWheel>().txtPrizeDisplay.gameObject.activeInHierarchy), "the wheel");
+            Assert.Contains(drawn.prizes, p => p.prize == drawn.prize && p.prize == buyin * p.multi);
+            AllInToTheResult(() => won != null);
+            SpinAndPlayPopupComponent popup = Shown<SpinAndPlayPopupComponent>("result popup", 20);
+            Assert.Equal(won.place == 0 ? drawn.prize : 0, won.prize);
+            Assert.True(GameSession.Until(() => User.chips == chips - buyin + (long)won.prize), "prize paid");
+            popup.Exit();
+            Gone("left");
+        }
+
+        // The table's raise button: the whole stack at once when the least raise already takes it, else the least raise on a
+        // first confirm. (The all-in comes first: SetRaise ends with the slider's value, which a confirmed slider leaves at
+        // its start, the least raise.)
+        [Fact]
+        public void RaiseButtonSendsTheLeastRaiseOrAllIn()
+        {
+            PokerController pc = Join(Rookie, out _);
+            MyTurn();
+            GUIButtonRaise button = Live<GUIButtonRaise>();
             var actions = new List<(int action, long value)>();
             PokerEventHandler.Instance.GetPokerEvents(button.transform.root.GetInstanceID()).OnPlayerAction += (a, v) => actions.Add((a, v));
-            button.SetRaise(10, minRaise, chips, 15, 4, true);
-            button.ButtonPressed(); // opens the slider at its start, or goes all-in
-            button.ChangeValue(); // the slider's change, as the prefab wires it
-            if (actions.Count == 0) button.ButtonPressed(); // confirm
-            Assert.Equal(new[] { (4, sent) }, actions.ToArray());
-            Object.Destroy(button.gameObject);
+            foreach ((long minRaise, long chips) in new[] { (600L, 500L), (20L, 500L) })
+            {
+                button.SetRaise(10, minRaise, chips, 15, 4, true);
+                button.ButtonPressed(); // opens the slider at its start, or goes all-in
+                button.ChangeValue(); // the slider's change, as the prefab wires it
+                if (actions.Count == 1 && minRaise < chips) button.ButtonPressed(); // confirm
+            }
+            Assert.Equal(new[] { (4, 500L), (4, 20L) }, actions.ToArray());
+            Leave(pc);
         }
     }
 }
