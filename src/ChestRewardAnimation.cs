@@ -225,6 +225,8 @@ public class ChestRewardAnimation : PopupBase {
 				Singleton<UserGameInfo>.Instance.AddGolChipsXp(0, 0, 0, new List<int>(){(int)rd.value}, new Vector3(0.5f, 0.5f, 0));
 				break;
 		}
+		// Credited once: the popup is shown again for the next chest, whose first reward must not credit this one.
+		rd = null;
 	}
 
 	/// <summary>

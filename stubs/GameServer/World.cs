@@ -163,12 +163,16 @@ namespace GameServer
                 ["gender"] = "both", ["shopActive"] = i.Shop, ["shopPriceValue"] = i.Price, ["shopPriceType"] = i.PriceType, ["image"] = i.Id,
                 ["canBeGifted"] = i.Gift, ["isFreeGift"] = i.FreeGift, ["languageKeyName"] = "item_name_" + i.Id,
                 ["languageKeyDescription"] = "item_desc_" + i.Id, ["animatedAssetIdentifier"] = "",
-                ["tags"] = new JsonArray(i.Type == "appearance" ? 1 : i.Type == "chest" ? 2 : 3),
+                ["tags"] = new JsonArray(TagOf(i)),
             };
             if (i.Type == "currency") o["currencyType"] = i.Sub;
             if (i.Type == "appearance") o["appearanceType"] = i.Sub;
             return o;
         }
+
+        // Tag ids as the client reads them: 2 hats, 17 shirts and 8 pins (the inventory's rows, the shop button's tab); the
+        // chest tag is found by its name.
+        static int TagOf(Item i) => i.Sub == "hat" ? 2 : i.Sub == "shirt" ? 17 : i.Sub == "pin" ? 8 : i.Type == "chest" ? 9 : 3;
 
         public JsonArray Inventory(User u) => Arr(u.Inventory.Where(p => p.Value > 0), p => new JsonObject { ["userId"] = u.Id, ["itemId"] = p.Key, ["amount"] = p.Value });
 
@@ -181,13 +185,15 @@ namespace GameServer
         public int PriceOf(Item i) => i.Id == 103 && NowS < SaleStart + 7 * 86400 ? 4000 : i.Price;
 
         public JsonArray Categories() => new JsonArray(
-            new JsonObject { ["catId"] = 1, ["label"] = "Hats", ["order"] = 1, ["image"] = 1, ["tags"] = new JsonArray(1), ["languageKeyLabel"] = "shop_cat_hats" },
-            new JsonObject { ["catId"] = 2, ["label"] = "Chests", ["order"] = 2, ["image"] = 2, ["tags"] = new JsonArray(2), ["languageKeyLabel"] = "shop_cat_chests" },
+            new JsonObject { ["catId"] = 1, ["label"] = "Hats", ["order"] = 1, ["image"] = 1, ["tags"] = new JsonArray(2), ["languageKeyLabel"] = "shop_cat_hats" },
+            new JsonObject { ["catId"] = 2, ["label"] = "Chests", ["order"] = 2, ["image"] = 2, ["tags"] = new JsonArray(9), ["languageKeyLabel"] = "shop_cat_chests" },
             new JsonObject { ["catId"] = 3, ["label"] = "Chips and gold", ["order"] = 3, ["image"] = 3, ["tags"] = new JsonArray(3), ["packageContainers"] = new JsonArray(1), ["languageKeyLabel"] = "shop_cat_currency" });
 
         public JsonArray Tags() => new JsonArray(
-            new JsonObject { ["tagId"] = 1, ["name"] = "hat", ["description"] = "Hats", ["image"] = 1 },
-            new JsonObject { ["tagId"] = 2, ["name"] = "chest", ["description"] = "Chests", ["image"] = 2 },
+            new JsonObject { ["tagId"] = 2, ["name"] = "hat", ["description"] = "Hats", ["image"] = 1 },
+            new JsonObject { ["tagId"] = 17, ["name"] = "shirt", ["description"] = "Shirts", ["image"] = 4 },
+            new JsonObject { ["tagId"] = 8, ["name"] = "pin", ["description"] = "Pins", ["image"] = 5 },
+            new JsonObject { ["tagId"] = 9, ["name"] = "chest", ["description"] = "Chests", ["image"] = 2 },
             new JsonObject { ["tagId"] = 3, ["name"] = "currency", ["description"] = "Chips and gold", ["image"] = 3 });
 
         public JsonArray PackageList() => Arr(Packages, p => new JsonObject

@@ -111,7 +111,7 @@ namespace Player
                 "GoldChipsXpEffectGameObject.splashIcon:UISprite", "^GoldChipsXpEffectGameObject.splashIcon:SplashIcon", "GoldChipsXpEffectGameObject.splashIcon.particles:UnityEngine.ParticleSystem",
                 "^GoldChipsXpEffectGameObject.effectAmountLabel:UILabel", "^GoldChipsXpEffectGameObject.infoObject:InfoObject", "GoldChipsXpEffectGameObject.itemIcon:UITexture", "^GoldChipsXpEffectGameObject.itemIcon:EffectItem",
                 "GoldChipsXpEffectGameObject.spriteIcon:UISprite", "^GoldChipsXpEffectGameObject.spriteIcon:EffectSprite",
-                "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
+                "^ShopScreen:ShopDialogueContainerComponent", "ShopScreen.CloseButton/Button:UIWidget", "^ShopScreen.sideBarScript.SideMenuButton:ShopSideMenuButton");
             DefaultDialogue message = Prefab<DefaultDialogue>("general/Message Popup");
             Create<LoaderComponent>("Popup Loader", l => { l.DefaultPopup = message.gameObject; l.PopupList = Popups(); Parts(l.gameObject, "/Popups", ":LoadingIndicator"); });
             Create<ApiManager>("ApiManager", m =>

@@ -40,6 +40,12 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; }
+    }
+
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));

@@ -90,6 +90,7 @@ namespace Game.Tests
         /// and waits for the bet bar.</summary>
         void Join(int stakes, int betsConfig = -1)
         {
+            GameSession.ClosePopups(); // a refusal left open would keep the saloon's popup queued
             PlayerNavigationController.Instance.PreSelectGameAndLoadPoker(SaloonId);
             Assert.Equal(PlayerNavigationController.STATE.BLACKJACK, PlayerNavigationController.GetState());
             table = Live<BlackjackController>();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using com.norvira.gop_tt.client.worldnav.controller;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,16 @@ namespace Game.Tests
         public static LoadingAndLoginComponent Loader { get; private set; }
 
         public static bool Until(Func<bool> condition, double seconds = 10) { return Frames.RunUntil(condition, seconds); }
+
+        /// <summary>Closes the open popups and drops the queued ones, so that the next popup opens at once.</summary>
+        public static void ClosePopups()
+        {
+            Singleton<PopupManager>.Instance.CloseAllPopups();
+            Singleton<PopupManager>.Instance.RemoveFromQByTag("default");
+        }
+
+        /// <summary>The popup of that name that the scene's popup loader holds, open or not.</summary>
+        public static T Popup<T>(string name) where T : PopupBase { return Resources.FindObjectsOfTypeAll<T>().Single(p => p.PopupName == name); }
 
         public static void Start()
         {

@@ -37,28 +37,24 @@ namespace Game.Tests
             Assert.Equal(chips + 1000, User.chips);
             Object.Destroy(bonus.gameObject);
 
-            var wheelPrefab = new GameObject("SpinningWheelValue"); // one cell of the wheel, bare
-            Player.Scene.Fill(wheelPrefab.AddComponent<SpinningWheelValue>());
-            wheelPrefab.AddComponent<UIDragObject>();
-            var wheel = Player.Scene.Create<SpinningWheelComponent>("SpinningWheel", w =>
-            {
-                w.ValueObject = wheelPrefab;
-                w.WheelFlippers.Sparkles = new Transform[0];
-                w.WheelChipsAnim.LeftChips = new List<SpinningWheelChip>(); w.WheelChipsAnim.RightChips = new List<SpinningWheelChip>();
-                w.WheelChipsAnim.LeftChipsParticles = new List<SpinningWheelChipsParticles>(); w.WheelChipsAnim.RightChipsParticles = new List<SpinningWheelChipsParticles>();
-            });
-            var button = Player.Scene.Create<DailySpinButtonComponent>("DailySpinButton", b => b.WheelFlippers.Sparkles = new Transform[0]);
+            GameSession.ClosePopups();
+            var wheel = GameSession.Popup<SpinningWheelComponent>("SpinningWheel");
+            Singleton<SpinningWheelController>.Instance.Init(); // as the top bar's spin button does when it shows, after the tutorial
             Assert.True(GameSession.Until(() => Singleton<SpinningWheelController>.Instance.IsAvailable()), "spin info");
-            Object.Destroy(button.gameObject); // its teaser animation needs the prefab's sprites
             JSONObject spin = null;
             System.Action<JSONObject> onSpin = o => spin = o;
             Api.bonusSpinService.OnSpinStart += onSpin;
-            wheel.CustomStart(SpinningWheelController.Type.FREE_SPIN);
+            Singleton<SpinningWheelController>.Instance.OpenWheel(SpinningWheelController.Type.FREE_SPIN); // as the spin button does
             Assert.True(GameSession.Until(() => spin != null), "do-spin reply");
             Assert.True(spin["spinPerformed"].b);
             Assert.Equal(UITools.StringFormatCurrencyWithoutSymbol((long)spin["reward"]["value"].n), wheel.RewardLabel.text);
             Assert.Equal(1, Singleton<SpinningWheelController>.Instance.GetBonusProgress());
             Assert.InRange(Singleton<SpinningWheelController>.Instance.GetSecondsTillNextSpin(), 4 * 3600 - 200, 4 * 3600 + 200); // times are read as floats
+            long before = User.chips;
+            wheel.SendMessage("onDragFinished"); // the player flicks the wheel
+            Assert.True(GameSession.Until(() => !wheel.gameObject.activeSelf, 30), "the wheel stops on the prize and closes");
+            Assert.Equal(before + (long)spin["reward"]["value"].n, User.chips);
+            GameSession.ClosePopups();
             spin = null;
             Api.bonusSpinService.DoSpin(); // during the cooldown: the server spins nothing
             Assert.True(GameSession.Until(() => spin != null), "second do-spin reply");
@@ -134,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void ChallengeAdmissionIsBoughtPlayedAndClaimedButNotWithTooLittleGold()
         {
-            var popup = Player.Scene.Create<ChallengePopup>("ChallengePopup", p => p.loader = p.gameObject.AddComponent<LoadingIndicator>());
+            var popup = Object.FindObjectOfType<ChallengePopup>();
             var challenges = Singleton<ChallengeController>.Instance;
             challenges.OpenChallengeSelect();
             Assert.True(GameSession.Until(() => popup.challengeSelect.gameObject.activeSelf), "challenge info");
@@ -153,6 +149,9 @@ namespace Game.Tests
             popup.ClaimChallengeReward();
             Assert.True(GameSession.Until(() => challenges.activeChallenge == null), "claim reply");
             Assert.Contains(challenges.rewards, r => r.type == "chips" && r.value > 0);
+            var chest = GameSession.Popup<ChestRewardAnimation>("ChestAnimationReward"); // the reward's chest, tapped through
+            for (int i = 0; i < 10 && chest.isOpen; i++) { Frames(1); chest.NextReward(); }
+            Assert.True(GameSession.Until(() => popup.challengeSelect.gameObject.activeSelf), "the tiers again after the chest");
 
             popup.selectedConfig = new ChallengeConfigData { challengeId = 2, identifier = "royal", admissionFee = (int)User.gold + 1 };
             int queued = Api.GetCmdQueue().Count;
@@ -160,7 +159,6 @@ namespace Game.Tests
             Assert.Equal(queued, Api.GetCmdQueue().Count);
             Assert.Null(challenges.activeChallenge);
             popup.Close();
-            Object.Destroy(popup.gameObject);
         }
 
         // The wheel's rules: a jackpot once progress reaches the required spins; seconds left are whole and never negative.

@@ -16,36 +16,15 @@ namespace Game.Tests
         public SettingsTests()
         {
             GameSession.Start();
-            if (Resources.Load("popupmanager/BackgroundBlocker") == null)
-            {
-                var blocker = Player.Scene.Prefab<UIEventTrigger>("popupmanager/BackgroundBlocker");
-                blocker.gameObject.AddComponent<UIPanel>();
-            }
-            Singleton<PopupManager>.Instance.Init();
-        }
-
-        static T Popup<T>(string name, Action<T> inspector = null) where T : PopupBase
-        {
-            Singleton<PopupManager>.Instance.CloseAllPopups(); // popups that other tests left open would queue this one behind them
-            T p = Player.Scene.Create<T>(name, c => { c.PopupName = name; c.ShowInTutorial = c.ShowInPoker = c.ShowInShop = true; inspector?.Invoke(c); }, false);
-            Singleton<PopupManager>.Instance.AddPopups(new System.Collections.Generic.List<PopupBase> { p });
-            return p;
-        }
-
-        /// <summary>The settings row prefab, with the toggle its button carries.</summary>
-        static GameObject SettingsRowPrefab()
-        {
-            var row = Player.Scene.Prefab<SettingsInfoComponent>("test/SettingsInfo");
-            Player.Scene.Fill(row.button.gameObject.AddComponent<ToggleButtonComponent>());
-            return row.gameObject;
+            GameSession.ClosePopups(); // popups that other tests left open would queue these behind them
         }
 
         [Fact]
         public void SettingsMenuLaysOutItsRowsTogglesSoundAndSavesItWhenItsCloseTweenEnds()
         {
-            var menu = Popup<SettingsDialogueContainerComponent>("SettingsMenu", c => { c.SettingsInfo = SettingsRowPrefab(); c.Animated = true; c.UseBlocker = true; c.SettingsGrid.arrangement = UIGrid.Arrangement.Vertical; c.SettingsGrid.cellHeight = 80; });
+            var menu = GameSession.Popup<SettingsDialogueContainerComponent>("SettingsMenu");
             bool muted = Singleton<SoundEngine>.Instance.MuteSFX;
-            Singleton<PopupManager>.Instance.AddToQueue("SettingsMenu");
+            UnityEngine.Object.FindObjectOfType<TopBarComponent>().OpenSettingsMenu();
             Assert.True(GameSession.Until(() => menu.SettingsGrid.transform.childCount > 0));
             GameSession.Until(() => false, 0.2);
 
@@ -68,8 +47,7 @@ namespace Game.Tests
         public void ChosenLanguageIsAppliedKeptInPlayerPrefsAndAnnounced()
         {
             string before = Localization.language;
-            var row = Player.Scene.Prefab<SelectLanguageInfoComponent>("test/SelectLanguageInfo");
-            var dialog = Popup<SelectLanguageDialogueComponent>("SelectLanguagePopup", c => c.SelectLanguageInfo = row.gameObject);
+            var dialog = GameSession.Popup<SelectLanguageDialogueComponent>("SelectLanguagePopup");
             int announced = 0;
             Action count = () => announced++;
             Singleton<UserGameInfo>.Instance.OnLanguageChanged += count;
@@ -78,11 +56,10 @@ namespace Game.Tests
                 Singleton<PopupManager>.Instance.AddToQueue("SelectLanguagePopup", null, true);
                 var shown = dialog.Grid.GetComponentsInChildren<SelectLanguageInfoComponent>();
                 Assert.Equal(Localization.knownLanguages.Count(l => l != "#"), shown.Length);
-                Assert.True(shown[0].CheckMark.activeSelf);
+                Assert.True(shown.Single(l => l.LanguageKey == before).CheckMark.activeSelf);
 
-                dialog.SelectedLanguageKey = "DE";
-                dialog.RefreshList();
-                Assert.False(shown[0].CheckMark.activeSelf);
+                shown.Single(l => l.LanguageKey == "DE").ButtonPressedLanguage();
+                Assert.False(shown.Single(l => l.LanguageKey == before).CheckMark.activeSelf);
                 dialog.ButtonPressedOke();
                 Assert.Equal("DE", Localization.language);
                 Assert.Equal("DE", PlayerPrefs.GetString("Language"));
@@ -120,7 +97,7 @@ namespace Game.Tests
         public void AnEMailAccountIsRegisteredConnectedAndTheRestartLogsInWithIt()
         {
             long id = Singleton<UserGameInfo>.Instance.userId;
-            var popup = Popup<LoginOrCreateAccountComponent>("LoginOrRegisterPopup", c => c.password.gameObject.AddComponent<UIInput>());
+            var popup = GameSession.Popup<LoginOrCreateAccountComponent>("LoginOrRegisterPopup");
             Singleton<ConnectAccountController>.Instance.OpenEmailLogin();
             Assert.True(GameSession.Until(() => popup.gameObject.activeSelf), "e-mail popup");
             popup.email.text = "no-address"; popup.password.text = "secret";
@@ -137,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void ShareImageGetsTheScreenshotShowsThePlaceholderAndWithoutFacebookStartsTheConnect()
         {
-            var share = Popup<ShareImageComponent>("ShareImagePopup");
+            var share = GameSession.Popup<ShareImageComponent>("ShareImagePopup");
             var tex = new Texture2D(4, 4);
             Singleton<TopBarController>.Instance.OpenShareImageDialog(tex, "");
             Assert.True(GameSession.Until(() => share.imageTextureHolder.mainTexture == tex));
@@ -161,14 +138,17 @@ namespace Game.Tests
         public void RatingCountsTheAnswerAndClosesThePopup(bool rateNow, int timesShown)
         {
             PlayerPrefs.DeleteKey("timesRateShown");
-            var rate = Player.Scene.Create<RateGameComponent>("RateGamePopup");
+            var rate = GameSession.Popup<RateGameComponent>("RateGamePopup");
+            Singleton<PopupManager>.Instance.AddToQueue("RateGamePopup");
+            Assert.False(rate.gameObject.activeSelf, "not offered on the standalone build");
+            Assert.False(rate.CustomCheck());
+            Singleton<PopupManager>.Instance.RemoveFromQByTag("default");
+            Singleton<PopupManager>.Instance.AddToQueue("RateGamePopup", null, true); // a shown popup skips the check
             Assert.Equal("rateus_content1", rate.Message.text);
-            Assert.False(rate.CustomCheck(), "not offered on the standalone build");
             if (rateNow) rate.RateUsPressed(); else rate.ClosePressed();
             Assert.Equal(timesShown, Singleton<ApplicationManager>.Instance.TimesRateShown);
             Assert.False(rate.gameObject.activeSelf);
             PlayerPrefs.DeleteKey("timesRateShown");
-            UnityEngine.Object.Destroy(rate.gameObject);
         }
 
         [Fact]

@@ -19,14 +19,15 @@ namespace Game.Tests
         static ItemService Items => Singleton<ExternalCommunicator>.Instance.itemService;
         static int Owned(int itemId) => Shop.itemList.inventoryList.Where(i => i.itemId == itemId).Sum(i => i.amount);
 
-        // Buys as the confirmation popup's button does, and waits for the popup to close on the reply.
+        // Opens the confirmation popup as a shop tile's buy button does, confirms, and waits for the popup to close on the reply.
         static void BuyWithPopup(int itemId, int price)
         {
-            var popup = Player.Scene.Create<ConfirmationPopup>("ConfirmationPopup", p => p.gameObject.AddComponent<LoadingIndicator>());
-            popup.CustomStart(new object[] { itemId, price, "item_name_" + itemId });
+            var popup = GameSession.Popup<ConfirmationPopup>("ConfirmationPopup");
+            Singleton<PopupManager>.Instance.AddToQueue("ConfirmationPopup", new object[] { itemId, price, "item_name_" + itemId }, true);
+            Assert.True(popup.gameObject.activeSelf);
             popup.ButtonConfirmPressed();
             Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "buy-item reply");
-            UnityEngine.Object.Destroy(popup.gameObject);
+            Singleton<PopupManager>.Instance.CloseAllPopups(); // the item-bought note
         }
 
         // Issue 4: the store stand-in answers unpaid; a store-paid purchase still needs the server's verification, which it never gives.
@@ -172,16 +173,14 @@ namespace Game.Tests
         [Fact]
         public void OpeningAChestCreditsItsRewards()
         {
-            foreach (string icon in new[] { "ChestIcons/cur_icon_chips_p2_00", "ChestIcons/cur_icon_chips_p2_01", "ChestIcons/cur_icon_gold_p2_00", "Hats/101" })
-                UnityEngine.Resources.Ship("ex_assets/" + icon, new UnityEngine.Texture2D(64, 64)); // the reward icons, blank
             BuyWithPopup(301, 10);
             int chests = Owned(301);
             JSONObject reply = null;
             System.Action<int, JSONObject> onOpen = (id, o) => reply = o;
             Items.OnOpenChest += onOpen;
             long chips = User.chips, gold = User.gold;
-            var popup = Player.Scene.Create<ChestRewardAnimation>("ChestAnimationReward", p => p.gameObject.AddComponent<LoadingIndicator>());
-            popup.CustomStart(new ChestRewardAnimationData { itemId = 301, chestType = "", prizeOrigin = "Small Chest" });
+            var popup = GameSession.Popup<ChestRewardAnimation>("ChestAnimationReward");
+            Shop.ConsumeChestsInInventory(); // as the inventory does when it opens
             Assert.True(GameSession.Until(() => reply != null), "open-chest reply");
             Items.OnOpenChest -= onOpen;
             Assert.Equal(chests - 1, Owned(301));
@@ -248,11 +247,6 @@ namespace Game.Tests
         public void PromosAreQueuedOnceAndTheDealWaitsForItsTimer()
         {
             var promos = Singleton<PromoMessageController>.Instance;
-            var prefab = new UnityEngine.GameObject("PromoMessage"); // the promo popup prefab, bare
-            prefab.SetActive(false);
-            prefab.AddComponent<UIPanel>(); prefab.AddComponent<LoadingIndicator>();
-            Player.Scene.Fill(prefab.AddComponent<PromoMessage>());
-            UnityEngine.Resources.Ship("promos/PromoMessage", prefab);
             promos.Init();
             Assert.Contains("1", promos.messagesAddedToQueue);
             int queued = promos.messagesAddedToQueue.Count;

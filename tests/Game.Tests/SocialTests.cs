@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.communications.api.services;
@@ -73,36 +74,44 @@ namespace Game.Tests
             return Singleton<BuddyController>.Instance.GetBuddyList();
         }
 
-        // A friends-list row as the menu's prefab builds it: the gift button has its background sprite and width.
+        // The friends menu as its top bar button opens it, and the row that shows a friend.
         static BuddyInfoComponent Row(UserData friend)
         {
-            var row = Player.Scene.Create<BuddyInfoComponent>("BuddyRow", r =>
-            {
-                r.gameObject.AddComponent<LoadingIndicator>();
-                r.GiftButton.gameObject.AddComponent<UIWidget>().width = 80;
-                new GameObject("Sprite - Background").AddComponent<UISprite>().transform.SetParent(r.GiftButton, false);
-            });
-            row.UpdateInfo(friend);
+            GameSession.ClosePopups();
+            UnityEngine.Object.FindObjectOfType<BuddyButtonComponent>().ButtonPressed();
+            BuddyInfoComponent row = null;
+            Assert.True(GameSession.Until(() => (row = UnityEngine.Object.FindObjectsOfType<BuddyInfoComponent>().FirstOrDefault(r => r.NameLabel.text == "Player" + friend.userId)) != null), "friend's row");
             return row;
         }
 
+        // The inbox as its top bar button opens it, and the row that shows a notification.
+        static NotificationInfoComponent InboxRow(Notification n)
+        {
+            GameSession.ClosePopups();
+            UnityEngine.Object.FindObjectOfType<MessageButtonComponent>().ButtonPressed();
+            var shown = typeof(NotificationInfoComponent).GetField("notification", BindingFlags.Instance | BindingFlags.NonPublic);
+            return UnityEngine.Object.FindObjectsOfType<NotificationInfoComponent>().Single(r => ((Notification)shown.GetValue(r)).notificationId == n.notificationId);
+        }
+
+        // The add-friend popup as the friends menu's add button opens it, with a code typed in and sent.
         static AddFriendMenu AddFriend(string code)
         {
-            var menu = Player.Scene.Create<AddFriendMenu>("AddFriendPopup");
-            menu.CustomStart();
+            GameSession.ClosePopups();
+            var menu = GameSession.Popup<AddFriendMenu>("AddFriendPopup");
+            Singleton<PopupManager>.Instance.AddToQueue("AddFriendPopup");
+            Assert.True(menu.gameObject.activeSelf);
             menu.CodeInput.value = code;
             menu.AddFriendPressed();
             return menu;
         }
 
+        // The name popup as the profile's edit button opens it, with a name typed in and confirmed.
         static ChangeNameComponent ChangeName(string name)
         {
-            var popup = Player.Scene.Create<ChangeNameComponent>("ChangeNamePopup", p =>
-            {
-                p.gameObject.AddComponent<LoadingIndicator>();
-                p.InputText.label = p.InputText.gameObject.AddComponent<UILabel>();
-            });
-            popup.CustomStart(true);
+            GameSession.ClosePopups();
+            var popup = GameSession.Popup<ChangeNameComponent>("EnterNamePopup");
+            Singleton<TopBarController>.Instance.OpenNamePopup(true);
+            Assert.True(popup.gameObject.activeSelf);
             popup.InputText.value = name;
             popup.OnConfirmFunction();
             return popup;
@@ -133,8 +142,7 @@ namespace Game.Tests
             asked.callback(); // the dialogue's "yes"
             Assert.False(Singleton<BuddyController>.Instance.isFriend(b.id));
             Assert.True(GameSession.Until(() => !IsFriendOf(b.token, User.userId)), "deleted on the server");
-            UnityEngine.Object.Destroy(row.gameObject);
-            UnityEngine.Object.Destroy(menu.gameObject);
+            GameSession.ClosePopups();
         }
 
         [Fact]
@@ -148,8 +156,9 @@ namespace Game.Tests
             Assert.Equal("gop" + User.userId, rc.GetReferralCode());
             Assert.Empty(rc.GetDataClaimableReferral()); // the friend is below the first level's target
 
-            var menu = Player.Scene.Create<ReferFriendMenu>("ReferFriendMenu");
-            menu.CustomStart();
+            GameSession.ClosePopups();
+            var menu = GameSession.Popup<ReferFriendMenu>("ReferFriendMenu");
+            Singleton<PopupManager>.Instance.AddToQueue("ReferFriendMenu", null, true); // as the settings row does
             menu.CodeInput.value = rc.GetReferralCode();
             menu.ButtonReceivePressed();
             Assert.True(GameSession.Until(() => menu.WarningLabel.gameObject.activeSelf), "own code refused");
@@ -162,7 +171,6 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => User.usedReferralCode && !menu.gameObject.activeSelf), "code activated");
             Assert.Equal(chips + 2000, User.chips);
             Assert.True(IsFriendOf(referrer.token, User.userId));
-            UnityEngine.Object.Destroy(menu.gameObject);
         }
 
         [Fact]
@@ -174,16 +182,14 @@ namespace Game.Tests
             Notification ask = Inbox(b.id, "gameinviterequest"), gift = Inbox(b.id, "freegift");
             Assert.Equal(401, gift.itemId);
 
-            var giftRow = Player.Scene.Create<NotificationInfoComponent>("NotificationRow");
-            giftRow.UpdateInfo(gift);
+            var giftRow = InboxRow(gift);
             Assert.True(giftRow.AcceptGiftButton.activeSelf);
             long chips = User.chips;
             giftRow.AcceptPressed();
             Assert.True(GameSession.Until(() => giftRow == null), "gift claimed, row removed");
             Assert.Equal(chips + 500, User.chips);
 
-            var askRow = Player.Scene.Create<NotificationInfoComponent>("NotificationRow");
-            askRow.UpdateInfo(ask);
+            var askRow = InboxRow(ask);
             askRow.RemovePressed();
             Assert.True(GameSession.Until(() => !NotesOf(User.token).Any(n => (int)n["senderUserId"] == b.id)), "both gone on the server");
             Assert.DoesNotContain(Singleton<NotificationsController>.Instance.GetNotificationList().NotificationList, n => n.senderUserId == b.id);
@@ -193,12 +199,9 @@ namespace Game.Tests
         public void Job18_ProfilesOfOthersAndOwnShowTheirDataAndTheNameCanBeChanged()
         {
             var b = Login();
-            var view = Player.Scene.Create<ProfileView>("ProfileMenu", v =>
-            {
-                v.gameObject.AddComponent<LoadingIndicator>();
-                v.achievementGameobject = Player.Scene.Prefab<ProfileAchievementComponent>("social-tests/achievement").gameObject;
-            });
-            view.CustomStart(b.id);
+            GameSession.ClosePopups();
+            var view = GameSession.Popup<ProfileView>("ProfileMenu");
+            Singleton<TopBarController>.Instance.OpenProfilePopup(b.id); // as a friend's row does
             Assert.True(GameSession.Until(() => view.contentHolder.activeSelf), "other profile");
             Assert.Equal(UITools.ReformatName("Player" + b.id), view.txtUserName.text);
             Assert.True(view.reportButton.activeSelf && view.addFriendButton.activeSelf && !view.editUserNameButton.activeSelf);
@@ -206,11 +209,10 @@ namespace Game.Tests
             var popup = ChangeName("Sundance");
             Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "name changed");
             Assert.Equal("Sundance", User.nickname);
-            view.CustomStart((int)User.userId); // as TopBarController.OpenProfilePopup passes it
+            Singleton<TopBarController>.Instance.OpenProfilePopup((int)User.userId); // as the top bar's own profile button does
             Assert.True(GameSession.Until(() => view.contentHolder.activeSelf && view.txtUserName.text == UITools.ReformatName("Sundance")), "own profile");
             Assert.True(view.editUserNameButton.activeSelf && !view.reportButton.activeSelf && !view.addFriendButton.activeSelf);
-            UnityEngine.Object.Destroy(view.gameObject);
-            UnityEngine.Object.Destroy(popup.gameObject);
+            GameSession.ClosePopups();
         }
 
         // An empty field falls back to the current name; a name the server refuses leaves the popup open and the name as it was.
@@ -225,7 +227,7 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => !spinner.IsLoading), "change-character reply");
             Assert.Equal(!allowed, popup.gameObject.activeSelf);
             Assert.Equal(before, User.nickname);
-            UnityEngine.Object.Destroy(popup.gameObject);
+            GameSession.ClosePopups();
         }
 
         [Fact]
@@ -233,8 +235,7 @@ namespace Game.Tests
         {
             var b = Login();
             Api("notification/send-friend-request", b.token, new JsonObject { ["receiverUserId"] = User.userId, ["referralCode"] = "" });
-            var row = Player.Scene.Create<NotificationInfoComponent>("NotificationRow");
-            row.UpdateInfo(Inbox(b.id, "friendreq"));
+            var row = InboxRow(Inbox(b.id, "friendreq"));
             Assert.True(row.AcceptButton.activeSelf);
             row.AcceptPressed();
             Assert.True(GameSession.Until(() => row == null), "accepted");
@@ -252,7 +253,7 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => menu.WarningLabel.gameObject.activeSelf), "refusal");
             Assert.Equal(warning, menu.WarningLabel.text);
             Assert.False(menu.MessageSuccessLabel.gameObject.activeSelf);
-            UnityEngine.Object.Destroy(menu.gameObject);
+            GameSession.ClosePopups();
         }
 
         // One free gift a friend a day (the server marks it sent), and no more once the daily total is reached.

@@ -91,16 +91,18 @@ public static class RealTime
     public static float deltaTime => Time.unscaledDeltaTime;
 }
 
-// No string table ships with the game here, so keys stand for themselves; the chosen language is kept.
+// The languages are the columns of the "Localization" text asset (a CSV: KEY, then one column per language) when one is
+// shipped, else only the chosen one; no strings ship with the game here, so keys stand for themselves.
 public static class Localization
 {
     static string mLanguage;
+    static string[] Columns => Resources.Load<TextAsset>("Localization")?.text.Split('\n')[0].Trim().Split(',')[1..];
     public static string language
     {
-        get { return mLanguage ?? (mLanguage = PlayerPrefs.GetString("Language", "English")); }
+        get { return mLanguage ?? (mLanguage = PlayerPrefs.GetString("Language", Columns?[0] ?? "English")); }
         set { mLanguage = value; }
     }
-    public static string[] knownLanguages => new[] { language };
+    public static string[] knownLanguages => Columns ?? new[] { language };
     public static string Get(string key) { return key; }
 }
 

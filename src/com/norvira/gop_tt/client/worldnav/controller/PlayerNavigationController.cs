@@ -195,6 +195,9 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 		{
 			mState = STATE.LOAD_GAME;
 			mLoginProvider = null;
+			// The bar is made while the data loads, so its Start (which hides the optional buttons) has run when
+			// EnterWorld starts it.
+			Singleton<TopBarController>.Instance.InitTopbar();
 			Singleton<UserInfoDataProccessor>.Instance.InitiateDataLoading(Singleton<AnalyticsHandler>.Instance.getEngagementData(), Localization.language);
 		}
 
@@ -216,7 +219,6 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 
 			Singleton<UnlockedFeatureController>.Instance.Init();
 			Singleton<HintsController>.Instance.Init();
-			Singleton<TopBarController>.Instance.InitTopbar();
 			Singleton<TopBarController>.Instance.StartTopbar();
 			Singleton<PopupManager>.Instance.Init();
 
