@@ -591,6 +591,12 @@ namespace GameServer
             if (!w.Accessible(u, s)) return Error("location_locked", "This saloon is locked", "error", "close_game");
             if (buyin < s.MinBuyin || buyin > s.MaxBuyin) return Error("buyin_out_of_range", "The buy-in must be between " + s.MinBuyin + " and " + s.MaxBuyin, "error", "close_game");
             if (u.Chips < buyin + s.Fee) return Error("not_enough_chips", "Not enough chips", "error", "close_game");
+            // A Big Win buy-in starts the event's admission cooldown: the next one waits for it, or skips it with gold.
+            if (s.Type == "BIG_WIN_SALOON")
+            {
+                if (Cooldown(u, World.BigWinId) > 0) return Error("cooldown_active", "The Big Win admission is cooling down", "error", "close_game");
+                u.BigWinCooldown[World.BigWinId] = World.NowS + World.BigWinCooldownTime;
+            }
             var o = Seat(u, s, "Pokerzone", buyin, Str(r, "ignoreGame"), gameId != "" && r["locationId"] == null ? gameId : null);
             o["privacyLevel"] = Int(r, "privacyLevel");
             return Cmd("PlayPokerGame", o);

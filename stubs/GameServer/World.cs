@@ -97,7 +97,7 @@ namespace GameServer
         public readonly (int id, string ident, int fee, long min, long max)[] Challenges = { (1, "rookie", 5, 1000, 20000), (2, "royal", 20, 10000, 200000) };
         // The Big Win event's dress code: hats with its tag.
         public static readonly int[] BigWinHats = { 101, 102 };
-        public const int BigWinId = 1, BigWinHatTag = 4, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
+        public const int BigWinId = 1, BigWinHatTag = 4, BigWinCooldownTime = 600, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
         public static readonly long[] LevelXp = { 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500 };
 
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
@@ -263,7 +263,7 @@ namespace GameServer
         {
             ["bigwinEventId"] = BigWinId, ["locationId"] = 202, ["name"] = "Big Win", ["dressCode"] = "hat", ["allowedHats"] = BigWinHatTag,
             ["languageKeyDressCode"] = "bigwin_dresscode_hat", ["duration"] = 3600, ["startTime"] = (int)(NowS - NowS % 3600), ["image"] = 1,
-            ["cooldownTime"] = 600, ["cooldownSkipPrice"] = BigWinSkipPrice, ["goldPrize"] = 50, ["processingStatus"] = "running", ["currentStack"] = 100000,
+            ["cooldownTime"] = BigWinCooldownTime, ["cooldownSkipPrice"] = BigWinSkipPrice, ["goldPrize"] = 50, ["processingStatus"] = "running", ["currentStack"] = 100000,
         };
 
         JsonObject PokerTemplate(Saloon s) => new JsonObject

@@ -39,6 +39,7 @@ namespace Game.Tests
         /// and waits for the bet bar.</summary>
         void Join(int stakes, int betsConfig = -1)
         {
+            Singleton<PopupManager>.Instance.RemoveFromQByTag("unlockPopup"); // a level-up's popup, queued under its own tag
             GameSession.ClosePopups(); // a refusal left open would keep the saloon's popup queued
             PlayerNavigationController.Instance.PreSelectGameAndLoadPoker(SaloonId);
             Assert.Equal(PlayerNavigationController.STATE.BLACKJACK, PlayerNavigationController.GetState());
@@ -115,6 +116,9 @@ namespace Game.Tests
             Assert.True(Live<BetBarManager>().bet4.transform.parent.gameObject.activeSelf);
             Assert.False(GameSession.Until(() => events.Contains("init_round"), 1.5));
             User.chips = chips;
+            NotEnoughVirtualCurrencyComponent refused = Live<NotEnoughVirtualCurrencyComponent>(); // the shop's offer of chips
+            Assert.NotNull(refused);
+            refused.ClosePressed();
         }
 
         // Server events handed to the table service as its SmartFox client delivers them.

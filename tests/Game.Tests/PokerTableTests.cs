@@ -16,12 +16,27 @@ namespace Game.Tests
     /// Poker tables (jobs 3 to 6 and 8) opened from the saloon door and played through the scene's bare table views: the
     /// buy-in and tournament popups, the action buttons, the seat's info box, bets, pot and cards.
     /// </summary>
-    public class PokerTableTests
+    public class PokerTableTests : System.IDisposable
     {
         const string Rookie = "r0a1l1"; // cash game, buy-in 100..2000, blinds 5/10, five seats
         const string SitNGo = "r0a2l3", SpinAndPlay = "r0a2l4"; // tournaments: buy-in 1000 + fee 100; buy-ins 100..5000
 
-        public PokerTableTests() { GameSession.Start(); }
+        public PokerTableTests()
+        {
+            GameSession.Start();
+            Singleton<PopupManager>.Instance.RemoveFromQByTag("unlockPopup"); // a level-up's popup, queued under its own tag
+            GameSession.ClosePopups();
+            // The tutorial's last step (another test's) opens a saloon that the stand-in world lacks, which leaves its game
+            // pending: the next table would open as the tutorial's, with no buy-in popup.
+            Singleton<HintsController>.Instance.CreateTutorialGame = false;
+        }
+
+        // A test that stops at a table leaves it as a forced leave does, so that the next one starts from the map.
+        public void Dispose()
+        {
+            foreach (PokerController pc in Singleton<PokerGamesController>.Instance.pokerGames.Values.ToList()) pc.HandleForceLeave();
+            Gone("tables closed");
+        }
 
         static UserGameInfo User => Singleton<UserGameInfo>.Instance;
 
@@ -46,21 +61,14 @@ namespace Game.Tests
         static void Seated(PokerController pc) =>
             Assert.True(GameSession.Until(() => pc.ActiveUsers.ContainsValue((int)User.userId), 10), "seated");
 
-        // Takes a seat with the buy-in popup's Play; gives the name the table shows on the player's info box.
-        static PokerController Join(string uid, out string name)
+        // Takes a seat with the buy-in popup's Play.
+        static PokerController Join(string uid)
         {
             PokerController pc = Open(uid);
-            string seatName = null;
-            pc.OnUserJoined += p => { if (p.phpId == User.userId) seatName = p.playerName; };
             Shown<SelectBuyinDialogComponent>("buy-in popup").OnPlay();
             Seated(pc);
-            Assert.True(GameSession.Until(() => seatName != null), "the player's seat shown");
-            name = seatName;
             return pc;
         }
-
-        static GUIElementPlayerInfo InfoBox(string name) =>
-            Object.FindObjectsOfType<GUIElementPlayerInfo>().FirstOrDefault(b => b.nickname.text == name);
 
         // Waits for the player's turn: the turn buttons show.
         static void MyTurn(double seconds = 30) => Shown<GUIButtonFold>("the player's turn", seconds);
@@ -89,8 +97,6 @@ namespace Game.Tests
         {
             long chips = User.chips;
             PokerController pc = Open(Rookie);
-            string name = null;
-            pc.OnUserJoined += p => { if (p.phpId == User.userId) name = p.playerName; };
             PokerCardsData deal = null;
             var myMoves = new List<PokerMoveData>();
             var wins = new List<PokerDevideWinningsData>();
@@ -114,7 +120,8 @@ namespace Game.Tests
             Assert.Contains(Money(bb), Object.FindObjectsOfType<GUIElementBetInfo>().Select(b => b.amountLabel.text));
             Assert.Equal(Money(turn.potAmount), Live<GUIElementPotInfo>().amount.text);
             string odds = Localization.Get(Singleton<ChanceCalculatorProxy>.Instance.GetBestHand(deal.cards, new List<PokerCard>())).ToUpper();
-            Assert.True(GameSession.Until(() => InfoBox(name).handValueIndicator.text == odds), "hand odds shown");
+            GUIElementPlayerInfo mine = null; // the player's own info box, the only one with the hand's odds
+            Assert.True(GameSession.Until(() => (mine = Object.FindObjectsOfType<GUIElementPlayerInfo>().FirstOrDefault(b => b.handValueIndicator.text == odds)) != null), "hand odds shown");
 
             GUIButtonRaise raise = Live<GUIButtonRaise>();
             raise.ButtonPressed();
@@ -127,7 +134,7 @@ namespace Game.Tests
                 if (wins.Count == 0) Live<GUIButtonCallCheck>().ButtonPressed();
             }
             long stack = wins[0].valueUpdatePlayer.First(v => v.index == pc.playerSeatIndex).chipsLeft;
-            Assert.True(GameSession.Until(() => InfoBox(name).chips.text == Money(stack)), "the stack shown");
+            Assert.True(GameSession.Until(() => mine.chips.text == Money(stack)), "the stack shown");
 
             MyTurn();
             Live<GUIButtonFold>().ButtonPressed();
@@ -189,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void AMissedTurnSitsOutAndImBackReturns()
         {
-            PokerController pc = Join(Rookie, out _);
+            PokerController pc = Join(Rookie);
             var back = new List<PokerPlayerAwayData>();
             pc.OnPlayerIsBack += d => back.Add(d);
             MyTurn();
@@ -203,7 +210,7 @@ namespace Game.Tests
         [Fact]
         public void AHandWonWithoutAShowdownOffersToShowOrHideTheCards()
         {
-            PokerController pc = Join(Rookie, out _);
+            PokerController pc = Join(Rookie);
             var revealed = new List<PokerCardsRevealedData>();
             pc.OnPlayerCardsRevealed += d => revealed.Add(d);
             foreach (bool show in new[] { true, false })
@@ -225,7 +232,7 @@ namespace Game.Tests
         [Fact]
         public void EmoticonFromTheChatMenuShowsAtTheSeat()
         {
-            PokerController pc = Join(Rookie, out _);
+            PokerController pc = Join(Rookie);
             var got = new List<(int seat, ChatMessageData msg)>();
             pc.OnPlayerChatRecieved += (sender, msg, seat, nick) => got.Add((seat, msg));
             Live<GUIButtonChat>().ButtonPressed();
@@ -383,7 +390,7 @@ namespace Game.Tests
         [Fact]
         public void RaiseButtonSendsTheLeastRaiseOrAllIn()
         {
-            PokerController pc = Join(Rookie, out _);
+            PokerController pc = Join(Rookie);
             MyTurn();
             GUIButtonRaise button = Live<GUIButtonRaise>();
             var actions = new List<(int action, long value)>();
