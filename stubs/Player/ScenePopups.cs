@@ -130,7 +130,7 @@ namespace Player
                 blackjack,
                 Popup<ExitSaloonComponent>("ExitSaloonPopup", InPoker | InTutorial),
                 Popup<HatSelectionView>("HatSelectionPopup", InPoker | InTutorial, ShopTile("selectionBox").Append(":LoadingIndicator").ToArray()),
-                Popup<BigWinCoolDownDialogue>("BigWinCoolDownPopup", InPoker | InTutorial),
+                Popup<BigWinCoolDownDialogue>("BigWinCoolDownPopup", InPoker | InTutorial, "timer:UILabel"),
                 Popup<ChatScreen>("PokerChatMenu", InPoker | InTutorial, "^ChatComponent:ChatDialogComponent", "ChatComponent.suggestionHolder:UnityEngine.BoxCollider"),
                 Popup<SaloonSelectPopup>("SaloonSelectPopup", InPoker | InTutorial, "/Sprite - Outline:UISprite", "^SaloonObject:ListObjectSaloon"),
                 Popup<ConfirmJoinGameDialogue>("ConfirmJoinGame", InPoker | InTutorial),

@@ -265,10 +265,52 @@ namespace Game.Tests
             Leave(pc);
         }
 
-        // Big Win events (job 5): the event list, the admission cooldown and the leaderboard; an unknown event
-        // gets no leaderboard.
+        // The Big Win saloon (job 5), locked below its level: its info popup refuses the unlock with too little gold, offering
+        // gold, and unlocks it with enough. Play checks the admission cooldown, asks for a hat of the event's dress code (bought
+        // in its popup) and takes the fixed buy-in. The next admission waits out the cooldown, which its popup skips for gold.
         [Fact]
-        public void BigWinEventAdmissionAndLeaderboard()
+        public void BigWinAsksForTheDressCodeHatAndItsCooldownIsSkippedWithGold()
+        {
+            const string BigWin = "r0a2l2";
+            User.hatId = 0; // no dress-code hat on
+            long chips = User.chips;
+            PokerController pc = Open(BigWin);
+            SaloonInfoBigWinPopup info = Shown<SaloonInfoBigWinPopup>("saloon info");
+            Assert.True(info.UnlockButton.activeSelf && !info.PlayButton.activeSelf);
+            long gold = User.gold;
+            User.gold = pc.location.unlockPrice - 1;
+            info.UnlockPressed();
+            Shown<NotEnoughVirtualCurrencyComponent>("the gold offer").ClosePressed();
+            Assert.False(User.IsLocationInUnlockList(pc.saloonId));
+            User.gold = gold;
+            info.UnlockPressed();
+            Assert.True(GameSession.Until(() => User.IsLocationInUnlockList(pc.saloonId)), "unlocked");
+            Assert.Equal(gold - pc.location.unlockPrice, User.gold);
+            info.PlayPressed(); // (its Play button shows once the map's building has checked the access again)
+            HatSelectionView hats = Shown<HatSelectionView>("hat popup");
+            ShopInfoItem cowboy = hats.grid.GetComponentsInChildren<ShopInfoItem>().First(b => b.itemData.itemId == 101);
+            cowboy.BuyWithChipsPressed();
+            Shown<ConfirmationPopup>("confirmation").ButtonConfirmPressed();
+            Assert.True(GameSession.Until(() => User.chips == chips - 1000), "hat bought");
+            hats.DonePressed();
+            Seated(pc);
+            Assert.Equal(101, User.hatId);
+            Assert.Equal(chips - 1000 - 2000, User.chips);
+            Leave(pc);
+
+            pc = Open(BigWin);
+            Shown<SaloonInfoBigWinPopup>("saloon info").PlayPressed();
+            BigWinCoolDownDialogue cooldown = Shown<BigWinCoolDownDialogue>("cooldown popup");
+            long held = User.gold;
+            cooldown.PlayPressed();
+            Seated(pc);
+            Assert.Equal(held - Singleton<BigWinEventController>.Instance.GetCooldownSkipPrice(pc.bigWinId), User.gold);
+            Leave(pc);
+        }
+
+        // Big Win events (job 5): the event list and the leaderboard; an unknown event gets no leaderboard.
+        [Fact]
+        public void BigWinEventListAndLeaderboard()
         {
             BigWinEventController bw = Singleton<BigWinEventController>.Instance;
             var service = Singleton<ExternalCommunicator>.Instance.bigWinService;
@@ -278,14 +320,10 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => updated, 10), "event list");
             int id = bw.GetBigWinId(202);
             Assert.NotEqual(-1, id);
-            JSONObject admission = null;
             var boards = new Dictionary<int, JSONObject>();
-            service.OnAdmissionChecked += j => admission = j;
             service.OnLeaderBoardReceived += (c, j) => { boards[c] = j; return c; };
-            service.CheckAdmission(id);
             int unknown = service.GetLeaderBoard(id + 1000), known = service.GetLeaderBoard(id);
-            Assert.True(GameSession.Until(() => admission != null && boards.ContainsKey(known), 10), "admission and leaderboard");
-            Assert.Equal(0, (int)admission["status"]["cooldown"].n);
+            Assert.True(GameSession.Until(() => boards.ContainsKey(known), 10), "leaderboard");
             Assert.False(boards.ContainsKey(unknown));
             Assert.True(boards[known]["leaderboard"].HasField("entries"));
         }
