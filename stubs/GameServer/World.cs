@@ -259,7 +259,7 @@ namespace GameServer
 
         JsonObject PokerTemplate(Saloon s) => new JsonObject
         {
-            ["worldTemplateId"] = s.Id, ["description"] = s.Name, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["areaId"] = s.Area,
+            ["worldTemplateId"] = s.Id, ["description"] = s.Name, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["areaId"] = s.Area, ["languageKeyDescription"] = "saloon_desc_" + s.Id,
             ["minBuyInValue"] = s.MinBuyin, ["minBuyInType"] = "chips", ["maxBuyInValue"] = s.MaxBuyin, ["maxBuyInType"] = "chips",
             ["seatCount"] = s.Seats, ["userDecisionTime"] = 20, ["maxBotCount"] = s.Seats - 1, ["xpMultiplier"] = 1, ["rake"] = 0, ["rakeDivider"] = 100,
             ["feeCostValue"] = s.Fee, ["feeCostType"] = "chips", ["blindRaiseAfterSeconds"] = s.IsTourney ? 120 : 0, ["unlockPrice"] = s.UnlockPrice,
@@ -281,7 +281,8 @@ namespace GameServer
             };
             if (s.IsBlackjack) o["blackjackTemplate"] = new JsonObject { ["worldTemplateId"] = s.Id, ["bets"] = Arr(new[] { 10, 20, 50, 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000 }.Select((v, i) => (v, i)),
                 t => new JsonObject { ["value"] = t.v, ["image"] = t.i.ToString(), ["tableChipsImage"] = t.i.ToString() }) };
-            else o["pokerTemplate"] = PokerTemplate(s);
+            // The map's labels read every location's description from a pokerTemplate; blackjack's holds only that.
+            o["pokerTemplate"] = s.IsBlackjack ? new JsonObject { ["worldTemplateId"] = s.Id, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["languageKeyDescription"] = "saloon_desc_" + s.Id } : PokerTemplate(s);
             return o;
         }
 

@@ -122,6 +122,7 @@ namespace Player
             });
             Create<LoadingAndLoginComponent>("Loader", null, false);
             Create<GameRunner>("GameRunner", g => { g.serverType = GameRunner.ServerType.LocalServerConfig; g.runType = GameRunner.RunType.START; });
+            World();
         }
     }
 }

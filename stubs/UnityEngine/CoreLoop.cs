@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: frames (Start, FixedUpdate once a frame, Update, coroutines, LateUpdate, end of frame, destroy),
+// Stand-in for Unity's player loop: frames (Start, FixedUpdate once a frame, Update, coroutines, LateUpdate, culling, end of frame, destroy),
 // Invoke, Time on a real clock, Debug to the console, PlayerPrefs kept in a file, and the script attributes.
 // `Frames` is this stand-in's own entry point: tests and stubs/Player run frames through it.
 using System;
@@ -72,6 +72,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
             ResumeCoroutines(false);
             foreach (MonoBehaviour mb in Live()) if (mb.started && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
+            Renderer.Cull();
             ResumeCoroutines(true);
 
             foreach (Object o in toDestroy.ToArray()) o.DestroyNow();

@@ -1,6 +1,6 @@
 // Stand-in for Unity's renderers, cameras, particles, animator and audio: nothing is drawn or heard; they keep
-// the values set on them, cameras map viewport/screen/world points for an orthographic view, and play states
-// follow the engine clock.
+// the values set on them, cameras map viewport/screen/world points for an orthographic view, renderers become
+// visible and invisible as they enter and leave a camera's view, and play states follow the engine clock.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,7 +9,29 @@ namespace UnityEngine
     public class Renderer : Component
     {
         static readonly List<string> sortingLayers = new List<string> { "Default" };
+        static readonly List<Renderer> live = new List<Renderer>();
+        static readonly HashSet<Renderer> seen = new HashSet<Renderer>();
+        public Renderer() { live.Add(this); }
         public bool enabled { get; set; } = true;
+        /// <summary>Seen by a camera at the last frame's end.</summary>
+        public bool isVisible => seen.Contains(this);
+
+        /// <summary>After LateUpdate, as Unity's culling does: the scripts on a renderer's object get OnBecameVisible when a camera
+        /// starts to see it (enabled, on an active object, its layer in the camera's mask, its position in the view) and
+        /// OnBecameInvisible when none does any more.</summary>
+        internal static void Cull()
+        {
+            live.RemoveAll(r => r.destroyed);
+            seen.RemoveWhere(r => r.destroyed);
+            Camera[] cameras = Camera.allCameras;
+            foreach (Renderer r in live.ToArray())
+            {
+                bool now = r.enabled && r.gameObject.activeInHierarchy && cameras.Any(c => c.Sees(r.gameObject.layer, r.transform.position));
+                if (now == seen.Contains(r)) continue;
+                if (now) seen.Add(r); else seen.Remove(r);
+                foreach (MonoBehaviour mb in r.gameObject.GetComponents<MonoBehaviour>()) Messages.Call(mb, now ? "OnBecameVisible" : "OnBecameInvisible");
+            }
+        }
         public Material material { get; set; }
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
@@ -60,6 +82,12 @@ namespace UnityEngine
         {
             Vector3 p = transform.position;
             return new Vector3(p.x + (v.x - 0.5f) * 2f * orthographicSize * aspect, p.y + (v.y - 0.5f) * 2f * orthographicSize, p.z + v.z);
+        }
+
+        internal bool Sees(int layer, Vector3 w)
+        {
+            Vector3 v = WorldToViewportPoint(w);
+            return (cullingMask & (1 << layer)) != 0 && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
         }
 
         public Vector3 WorldToViewportPoint(Vector3 w)

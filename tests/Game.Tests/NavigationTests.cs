@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using com.norvira.gop_tt.client.game.state;
 using com.norvira.gop_tt.client.worldnav.controller;
 using com.norvira.gop_tt.client.worldnav.model;
+using com.norvira.gop_tt.client.worldnav.view;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.communications.api.services;
 using UnityEngine;
@@ -45,15 +47,30 @@ namespace Game.Tests
             Assert.True(ConnectionManager.Instance.GetTokenExpireTime() < 5); // checked afresh, not again on the next frame
         }
 
-        // Job 2: an area label opens its area; a locked saloon's popup buys the unlock with gold and then offers play.
+        static WorldMapAreaLabelComponent AreaLabel(string uid) => UnityEngine.Object.FindObjectsOfType<WorldMapAreaLabelComponent>().Single(l => l.area.uid == uid);
+        static AreaMapLocationComponent Building(string uid) => UnityEngine.Object.FindObjectsOfType<AreaMapLocationComponent>().Single(b => b.uid == uid);
+
+        // Job 2: an area label of the world map opens its area with its saloons' labels; back on the world map the labels take a
+        // click again, and the locked area shows a locked saloon's building with its lock and no label; a locked saloon's popup
+        // buys the unlock with gold, which opens its building.
         [Fact]
         public void AnAreaOpensAndALockedSaloonIsUnlockedWithGold()
         {
-            Nav.HandleRegionAreaSelected(PlayerNavigationController.data.GetAreaByUID("r0a1"));
+            var back = UnityEngine.Object.FindObjectOfType<TopBarComponent>();
+            AreaLabel("r0a1").OnClick();
             Assert.Equal(PlayerNavigationController.STATE.AREA_MAP, PlayerNavigationController.GetState());
             Assert.Equal("r0a1", User.lastAreaJoined);
-            Nav.HandleOnAreaMapBackButtonPressed();
+            Assert.True(Building("r0a1l3").label.gameObject.activeSelf);
+            WorldMapAreaLabelComponent second = AreaLabel("r0a2");
+            Assert.True(GameSession.Until(() => !second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map hidden");
+            back.HandleBackPressed();
             Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
+            Assert.True(GameSession.Until(() => second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map shown again");
+            second.OnClick();
+            Assert.Equal("r0a2", User.lastAreaJoined);
+            Assert.True(Building("r0a2l1").locationLockedComponent.gameObject.activeSelf);
+            Assert.False(Building("r0a2l1").label.gameObject.activeSelf);
+            back.HandleBackPressed();
 
             var popup = SaloonInfo("r0a1l2");
             Assert.True(popup.unlockButton.activeSelf);
@@ -62,6 +79,8 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => popup.playButton.activeSelf));
             Assert.Equal(gold - popup.location.unlockPrice, User.gold);
             Assert.True(User.IsLocationInUnlockList(popup.location.saloonId));
+            Assert.False(Building("r0a1l2").locationLockedComponent.gameObject.activeSelf);
+            Assert.True(Building("r0a1l2").label.gameObject.activeSelf);
             popup.Close();
         }
 

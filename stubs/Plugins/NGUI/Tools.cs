@@ -111,7 +111,9 @@ public class UICamera : MonoBehaviour
     public static GameObject selectedObject, hoveredObject;
     public static Vector3 lastWorldPosition;
     public static RaycastHit lastHit;
-    public static int currentTouchID = -1;
+    /// <summary>NGUI numbers mouse buttons -1, -2, -3 and touches from 0. The Player stands for the game's touch screen, one
+    /// touch at a time (GameRunner turns multi-touch off), so each of its typed clicks is touch 0.</summary>
+    public static int currentTouchID = 0;
     public static bool IsHighlighted(GameObject go) { return go != null && hoveredObject == go; }
 }
 

@@ -198,10 +198,18 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<UserInfoDataProccessor>.Instance.InitiateDataLoading(Singleton<AnalyticsHandler>.Instance.getEngagementData(), Localization.language);
 		}
 
+		/// <summary>
+		/// The world's scene comes with its data: every area map of the area strip gets its area
+		/// now, so its buildings have their locations before they start, and the strip's other
+		/// pages (reached by dragging or the quick navigation) work too.
+		/// </summary>
 		private void OnGameDataLoaded()
 		{
-			if (mData != null)
-				Debug.Log("World data loaded: " + mData.regions.Length + " region(s), " + AllAreas().Count + " area(s), " + AllLocations().Count() + " location(s).");
+			if (mData == null)
+				return;
+			Debug.Log("World data loaded: " + mData.regions.Length + " region(s), " + AllAreas().Count + " area(s), " + AllLocations().Count() + " location(s).");
+			foreach (AreaMapComponent map in FindObjectsOfType<AreaMapComponent>())
+				SetUpAreaMap(map, AllAreas().Find(a => a.uid == map.uid));
 		}
 
 		/// <summary>
@@ -254,12 +262,7 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			{
 				if (map.uid != area.uid)
 					continue;
-				if (map.area == null)
-					map.area = area;
-				map.OnLocationSelected -= HandleLocationSelected;
-				map.OnLocationSelected += HandleLocationSelected;
-				map.OnBackPressed -= HandleOnAreaMapBackButtonPressed;
-				map.OnBackPressed += HandleOnAreaMapBackButtonPressed;
+				SetUpAreaMap(map, area);
 				map.SetAnimations(true);
 			}
 
@@ -274,6 +277,19 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			{
 				SetFocusOnArea(position, "AreaSelected");
 			}
+		}
+
+		/// <summary>Gives an area map its area, once, and listens to its saloons and back button.</summary>
+		private void SetUpAreaMap(AreaMapComponent map, Area area)
+		{
+			if (area == null)
+				return;
+			if (map.area == null)
+				map.area = area;
+			map.OnLocationSelected -= HandleLocationSelected;
+			map.OnLocationSelected += HandleLocationSelected;
+			map.OnBackPressed -= HandleOnAreaMapBackButtonPressed;
+			map.OnBackPressed += HandleOnAreaMapBackButtonPressed;
 		}
 
 		/// <summary>Moves to the area with this orderId (the quick navigation arrows).</summary>
