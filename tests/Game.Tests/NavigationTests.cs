@@ -23,11 +23,24 @@ namespace Game.Tests
             GameSession.Start();
         }
 
+        static WorldMapAreaLabelComponent AreaLabel(string uid) => UnityEngine.Object.FindObjectsOfType<WorldMapAreaLabelComponent>().Single(l => l.area.uid == uid);
+        static AreaMapLocationComponent Building(string uid) => UnityEngine.Object.FindObjectsOfType<AreaMapLocationComponent>().Single(b => b.uid == uid);
+
+        // A saloon's building tapped on its area map: the table opens with the saloon's popup.
         static SaloonInfoDialogueComponent SaloonInfo(string uid)
         {
-            var popup = Player.Scene.Create<SaloonInfoDialogueComponent>("SaloonInfo", p => p.gameObject.AddComponent<LoadingIndicator>());
-            popup.Init(Nav.GetLocationByUid(uid));
+            Building(uid).AreaPressed();
+            SaloonInfoDialogueComponent popup = null;
+            Assert.True(GameSession.Until(() => (popup = UnityEngine.Object.FindObjectOfType<SaloonInfoDialogueComponent>()) != null), "the saloon's popup");
+            Assert.Equal(uid, popup.location.uid);
             return popup;
+        }
+
+        // Its close button leaves the table.
+        static void Close(SaloonInfoDialogueComponent popup)
+        {
+            popup.ClosePressed();
+            Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() != PlayerNavigationController.STATE.POKER), "the table left");
         }
 
         // Job 1: once the login token is older than 75 s the client checks it with a heartbeat, which renews its age.
@@ -47,12 +60,9 @@ namespace Game.Tests
             Assert.True(ConnectionManager.Instance.GetTokenExpireTime() < 5); // checked afresh, not again on the next frame
         }
 
-        static WorldMapAreaLabelComponent AreaLabel(string uid) => UnityEngine.Object.FindObjectsOfType<WorldMapAreaLabelComponent>().Single(l => l.area.uid == uid);
-        static AreaMapLocationComponent Building(string uid) => UnityEngine.Object.FindObjectsOfType<AreaMapLocationComponent>().Single(b => b.uid == uid);
-
-        // Job 2: an area label of the world map opens its area with its saloons' labels; back on the world map the labels take a
-        // click again, and the locked area shows a locked saloon's building with its lock and no label; a locked saloon's popup
-        // buys the unlock with gold, which opens its building.
+        // Job 2: an area label of the world map opens its area, where a locked saloon's building shows its lock and no label;
+        // tapped, its popup at the table buys the unlock with gold, which opens the building; back on the world map the labels
+        // take a click again, and the locked area shows its locked saloons.
         [Fact]
         public void AnAreaOpensAndALockedSaloonIsUnlockedWithGold()
         {
@@ -61,16 +71,6 @@ namespace Game.Tests
             Assert.Equal(PlayerNavigationController.STATE.AREA_MAP, PlayerNavigationController.GetState());
             Assert.Equal("r0a1", User.lastAreaJoined);
             Assert.True(Building("r0a1l3").label.gameObject.activeSelf);
-            WorldMapAreaLabelComponent second = AreaLabel("r0a2");
-            Assert.True(GameSession.Until(() => !second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map hidden");
-            back.HandleBackPressed();
-            Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
-            Assert.True(GameSession.Until(() => second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map shown again");
-            second.OnClick();
-            Assert.Equal("r0a2", User.lastAreaJoined);
-            Assert.True(Building("r0a2l1").locationLockedComponent.gameObject.activeSelf);
-            Assert.False(Building("r0a2l1").label.gameObject.activeSelf);
-            back.HandleBackPressed();
 
             var popup = SaloonInfo("r0a1l2");
             Assert.True(popup.unlockButton.activeSelf);
@@ -81,7 +81,19 @@ namespace Game.Tests
             Assert.True(User.IsLocationInUnlockList(popup.location.saloonId));
             Assert.False(Building("r0a1l2").locationLockedComponent.gameObject.activeSelf);
             Assert.True(Building("r0a1l2").label.gameObject.activeSelf);
-            popup.Close();
+            Close(popup);
+            Assert.Equal(PlayerNavigationController.STATE.AREA_MAP, PlayerNavigationController.GetState());
+
+            WorldMapAreaLabelComponent second = AreaLabel("r0a2");
+            Assert.True(GameSession.Until(() => !second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map hidden");
+            back.HandleBackPressed();
+            Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
+            Assert.True(GameSession.Until(() => second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map shown again");
+            second.OnClick();
+            Assert.Equal("r0a2", User.lastAreaJoined);
+            Assert.True(Building("r0a2l1").locationLockedComponent.gameObject.activeSelf);
+            Assert.False(Building("r0a2l1").label.gameObject.activeSelf);
+            back.HandleBackPressed();
         }
 
         // Job 2's mistake: too little gold sends no unlock and spends nothing.
@@ -93,17 +105,21 @@ namespace Game.Tests
             User.gold = popup.location.unlockPrice - 1;
             try
             {
-                int queued = Api.GetCmdQueue().Count;
+                bool sent = false;
+                Action<int, JSONObject> bought = (id, d) => sent = true;
+                Api.userService.OnBuyUnlock += bought;
                 popup.UnlockPressed();
-                GameSession.Until(() => false, 0.3);
+                GameSession.Until(() => sent, 0.5);
+                Api.userService.OnBuyUnlock -= bought;
+                Assert.False(sent);
                 Assert.Equal(popup.location.unlockPrice - 1, User.gold);
-                Assert.Equal(queued, Api.GetCmdQueue().Count);
+                Assert.False(User.IsLocationInUnlockList(popup.location.saloonId));
                 Assert.False(popup.playButton.activeSelf);
             }
             finally
             {
                 User.gold = held;
-                popup.Close();
+                Close(popup);
             }
         }
 
@@ -150,6 +166,7 @@ namespace Game.Tests
             bool ok = GameSession.Until(() => ended);
             Api.userService.OnEndTutorial -= seen;
             User.chips = chips;
+            hints.CreateTutorialGame = false; // the stand-in world has no tutorial saloon whose table would take it
             Nav.HandleOnAreaMapBackButtonPressed();
             Assert.True(ok);
             Assert.False(hints.IsTutorialActive());
