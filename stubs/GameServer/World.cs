@@ -64,7 +64,7 @@ namespace GameServer
             new Saloon { Id = 101, Area = 1, Uid = "r0a1l1", Name = "Rookie Saloon", Type = "CASHGAME_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 2000, Small = 5, Big = 10 },
             new Saloon { Id = 102, Area = 1, Uid = "r0a1l2", Name = "Heads Up Saloon", Type = "HEADS_UP_SALOON", ReqLevel = 2, UnlockPrice = 10, MinBuyin = 500, MaxBuyin = 5000, Small = 25, Big = 50, Seats = 2 },
             new Saloon { Id = 103, Area = 1, Uid = "r0a1l3", Name = "Blackjack Saloon", Type = "BLACKJACK_SALOON", ReqLevel = 1, MinBuyin = 10, MaxBuyin = 50000 },
-            new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
+            new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 150, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
             new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
             new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 1, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
             new Saloon { Id = 204, Area = 2, Uid = "r0a2l4", Name = "Spin & Play Saloon", Type = "SPIN_AND_PLAY_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 5000, Small = 10, Big = 20 },
