@@ -27,8 +27,13 @@ namespace GameServer
             ["v1.0/user/connect-account-provider.json"] = ConnectAccount,
             ["v1.0/user/choose-profile.json"] = (r, u) =>
             {
-                bool ok = w.PendingChoice.TryGetValue(Str(r, "verificationToken"), out int other) && (Int(r, "chosenUserId") == other || Int(r, "chosenUserId") == u.Id);
-                if (ok) { w.PendingChoice.Remove(Str(r, "verificationToken")); w.Users[Int(r, "chosenUserId")].DeviceId = u.DeviceId; if (Int(r, "chosenUserId") != u.Id) u.DeviceId = null; }
+                bool ok = w.PendingChoice.TryGetValue(Str(r, "verificationToken"), out var other) && (Int(r, "chosenUserId") == other.userId || Int(r, "chosenUserId") == u.Id);
+                if (ok)
+                {   // the chosen player keeps the device and the e-mail
+                    User chosen = w.Users[Int(r, "chosenUserId")];
+                    w.PendingChoice.Remove(Str(r, "verificationToken")); chosen.DeviceId = u.DeviceId; if (chosen != u) u.DeviceId = null;
+                    w.Users[other.userId].Email = ""; w.Accounts[other.email] = (w.Accounts[other.email].password, chosen.Id); chosen.Email = other.email;
+                }
                 return Cmd("ChooseProfile", new JsonObject { ["result"] = ok });
             },
             ["v1.0/user/get-profile.json"] = (r, u) => w.Users.TryGetValue(Int(r, "queriedUserId"), out var q) ? Cmd("GetProfile", new JsonObject { ["profile"] = Profile(q, u) }) : Error("user_not_found", "No such user"),
@@ -347,10 +352,11 @@ namespace GameServer
             int colon = token.IndexOf(':');
             if (provider != "orange" || colon < 0) return Cmd("ConnectAccountProvider", new JsonObject { ["result"] = "failed", ["errorMessage"] = "provider_not_verified" });
             string email = token.Substring(0, colon), pw = token.Substring(colon + 1);
-            if (!w.Accounts.TryGetValue(email, out var acc) || acc.password != pw) return Cmd("ConnectAccountProvider", new JsonObject { ["result"] = "failed", ["errorMessage"] = "login_error_wrong_credentials" });
+            // A refused e-mail login is the client's OrangeLoginResponse, which shows the error in the e-mail popup.
+            if (!w.Accounts.TryGetValue(email, out var acc) || acc.password != pw) return Cmd("OrangeLoginResponse", new JsonObject { ["errorMessage"] = "login_error_wrong_credentials" });
             if (acc.userId == 0 || acc.userId == u.Id) { w.Accounts[email] = (pw, u.Id); u.Email = email; return Cmd("ConnectAccountProvider", new JsonObject { ["result"] = "connected" }); }
             string verification = Guid.NewGuid().ToString("N");
-            w.PendingChoice[verification] = acc.userId;
+            w.PendingChoice[verification] = (acc.userId, email);
             return Cmd("ConnectAccountProvider", new JsonObject
             {
                 ["result"] = "chooseProfile", ["verificationToken"] = verification,

@@ -100,7 +100,7 @@ namespace GameServer
 
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
         public readonly Dictionary<string, (string password, int userId)> Accounts = new Dictionary<string, (string, int)>();
-        public readonly Dictionary<string, int> PendingChoice = new Dictionary<string, int>();
+        public readonly Dictionary<string, (int userId, string email)> PendingChoice = new Dictionary<string, (int, string)>();
         public readonly Random Rng = new Random();
         public int NextUserId = 1000, NextNotificationId = 1, NextGameId = 5000;
 
@@ -208,9 +208,9 @@ namespace GameServer
 
         // One promo that hands out a coupon, and one direct-purchase deal on the big chips pack whose timer the client starts.
         public JsonArray Promos(User u) => new JsonArray(
-            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME",
+            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME", ["promoImageId"] = 1,
                 ["priority"] = 2, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["conditions"] = new JsonObject { ["showInPoker"] = true }, ["languageKeyButtonText"] = "promo_claim" },
-            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"),
+            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"), ["promoImageId"] = 2,
                 ["priority"] = 1, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["duration"] = 86400, ["cooldown"] = u.PromoStarted.GetValueOrDefault(2), ["conditions"] = new JsonObject() });
 
         // The special offer: the 50,000 chips item as its own pack, for an hour from the first time the client asks.
@@ -221,7 +221,8 @@ namespace GameServer
             return new JsonObject
             {
                 ["offerId"] = 1, ["type"] = "SPECIAL", ["referenceText"] = "chips_offer", ["title"] = "Special offer", ["topLineNotification"] = "A special chips offer!",
-                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"),
+                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"), ["titleColor"] = "ffffff", ["subTitleColor"] = "ffffff",
+                ["valueColor"] = "ffd700", ["buttonLeftColor"] = "5489ba", ["buttonRightColor"] = "aabd01", ["topGradientColor"] = "5489ba", ["bottomGradientColor"] = "34302f",
                 ["packageData"] = new JsonObject { ["packageId"] = 5, ["sku"] = "chips_50000_offer", ["dollarPrice"] = "9.99", ["currencyPrice"] = "9.99", ["currency"] = "USD",
                     ["itemList"] = new JsonArray(2), ["tags"] = new JsonArray("specialOffer"), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(2) },
             };

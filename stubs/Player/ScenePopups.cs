@@ -75,8 +75,8 @@ namespace Player
                 "cur_icon_chips_p2_05", "cur_icon_gold_p2_00", "cur_icon_gold_p2_01", "cur_icon_gold_p2_02", "prize_leaderboard_points_p2" })
                 Resources.Ship("ex_assets/ChestIcons/" + icon, new Texture2D(64, 64)); // the chest rewards' icons, blank
             foreach (string art in new[] { "Hats/101", "Hats/102", "Hats/103", "Shirts/201", "Shirts/202", "Buttons/251", "ClientChests/301", "CurrencyShop/1", "CurrencyShop/2",
-                "CurrencyShop/3", "CurrencyShop/4", "CurrencyShop/5" })
-                Resources.Ship("ex_assets/" + art, new Texture2D(64, 64)); // the stand-in world's items and packages as the shop shows them, blank
+                "CurrencyShop/3", "CurrencyShop/4", "CurrencyShop/5", "Promos/1", "Promos/2" })
+                Resources.Ship("ex_assets/" + art, new Texture2D(64, 64)); // the stand-in world's items, packages and promos as the game shows them, blank
             var blackjack = Popup<PopupBlackjackInfo>("BlackjackInfoPopup", InPoker | InTutorial, "/rookie:PopupBlackjackButton", "/novice:PopupBlackjackButton", "/expert:PopupBlackjackButton");
             blackjack.Buttons = blackjack.GetComponentsInChildren<PopupBlackjackButton>(true).Select(b => { b.ProfileName = b.name; return b.gameObject; }).ToArray();
             var friends = Popup<FriendsMenu>("FriendsMenu", InPoker | InTutorial, new[] { "/Tab - Friends", "/Tab - Referrals" }
@@ -101,7 +101,8 @@ namespace Player
             var name = Popup<ChangeNameComponent>("EnterNamePopup", InPoker | InTutorial, ":LoadingIndicator");
             Fill(name.InputText); // its label, which the first table's hint writes
             var shop = Popup<PopupCurrencyShop>("CurrencyShop", InPoker | InShop | InTutorial, "^CurrencyInfoObject:ItemCurrency", "CurrencyInfoObject:LoadingIndicator", "CurrencyInfoObject.BonusMessage.StrikeThrough:UILabel",
-                "^SpecialOfferObject:SpecialOfferComponent", "SpecialOfferObject:LoadingIndicator");
+                "^SpecialOfferObject:SpecialOfferComponent", "SpecialOfferObject:LoadingIndicator", "^SpecialOfferObject.bigItemOffer:SpecialOfferItemDisplay",
+                "^SpecialOfferObject.smallItemOffer:SpecialOfferItemDisplay");
             Fill(shop.ScrollView); // its scroll bar
             var achievements = Popup<AchievementDialogueContainerComponent>("AchievementMenu", InPoker | InTutorial, "^AchievementInfo:AchievementInfoComponent",
                 "AchievementInfo.ProgressBar:AchievementProgressBarComponent");
@@ -117,12 +118,17 @@ namespace Player
             settings.Animated = settings.UseBlocker = true;
             settings.SettingsGrid.arrangement = UIGrid.Arrangement.Vertical; // a row under another
             settings.SettingsGrid.cellHeight = 80;
-            var referral = Popup<ReferralMenu>("ReferralMenu", InPoker | InTutorial, "/Copy code:ReferralOption", "/Share:ReferralOption");
+            var free = Popup<FreeCurrencyDialogComponent>("FreeCurrencyMenu", InPoker | InShop | InTutorial, ":LoadingIndicator", "grid/LIKEUS_REWARD:FreeCurrencyOneTimeOffer",
+                "grid/RATEUS_REWARD:FreeCurrencyOneTimeOffer", "grid/REFER_A_FRIEND:FreeCurrencyOneTimeOffer");
+            foreach (FreeCurrencyOneTimeOffer o in free.grid.GetComponentsInChildren<FreeCurrencyOneTimeOffer>(true)) o.type = System.Enum.Parse<FreeCurrencyOneTimeOffer.FreeType>(o.name);
+            var referral = Popup<ReferralMenu>("ReferralMenu", InPoker | InTutorial, "/Copy code:ReferralOption", "/Share:ReferralOption", "/Share on Facebook:ReferralOption");
             referral.Options = referral.GetComponentsInChildren<ReferralOption>(true).ToList();
-            foreach (ReferralOption o in referral.Options) // offered on every build
+            foreach (ReferralOption o in referral.Options) // the code on every build; the phone's share sheet on phones; Facebook in its canvas
             {
-                o.ChosenOption = o.name == "Share" ? ReferralOption.Option.SHARE : ReferralOption.Option.COPY_CODE;
-                o.Android = o.Amazon = o.iOS = o.Steam = o.WebStandAlone = o.WebFacebook = true;
+                o.ChosenOption = o.name == "Share" ? ReferralOption.Option.SHARE : o.name == "Copy code" ? ReferralOption.Option.COPY_CODE : ReferralOption.Option.SHARE_ON_FACEBOOK;
+                o.Android = o.Amazon = o.iOS = o.name == "Share" || o.name == "Copy code";
+                o.Steam = o.WebStandAlone = o.name == "Copy code";
+                o.WebFacebook = o.name != "Share";
             }
             return new List<PopupBase>
             {
@@ -150,7 +156,7 @@ namespace Player
                     "CharacterFemale:InventoryCharacterComponent", "^HatInfo:InventoryItemComponent", "HatInfo:UIDragScrollView", "^ShirtInfo:InventoryItemComponent", "ShirtInfo:UIDragScrollView",
                     "^PinInfo:InventoryItemComponent", "PinInfo:UIDragScrollView", "HatGrid:UICenterOnChild", "ShirtGrid:UICenterOnChild", "PinGrid:UICenterOnChild"),
                 Popup<ChestRewardAnimation>("ChestAnimationReward", InPoker | InShop | InTutorial, ":LoadingIndicator"),
-                Popup<FreeCurrencyDialogComponent>("FreeCurrencyMenu", InPoker | InShop | InTutorial, ":LoadingIndicator", "grid/Like us:FreeCurrencyOneTimeOffer"),
+                free,
                 bonus,
                 wheel,
                 achievements,

@@ -246,8 +246,7 @@ namespace Game.Tests
         [Fact]
         public void PromosAreQueuedOnceAndTheDealWaitsForItsTimer()
         {
-            var promos = Singleton<PromoMessageController>.Instance;
-            promos.Init();
+            var promos = Singleton<PromoMessageController>.Instance; // started at world entry
             Assert.Contains("1", promos.messagesAddedToQueue);
             int queued = promos.messagesAddedToQueue.Count;
             promos.CheckPromosAndAddToQueue();

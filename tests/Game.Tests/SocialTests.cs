@@ -150,9 +150,8 @@ namespace Game.Tests
         {
             var referred = Login();
             Api("user/activate-referrer", referred.token, new JsonObject { ["referrerCode"] = "gop" + User.userId });
-            var rc = Singleton<ReferralController>.Instance;
-            rc.Init();
-            Assert.True(GameSession.Until(() => rc.GetReferralData().ReferralList.Any(r => r.UserData.userId == referred.id)), "referral list");
+            var rc = Singleton<ReferralController>.Instance; // started at world entry; asked again as the referrals tab does (at most every 6 s)
+            Assert.True(GameSession.Until(() => { rc.UpdateReferralData(); return rc.GetReferralData().ReferralList.Any(r => r.UserData.userId == referred.id); }, 15), "referral list");
             Assert.Equal("gop" + User.userId, rc.GetReferralCode());
             Assert.Empty(rc.GetDataClaimableReferral()); // the friend is below the first level's target
 

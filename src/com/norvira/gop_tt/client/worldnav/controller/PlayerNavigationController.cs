@@ -220,6 +220,8 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<UnlockedFeatureController>.Instance.Init();
 			Singleton<HintsController>.Instance.Init();
 			Singleton<TopBarController>.Instance.StartTopbar();
+			Singleton<ReferralController>.Instance.Init();
+			Singleton<PromoMessageController>.Instance.Init();
 			Singleton<PopupManager>.Instance.Init();
 
 			if (areaHolder == null)
