@@ -16,7 +16,7 @@ namespace GameServer
         readonly World w = new World();
         HttpListener listener;
 
-        public ApiServer(int port, int tablePort) { this.port = port; this.tablePort = tablePort; }
+        public ApiServer(int port, int tablePort) { this.port = port; this.tablePort = tablePort; w.Images = "http://127.0.0.1:" + port + "/images/"; }
 
         public void Start()
         {
@@ -43,9 +43,18 @@ namespace GameServer
             }
         }
 
+        // The offer's pictures (its banner and the deals button's), a blank 1x1 PNG.
+        static readonly byte[] Blank = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mNkYAAAAAYAAjCB0C8AAAAASUVORK5CYII=");
+
         void Serve(HttpListenerContext ctx)
         {
             string path = ctx.Request.Url.AbsolutePath;
+            if (path.StartsWith("/images/"))
+            {
+                ctx.Response.ContentType = "image/png";
+                try { ctx.Response.OutputStream.Write(Blank, 0, Blank.Length); ctx.Response.Close(); } catch (Exception) { }
+                return;
+            }
             int at = path.IndexOf("v1.0/", StringComparison.Ordinal);
             string body;
             using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = r.ReadToEnd();

@@ -100,6 +100,7 @@ namespace GameServer
 
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
         public readonly Dictionary<string, (string password, int userId)> Accounts = new Dictionary<string, (string, int)>();
+        public string Images; // the address of the pictures that the offers show (this server's, a blank PNG)
         public readonly Dictionary<string, (int userId, string email)> PendingChoice = new Dictionary<string, (int, string)>();
         public readonly Random Rng = new Random();
         public int NextUserId = 1000, NextNotificationId = 1, NextGameId = 5000;
@@ -165,7 +166,7 @@ namespace GameServer
                 ["languageKeyDescription"] = "item_desc_" + i.Id, ["animatedAssetIdentifier"] = "",
                 ["tags"] = new JsonArray(TagOf(i)),
             };
-            if (i.Type == "currency") o["currencyType"] = i.Sub;
+            if (i.Type == "currency") { o["currencyType"] = i.Sub; o["offerImageUrl"] = Images + "item" + i.Id + ".png"; }
             if (i.Type == "appearance") o["appearanceType"] = i.Sub;
             return o;
         }
@@ -223,6 +224,7 @@ namespace GameServer
                 ["offerId"] = 1, ["type"] = "SPECIAL", ["referenceText"] = "chips_offer", ["title"] = "Special offer", ["topLineNotification"] = "A special chips offer!",
                 ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"), ["titleColor"] = "ffffff", ["subTitleColor"] = "ffffff",
                 ["valueColor"] = "ffd700", ["buttonLeftColor"] = "5489ba", ["buttonRightColor"] = "aabd01", ["topGradientColor"] = "5489ba", ["bottomGradientColor"] = "34302f",
+                ["dealsBackgroundColor"] = "5489ba", ["dealsStripeColor"] = "34302f", ["dealsTextColor"] = "ffffff", ["imageUrl"] = Images + "offer.png", ["dealsImageUrl"] = Images + "deals.png",
                 ["packageData"] = new JsonObject { ["packageId"] = 5, ["sku"] = "chips_50000_offer", ["dollarPrice"] = "9.99", ["currencyPrice"] = "9.99", ["currency"] = "USD",
                     ["itemList"] = new JsonArray(2), ["tags"] = new JsonArray("specialOffer"), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(2) },
             };
