@@ -70,6 +70,8 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += OnAllGameSessionsEnded;
 			Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += OnAllGameSessionsEnded;
 
+			// The login screen's e-mail and language buttons already open popups.
+			Singleton<PopupManager>.Instance.Init();
 			ShowLogin();
 		}
 
@@ -222,7 +224,6 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<TopBarController>.Instance.StartTopbar();
 			Singleton<ReferralController>.Instance.Init();
 			Singleton<PromoMessageController>.Instance.Init();
-			Singleton<PopupManager>.Instance.Init();
 
 			if (areaHolder == null)
 				areaHolder = FindObjectOfType<AreaHolderComponent>();
