@@ -97,12 +97,13 @@ namespace GameServer
         public readonly (int id, string ident, int fee, long min, long max)[] Challenges = { (1, "rookie", 5, 1000, 20000), (2, "royal", 20, 10000, 200000) };
         // The Big Win event's dress code: hats with its tag.
         public static readonly int[] BigWinHats = { 101, 102 };
-        public const int BigWinId = 1, BigWinHatTag = 4, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
+        public const int BigWinId = 1, BigWinHatTag = 20, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
         public static readonly long[] LevelXp = { 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500 };
 
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
         public readonly Dictionary<string, (string password, int userId)> Accounts = new Dictionary<string, (string, int)>();
-        public readonly Dictionary<string, int> PendingChoice = new Dictionary<string, int>();
+        public string Images; // the address of the pictures that the offers show (this server's, a blank PNG)
+        public readonly Dictionary<string, (int userId, string email)> PendingChoice = new Dictionary<string, (int, string)>();
         public readonly Random Rng = new Random();
         public int NextUserId = 1000, NextNotificationId = 1, NextGameId = 5000;
 
@@ -165,12 +166,16 @@ namespace GameServer
                 ["gender"] = "both", ["shopActive"] = i.Shop, ["shopPriceValue"] = i.Price, ["shopPriceType"] = i.PriceType, ["image"] = i.Id,
                 ["canBeGifted"] = i.Gift, ["isFreeGift"] = i.FreeGift, ["languageKeyName"] = "item_name_" + i.Id,
                 ["languageKeyDescription"] = "item_desc_" + i.Id, ["animatedAssetIdentifier"] = "",
-                ["tags"] = new JsonArray(new JsonNode[] { i.Type == "appearance" ? 1 : i.Type == "chest" ? 2 : 3 }.Concat(BigWinHats.Contains(i.Id) ? new JsonNode[] { BigWinHatTag } : new JsonNode[0]).ToArray()),
+                ["tags"] = new JsonArray(new JsonNode[] { TagOf(i) }.Concat(BigWinHats.Contains(i.Id) ? new JsonNode[] { BigWinHatTag } : new JsonNode[0]).ToArray()),
             };
-            if (i.Type == "currency") o["currencyType"] = i.Sub;
+            if (i.Type == "currency") { o["currencyType"] = i.Sub; o["offerImageUrl"] = Images + "item" + i.Id + ".png"; }
             if (i.Type == "appearance") o["appearanceType"] = i.Sub;
             return o;
         }
+
+        // Tag ids as the client reads them: 2 hats, 17 shirts and 8 pins (the inventory's rows, the shop button's tab); the
+        // chest tag is found by its name.
+        static int TagOf(Item i) => i.Sub == "hat" ? 2 : i.Sub == "shirt" ? 17 : i.Sub == "pin" ? 8 : i.Type == "chest" ? 9 : 3;
 
         public JsonArray Inventory(User u) => Arr(u.Inventory.Where(p => p.Value > 0), p => new JsonObject { ["userId"] = u.Id, ["itemId"] = p.Key, ["amount"] = p.Value });
 
@@ -183,15 +188,17 @@ namespace GameServer
         public int PriceOf(Item i) => i.Id == 103 && NowS < SaleStart + 7 * 86400 ? 4000 : i.Price;
 
         public JsonArray Categories() => new JsonArray(
-            new JsonObject { ["catId"] = 1, ["label"] = "Hats", ["order"] = 1, ["image"] = 1, ["tags"] = new JsonArray(1), ["languageKeyLabel"] = "shop_cat_hats" },
-            new JsonObject { ["catId"] = 2, ["label"] = "Chests", ["order"] = 2, ["image"] = 2, ["tags"] = new JsonArray(2), ["languageKeyLabel"] = "shop_cat_chests" },
+            new JsonObject { ["catId"] = 1, ["label"] = "Hats", ["order"] = 1, ["image"] = 1, ["tags"] = new JsonArray(2), ["languageKeyLabel"] = "shop_cat_hats" },
+            new JsonObject { ["catId"] = 2, ["label"] = "Chests", ["order"] = 2, ["image"] = 2, ["tags"] = new JsonArray(9), ["languageKeyLabel"] = "shop_cat_chests" },
             new JsonObject { ["catId"] = 3, ["label"] = "Chips and gold", ["order"] = 3, ["image"] = 3, ["tags"] = new JsonArray(3), ["packageContainers"] = new JsonArray(1), ["languageKeyLabel"] = "shop_cat_currency" });
 
         public JsonArray Tags() => new JsonArray(
-            new JsonObject { ["tagId"] = 1, ["name"] = "hat", ["description"] = "Hats", ["image"] = 1 },
-            new JsonObject { ["tagId"] = 2, ["name"] = "chest", ["description"] = "Chests", ["image"] = 2 },
+            new JsonObject { ["tagId"] = 2, ["name"] = "hat", ["description"] = "Hats", ["image"] = 1 },
+            new JsonObject { ["tagId"] = 17, ["name"] = "shirt", ["description"] = "Shirts", ["image"] = 4 },
+            new JsonObject { ["tagId"] = 8, ["name"] = "pin", ["description"] = "Pins", ["image"] = 5 },
+            new JsonObject { ["tagId"] = 9, ["name"] = "chest", ["description"] = "Chests", ["image"] = 2 },
             new JsonObject { ["tagId"] = 3, ["name"] = "currency", ["description"] = "Chips and gold", ["image"] = 3 },
-            new JsonObject { ["tagId"] = BigWinHatTag, ["name"] = "bigwin_hat", ["description"] = "Big Win dress code", ["image"] = 4 });
+            new JsonObject { ["tagId"] = BigWinHatTag, ["name"] = "bigwin_hat", ["description"] = "Big Win dress code", ["image"] = 6 });
 
         public JsonArray PackageList() => Arr(Packages, p => new JsonObject
         {
@@ -205,9 +212,9 @@ namespace GameServer
 
         // One promo that hands out a coupon, and one direct-purchase deal on the big chips pack whose timer the client starts.
         public JsonArray Promos(User u) => new JsonArray(
-            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME",
+            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME", ["promoImageId"] = 1,
                 ["priority"] = 2, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["conditions"] = new JsonObject { ["showInPoker"] = true }, ["languageKeyButtonText"] = "promo_claim" },
-            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"),
+            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"), ["promoImageId"] = 2,
                 ["priority"] = 1, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["duration"] = 86400, ["cooldown"] = u.PromoStarted.GetValueOrDefault(2), ["conditions"] = new JsonObject() });
 
         // The special offer: the 50,000 chips item as its own pack, for an hour from the first time the client asks.
@@ -218,7 +225,9 @@ namespace GameServer
             return new JsonObject
             {
                 ["offerId"] = 1, ["type"] = "SPECIAL", ["referenceText"] = "chips_offer", ["title"] = "Special offer", ["topLineNotification"] = "A special chips offer!",
-                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"),
+                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"), ["titleColor"] = "ffffff", ["subTitleColor"] = "ffffff",
+                ["valueColor"] = "ffd700", ["buttonLeftColor"] = "5489ba", ["buttonRightColor"] = "aabd01", ["topGradientColor"] = "5489ba", ["bottomGradientColor"] = "34302f",
+                ["dealsBackgroundColor"] = "5489ba", ["dealsStripeColor"] = "34302f", ["dealsTextColor"] = "ffffff", ["imageUrl"] = Images + "offer.png", ["dealsImageUrl"] = Images + "deals.png",
                 ["packageData"] = new JsonObject { ["packageId"] = 5, ["sku"] = "chips_50000_offer", ["dollarPrice"] = "9.99", ["currencyPrice"] = "9.99", ["currency"] = "USD",
                     ["itemList"] = new JsonArray(2), ["tags"] = new JsonArray("specialOffer"), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(2) },
             };

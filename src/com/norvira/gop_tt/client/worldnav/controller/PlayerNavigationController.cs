@@ -70,6 +70,8 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += OnAllGameSessionsEnded;
 			Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += OnAllGameSessionsEnded;
 
+			// The login screen's e-mail and language buttons already open popups.
+			Singleton<PopupManager>.Instance.Init();
 			ShowLogin();
 		}
 
@@ -195,6 +197,9 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 		{
 			mState = STATE.LOAD_GAME;
 			mLoginProvider = null;
+			// The bar is made while the data loads, so its Start (which hides the optional buttons) has run when
+			// EnterWorld starts it.
+			Singleton<TopBarController>.Instance.InitTopbar();
 			Singleton<UserInfoDataProccessor>.Instance.InitiateDataLoading(Singleton<AnalyticsHandler>.Instance.getEngagementData(), Localization.language);
 		}
 
@@ -224,9 +229,9 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 
 			Singleton<UnlockedFeatureController>.Instance.Init();
 			Singleton<HintsController>.Instance.Init();
-			Singleton<TopBarController>.Instance.InitTopbar();
 			Singleton<TopBarController>.Instance.StartTopbar();
-			Singleton<PopupManager>.Instance.Init();
+			Singleton<ReferralController>.Instance.Init();
+			Singleton<PromoMessageController>.Instance.Init();
 
 			if (areaHolder == null)
 				areaHolder = FindObjectOfType<AreaHolderComponent>();
