@@ -64,7 +64,7 @@ namespace GameServer
             new Saloon { Id = 101, Area = 1, Uid = "r0a1l1", Name = "Rookie Saloon", Type = "CASHGAME_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 2000, Small = 5, Big = 10 },
             new Saloon { Id = 102, Area = 1, Uid = "r0a1l2", Name = "Heads Up Saloon", Type = "HEADS_UP_SALOON", ReqLevel = 2, UnlockPrice = 10, MinBuyin = 500, MaxBuyin = 5000, Small = 25, Big = 50, Seats = 2 },
             new Saloon { Id = 103, Area = 1, Uid = "r0a1l3", Name = "Blackjack Saloon", Type = "BLACKJACK_SALOON", ReqLevel = 1, MinBuyin = 10, MaxBuyin = 50000 },
-            new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
+            new Saloon { Id = 201, Area = 2, Uid = "r0a2l1", Name = "High Stakes Saloon", Type = "CASHGAME_SALOON", ReqLevel = 5, UnlockPrice = 150, MinBuyin = 5000, MaxBuyin = 50000, Small = 250, Big = 500 },
             new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
             new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 1, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
             new Saloon { Id = 204, Area = 2, Uid = "r0a2l4", Name = "Spin & Play Saloon", Type = "SPIN_AND_PLAY_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 5000, Small = 10, Big = 20 },
@@ -97,12 +97,13 @@ namespace GameServer
         public readonly (int id, string ident, int fee, long min, long max)[] Challenges = { (1, "rookie", 5, 1000, 20000), (2, "royal", 20, 10000, 200000) };
         // The Big Win event's dress code: hats with its tag.
         public static readonly int[] BigWinHats = { 101, 102 };
-        public const int BigWinId = 1, BigWinHatTag = 4, BigWinCooldownTime = 600, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
+        public const int BigWinId = 1, BigWinHatTag = 20, BigWinCooldownTime = 600, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
         public static readonly long[] LevelXp = { 0, 100, 300, 600, 1000, 1500, 2100, 2800, 3600, 4500 };
 
         public readonly Dictionary<int, User> Users = new Dictionary<int, User>();
         public readonly Dictionary<string, (string password, int userId)> Accounts = new Dictionary<string, (string, int)>();
-        public readonly Dictionary<string, int> PendingChoice = new Dictionary<string, int>();
+        public string Images; // the address of the pictures that the offers show (this server's, a blank PNG)
+        public readonly Dictionary<string, (int userId, string email)> PendingChoice = new Dictionary<string, (int, string)>();
         public readonly Random Rng = new Random();
         public int NextUserId = 1000, NextNotificationId = 1, NextGameId = 5000;
 
@@ -167,7 +168,7 @@ namespace GameServer
                 ["languageKeyDescription"] = "item_desc_" + i.Id, ["animatedAssetIdentifier"] = "",
                 ["tags"] = new JsonArray(new JsonNode[] { TagOf(i) }.Concat(BigWinHats.Contains(i.Id) ? new JsonNode[] { BigWinHatTag } : new JsonNode[0]).ToArray()),
             };
-            if (i.Type == "currency") o["currencyType"] = i.Sub;
+            if (i.Type == "currency") { o["currencyType"] = i.Sub; o["offerImageUrl"] = Images + "item" + i.Id + ".png"; }
             if (i.Type == "appearance") o["appearanceType"] = i.Sub;
             return o;
         }
@@ -211,9 +212,9 @@ namespace GameServer
 
         // One promo that hands out a coupon, and one direct-purchase deal on the big chips pack whose timer the client starts.
         public JsonArray Promos(User u) => new JsonArray(
-            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME",
+            new JsonObject { ["messageId"] = 1, ["title"] = "Welcome gift", ["panelType"] = "MESSAGE_PROMO", ["action"] = "CLAIM_COUPON_CODE", ["couponCode"] = "WELCOME", ["promoImageId"] = 1,
                 ["priority"] = 2, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["conditions"] = new JsonObject { ["showInPoker"] = true }, ["languageKeyButtonText"] = "promo_claim" },
-            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"),
+            new JsonObject { ["messageId"] = 2, ["title"] = "Chips deal", ["panelType"] = "DIRECT_PURCHASE", ["action"] = "OPEN_SHOP_WITH_CHIPS", ["packages"] = new JsonArray("2"), ["promoImageId"] = 2,
                 ["priority"] = 1, ["startTime"] = SaleStart - 86400, ["endTime"] = SaleStart + 30 * 86400, ["duration"] = 86400, ["cooldown"] = u.PromoStarted.GetValueOrDefault(2), ["conditions"] = new JsonObject() });
 
         // The special offer: the 50,000 chips item as its own pack, for an hour from the first time the client asks.
@@ -224,7 +225,9 @@ namespace GameServer
             return new JsonObject
             {
                 ["offerId"] = 1, ["type"] = "SPECIAL", ["referenceText"] = "chips_offer", ["title"] = "Special offer", ["topLineNotification"] = "A special chips offer!",
-                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"),
+                ["duration"] = 3600, ["durationStartTime"] = u.OfferStart, ["shopTab"] = new JsonArray("CHIPS"), ["titleColor"] = "ffffff", ["subTitleColor"] = "ffffff",
+                ["valueColor"] = "ffd700", ["buttonLeftColor"] = "5489ba", ["buttonRightColor"] = "aabd01", ["topGradientColor"] = "5489ba", ["bottomGradientColor"] = "34302f",
+                ["dealsBackgroundColor"] = "5489ba", ["dealsStripeColor"] = "34302f", ["dealsTextColor"] = "ffffff", ["imageUrl"] = Images + "offer.png", ["dealsImageUrl"] = Images + "deals.png",
                 ["packageData"] = new JsonObject { ["packageId"] = 5, ["sku"] = "chips_50000_offer", ["dollarPrice"] = "9.99", ["currencyPrice"] = "9.99", ["currency"] = "USD",
                     ["itemList"] = new JsonArray(2), ["tags"] = new JsonArray("specialOffer"), ["userSegmentIds"] = new JsonArray(0), ["packageContainerList"] = new JsonArray(2) },
             };
@@ -268,7 +271,7 @@ namespace GameServer
 
         JsonObject PokerTemplate(Saloon s) => new JsonObject
         {
-            ["worldTemplateId"] = s.Id, ["description"] = s.Name, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["areaId"] = s.Area,
+            ["worldTemplateId"] = s.Id, ["description"] = s.Name, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["areaId"] = s.Area, ["languageKeyDescription"] = "saloon_desc_" + s.Id,
             ["minBuyInValue"] = s.MinBuyin, ["minBuyInType"] = "chips", ["maxBuyInValue"] = s.MaxBuyin, ["maxBuyInType"] = "chips",
             ["seatCount"] = s.Seats, ["userDecisionTime"] = 20, ["maxBotCount"] = s.Seats - 1, ["xpMultiplier"] = 1, ["rake"] = 0, ["rakeDivider"] = 100,
             ["feeCostValue"] = s.Fee, ["feeCostType"] = "chips", ["blindRaiseAfterSeconds"] = s.IsTourney ? 120 : 0, ["unlockPrice"] = s.UnlockPrice,
@@ -290,7 +293,8 @@ namespace GameServer
             };
             if (s.IsBlackjack) o["blackjackTemplate"] = new JsonObject { ["worldTemplateId"] = s.Id, ["bets"] = Arr(new[] { 10, 20, 50, 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000 }.Select((v, i) => (v, i)),
                 t => new JsonObject { ["value"] = t.v, ["image"] = t.i.ToString(), ["tableChipsImage"] = t.i.ToString() }) };
-            else o["pokerTemplate"] = PokerTemplate(s);
+            // The map's labels read every location's description from a pokerTemplate; blackjack's holds only that.
+            o["pokerTemplate"] = s.IsBlackjack ? new JsonObject { ["worldTemplateId"] = s.Id, ["saloonType"] = s.Type, ["level"] = s.ReqLevel, ["languageKeyDescription"] = "saloon_desc_" + s.Id } : PokerTemplate(s);
             return o;
         }
 
