@@ -266,7 +266,7 @@ namespace GameServer
         {
             ["bigwinEventId"] = BigWinId, ["locationId"] = 202, ["name"] = "Big Win", ["dressCode"] = "hat", ["allowedHats"] = BigWinHatTag,
             ["languageKeyDressCode"] = "bigwin_dresscode_hat", ["duration"] = 3600, ["startTime"] = (int)(NowS - NowS % 3600), ["image"] = 1,
-            ["cooldownTime"] = BigWinCooldownTime, ["cooldownSkipPrice"] = BigWinSkipPrice, ["goldPrize"] = 50, ["processingStatus"] = "running", ["currentStack"] = 100000,
+            ["cooldownTime"] = BigWinCooldownTime, ["cooldownSkipPrice"] = BigWinSkipPrice, ["goldPrize"] = 50, ["processingStatus"] = "running", ["currentStack"] = 0,
         };
 
         JsonObject PokerTemplate(Saloon s) => new JsonObject

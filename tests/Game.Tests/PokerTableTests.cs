@@ -284,9 +284,9 @@ namespace Game.Tests
             Assert.False(User.IsLocationInUnlockList(pc.saloonId));
             User.gold = gold;
             info.UnlockPressed();
-            Assert.True(GameSession.Until(() => User.IsLocationInUnlockList(pc.saloonId)), "unlocked");
+            Assert.True(GameSession.Until(() => info.PlayButton.activeSelf), "unlocked"); // the map's building checked the access again
             Assert.Equal(gold - pc.location.unlockPrice, User.gold);
-            info.PlayPressed(); // (its Play button shows once the map's building has checked the access again)
+            info.PlayPressed();
             HatSelectionView hats = Shown<HatSelectionView>("hat popup");
             ShopInfoItem cowboy = hats.grid.GetComponentsInChildren<ShopInfoItem>().First(b => b.itemData.itemId == 101);
             cowboy.BuyWithChipsPressed();
