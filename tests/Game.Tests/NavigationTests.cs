@@ -123,30 +123,6 @@ namespace Game.Tests
             }
         }
 
-        // Job 4: the play-now button asks the server for a seat from the player's chips; too few for any table is refused and
-        // no game starts. (A seat starts the game with the view, which throws here while the table's prefabs are not written.)
-        [Fact]
-        public void PlayNowWithTooFewChipsForAnyTableIsRefused()
-        {
-            long chips = User.chips;
-            User.chips = 50;
-            string refused = null;
-            Action<ErrorMessageObject> error = e => refused = e.MessageKey;
-            Api.errorService.OnErrorReceived += error;
-            var button = Player.Scene.Create<PlayNowButtonComponent>("PlayNow");
-            button.PressedPlayNow();
-            bool ok = GameSession.Until(() => refused != null);
-            Api.errorService.OnErrorReceived -= error;
-            User.chips = chips;
-            UnityEngine.Object.Destroy(button.gameObject);
-            Assert.True(ok);
-            Assert.Equal("not_enough_chips", refused);
-            DefaultDialogue shown = UnityEngine.Object.FindObjectOfType<DefaultDialogue>(); // the scene's message popup tells it
-            Assert.Equal(Localization.Get("not_enough_chips"), shown.MessageLabel.text);
-            shown.gameObject.SetActive(false);
-            Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
-        }
-
         // Job 23: the starter flow holds the chips back, opens the first area, and its end is told to the server.
         [Fact]
         public void TheTutorialHoldsChipsBackOpensTheAreaAndEndsOnTheServer()

@@ -5,6 +5,7 @@ using com.norvira.gop_tt.client.poker;
 using com.norvira.gop_tt.client.worldnav.controller;
 using com.norvira.gop_tt.client.worldnav.model;
 using com.norvira.gop_tt.communications.api;
+using com.norvira.gop_tt.communications.api.services;
 using com.norvira.gop_tt.communications.smartfox;
 using com.norvira.gop_tt.communications.smartfox.services;
 using UnityEngine;
@@ -247,7 +248,8 @@ namespace Game.Tests
         }
 
         // Play now (job 4): the top bar's quick-seat button asks the server for a table that the chips allow, which opens with
-        // its buy-in popup. (The button is pressed though the top bar hides it while the guest's tutorial is pending.)
+        // its buy-in popup; too few chips for any table are refused in the message popup and no game starts. (The button is
+        // pressed though the top bar hides it while the guest's tutorial is pending; a refusal leaves it locked, so it comes last.)
         [Fact]
         public void PlayNowOpensATableTheChipsAllow()
         {
@@ -263,6 +265,23 @@ namespace Game.Tests
             Assert.Equal(named, pc.saloonId);
             Assert.Equal(Location.LocationType.CASHGAME_SALOON, pc.location.type);
             Leave(pc);
+
+            long chips = User.chips;
+            var state = PlayerNavigationController.GetState();
+            User.chips = 50;
+            string refused = null;
+            System.Action<ErrorMessageObject> error = e => refused = e.MessageKey;
+            Singleton<ExternalCommunicator>.Instance.errorService.OnErrorReceived += error;
+            Singleton<TopBarController>.Instance.TopBarComponent.PlayNowButton.GetComponent<PlayNowButtonComponent>().PressedPlayNow();
+            bool ok = GameSession.Until(() => refused != null);
+            Singleton<ExternalCommunicator>.Instance.errorService.OnErrorReceived -= error;
+            User.chips = chips;
+            Assert.True(ok);
+            Assert.Equal("not_enough_chips", refused);
+            DefaultDialogue shown = Object.FindObjectOfType<DefaultDialogue>(); // the scene's message popup tells it
+            Assert.Equal(Localization.Get("not_enough_chips"), shown.MessageLabel.text);
+            shown.gameObject.SetActive(false);
+            Assert.Equal(state, PlayerNavigationController.GetState());
         }
 
         // The Big Win saloon (job 5), locked below its level: its info popup refuses the unlock with too little gold, offering

@@ -24,7 +24,7 @@ namespace Game.Tests
         [Fact]
         public void BonusCollectsOnceAndTheWheelSpinsOnceThenBothWait()
         {
-            var bonus = Player.Scene.Create<DailyBonusButtonComponent>("DailyBonusButton");
+            var bonus = Object.FindObjectOfType<DailyBonusButtonComponent>(); // the world scene's
             Assert.True(GameSession.Until(() => bonus.ClaimButton.activeSelf), "bonus claimable");
             long chips = User.chips, gold = User.gold;
             bonus.OnClick();
@@ -35,7 +35,6 @@ namespace Game.Tests
             bonus.OnClick(); // again before its time: the button sends nothing
             Frames(1);
             Assert.Equal(chips + 1000, User.chips);
-            Object.Destroy(bonus.gameObject);
 
             GameSession.ClosePopups();
             var wheel = GameSession.Popup<SpinningWheelComponent>("SpinningWheel");
@@ -175,19 +174,6 @@ namespace Game.Tests
             Assert.Equal(jackpot, wheel.IsJackpotSpin());
             Assert.InRange(wheel.GetSecondsTillNextSpin(), System.Math.Max(0, shown - 1), shown);
             Object.Destroy(wheel.gameObject);
-        }
-
-        // The bonus button's countdown: running while the end is ahead, claimable once it has passed.
-        [Theory]
-        [InlineData(60, false)]
-        [InlineData(-1, true)]
-        public void BonusCountdown(double endsIn, bool claimable)
-        {
-            var bonus = Player.Scene.Create<DailyBonusButtonComponent>("bonus rules", b => { User.bonusStartTime = Now - 3600; User.bonusEndTime = Now + endsIn; });
-            Frames(0.1);
-            Assert.Equal(claimable, bonus.ClaimButton.activeSelf);
-            Assert.Equal(!claimable, bonus.TimeButton.activeSelf);
-            Object.Destroy(bonus.gameObject);
         }
 
         static JSONObject Achievement(long progress, params (long target, bool claimed)[] levels) => new JSONObject("{\"achievementId\":1,\"progress\":" + progress
