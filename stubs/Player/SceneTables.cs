@@ -24,7 +24,7 @@ namespace Player
         static void BuildTables()
         {
             Prefab<PokerParticles>("particles/PokerParticles");
-            foreach (GameServer.Saloon saloon in new GameServer.World().Saloons.Where(s => s.Type != "STORE"))
+            foreach (GameServer.Saloon saloon in new GameServer.World().Saloons)
             {
                 GameObject backdrop = Bare("ex_assets/SaloonBackdrops/" + saloon.Uid + "_backdrop", "background:UnityEngine.SpriteRenderer");
                 backdrop.AddComponent<PokerBackgroundComponent>().background = backdrop.transform.Find("background");

@@ -3,6 +3,7 @@
 // are the stand-in world's (stubs/GameServer/World.cs). WorldMapComponent.Init runs once, from Start, and gives up
 // without the world data, so the scene's objects are made when the data has arrived, as a scene loaded after login:
 // Build subscribes before the game does, so the game's own handler (PlayerNavigationController) finds them.
+using System.Linq;
 using com.norvira.gop_tt.client.worldnav.view;
 using UnityEngine;
 
@@ -10,8 +11,8 @@ namespace Player
 {
     public static partial class Scene
     {
-        /// <summary>Each area's uid, then its saloons' uids.</summary>
-        static readonly string[][] Areas = { new[] { "r0a1", "r0a1l1", "r0a1l2", "r0a1l3" }, new[] { "r0a2", "r0a2l1", "r0a2l2", "r0a2l3", "r0a2l4" } };
+        /// <summary>Each area's uid, then its saloons' uids, as the stand-in world names them.</summary>
+        static readonly string[][] Areas = new GameServer.World().Saloons.GroupBy(s => s.Area).Select(a => a.Select(s => s.Uid).Prepend("r0a" + a.Key).ToArray()).ToArray();
 
         /// <summary>The prefabs that the maps load; the scene itself waits for the world data.</summary>
         static void World()
