@@ -26,6 +26,7 @@ namespace Game.Tests
         {
             Singleton<PopupManager>.Instance.CloseAllPopups();
             Singleton<PopupManager>.Instance.RemoveFromQByTag("default");
+            Singleton<PopupManager>.Instance.RemoveFromQByTag("unlockPopup"); // a level reached at a table queues it until the table is left
         }
 
         /// <summary>The popup of that name that the scene's popup loader holds, open or not.</summary>

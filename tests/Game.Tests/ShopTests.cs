@@ -247,6 +247,9 @@ namespace Game.Tests
         public void PromosAreQueuedOnceAndTheDealWaitsForItsTimer()
         {
             var promos = Singleton<PromoMessageController>.Instance; // started at world entry
+            promos.messagesAddedToQueue.Clear(); // as on a first start: promos that other tests closed count as seen for good
+            User.getUserData(User.userId.ToString()).RemoveField("promoMessageData");
+            promos.CheckPromosAndAddToQueue();
             Assert.Contains("1", promos.messagesAddedToQueue);
             int queued = promos.messagesAddedToQueue.Count;
             promos.CheckPromosAndAddToQueue();

@@ -201,16 +201,16 @@ namespace Game.Tests
             GameSession.ClosePopups();
             var view = GameSession.Popup<ProfileView>("ProfileMenu");
             Singleton<TopBarController>.Instance.OpenProfilePopup(b.id); // as a friend's row does
-            Assert.True(GameSession.Until(() => view.contentHolder.activeSelf), "other profile");
-            Assert.Equal(UITools.ReformatName("Player" + b.id), view.txtUserName.text);
+            Assert.True(GameSession.Until(() => view.contentHolder.activeSelf && view.txtUserName.text == UITools.ReformatName("Player" + b.id)), "other profile");
             Assert.True(view.reportButton.activeSelf && view.addFriendButton.activeSelf && !view.editUserNameButton.activeSelf);
 
             var popup = ChangeName("Sundance");
             Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "name changed");
             Assert.Equal("Sundance", User.nickname);
             Singleton<TopBarController>.Instance.OpenProfilePopup((int)User.userId); // as the top bar's own profile button does
-            Assert.True(GameSession.Until(() => view.contentHolder.activeSelf && view.txtUserName.text == UITools.ReformatName("Sundance")), "own profile");
-            Assert.True(view.editUserNameButton.activeSelf && !view.reportButton.activeSelf && !view.addFriendButton.activeSelf);
+            Assert.True(GameSession.Until(() => view.contentHolder.activeSelf && view.editUserNameButton.activeSelf), "own profile");
+            Assert.Equal(UITools.ReformatName("Sundance"), view.txtUserName.text);
+            Assert.True(!view.reportButton.activeSelf && !view.addFriendButton.activeSelf);
             GameSession.ClosePopups();
         }
 
