@@ -55,9 +55,10 @@ namespace GameServer
     {
         public const string RegionHash = "world-1", ItemHash = "items-1";
         // Tournaments: three seats start with these chips, blinds double every two hands up to the last level; a sit & go
-        // pays these percents of the buy-ins by place, a spin & play pays its winner the buy-in times a multiplier drawn by chance.
+        // pays its first two places (the client's result popup pays no third) these percents of the buy-ins, a spin & play
+        // pays its winner the buy-in times a multiplier drawn by chance.
         public const int TourneyChips = 1500, BlindLevels = 5;
-        public static readonly int[] PrizeShares = { 60, 30, 10 };
+        public static readonly int[] PrizeShares = { 60, 30 };
         public static readonly (int multi, int chance)[] SpinPrizes = { (2, 75), (4, 20), (10, 5) };
         public readonly List<Saloon> Saloons = new List<Saloon>
         {
