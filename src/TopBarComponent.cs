@@ -137,6 +137,12 @@ public class TopBarComponent : MonoBehaviour
         Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted += ShowConnectionBar;
         Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += HideConnectionBar;
 
+        // A table hides the general buttons; back on the map they show again.
+        Singleton<PokerGamesController>.Instance.OnPokerStarted += delegate { ShowGeneralUIButtons(false); };
+        Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(true); };
+        Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted += delegate { ShowGeneralUIButtons(false); };
+        Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(true); };
+
         // Read again because the scale may have changed since Start; InitAchievmentPopup divides
         // by it.
         scaling = transform.localScale;

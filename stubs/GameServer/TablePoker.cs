@@ -91,7 +91,7 @@ namespace GameServer
                 {
                     ["setPlayerInTurnIndex"] = -1, ["setPlayerInTurnTime"] = 0, ["rematchCost"] = 0, ["turnInfo"] = TurnJson(null),
                     ["dealVersion"] = "v2", ["playersToSetOnTable"] = new JsonArray(), ["seats"] = Seats, ["tableCards"] = new JsonArray(),
-                    ["dealer"] = dealer, ["smallblind"] = sb, ["bigblind"] = bb, ["handbetamount"] = 0, ["potSize"] = 0, ["isTutorial"] = false,
+                    ["dealer"] = dealer, ["smallblind"] = sb, ["bigblind"] = bb, ["handbetamount"] = 0, ["potSize"] = 0, ["isTutorial"] = saloon != null && saloon.Tutorial,
                     ["roundsStarted"] = hands, ["tourneyStarted"] = Tourney && hands > 0, ["spinAndPlayPrize"] = spinPrize, ["playerData"] = players,
                 },
             });

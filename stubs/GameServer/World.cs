@@ -13,6 +13,7 @@ namespace GameServer
         public bool IsBlackjack => Type == "BLACKJACK_SALOON";
         public bool IsPoker => !IsBlackjack && Type != "STORE";
         public bool IsTourney => Type == "SIT_N_GO_TOURNAMENT_SALOON" || Type == "SPIN_AND_PLAY_SALOON";
+        public bool Tutorial; // the starter tutorial's saloon: its games are tutorial games
     }
 
     public sealed class Item
@@ -69,6 +70,7 @@ namespace GameServer
             new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
             new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 1, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
             new Saloon { Id = 204, Area = 2, Uid = "r0a2l4", Name = "Spin & Play Saloon", Type = "SPIN_AND_PLAY_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 5000, Small = 10, Big = 20 },
+            new Saloon { Id = 100, Area = 1, Uid = "r0a1l0", Name = "Beginners Saloon", Type = "CASHGAME_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 2000, Small = 5, Big = 10, Tutorial = true },
         };
         public readonly List<Item> Items = new List<Item>
         {

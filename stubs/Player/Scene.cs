@@ -91,6 +91,32 @@ namespace Player
             }
         }
 
+        /// <summary>The hints that src shows by name, under the names that HintsView looks up, inactive until the queue opens
+        /// them. The starter flow's show during the tutorial; the table's show at a table, and a tap or their timer closes
+        /// them; the unlocked-saloon prompts follow the first and the second saloon unlocked.</summary>
+        static void Hints(Transform holder)
+        {
+            const int Tutorial = 1, Table = 2;
+            foreach ((string name, Type type, int showIn) in new[] { ("SelectGender", typeof(HintSelectGender), Tutorial), ("FreeChips", typeof(HintFreeChips), Tutorial),
+                ("EnterArea", typeof(HintEnterArea), Tutorial), ("EnterBeginnersLake", typeof(HintMessage), Tutorial), ("PlayPoker", typeof(HintMessage), Tutorial),
+                ("HintYourTurn", typeof(HintMessage), Table), ("HintLastHandResults", typeof(HintMessage), Table), ("HintChat", typeof(HintMessage), Table),
+                ("HintAvatar", typeof(HintMessage), Table), ("HintAchievements", typeof(HintMessage), Table),
+                ("UnlockedSaloon", typeof(HintUnlockedSaloon), Table), ("UnlockedSitandgo", typeof(HintUnlockedSaloon), Table) })
+            {
+                var go = new GameObject(name);
+                go.SetActive(false);
+                go.transform.SetParent(holder, false);
+                if (type == typeof(HintSelectGender)) Fill(go.AddComponent<LoadingIndicator>());
+                var hint = (HintBase)go.AddComponent(type);
+                Fill(hint);
+                hint.Name = name;
+                hint.ShowInTutorial = showIn == Tutorial;
+                hint.ShowInPoker = showIn == Table;
+                if (type == typeof(HintMessage) && showIn == Table) hint.ActiveTime = 4f;
+                if (type == typeof(HintUnlockedSaloon)) hint.CustomCheckList.Add(new CustomCheck { CheckName = "CheckSaloonsUnlocked", CheckValue = name == "UnlockedSaloon" ? 1 : 2 });
+            }
+        }
+
         /// <summary>The objects of the first scene that GameRunner's start and the login screen read.</summary>
         public static void Build(string apiManagerProfile)
         {
@@ -99,9 +125,7 @@ namespace Player
             Prefab<LoadingOverlayComponent>("general/Loading Overlay");
             Bare("LoadingIndicator", "Sprite - Loader:UISprite", "Label - Message Result:UILabel", "Label - Message Loading:UILabel");
             GameObject hints = Bare("Hints", "InputBlocker", "Holder - Hints");
-            var enterArea = new GameObject("EnterArea");
-            enterArea.transform.SetParent(hints.transform.Find("Holder - Hints"), false);
-            enterArea.AddComponent<HintBase>().Name = "EnterArea";
+            Hints(hints.transform.Find("Holder - Hints"));
             hints.AddComponent<HintsView>();
             Parts(Prefab<TopBarComponent>("topbar/Top Bar").gameObject, "/FacebookInviteBlocker:FacebookInviteFriendsBlocker", "/Popups",
                 "ChipsButton:ChipsButtonComponent", "GoldButton:GoldButtonComponent", "XpButton:XpButtonComponent", "AchievementButton:AchievementButtonComponent",

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using com.norvira.gop_tt.client.poker;
 using com.norvira.gop_tt.client.worldnav.controller;
+using com.norvira.gop_tt.communications.api;
 using UnityEngine;
 using Xunit;
 
@@ -52,6 +54,50 @@ namespace Game.Tests
             Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<AgeLockComponent>() != null && Singleton<UserGameInfo>.Instance.userId != -1), "age lock and login reply");
             UnityEngine.Object.FindObjectOfType<AgeLockComponent>().ConfirmAge();
             Assert.True(Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.WORLD_MAP, 20), "world map");
+            PlayTutorial();
+        }
+
+        /// <summary>What the start's tutorial did (job 23's test reads it): the chips held back and those given back, the gender
+        /// replies to two presses, the tutorial table's room data.</summary>
+        public static long HeldBack, GivenBack;
+        public static int GenderReplies;
+        public static PokerRoomData TutorialRoom;
+        public static bool TutorialEnded;
+
+        static bool Hint(string name) => UnityEngine.Object.FindObjectsOfType<HintBase>().Any(h => h.Name == name);
+
+        // A first launch runs the starter tutorial, played as a user would: the gender hint's button, pressed again while its
+        // reply is pending; the free chips on their timer; a tap on the area hint and one on the poker hint. Its table deals;
+        // the player folds, sees the hand's end and leaves through the leave button and the exit popup, then goes back to
+        // the world map with the top bar's back button.
+        static void PlayTutorial()
+        {
+            HintSelectGender gender = null;
+            Assert.True(Until(() => (gender = UnityEngine.Object.FindObjectOfType<HintSelectGender>()) != null), "gender hint");
+            HeldBack = Singleton<HintsController>.Instance.HoldedBackChips;
+            Action<int> replied = id => GenderReplies++;
+            Singleton<UserGameInfo>.Instance.OnNameChanged += replied;
+            Singleton<ExternalCommunicator>.Instance.userService.OnEndTutorial += reply => TutorialEnded = true;
+            gender.ButtonFemale();
+            gender.ButtonFemale();
+            Assert.True(Until(() => Hint("EnterBeginnersLake")), "area hint");
+            Singleton<UserGameInfo>.Instance.OnNameChanged -= replied;
+            GivenBack = Singleton<UserGameInfo>.Instance.chips;
+            Input.Tap();
+            Assert.True(Until(() => Hint("PlayPoker")), "poker hint");
+            Input.Tap();
+            PokerController table = null;
+            Assert.True(Until(() => (table = UnityEngine.Object.FindObjectOfType<PokerController>()) != null), "tutorial table");
+            table.OnInitRoom += room => TutorialRoom = room;
+            Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<GUIButtonFold>() != null, 20), "the player's turn");
+            UnityEngine.Object.FindObjectOfType<GUIButtonFold>().ButtonPressed();
+            Assert.True(Until(() => Singleton<HintsController>.Instance.LoadHintConditionInt("HintChat") > 0, 40), "the hand's end");
+            UnityEngine.Object.FindObjectOfType<GUIButtonLeave>().ButtonPressed();
+            ExitSaloonComponent exit = null;
+            Assert.True(Until(() => (exit = UnityEngine.Object.FindObjectOfType<ExitSaloonComponent>()) != null), "exit popup");
+            exit.OnExitFunction();
+            Assert.True(Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.AREA_MAP, 10), "back on the area map");
+            UnityEngine.Object.FindObjectOfType<TopBarComponent>().HandleBackPressed();
         }
     }
 }

@@ -123,29 +123,20 @@ namespace Game.Tests
             }
         }
 
-        // Job 23: the starter flow holds the chips back, opens the first area, and its end is told to the server.
+        // Job 23: a first launch ran the starter tutorial (GameSession.Start): two presses of the gender hint sent one request,
+        // the free chips gave back what was held back, the hints led to a tutorial table, the server was told of the end, and
+        // back on the map the top bar's general buttons are live.
         [Fact]
-        public void TheTutorialHoldsChipsBackOpensTheAreaAndEndsOnTheServer()
+        public void TheStarterTutorialRanFromTheStartAndTheTopBarsButtonsCameBack()
         {
-            long chips = User.chips;
-            User.needsTutorial = true;
-            bool ended = false;
-            Action<JSONObject> seen = d => ended = true;
-            Api.userService.OnEndTutorial += seen;
-            HintsController hints = Singleton<HintsController>.Instance;
-            hints.Init();
-            hints.StartTutorial();
-            Assert.True(GameSession.Until(() => User.chips == 0 && hints.HoldedBackChips == chips));
-            hints.HintClosed("EnterBeginnersLake");
-            Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.AREA_MAP, 3));
-            hints.HintClosed("PlayPoker");
-            bool ok = GameSession.Until(() => ended);
-            Api.userService.OnEndTutorial -= seen;
-            User.chips = chips;
-            hints.CreateTutorialGame = false; // the stand-in world has no tutorial saloon whose table would take it
-            Nav.HandleOnAreaMapBackButtonPressed();
-            Assert.True(ok);
-            Assert.False(hints.IsTutorialActive());
+            Assert.Equal(1, GameSession.GenderReplies);
+            Assert.True(GameSession.HeldBack > 0);
+            Assert.Equal(GameSession.HeldBack, GameSession.GivenBack);
+            Assert.True(GameSession.TutorialRoom.isTutorialGame);
+            Assert.True(GameSession.TutorialEnded);
+            Assert.False(Singleton<HintsController>.Instance.IsTutorialActive());
+            var bar = UnityEngine.Object.FindObjectOfType<TopBarComponent>();
+            Assert.All(new[] { bar.ShopButton.gameObject, bar.SpinButton, bar.FreeCurrencyButton, bar.LeaderboardButton, bar.PlayNowButton }, b => Assert.True(b.activeSelf));
         }
 
         // Job 24: xp past the level's need raises the level, carries the rest over and pays the level's reward through the top bar.

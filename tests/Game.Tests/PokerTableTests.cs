@@ -27,9 +27,6 @@ namespace Game.Tests
             GameSession.Start();
             Singleton<PopupManager>.Instance.RemoveFromQByTag("unlockPopup"); // a level-up's popup, queued under its own tag
             GameSession.ClosePopups();
-            // The tutorial's last step (another test's) opens a saloon that the stand-in world lacks, which leaves its game
-            // pending: the next table would open as the tutorial's, with no buy-in popup.
-            Singleton<HintsController>.Instance.CreateTutorialGame = false;
         }
 
         // A test that stops at a table leaves it as a forced leave does, so that the next one starts from the map.

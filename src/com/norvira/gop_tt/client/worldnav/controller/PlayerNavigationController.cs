@@ -230,11 +230,14 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			Singleton<UnlockedFeatureController>.Instance.Init();
 			Singleton<HintsController>.Instance.Init();
 			Singleton<TopBarController>.Instance.StartTopbar();
+			Singleton<HintsController>.Instance.StartTutorial();
 			Singleton<ReferralController>.Instance.Init();
 			Singleton<PromoMessageController>.Instance.Init();
 
 			if (areaHolder == null)
 				areaHolder = FindObjectOfType<AreaHolderComponent>();
+			if (areaHolder != null)
+				areaHolder.ToggleDragCollider(false); // the area strip is dragged only while an area map shows
 			if (worldMap == null)
 				worldMap = FindObjectOfType<WorldMapComponent>();
 			if (worldMap != null)
@@ -275,6 +278,7 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			int position = AllAreas().IndexOf(area);
 			if (areaHolder != null)
 			{
+				areaHolder.ToggleDragCollider(true);
 				// Each area page is 1920 wide; the collider is only set up on the first call.
 				areaHolder.SetDragCollider(1920f, AllAreas().Count, position);
 				areaHolder.NavigateToArea(position);
@@ -335,6 +339,8 @@ namespace com.norvira.gop_tt.client.worldnav.controller
 			mState = STATE.WORLD_MAP;
 			selectedArea = null;
 			Singleton<TopBarController>.Instance.ShowQuickNavButton(false, false, false, null);
+			if (areaHolder != null)
+				areaHolder.ToggleDragCollider(false);
 			if (worldMap != null)
 				worldMap.visible = true;
 		}
