@@ -92,8 +92,8 @@ namespace Player
         }
 
         /// <summary>The hints that src shows by name, under the names that HintsView looks up, inactive until the queue opens
-        /// them. The starter flow's show during the tutorial; the table's show at a table, and a tap or their timer closes
-        /// them; the unlocked-saloon prompts follow the first and the second saloon unlocked.</summary>
+        /// them. The starter flow's show during the tutorial; the table's show at a table, and a tap closes them; the
+        /// unlocked-saloon prompts follow the first and the second saloon unlocked.</summary>
         static void Hints(Transform holder)
         {
             const int Tutorial = 1, Table = 2;
@@ -112,7 +112,6 @@ namespace Player
                 hint.Name = name;
                 hint.ShowInTutorial = showIn == Tutorial;
                 hint.ShowInPoker = showIn == Table;
-                if (type == typeof(HintMessage) && showIn == Table) hint.ActiveTime = 4f;
                 if (type == typeof(HintUnlockedSaloon)) hint.CustomCheckList.Add(new CustomCheck { CheckName = "CheckSaloonsUnlocked", CheckValue = name == "UnlockedSaloon" ? 1 : 2 });
             }
         }

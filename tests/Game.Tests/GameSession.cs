@@ -67,9 +67,9 @@ namespace Game.Tests
         static bool Hint(string name) => UnityEngine.Object.FindObjectsOfType<HintBase>().Any(h => h.Name == name);
 
         // A first launch runs the starter tutorial, played as a user would: the gender hint's button, pressed again while its
-        // reply is pending; the free chips on their timer; a tap on the area hint and one on the poker hint. Its table deals;
-        // the player folds, sees the hand's end and leaves through the leave button and the exit popup, then goes back to
-        // the world map with the top bar's back button.
+        // reply is pending; the free chips on their timer; a tap on the area hint and one on the poker hint. Its table deals:
+        // the player taps its first round's hints away, folds, sees the hand's end and leaves through the leave button and
+        // the exit popup, then goes back to the world map with the top bar's back button.
         static void PlayTutorial()
         {
             HintSelectGender gender = null;
@@ -89,9 +89,12 @@ namespace Game.Tests
             PokerController table = null;
             Assert.True(Until(() => (table = UnityEngine.Object.FindObjectOfType<PokerController>()) != null), "tutorial table");
             table.OnInitRoom += room => TutorialRoom = room;
-            Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<GUIButtonFold>() != null, 20), "the player's turn");
-            UnityEngine.Object.FindObjectOfType<GUIButtonFold>().ButtonPressed();
-            Assert.True(Until(() => Singleton<HintsController>.Instance.LoadHintConditionInt("HintChat") > 0, 40), "the hand's end");
+            Assert.True(Until(() =>
+            {
+                if (UnityEngine.Object.FindObjectOfType<HintMessage>() != null) Input.Tap();
+                UnityEngine.Object.FindObjectOfType<GUIButtonFold>()?.ButtonPressed();
+                return Singleton<HintsController>.Instance.LoadHintConditionInt("HintChat") > 0 && UnityEngine.Object.FindObjectOfType<HintMessage>() == null;
+            }, 60), "the first round and its hints");
             UnityEngine.Object.FindObjectOfType<GUIButtonLeave>().ButtonPressed();
             ExitSaloonComponent exit = null;
             Assert.True(Until(() => (exit = UnityEngine.Object.FindObjectOfType<ExitSaloonComponent>()) != null), "exit popup");
