@@ -21,7 +21,18 @@ namespace Game.Tests
 
         public static LoadingAndLoginComponent Loader { get; private set; }
 
-        public static bool Until(Func<bool> condition, double seconds = 10) { return Frames.RunUntil(condition, seconds); }
+        /// <summary>Runs frames until the condition holds. After the start, a hint that shows meanwhile is closed as a user
+        /// would: a message hint with a tap, an unlocked saloon's prompt with its No thanks.</summary>
+        public static bool Until(Func<bool> condition, double seconds = 10) { return Frames.RunUntil(() => { if (tutorialDone) DismissHints(); return condition(); }, seconds); }
+
+        static bool tutorialDone;
+
+        static void DismissHints()
+        {
+            if (UnityEngine.Object.FindObjectOfType<HintMessage>() != null) Input.Tap();
+            HintUnlockedSaloon unlocked = UnityEngine.Object.FindObjectOfType<HintUnlockedSaloon>();
+            if (unlocked != null) unlocked.ButtonNoThanks();
+        }
 
         /// <summary>Closes the open popups and drops the queued ones, so that the next popup opens at once.</summary>
         public static void ClosePopups()
@@ -101,6 +112,7 @@ namespace Game.Tests
             exit.OnExitFunction();
             Assert.True(Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.AREA_MAP, 10), "back on the area map");
             UnityEngine.Object.FindObjectOfType<TopBarComponent>().HandleBackPressed();
+            tutorialDone = true;
         }
     }
 }
