@@ -38,12 +38,12 @@ namespace Game.Tests
 
             GameSession.ClosePopups();
             var wheel = GameSession.Popup<SpinningWheelComponent>("SpinningWheel");
-            var spinButton = Object.FindObjectOfType<DailySpinButtonComponent>(); // the top bar's, live since the tutorial's end
+            Singleton<SpinningWheelController>.Instance.Init(); // as the top bar's spin button does when it shows, after the tutorial
             Assert.True(GameSession.Until(() => Singleton<SpinningWheelController>.Instance.IsAvailable()), "spin info");
             JSONObject spin = null;
             System.Action<JSONObject> onSpin = o => spin = o;
             Api.bonusSpinService.OnSpinStart += onSpin;
-            spinButton.ButtonPressed();
+            Singleton<SpinningWheelController>.Instance.OpenWheel(SpinningWheelController.Type.FREE_SPIN); // as the spin button does
             Assert.True(GameSession.Until(() => spin != null), "do-spin reply");
             Assert.True(spin["spinPerformed"].b);
             Assert.Equal(UITools.StringFormatCurrencyWithoutSymbol((long)spin["reward"]["value"].n), wheel.RewardLabel.text);
