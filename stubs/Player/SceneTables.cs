@@ -20,6 +20,13 @@ namespace Player
             "BetInfoUI:BetInfoManager", "^BetInfoUI.BetInfo:GUIElementBetInfo", "BetInfoUI.BetInfo:UIFollowTarget", "^BetInfoUI.PotInfo:GUIElementPotInfo",
         };
 
+        /// <summary>Blank sprites under the names that the code looks them up by.</summary>
+        static Sprite[] Blank(params string[] names) =>
+            names.Select(n => { Sprite s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)); s.name = n; return s; }).ToArray();
+
+        /// <summary>The cards' art: the back and a face per suit (0 to 3) and value (0 to 12), blank.</summary>
+        static readonly Sprite[] CardSprites = Blank(Enumerable.Range(0, 52).Select(i => "card_suit" + i / 13 + "_value" + i % 13).Prepend("card_back_01").ToArray());
+
         /// <summary>The tables' resources: poker and blackjack views, their managers, objects and backdrops.</summary>
         static void BuildTables()
         {
@@ -38,7 +45,7 @@ namespace Player
                 "ChatUI:UIWidget", "ChatUI:ChatUIManager", "^ChatUI.chatMessageComponent:ChatDialogComponent",
                 "ChatUI.chatMessageComponent.suggestionHolder:UnityEngine.BoxCollider",
                 "ShowHideUI:ShowHideUIManager", "ShowHideUI.ButtonShowCards:GUIButtonShowCards", "ShowHideUI.ButtonHideCards:GUIButtonHideCards",
-                "SitOutUI:SitOutManager", "SitOutUI.ButtonSitOut:GUIButtonImBack", "TopLayer/ButtonLeave:UIWidget", "TopLayer/ButtonLeave:GUIButtonLeave", "TopLayer/ButtonChat:GUIButtonChat",
+                "SitOutUI:SitOutManager", "SitOutUI.ButtonSitOut:GUIButtonImBack", "TopLayer/ButtonLeave:UIWidget", "TopLayer/ButtonLeave:GUIButtonLeave", "TopLayer/ButtonChat:GUIButtonChat", "TopLayer/ButtonCamera:GUIButtonCamera",
                 "ChatInfoUI:ChatInfoManager", "^ChatInfoUI.ChatInfo:ChatDialogComponent", "ChatInfoUI.ChatInfo.suggestionHolder:UnityEngine.BoxCollider" }).ToArray());
             Dialogs(poker.GeneralUI);
             Prefab<CharactersManager>("pokerroom/managers/Manager - Characters");
@@ -52,8 +59,10 @@ namespace Player
             Parts(character.gameObject, "ArmsMale/arm_left:Spine.Unity.SkeletonAnimation", "ArmsMale/arm_right:Spine.Unity.SkeletonAnimation",
                 "ArmsFemale/arm_left:Spine.Unity.SkeletonAnimation", "ArmsFemale/arm_right:Spine.Unity.SkeletonAnimation",
                 "ArmsDealer/arm_left:Spine.Unity.SkeletonAnimation", "ArmsDealer/arm_right:Spine.Unity.SkeletonAnimation");
-            Parts(Prefab<CardComponent>("pokerroom/objects/Card").gameObject, "Highlight:UnityEngine.SpriteRenderer", "Shadow:UnityEngine.SpriteRenderer", "Overlay:UnityEngine.SpriteRenderer");
-            Prefab<ChipsComponent>("pokerroom/objects/Chips");
+            CardComponent card = Prefab<CardComponent>("pokerroom/objects/Card"); // the poker and blackjack tables' card
+            card.cards = CardSprites;
+            Parts(card.gameObject, "Highlight:UnityEngine.SpriteRenderer", "Shadow:UnityEngine.SpriteRenderer", "Overlay:UnityEngine.SpriteRenderer");
+            Prefab<ChipsComponent>("pokerroom/objects/Chips").chipSprites = Blank("int_betting_stack_1"); // ChipsManager's only stack: no chip sizes are set
             Bare("pokerroom/objects/ButtonDealer");
             foreach (ChatMessageData emoticon in ChatDataConfig.getEmoticons()) Prefab<Spine.Unity.SkeletonAnimation>("emoticons/prefabs/" + emoticon.chatId);
 
@@ -93,6 +102,7 @@ namespace Player
                 TableSwitchButton b = bar.TableSwitchButtons.transform.Find("Table" + id).GetComponent<TableSwitchButton>();
                 b.ButtonId = id;
                 b.Cards = b.GetComponentsInChildren<CardGUIComponent>(true).ToList();
+                foreach (CardGUIComponent c in b.Cards) c.cards = CardSprites;
             }
         }
     }
