@@ -116,8 +116,8 @@ namespace Game.Tests
             MyTurn();
             Location rookie = PlayerNavigationController.Instance.GetLocationByUid(Rookie);
             long bb = rookie.getBlindByTypeAndLevel(Blind.TYPE_BIG_BLIND, 0).amount;
-            Assert.Equal(deal.cards.Select(c => (c.suitNumber, c.valueNumber)).OrderBy(c => c),
-                Object.FindObjectsOfType<CardComponent>().Where(c => c.isMe).Select(c => (c.suit, c.value)).OrderBy(c => c));
+            Assert.True(GameSession.Until(() => deal.cards.Select(c => "card_suit" + c.suitNumber + "_value" + c.valueNumber).OrderBy(n => n).SequenceEqual(
+                Object.FindObjectsOfType<CardComponent>().Where(c => c.isMe).Select(c => c.Card.sprite?.name).OrderBy(n => n))), "the dealt cards face up");
             Assert.Contains(Money(bb), Object.FindObjectsOfType<GUIElementBetInfo>().Select(b => b.amountLabel.text));
             Assert.Equal(Money(turn.potAmount), Live<GUIElementPotInfo>().amount.text);
             string odds = Localization.Get(Singleton<ChanceCalculatorProxy>.Instance.GetBestHand(deal.cards, new List<PokerCard>())).ToUpper();
@@ -245,6 +245,28 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => Object.FindObjectsOfType<ChatDialogComponent>().Any(c => c.inPoker && c.isActive && c.name.EndsWith("emoticon_angel")), 10), "balloon");
             Assert.Equal(new[] { (pc.playerSeatIndex, "emoticon_angel") }, got.Select(g => (g.seat, g.msg.chatId)).ToArray());
             Leave(pc);
+        }
+
+        // Sharing (job 25): the table's camera button shows a screenshot in its preview, and its next press hands it to the share
+        // popup, whose Share starts the Facebook connect (not connected here), which the stand-in refuses.
+        [Fact]
+        public void TheCameraButtonSharesAScreenshotAndShareStartsTheFacebookConnect()
+        {
+            Join(Rookie);
+            GUIButtonCamera camera = Live<GUIButtonCamera>();
+            camera.ButtonPressed();
+            Assert.True(GameSession.Until(() => camera.imageShare.activeSelf && camera.uiTexture.mainTexture != null), "the screenshot in the preview");
+            var share = GameSession.Popup<ShareImageComponent>("ShareImagePopup");
+            camera.ButtonPressed();
+            Assert.True(GameSession.Until(() => share.imageTextureHolder.mainTexture == camera.uiTexture.mainTexture), "the share popup with it");
+            Assert.Equal("fbimageshare_message", share.messageLabel.text);
+            int errors = 0;
+            System.Action<string> count = e => errors++;
+            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError += count;
+            share.ShareImage();
+            Assert.True(GameSession.Until(() => errors == 1), "the Facebook connect, refused");
+            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError -= count;
+            share.Close();
         }
 
         // Play now (job 4): the top bar's quick-seat button asks the server for a table that the chips allow, which opens with

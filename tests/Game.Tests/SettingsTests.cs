@@ -10,7 +10,7 @@ using BundleEntry = com.norvira.unity.assets.AssetBundleEntry;
 
 namespace Game.Tests
 {
-    /// <summary>Settings (language, sound, account connect), sharing and rating, asset bundles, sound and push.</summary>
+    /// <summary>Settings (language, sound, account connect), rating (sharing is the poker table's camera), asset bundles, sound and push.</summary>
     public class SettingsTests
     {
         public SettingsTests()
@@ -109,27 +109,6 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() == PlayerNavigationController.STATE.WORLD_MAP, 20), "logged in by e-mail");
             Assert.Equal(id, Singleton<UserGameInfo>.Instance.userId);
             Assert.Equal("orange", Singleton<UserGameInfo>.Instance.getUserData("general", false)["lastlogin"].str);
-        }
-
-        [Fact]
-        public void ShareImageGetsTheScreenshotShowsThePlaceholderAndWithoutFacebookStartsTheConnect()
-        {
-            var share = GameSession.Popup<ShareImageComponent>("ShareImagePopup");
-            var tex = new Texture2D(4, 4);
-            Singleton<TopBarController>.Instance.OpenShareImageDialog(tex, "");
-            Assert.True(GameSession.Until(() => share.imageTextureHolder.mainTexture == tex));
-            Assert.False(share.gameObject.activeSelf, "this build has its Facebook buttons disabled");
-            Assert.Equal("fbimageshare_message", share.messageLabel.text);
-            share.SelectInputField();
-            Assert.Equal("", share.messageLabel.text);
-
-            int errors = 0;
-            Action<string> count = e => errors++;
-            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError += count;
-            share.ShareImage();
-            Assert.True(GameSession.Until(() => errors == 1), "not connected: the share starts the Facebook connect, which is refused");
-            Singleton<UserFacebookAuthentication>.Instance.OnFacebookError -= count;
-            share.Close();
         }
 
         [Theory]
