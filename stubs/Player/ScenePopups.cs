@@ -28,6 +28,17 @@ namespace Player
             return popup;
         }
 
+        /// <summary>The share popup's Awake hides it where the config disables the Facebook buttons. A woken prefab's copy does
+        /// that as the scene loads, not when it first opens, so the loader's copy is woken once the config is in.</summary>
+        static void WakeSharePopup()
+        {
+            foreach (ShareImageComponent share in Resources.FindObjectsOfTypeAll<ShareImageComponent>().Where(s => s.transform.parent != null))
+            {
+                share.gameObject.SetActive(true);
+                share.gameObject.SetActive(false);
+            }
+        }
+
         /// <summary>A shop tile (ShopInfoItem) behind a field: the named labels its badges and buttons write.</summary>
         static string[] ShopTile(string field)
         {

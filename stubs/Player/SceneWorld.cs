@@ -35,6 +35,7 @@ namespace Player
             Create<Camera>("NavigationCamera", c => { c.orthographicSize = 540f; c.transform.position = new Vector3(960f, 0f, -10f); });
             Create<Camera>("TopBarCamera");
             Create<DailyBonusButtonComponent>("Daily Bonus Button"); // reads the login's bonus times as it wakes
+            WakeSharePopup();
 
             GameObject region = Bare("World Map/Region r0", "Background:UISprite");
             region.transform.Find("Background").GetComponent<UISprite>().width = 1920;

@@ -267,8 +267,8 @@ namespace Game.Tests
         }
 
         // Play now (job 4): the top bar's quick-seat button asks the server for a table that the chips allow, which opens with
-        // its buy-in popup; too few chips for any table are refused in the message popup and no game starts. (The button is
-        // pressed though the top bar hides it while the guest's tutorial is pending; a refusal leaves it locked, so it comes last.)
+        // its buy-in popup; too few chips for any table are refused in the message popup and no game starts. (A refusal leaves
+        // the button locked, so it comes last.)
         [Fact]
         public void PlayNowOpensATableTheChipsAllow()
         {
