@@ -263,6 +263,7 @@ namespace com.norvira.gop_tt.client.worldnav.view
                         case Location.LocationType.PUSH_OR_FOLD_SALOON:
                         case Location.LocationType.SIT_N_GO_TOURNAMENT_SALOON:
                         case Location.LocationType.SPIN_AND_PLAY_SALOON:
+                        case Location.LocationType.THREE_STRIKE_CHALLENGE_SALOON:
                             labelPrefab = pokerLocationLabel;
                         break;
                         case Location.LocationType.STORE:
