@@ -297,15 +297,17 @@ namespace GameServer
                 if (c.id == 0) return Error("challenge_not_found", "No such challenge");
                 if (u.Challenge != null) return Error("challenge_already_active", "A challenge is already running");
                 if (u.Gold < c.fee) return Error("not_enough_gold", "Not enough gold");
-                u.Gold -= c.fee; u.Challenge = c.ident;
+                u.Gold -= c.fee; u.Challenge = c.ident; u.Wins = u.Strikes = 0;
                 return Cmd("BuyThreeStrikeChallengeAdmission", ChallengeInfo(u));
             },
             ["v1.0/ThreeStrikeChallenge/claim-reward.json"] = (r, u) =>
             {
                 var c = w.Challenges.FirstOrDefault(x => x.ident == u.Challenge);
                 if (c.id == 0) return Error("challenge_not_active", "No challenge to claim");
-                u.Challenge = null; w.Credit(u, "chips", c.min);
-                return Cmd("ThreeStrikeTournamentClaimReward", new JsonObject { ["rewards"] = new JsonArray(new JsonObject { ["type"] = "chips", ["value"] = c.min }) });
+                if (!World.RunOver(u)) return Error("challenge_not_finished", "The challenge is still running");
+                long prize = World.Reward(c, u.Wins);
+                u.Challenge = null; w.Credit(u, "chips", prize);
+                return Cmd("ThreeStrikeTournamentClaimReward", new JsonObject { ["rewards"] = new JsonArray(new JsonObject { ["type"] = "chips", ["value"] = prize }) });
             },
             ["v1.0/PromotionMessage/start-cooldown.json"] = (r, u) =>
             {
@@ -554,7 +556,7 @@ namespace GameServer
         JsonObject ChallengeInfo(User u)
         {
             var active = w.Challenges.FirstOrDefault(x => x.ident == u.Challenge);
-            JsonObject Reward(long min, long max) => new JsonObject { ["hatWinChance"] = 0, ["rewardItems"] = new JsonArray(new JsonObject { ["type"] = "chips", ["minValue"] = min, ["maxValue"] = max }) };
+            JsonObject Reward(int wins) => new JsonObject { ["hatWinChance"] = 0, ["rewardItems"] = new JsonArray(new JsonObject { ["type"] = "chips", ["minValue"] = World.Reward(active, wins), ["maxValue"] = World.Reward(active, wins) }) };
             return new JsonObject
             {
                 ["challenges"] = World.Arr(w.Challenges, c => new JsonObject
@@ -564,7 +566,7 @@ namespace GameServer
                 }),
                 ["activeChallenge"] = active.id == 0 ? null : new JsonObject
                 {
-                    ["identifier"] = active.ident, ["strikes"] = 0, ["wins"] = 0, ["currentReward"] = Reward(active.min, active.min), ["nextReward"] = Reward(active.min, active.max / 3),
+                    ["identifier"] = active.ident, ["strikes"] = u.Strikes, ["wins"] = u.Wins, ["currentReward"] = Reward(u.Wins), ["nextReward"] = Reward(u.Wins + 1),
                 },
             };
         }

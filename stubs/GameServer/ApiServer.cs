@@ -16,7 +16,7 @@ namespace GameServer
         readonly World w = new World();
         HttpListener listener;
 
-        public ApiServer(int port, int tablePort) { this.port = port; this.tablePort = tablePort; w.Images = "http://127.0.0.1:" + port + "/images/"; }
+        public ApiServer(int port, int tablePort) { this.port = port; this.tablePort = tablePort; w.Images = "http://127.0.0.1:" + port + "/images/"; World.Api = w; }
 
         public void Start()
         {

@@ -3,7 +3,8 @@
 // shuffled cards, blinds, turns, the client's moves, side pots and a showdown decided by hand rank.
 // Move types: 3 check/call (also the blinds), 4 bet/raise, 5 fold - the action codes the client sends in requestMove.
 // In a sit & go or spin & play saloon the table is a tournament: everyone starts with the same chips for the buy-in and
-// fee, blinds rise, busted seats leave with their place, and the player's place and prize end it.
+// fee, blinds rise, busted seats leave with their place, and the player's place and prize end it. A challenge saloon's
+// round is such a tournament, heads-up and paid by the challenge's admission: its result is a win or a strike.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,7 +103,7 @@ namespace GameServer
             if (!ready || seated) return;
             seated = true;
             seats[Me].chips = Tourney ? World.TourneyChips : buyin; boughtIn = seats[Me].chips;
-            Send("UserJoined", PlayerJson(seats[Me], buyin + (Tourney ? saloon.Fee : 0)));
+            Send("UserJoined", PlayerJson(seats[Me], Challenge ? 0 : buyin + (Tourney ? saloon.Fee : 0)));
             if (Spin)
             {
                 int draw = Random.Shared.Next(100), multi = World.SpinPrizes.First(x => (draw -= x.chance) < 0).multi;
@@ -131,7 +132,8 @@ namespace GameServer
         }
 
         int Seats { get { return saloon != null ? saloon.Seats : SeatCount; } }
-        bool Tourney { get { return saloon != null && saloon.IsTourney; } }
+        bool Tourney { get { return saloon != null && (saloon.IsTourney || saloon.IsChallenge); } }
+        bool Challenge { get { return saloon != null && saloon.IsChallenge; } }
         bool Spin { get { return saloon != null && saloon.Type == "SPIN_AND_PLAY_SALOON"; } }
 
         JsonArray SpinConfig()
@@ -382,6 +384,15 @@ namespace GameServer
         void Result(int place)
         {
             finished = true;
+            if (Challenge)
+            {
+                // The round counts in the user's challenge; once its last hand has been shown (timeToShowWin) the player's seat is
+                // freed, and the client goes back to the challenge popup.
+                World.Api?.ChallengeRound(seats[Me].userId, place == 0);
+                seated = false;
+                Later(3000, () => Send("UserLeft", new JsonObject { ["index"] = Me, ["reason"] = "finished", ["name"] = seats[Me].name, ["finalposition"] = place, ["type"] = "tournament", ["chipsLeft"] = 0, ["chipsResult"] = 0 }));
+                return;
+            }
             long prize = Spin ? (place == 0 ? spinPrize : 0) : place < World.PrizeShares.Length ? buyin * 3 * World.PrizeShares[place] / 100 : 0;
             if (Spin) Send("spin_and_play_results", new JsonObject { ["prize"] = prize, ["place"] = place, ["prizeConfig"] = SpinConfig() });
             else Send("sit_n_go_results", new JsonObject { ["place"] = place, ["prize"] = prize, ["badgeProgressionMade"] = place == 0, ["tournamentDuration"] = (int)(DateTime.UtcNow - started).TotalSeconds });

@@ -13,6 +13,7 @@ namespace GameServer
         public bool IsBlackjack => Type == "BLACKJACK_SALOON";
         public bool IsPoker => !IsBlackjack && Type != "STORE";
         public bool IsTourney => Type == "SIT_N_GO_TOURNAMENT_SALOON" || Type == "SPIN_AND_PLAY_SALOON";
+        public bool IsChallenge => Type == "THREE_STRIKE_CHALLENGE_SALOON";
     }
 
     public sealed class Item
@@ -49,6 +50,7 @@ namespace GameServer
         public JsonNode Engagement;
         public string ReferrerKey => "GOP" + Id;
         public int Reports;
+        public int Wins, Strikes; // the active challenge's rounds
     }
 
     public sealed class World
@@ -69,6 +71,7 @@ namespace GameServer
             new Saloon { Id = 202, Area = 2, Uid = "r0a2l2", Name = "Big Win Saloon", Type = "BIG_WIN_SALOON", ReqLevel = 5, UnlockPrice = 25, MinBuyin = 2000, MaxBuyin = 2000, Small = 50, Big = 100 },
             new Saloon { Id = 203, Area = 2, Uid = "r0a2l3", Name = "Sit & Go Saloon", Type = "SIT_N_GO_TOURNAMENT_SALOON", ReqLevel = 1, MinBuyin = 1000, MaxBuyin = 1000, Small = 10, Big = 20, Fee = 100 },
             new Saloon { Id = 204, Area = 2, Uid = "r0a2l4", Name = "Spin & Play Saloon", Type = "SPIN_AND_PLAY_SALOON", ReqLevel = 1, MinBuyin = 100, MaxBuyin = 5000, Small = 10, Big = 20 },
+            new Saloon { Id = 205, Area = 2, Uid = "r0a2l5", Name = "Challenge Saloon", Type = "THREE_STRIKE_CHALLENGE_SALOON", ReqLevel = 1, MinBuyin = TourneyChips, MaxBuyin = TourneyChips, Small = 10, Big = 20, Seats = 2 },
         };
         public readonly List<Item> Items = new List<Item>
         {
@@ -96,6 +99,15 @@ namespace GameServer
         };
         public readonly Dictionary<string, int[]> CouponItems = new Dictionary<string, int[]> { ["WELCOME"] = new[] { 1 }, ["GOLDRUSH"] = new[] { 3, 101 } };
         public readonly (int id, string ident, int fee, long min, long max)[] Challenges = { (1, "rookie", 5, 1000, 20000), (2, "royal", 20, 10000, 200000) };
+        // A challenge runs heads-up rounds until 12 wins or 3 strikes; its reward rises with each win from its least top prize to its most.
+        public static bool RunOver(User u) => u.Wins >= 12 || u.Strikes >= 3;
+        public static long Reward((int id, string ident, int fee, long min, long max) c, int wins) => c.min + (c.max - c.min) * Math.Min(wins, 12) / 12;
+        // The API's world: a challenge table (the table server runs in the same process) counts its rounds in the user's challenge.
+        public static World Api;
+        public void ChallengeRound(int userId, bool won)
+        {
+            lock (this) if (Users.TryGetValue(userId, out User u) && u.Challenge != null && !RunOver(u)) { if (won) u.Wins++; else u.Strikes++; }
+        }
         // The Big Win event's dress code: hats with its tag.
         public static readonly int[] BigWinHats = { 101, 102 };
         public const int BigWinId = 1, BigWinHatTag = 20, BigWinCooldownTime = 600, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
