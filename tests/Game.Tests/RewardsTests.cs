@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using com.norvira.gop_tt.client.worldnav.controller;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.communications.api.services;
 using UnityEngine;
@@ -125,32 +126,43 @@ namespace Game.Tests
             Assert.Equal("event_not_found", error);
         }
 
-        // Job 20: the popup fetches the challenges, buys the admission with gold, plays, claims; with too little gold it asks for none.
+        // Job 20: the challenge saloon's door opens the popup, which buys the admission with gold; each Play is a round at the
+        // saloon's table, counted as a win or a strike, after which the popup is back; the reward is paid once the run is over.
         [Fact]
         public void ChallengeAdmissionIsBoughtPlayedAndClaimedButNotWithTooLittleGold()
         {
             var popup = Object.FindObjectOfType<ChallengePopup>();
             var challenges = Singleton<ChallengeController>.Instance;
-            challenges.OpenChallengeSelect();
+            Singleton<HintsController>.Instance.CreateTutorialGame = false; // see PokerTableTests
+            GameSession.ClosePopups();
+            PlayerNavigationController.Instance.OpenPokerSaloon("r0a2l5");
             Assert.True(GameSession.Until(() => popup.challengeSelect.gameObject.activeSelf), "challenge info");
             popup.challengeSelect.challenge1.ChallengePressed();
             Assert.Equal("rookie", popup.selectedConfig.identifier);
-            long gold = User.gold;
+            long gold = User.gold, chips = User.chips;
             popup.StartChallenge();
             Assert.True(GameSession.Until(() => challenges.activeChallenge != null), "admission reply");
             Assert.Equal(gold - popup.selectedConfig.admissionFee, User.gold);
-            Assert.True(popup.challengeState.gameObject.activeSelf);
-            popup.PlayChallenge(); // closes the popup; the table would open it again after the rounds
-            Assert.True(challenges.challengeGameStarted && !popup.content.activeSelf);
-            challenges.challengeGameStarted = false;
-            challenges.OpenChallengeSelect();
-            Assert.True(GameSession.Until(() => popup.challengeState.gameObject.activeSelf), "challenge state");
+            for (int round = 1; !popup.challengeState.claimButton.activeSelf; round++)
+            {
+                popup.PlayChallenge(); // the table takes no chips; all in until the round is over
+                while (GameSession.Until(() => popup.content.activeSelf || Object.FindObjectOfType<GUIButtonRaise>() != null, 30) && !popup.content.activeSelf)
+                {
+                    Object.FindObjectOfType<GUIButtonRaise>().ButtonAllInPressed();
+                    Object.FindObjectOfType<GUIButtonRaise>()?.ButtonPressed();
+                }
+                Assert.True(GameSession.Until(() => popup.challengeState.gameObject.activeSelf), "the round's result");
+                Assert.Equal(round, challenges.activeChallenge.wins + challenges.activeChallenge.strikes);
+                Assert.Equal(chips, User.chips);
+            }
+            Assert.True(challenges.activeChallenge.strikes == 3 || challenges.activeChallenge.wins == 12);
             popup.ClaimChallengeReward();
             Assert.True(GameSession.Until(() => challenges.activeChallenge == null), "claim reply");
-            Assert.Contains(challenges.rewards, r => r.type == "chips" && r.value > 0);
+            long reward = challenges.rewards.Single(r => r.type == "chips").value;
             var chest = GameSession.Popup<ChestRewardAnimation>("ChestAnimationReward"); // the reward's chest, tapped through
             for (int i = 0; i < 10 && chest.isOpen; i++) { Frames(1); chest.NextReward(); }
             Assert.True(GameSession.Until(() => popup.challengeSelect.gameObject.activeSelf), "the tiers again after the chest");
+            Assert.True(reward > 0 && User.chips == chips + reward, "the reward paid");
 
             popup.selectedConfig = new ChallengeConfigData { challengeId = 2, identifier = "royal", admissionFee = (int)User.gold + 1 };
             int queued = Api.GetCmdQueue().Count;
