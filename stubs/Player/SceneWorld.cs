@@ -53,7 +53,7 @@ namespace Player
                 for (int j = 1; j < Areas[i].Length; j++)
                 {
                     // Made inactive, so Awake finds its positions set; not filled, which would give it a stray label.
-                    AreaMapLocationComponent building = Child<AreaMapLocationComponent>(map.transform, Areas[i][j], 400f * j - 800f, 0f, false);
+                    AreaMapLocationComponent building = Child<AreaMapLocationComponent>(map.transform, Areas[i][j], 300f * j - 900f, 0f, false);
                     building.uid = Areas[i][j];
                     building.labelPosition = Child<Transform>(building.transform, "labelPosition", 0f, 150f);
                     building.lockedPosition = Child<Transform>(building.transform, "lockedPosition");
