@@ -277,10 +277,12 @@ namespace GameServer
 
         public JsonArray AchievementList(User u) => Arr(Achievements, a => AchievementJson(u, a));
 
+        // The Big Win event began at the top of this hour and runs for two, so it is always at least an hour from its end. With
+        // one hour it ended at each hour's turn, and the client, which asks for the list every ten minutes, had no event left.
         public JsonObject BigWinEvent() => new JsonObject
         {
             ["bigwinEventId"] = BigWinId, ["locationId"] = 202, ["name"] = "Big Win", ["dressCode"] = "hat", ["allowedHats"] = BigWinHatTag,
-            ["languageKeyDressCode"] = "bigwin_dresscode_hat", ["duration"] = 3600, ["startTime"] = (int)(NowS - NowS % 3600), ["image"] = 1,
+            ["languageKeyDressCode"] = "bigwin_dresscode_hat", ["duration"] = 2 * 3600, ["startTime"] = (int)(NowS - NowS % 3600), ["image"] = 1,
             ["cooldownTime"] = BigWinCooldownTime, ["cooldownSkipPrice"] = BigWinSkipPrice, ["goldPrize"] = 50, ["processingStatus"] = "running", ["currentStack"] = 0,
         };
 

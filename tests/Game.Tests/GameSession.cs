@@ -102,7 +102,7 @@ namespace Game.Tests
             table.OnInitRoom += room => TutorialRoom = room;
             Assert.True(Until(() =>
             {
-                if (UnityEngine.Object.FindObjectOfType<HintMessage>() != null) Input.Tap();
+                DismissHints();
                 UnityEngine.Object.FindObjectOfType<GUIButtonFold>()?.ButtonPressed();
                 return Singleton<HintsController>.Instance.LoadHintConditionInt("HintChat") > 0 && UnityEngine.Object.FindObjectOfType<HintMessage>() == null;
             }, 60), "the first round and its hints");
