@@ -450,7 +450,10 @@ public class PokerGamesController : Singleton<PokerGamesController>
     {
 
         if (Singleton<HintsController>.Instance.FirstTimePoker)
+        {
             Singleton<HintsController>.Instance.SendSFAnalyticEvent("starterFlow_leavePoker");
+            Singleton<HintsController>.Instance.FirstTimePoker = false;
+        }
 
         DestroyGame(viewId);
         //if there's no pokerGames left, we initialize lobby
@@ -479,7 +482,8 @@ public class PokerGamesController : Singleton<PokerGamesController>
             mPokerSessionCam.transform.localPosition = mPokerSessionCamPosition;
             OnAllGameSessionsEnded();
 
-            playingPoker = false;
+            // A game queued to follow (a switch) may have started in the handlers above.
+            playingPoker = pokerGames.Count > 0;
         }
     }
 

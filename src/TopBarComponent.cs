@@ -139,7 +139,7 @@ public class TopBarComponent : MonoBehaviour
 
         // A table hides the general buttons; back on the map they show again.
         Singleton<PokerGamesController>.Instance.OnPokerStarted += delegate { ShowGeneralUIButtons(false); };
-        Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(true); };
+        Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(Singleton<PokerGamesController>.Instance.pokerGames.Count == 0); };
         Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted += delegate { ShowGeneralUIButtons(false); };
         Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(true); };
 

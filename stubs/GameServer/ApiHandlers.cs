@@ -574,8 +574,7 @@ namespace GameServer
         // Seats the user: answers the table server's host (127.0.0.1) and port, the zone and the room ("id"), which the client joins.
         JsonObject Seat(User u, Saloon s, string zone, long buyin, string ignore, string id = null)
         {
-            id ??= (s.Id * 10 + 1).ToString();
-            if (id == ignore) id = (s.Id * 10 + 2).ToString();
+            id ??= Enumerable.Range(1, 9).Select(k => (s.Id * 10 + k).ToString()).First(g => g != ignore && !w.AtTable(u.Id, g));
             u.CurrentGame = id; u.CurrentLocation = s.Id;
             return new JsonObject
             {

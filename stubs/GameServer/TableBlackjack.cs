@@ -40,7 +40,7 @@ namespace GameServer
                         ["index"] = 0, ["userId"] = userId, ["chosenBetConfig"] = config >= 1 && config <= 3 ? config : -1,
                         ["playerData"] = new JsonObject
                         {
-                            ["level"] = 1, ["gender"] = "MALE", ["nickname"] = "Player " + userId,
+                            ["level"] = 1, ["gender"] = "MALE", ["nickname"] = World.Api?.Nickname(userId) ?? "Player " + userId,
                             ["looks"] = new JsonObject { ["shirtId"] = -1, ["hatId"] = -1, ["pinId"] = -1 },
                         },
                     });

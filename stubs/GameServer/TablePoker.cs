@@ -79,7 +79,9 @@ namespace GameServer
             sb = saloon != null ? saloon.Small : bb / 2;
             lastRaise = bb;
             long stack = Tourney ? World.TourneyChips : buyin;
-            seats[Me] = new Seat { index = Me, userId = userId, name = "Player " + userId };
+            seats[Me] = new Seat { index = Me, userId = userId, name = World.Api?.Nickname(userId) ?? "Player " + userId };
+            this.userId = userId;
+            World.Api?.TableOpen(userId, room, true);
             // A heads-up saloon seats one plain seat beside the player, any other two.
             int[] bots = Seats == 2 ? new[] { 1 } : new[] { 2, 4 };
             for (int b = 0; b < bots.Length; b++)

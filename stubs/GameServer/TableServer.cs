@@ -95,7 +95,7 @@ namespace GameServer
 
         public void Close()
         {
-            if (table != null) lock (table) table.closed = true;
+            if (table != null) lock (table) { table.closed = true; World.Api?.TableOpen(table.userId, table.room, false); }
             client.Close();
         }
 
@@ -141,6 +141,7 @@ namespace GameServer
     {
         internal TableSession session;
         internal string room;
+        internal int userId; // the seated user, once known
         internal bool closed;
 
         public abstract void Handle(string cmd, SfsParams p);

@@ -110,6 +110,12 @@ namespace GameServer
         {
             lock (this) if (Users.TryGetValue(userId, out User u) && u.Challenge != null && !RunOver(u)) { if (won) u.Wins++; else u.Strikes++; }
         }
+        // The games where a user's table is open, as the table server seats them: a new table at a saloon goes to another game.
+        readonly HashSet<(int, string)> openTables = new HashSet<(int, string)>();
+        public void TableOpen(int userId, string game, bool open) { lock (openTables) if (open) openTables.Add((userId, game)); else openTables.Remove((userId, game)); }
+        public bool AtTable(int userId, string game) { lock (openTables) return openTables.Contains((userId, game)); }
+        // The name a table shows for a user: the profile's nickname.
+        public string Nickname(int userId) { lock (this) return Users.TryGetValue(userId, out User u) ? u.Nickname : "Player " + userId; }
         // The Big Win event's dress code: hats with its tag.
         public static readonly int[] BigWinHats = { 101, 102 };
         public const int BigWinId = 1, BigWinHatTag = 20, BigWinCooldownTime = 600, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
@@ -293,7 +299,7 @@ namespace GameServer
             ["seatCount"] = s.Seats, ["userDecisionTime"] = 20, ["maxBotCount"] = s.Seats - 1, ["xpMultiplier"] = 1, ["rake"] = 0, ["rakeDivider"] = 100,
             ["feeCostValue"] = s.Fee, ["feeCostType"] = "chips", ["blindRaiseAfterSeconds"] = s.IsTourney ? 120 : 0, ["unlockPrice"] = s.UnlockPrice,
             ["minPlayersRequired"] = s.IsTourney ? 3 : 2, ["averageWaitTime"] = 10, ["playNowBrLow"] = s.MinBuyin, ["playNowBrHigh"] = s.MaxBuyin * 5,
-            ["tournamentStartingChips"] = s.IsTourney ? TourneyChips : 0, ["privateGameOption"] = 1, ["maxTablesForMultitable"] = 4,
+            ["tournamentStartingChips"] = s.IsTourney ? TourneyChips : 0, ["privateGameOption"] = 1, ["maxTablesForMultitable"] = s.Tutorial ? 0 : 4,
             ["prizeDistribution"] = Arr(s.Type == "SIT_N_GO_TOURNAMENT_SALOON" ? PrizeShares : new int[0], p => JsonValue.Create(s.MinBuyin * 3 * p / 100)),
             ["blindLevels"] = Arr(Enumerable.Range(0, s.IsTourney ? BlindLevels : 1), i => new JsonObject { ["smallBlind"] = s.Small << i, ["bigBlind"] = s.Big << i }),
             ["spinAndPlaySubConfig"] = Arr(s.Type == "SPIN_AND_PLAY_SALOON" ? new[] { 100, 500, 1000, 5000 } : new int[0],

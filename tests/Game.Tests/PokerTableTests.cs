@@ -141,6 +141,51 @@ namespace Game.Tests
             Assert.Equal(chips + (long)back, User.chips);
         }
 
+        // Switching tables (job 3) after the start's tutorial, whose table was the first poker session: the own seat shows the
+        // nickname and the top bar shows the switch buttons; a free one opens the area's saloon picker, whose saloon seats the
+        // player at a second table in another game, and the first table's button shows that table again.
+        [Fact]
+        public void AfterTheTutorialASwitchButtonOpensASecondTableThroughTheSaloonPicker()
+        {
+            Assert.False(Singleton<HintsController>.Instance.FirstTimePoker);
+            PokerController first = Join(Rookie);
+            Assert.True(GameSession.Until(() => Object.FindObjectsOfType<GUIElementPlayerInfo>().Any(b => b.nickname.text == User.nickname)), "own nickname");
+            TopBarComponent bar = Live<TopBarComponent>();
+            Assert.True(bar.TableSwitchButtons.activeSelf, "switch buttons");
+            TableSwitchButton free = bar.TableSwitchButtons.GetComponentsInChildren<TableSwitchButton>().Single(b => !b.IsActive);
+            bar.TableSwitchButtons.GetComponent<TablesSwitchComponent>().ButtonSwitchPressed(free.ButtonId);
+            string name = Localization.Get(PlayerNavigationController.Instance.GetLocationByUid(Rookie).languageKeyName);
+            ListObjectSaloon saloon = null;
+            Assert.True(GameSession.Until(() => (saloon = Object.FindObjectsOfType<ListObjectSaloon>().FirstOrDefault(o => o.NameLabel.text == name)) != null), "saloon picker");
+            saloon.SaloonPressed();
+            PokerController second = Object.FindObjectsOfType<PokerController>().Single(c => c != first);
+            Shown<SelectBuyinDialogComponent>("buy-in popup").OnPlay();
+            Seated(second);
+            Assert.Equal(new[] { first, second }, Singleton<PokerGamesController>.Instance.pokerGames.Values.OrderBy(c => c.viewId));
+            Assert.NotEqual(first.gameId, second.gameId);
+            Assert.Equal(second.viewId, Singleton<PokerGamesController>.Instance.GetActiveViewId());
+            bar.TableSwitchButtons.GetComponent<TablesSwitchComponent>().ButtonSwitchPressed(first.viewId);
+            Assert.Equal(first.viewId, Singleton<PokerGamesController>.Instance.GetActiveViewId());
+        }
+
+        // The exit popup's switch button (job 3) seats the player in another game of the same saloon.
+        [Fact]
+        public void TheExitPopupsSwitchSeatsThePlayerInAnotherGameOfTheSaloon()
+        {
+            PokerController pc = Join(Rookie);
+            Live<GUIButtonLeave>().ButtonPressed();
+            ExitSaloonComponent exit = Shown<ExitSaloonComponent>("exit popup");
+            Assert.True(exit.switchBtn.gameObject.activeSelf, "switch offered");
+            exit.OnSwitchFunction();
+            PokerController next = null;
+            Assert.True(GameSession.Until(() => (next = Object.FindObjectsOfType<PokerController>().FirstOrDefault(c => c != pc)) != null && pc == null), "the next table");
+            Shown<SelectBuyinDialogComponent>("buy-in popup").OnPlay();
+            Seated(next);
+            Assert.Equal(Rookie, next.uid);
+            Assert.NotEqual(pc.gameId, next.gameId);
+            Assert.True(Singleton<PokerGamesController>.Instance.playingPoker, "playing on, so no popup opens over the table");
+        }
+
         // The service with the decisions a player's buttons send:
         // raise, then call or check to the showdown; fold in the next hand.
         [Fact]
