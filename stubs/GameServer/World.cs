@@ -114,8 +114,8 @@ namespace GameServer
         readonly HashSet<(int, string)> openTables = new HashSet<(int, string)>();
         public void TableOpen(int userId, string game, bool open) { lock (openTables) if (open) openTables.Add((userId, game)); else openTables.Remove((userId, game)); }
         public bool AtTable(int userId, string game) { lock (openTables) return openTables.Contains((userId, game)); }
-        // The name a table shows for a user: the profile's nickname.
-        public string Nickname(int userId) { lock (this) return Users.TryGetValue(userId, out User u) ? u.Nickname : "Player " + userId; }
+        // The name a table shows for a user: the profile's nickname, null for an unknown user.
+        public string Nickname(int userId) { lock (this) return Users.TryGetValue(userId, out User u) ? u.Nickname : null; }
         // The Big Win event's dress code: hats with its tag.
         public static readonly int[] BigWinHats = { 101, 102 };
         public const int BigWinId = 1, BigWinHatTag = 20, BigWinCooldownTime = 600, BigWinSkipPrice = 5, BonusChips = 1000, BonusGold = 1, MaxDailyFreeGifts = 5;
