@@ -81,9 +81,10 @@ public class AchievementDialogueContainerComponent : PopupBase
                     //Check if the object is still alive
                     if (achievements[j].achievementObject == null)
                     {
-                        // The row object has been destroyed, so its entry is dropped. The next
-                        // line still dereferences the same index after the removal.
+                        // The row object has been destroyed, so its entry is dropped. A new row
+                        // is created for it below.
                         achievements.RemoveAt(j);
+                        break;
                     }
                     else
                     {
