@@ -34,6 +34,7 @@ public class AchievementInfoComponent : MonoBehaviour
     AchievementProgressBarComponent progressBarScript;
 
     bool updateHook = false;
+    AchievementData hookedData;
     bool isClaimingAchievement = false;
 
     bool isSocial;
@@ -74,6 +75,7 @@ public class AchievementInfoComponent : MonoBehaviour
         if (!updateHook)
         {
             achievementData.OnUpdate += UpdateInfo;
+            hookedData = achievementData;
             updateHook = true;
         }
         // A non-zero level image id takes priority over the achievement's image name.
@@ -272,6 +274,11 @@ public class AchievementInfoComponent : MonoBehaviour
         if (AchievementsController.HasInstance())
         {
             AchievementsController.Instance.OnClaimedAchievement -= OnClaimedAchievement;
+        }
+
+        if (updateHook && hookedData != null)
+        {
+            hookedData.OnUpdate -= UpdateInfo;
         }
     }
 }
