@@ -257,13 +257,15 @@ public class AchievementsController : Singleton<AchievementsController>
             int compare = b.progressPercentage.CompareTo(a.progressPercentage);
             if (b.progressPercentage == a.progressPercentage)
             {
+                int rank = 0;
                 List<ItemData> Items = ShopController.Instance.GetItems(b.GetItemRewards());
                 for (int i = 0; i < Items.Count; i++)
                 {
                     ItemData item = Items[i];
                     if (item.appearanceType != "UNKNOWN" && item.appearanceType != "")
                     {
-                        return 1;
+                        rank += 1;
+                        break;
                     }
                 }
 
@@ -273,9 +275,11 @@ public class AchievementsController : Singleton<AchievementsController>
                     ItemData item = Items[i];
                     if (item.appearanceType != "UNKNOWN" && item.appearanceType != "")
                     {
-                        return -1;
+                        rank -= 1;
+                        break;
                     }
                 }
+                return rank;
             }
             return compare;
         });
