@@ -49,6 +49,7 @@ public class EffectAmountLabel : MonoBehaviour
 		                             );
 		// Opacity is reset so updateFromValue starts from fully opaque on a reused label.
 		_textAlpha.a = 1f;
+		amountLabel.alpha = 1f;
 		Holoville.HOTween.HOTween.To( amountLabel, 1.9f,
 									  new Holoville.HOTween.TweenParms()
 		                              .Prop("color", new Color(1f, 1f, 1f, 0f))
