@@ -70,6 +70,7 @@ public class AmazonGameCircle : Singleton<AmazonGameCircle>
 		// Progress is a percentage: a target of 20 adds 100/20 = 5 per call, so 20 calls reach
 		// 100.
 		float num = achievementData.progress + 100 / (float)achievementTarget;
+		achievementData.progress = num;
 		AGSAchievementsClient.UpdateAchievementProgress(_key, num, 0);
 	}
 
@@ -130,8 +131,8 @@ public class AmazonGameCircle : Singleton<AmazonGameCircle>
 		}
 		else
 		{
-			// Replaces the cached list; progress values stay as fetched and are not updated after
-			// later increments.
+			// Replaces the cached list; progress values are then advanced locally by later
+			// increments.
 			this.mAchievementList = _response.achievements;
 			for (int i = 0; i < this.mAchievementList.Count; i++)
 			{
