@@ -274,7 +274,7 @@ public class BjCardsManager : MonoBehaviour
 			HOTween.From (handCards [i].card, 0.15f,
 			            new TweenParms ().Prop ("position", handCards [i].originPos)
 			            .Ease(EaseType.Linear)
-			            .OnComplete(combineDone, _handId));
+			            .OnComplete(combineDone, _handId, handCards));
 		}
 	}
 
@@ -290,7 +290,7 @@ public class BjCardsManager : MonoBehaviour
 			HOTween.From (handCards [i].card, 0.15f,
 				new TweenParms ().Prop ("position", handCards [i].originPos)
 				.Ease(EaseType.Linear)
-				.OnComplete(combineDone, 0));
+				.OnComplete(combineDone, 0, handCards));
 		}
 		mDealerCardsList.Clear ();
 	}
@@ -310,6 +310,7 @@ public class BjCardsManager : MonoBehaviour
 				}
 			}
 
+			handCards = (List<BjCards>)_data.parms [1];
 			sendToDealer(_handIds);
 		}
 	}
