@@ -414,7 +414,7 @@ public class BlackjackViewComponent : MonoBehaviour {
 		// Card 0 stays with hand1 and card 1 moves to hand2, then each hand gets a fresh second
 		// card.
 		mCardsManager.DoSplit(data.hand1.id, data.hand1.cards[0], 0, data.hand1.id);
-		mCardsManager.DoSplit(data.hand1.id, data.hand1.cards[1], 1, data.hand2.id);
+		mCardsManager.DoSplit(data.hand1.id, data.hand2.cards[0], 1, data.hand2.id);
 		mChipsManager.DoSplit(data.hand1.id);
 		mGUIManager.HideCardsInfo(data.hand1.id);
 		yield return new WaitForSeconds(0.5f);
