@@ -140,7 +140,10 @@ public class BuddyInfoComponent : MonoBehaviour
 						NGUITools.SetActive (GiftIcon, true);
 						NGUITools.SetActive (GiftSentIcon, false);
 				} else {
-						GiftSended ();
+						giftBg.color = giftSentColor;
+
+						NGUITools.SetActive (GiftIcon, false);
+						NGUITools.SetActive (GiftSentIcon, true);
 				}	
 
 		}
@@ -164,12 +167,17 @@ public class BuddyInfoComponent : MonoBehaviour
 				string lookupKeyName = "avatar_" + userData.userId;
 		
 				if (externalPictureUrl != string.Empty) {
+						Picture.mainTexture = null;
 						// Backslashes are stripped from the URL before loading; the result is
 						// cached under "avatar_" plus the user id.
 						ExternalImageLoader.Instance.LoadImageFromWWWOrCache (externalPictureUrl.Replace ("\\", string.Empty), delegate(Texture tex) {
 								// The row may be destroyed before the download finishes; Unity's
 								// overloaded null check catches that.
 								if (this == null) {
+										return;
+								}
+
+								if (lookupKeyName != "avatar_" + userData.userId) {
 										return;
 								}
 						
@@ -466,8 +474,7 @@ public class BuddyInfoComponent : MonoBehaviour
 		}
 	
 		/// <summary>
-		/// Also increments the daily total, so calling it from setupGift for a friend already
-		/// gifted counts again toward the limit.
+		/// Also increments the daily total; called only after GiftPressed sends a gift.
 		/// </summary>
 		private void GiftSended ()
 		{
