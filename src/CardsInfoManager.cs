@@ -51,6 +51,9 @@ public class CardsInfoManager : MonoBehaviour {
 
 	public void HideInfo(int _handIndex) {
 		CardsInfo cardsInfo = GetCardsInfo(_handIndex);
+		if(cardsInfo == null) {
+			return;
+		}
 		disableCardsInfo(cardsInfo);
 	}
 
