@@ -49,7 +49,9 @@ public class CardsStatusManager : MonoBehaviour {
 
 	public void HideStatus(int _handIndex) {
 		CardsStatus cardsStatus = GetCardsStataus(_handIndex);
-		disableCardsStatus(cardsStatus);
+		if(cardsStatus != null) {
+			disableCardsStatus(cardsStatus);
+		}
 	}
 
 	/// <summary>
