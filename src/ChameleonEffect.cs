@@ -102,7 +102,7 @@ public class ChameleonEffect : MonoBehaviour {
 			}
 
 			// Skipped during the win animation so the rising hue is not interrupted.
-			if(skeletonAnimation.AnimationName != onwinAnimationName)
+			if(skeletonAnimation.AnimationName != onwinAnimationName && nums.Count > 0)
 				currentvalue = nums[UnityEngine.Random.Range(0, nums.Count)];
 		}
 	}
