@@ -217,9 +217,9 @@ public class ChestRewardAnimation : PopupBase {
 				Debug.Log("leader_board_points:" + rd.value);
 				break;
 			default:
-				// Item rewards store the item id in value. GetItem's result is used without a null
-				// check here.
+				// Item rewards store the item id in value. Unknown item ids are not credited.
 				item = Singleton<ShopController>.Instance.GetItem((int)rd.value);
+				if (item == null) break;
 				Singleton<ShopController>.Instance.AddItemToInventory(item.itemId);
 				Singleton<ShopController>.Instance.RegisterItemCollected("Chest_" + config.prizeOrigin,item);
 				Singleton<UserGameInfo>.Instance.AddGolChipsXp(0, 0, 0, new List<int>(){(int)rd.value}, new Vector3(0.5f, 0.5f, 0));
@@ -356,7 +356,7 @@ public class ChestRewardAnimation : PopupBase {
 				ItemData itemData = Singleton<ShopController>.Instance.GetItem((int)rd.value);
 
 				// Unknown item id: unlock and stop. rd already holds this reward, so the next tap
-				// still credits it through ConsumeReward.
+				// passes it to ConsumeReward, which skips unknown ids.
 				if (itemData == null)
 				{
 					Debug.LogError("Couldnt find item with id :" + rd.value);
