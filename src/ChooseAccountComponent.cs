@@ -77,6 +77,7 @@ public class ChooseAccountComponent : PopupBase {
 		}
 
 		// Unsubscribed in HandleProfilesList, so each request is handled only once.
+		ExternalCommunicator.Instance.userService.OnUserProfilesReceived -= HandleProfilesList;
 		ExternalCommunicator.Instance.userService.OnUserProfilesReceived += HandleProfilesList;
 		ExternalCommunicator.Instance.userService.GetProfiles(null, tokens);
 		
