@@ -16,10 +16,19 @@ public class ClaimCouponPopup : PopupBase
 	private void Awake()
 	{
 		mLoadingIndicor = GetComponent<LoadingIndicator>();
-		// The handlers are added in Awake and never removed here, so they stay on the controller
-		// after this popup is destroyed.
+		// The handlers are added in Awake and removed in OnDestroy, so they do not stay on the
+		// controller after this popup is destroyed.
 		Singleton<CouponController>.Instance.OnRedeemSucces += OnRedeemSucces;
 		Singleton<CouponController>.Instance.OnRedeemFailed += OnRedeemFailed;
+	}
+	
+	private void OnDestroy()
+	{
+		if (Singleton<CouponController>.HasInstance())
+		{
+			Singleton<CouponController>.Instance.OnRedeemSucces -= OnRedeemSucces;
+			Singleton<CouponController>.Instance.OnRedeemFailed -= OnRedeemFailed;
+		}
 	}
 
 	#endregion
