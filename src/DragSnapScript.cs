@@ -88,7 +88,7 @@ public class DragSnapScript : MonoBehaviour
 			this.mDragNewPos = this.mCamera.ScreenToWorldPoint(Input.mousePosition);
 			float num = this.mDragNewPos.x - this.mDragPos.x;
 			this.mDragPos = this.mDragNewPos;
-			this.mDragTarget.position = new Vector3(this.mDragTarget.position.x + num, this.mDragTarget.position.z, this.mDragTarget.position.z);
+			this.mDragTarget.position = new Vector3(this.mDragTarget.position.x + num, this.mDragTarget.position.y, this.mDragTarget.position.z);
 		}
 	}
 
