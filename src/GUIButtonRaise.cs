@@ -48,13 +48,13 @@ public class GUIButtonRaise : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Slider ends are fixed: 0 always gives minRaise and 1 always gives the whole stack; between
+	/// Slider ends are fixed: 0 gives minRaise, at most the whole stack, and 1 gives the whole stack; between
 	/// them the value snaps to a precomputed step.
 	/// </summary>
 	public void ChangeValue ()
 	{
 		if (Slider.value == 0) {
-			raiseAmount = minRaise;
+			raiseAmount = Math.Min(minRaise, chipAmount);
 		} else if (Slider.value == 1) {
 			raiseAmount = chipAmount;
 		} else {
@@ -120,7 +120,7 @@ public class GUIButtonRaise : MonoBehaviour
 	/// gives 100 + 0.5 * 400 = 300.
 	/// </summary>
 	private int GetPotRaiseAmount(float factor) {
-		return Mathf.RoundToInt(callAmount + (factor * (callAmount + potAmount)));
+		return (int)Math.Min(Math.Max(Mathf.RoundToInt(callAmount + (factor * (callAmount + potAmount))), minRaise), chipAmount);
 	}
 
 	public void ButtonPressed()
