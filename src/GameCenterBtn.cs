@@ -49,6 +49,14 @@ public class GameCenterBtn : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		GPGManager.authenticationSucceededEvent -= GPGManager_authenticationSucceededEvent;
+		GPGManager.authenticationFailedEvent -= GPGManager_authenticationFailedEvent;
+		if(openQuestleaderboard && Singleton<TopBarController>.HasInstance())
+			Singleton<TopBarController>.Instance.OnAchievementUpdateEvent -= UpdateIcon;
+	}
+
 	public void UpdateIcon(int count)
 	{
 		// The count shown comes from AchievementsController, not from the argument.
