@@ -172,6 +172,7 @@ public class HintBase : PopupBase
 			          .Loops(-1, LoopType.Yoyo));
 		}
 
+		mTimer = 0;
 		mIsActive = true;
 	}
 	
