@@ -42,6 +42,7 @@ public class InventoryCharacterComponent : MonoBehaviour
 		else
 		{
 			// Unknown item ids fall back to the hat with id 0x59.
+			this.hasAnimatedHat = false;
 			this.SetStandardHat(0x59);
 		}
 	}
