@@ -353,9 +353,16 @@ public class InventoryDialogueContainerComponent : PopupBase
 					this.selectedPin = itemInfo;
 				}
 				itemInfo.itemObject = NGUITools.AddChild(this.PinGrid.gameObject, this.PinInfo);
-				// This path can create the -1 row through UpdateInfo with the sentinel data;
+				// This path can create the -1 row through SetNoButton;
 				// addEmptyButton then finds it and adds no second one.
-				itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.pinInvList[k], flag2, null);
+				if (itemInfo.itemId == -1)
+				{
+					itemInfo.itemObject.GetComponent<InventoryItemComponent>().SetNoButton(flag2);
+				}
+				else
+				{
+					itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.pinInvList[k], flag2, null);
+				}
 				this.pins.Add(itemInfo);
 			}
 		}
