@@ -49,7 +49,7 @@ public class InviteFriendsColumComponent : InfiniteItemBehavior
                                                                         {
 			// The row may be destroyed before the image arrives; Unity's null check on this stops
 			// writes to a dead object.
-			if (this == null)
+			if (this == null || data != _data)
 				return;
 			
             if (tex != null)
