@@ -156,11 +156,10 @@ public class InviteFriendsComponent : PopupBase
 	{
 		// Loop trough data. Get all selected objects' facebook id and
 		// send the invites to them.
-		List<InviteFriendColumData> data = populator.dataList;
+		List<InviteFriendColumData> data = fList ?? populator.dataList;
 		
 		List<string> facebookIds = new List<string>();
-		// Reads the populator's current list, so after a search only the filtered friends can be
-		// invited.
+		// Reads the full friend list, so selected friends hidden by a search are invited too.
 		for (int i = 0; i < data.Count; i++)
 		{
 			InviteFriendColumData d = data[i];
