@@ -188,7 +188,7 @@ public class ItemCurrency : MonoBehaviour
 				// This is the amount the price would buy at the starting rate. With a start price
 				// of 0.99, a start amount of 1000 and a price of "4.99", floor(5.04) × 1000 =
 				// 5000. An amount of 6000 then gives 20%. A raw 23% would show as 20.
-				int amount = Mathf.FloorToInt(float.Parse(mPackageData.dollarPrice) / startPrice) * startAmount;
+				int amount = Mathf.FloorToInt(float.Parse(mPackageData.dollarPrice, System.Globalization.CultureInfo.InvariantCulture) / startPrice) * startAmount;
 					freepercent = Mathf.FloorToInt(((mAmount - amount) / (float)amount) * 100.0f);
 					freepercent = Mathf.FloorToInt((int)(freepercent / 5)) * 5;
 					
