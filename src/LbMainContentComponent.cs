@@ -124,11 +124,12 @@ public class LbMainContentComponent : MonoBehaviour {
     }
 
     /// <summary>
-    /// Keeps the current type data but swaps the list; mIsBigWin is cleared by reset() and not set
-    /// again here, so a big-win board refreshes in the normal layout.
+    /// Keeps the current type data but swaps the list; mIsBigWin is cleared by reset() and set
+    /// again from the stored prize list, so a big-win board keeps its layout.
     /// </summary>
     public void ShowFriendsOnly(bool _toggle) {
         reset();
+        mIsBigWin = mBigWinData.Count != 0;
 
         if (_toggle) {
             mPlayerData = mTypeData.friendList;
