@@ -19,8 +19,13 @@ public class LbResultBigWin : MonoBehaviour {
 
 
     private void Awake() {
-        // Subscribed on Awake with no matching unsubscribe in this class.
+        // Subscribed on Awake and unsubscribed on destroy.
         Singleton<ExternalCommunicator>.Instance.notificationService.OnNotficationRewardClaimed += OnRewardClaimed;
+    }
+
+    private void OnDestroy() {
+        if (Singleton<ExternalCommunicator>.HasInstance())
+            Singleton<ExternalCommunicator>.Instance.notificationService.OnNotficationRewardClaimed -= OnRewardClaimed;
     }
 
     public void SetResults(Notification _notification) {
@@ -89,5 +94,7 @@ public class LbResultBigWin : MonoBehaviour {
         // Credits the locally stored amounts, with the effect starting at viewport centre (0.5,
         // 0.5).
         Singleton<UserGameInfo>.Instance.AddGolChipsXp(_goldAmount, _chipsAmount, 0, null, new Vector3(0.5f, 0.5f, 0f), string.Empty);
+        _goldAmount = 0;
+        _chipsAmount = 0;
     }
 }
