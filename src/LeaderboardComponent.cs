@@ -69,14 +69,22 @@ public class LeaderboardComponent : PopupBase
     }
 
     /// <summary>
-    /// The bottom bar shows the selected area's types, but the opened type id comes from the first
-    /// category's first type.
+    /// The bottom bar shows the selected area's types, and the selected area's first type is
+    /// opened.
     /// </summary>
     void openCategory(int _catId)
     {
         mSelectedCatId = _catId;
         SideBarComponent.SetActiveButton(_catId);
         BottomBarComponent.InitBottomBar(Singleton<LeaderboardController>.Instance.GetTypeList(_catId));
+        foreach (LbCatData catData in mLbData.categoryList)
+        {
+            if (catData.areaId == _catId && catData.typeList.Count > 0)
+            {
+                openType(catData.typeList[0].typeId);
+                return;
+            }
+        }
         openType(mLbData.categoryList[0].typeList[0].typeId);
     }
 
