@@ -53,6 +53,8 @@ public class LoadingIndicator : MonoBehaviour
 
     private int mCallId = -1;
 
+    private Vector3 mAppliedOffset = Vector3.zero;
+
     void Awake()
     {
         // The prefab is cloned per indicator; Awake hides it and all its parts until StartLoading
@@ -230,6 +232,7 @@ public class LoadingIndicator : MonoBehaviour
         if (ObjectToEnable != null && TakeObjectPosition)
         {
             mIndicator.position = ObjectToEnable.transform.position;
+            mAppliedOffset = Vector3.zero;
 
             // Because it is possible the 'icon' is levaing behind an element in the loader scene, we must determine and set an appropriate depth
             if (ObjectToEnable.GetComponent<UIWidget>() != null)
@@ -248,9 +251,10 @@ public class LoadingIndicator : MonoBehaviour
                 Debug.LogError("The object this indicator should replace has no widget (depth cannot be set).");
             }
         }
-        // Offset is added to the current local position, so repeated starts without
-        // TakeObjectPosition accumulate it.
-        mIndicator.localPosition = mIndicator.localPosition + Offset;
+        // Offset replaces the one applied by the previous start, so repeated starts without
+        // TakeObjectPosition do not accumulate it.
+        mIndicator.localPosition = mIndicator.localPosition - mAppliedOffset + Offset;
+        mAppliedOffset = Offset;
     }
 
     private void Update()
