@@ -21,15 +21,16 @@ public class MiniCharacterComponent : MonoBehaviour
 	private SpriteRenderer			currentRenderer;
 
 	/// <summary>
-	/// Adds the end destination to the shared route's node list on every call, so reused routes
-	/// grow longer with each character.
+	/// Adds the end destination to the shared route's node list once, unless it is already the
+	/// last node.
 	/// </summary>
 	public void Initialise(MiniCharacterModel _model, MiniCharacterManager _manager, bool prewarm)
 	{
 		model						= _model;
 		
 		//Cache the end destination for the character to be sorted.
-		model.route.nodeList.Add(model.route.endDestination.name);
+		if (model.route.nodeList.Count == 0 || model.route.nodeList[model.route.nodeList.Count - 1] != model.route.endDestination.name)
+			model.route.nodeList.Add(model.route.endDestination.name);
 		characterManager			= _manager;
 		
 		// A prewarmed character starts at a random node so the map looks busy from the first
