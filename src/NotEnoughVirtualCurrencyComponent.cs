@@ -146,7 +146,7 @@ public class NotEnoughVirtualCurrencyComponent : PopupBase
     public void ClosePressed()
     {
         Singleton<ShopController>.Instance.OnNotEnougeVirtualCurrencyDialogClosed();
-        Close();
+        base.Close(true);
     }
 
     /// <summary>
