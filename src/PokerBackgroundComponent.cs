@@ -62,7 +62,7 @@ public class PokerBackgroundComponent: MonoBehaviour {
         }
         if (overlayLeft != null)
         {
-            adjustPos = Camera.main.ViewportToWorldPoint(new Vector3(-0.5f, 0.46f, 0));
+            adjustPos = Camera.main.ViewportToWorldPoint(new Vector3(-0.05f, 0.46f, 0));
             adjustPos.z = 0;
             this.overlayLeft.position = adjustPos;
             this.overlayLeft.GetComponent<Renderer>().sortingOrder = 1;
