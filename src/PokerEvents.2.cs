@@ -119,9 +119,9 @@ public class PokerCardsData
             ParseError("min_bet");
 
 
-        // The value is truncated before it is stored in a float, so 1.7 becomes 1.
+        // The value is stored as sent, so fractional times such as 1.7 are kept.
         if (_data.HasField("animationTime"))
-            animationTime = (int)_data["animationTime"].n;
+            animationTime = (float)_data["animationTime"].n;
         else
             ParseError("animationTime");
 
