@@ -426,8 +426,8 @@ public class PokerGamesController : Singleton<PokerGamesController>
 
         if (_viewId == 1 && !_noView)
         {
-            // This needs the active view id to be in pokerGames.
-            int areaId = Singleton<PokerGamesController>.Instance.pokerGames[Singleton<PokerGamesController>.Instance.GetActiveViewId()].location.pokerTemplate.areaId;
+            // The area id is taken from the location being joined.
+            int areaId = location.pokerTemplate.areaId;
             if (screens > 1 && location.pokerTemplate.maxTablesForMultitable > 0)
             {
                 //exclude locations by areaId
