@@ -62,7 +62,7 @@ public class PokerRoomData
             ParseError("seatIndex");
         }
 
-        // If initRoomData is absent, roomData stays null and the next HasField call throws, so
+        // If initRoomData is absent, everything past this point keeps its initial value, so
         // nothing past this point can be parsed without it.
         if (_data.HasField("initRoomData"))
         {
@@ -71,6 +71,8 @@ public class PokerRoomData
         else
         {
             ParseError("initRoomData");
+            playersToSetOnTable = new List<PokerPlayer>();
+            return;
         }
 
         if (roomData.HasField("setPlayerInTurnIndex"))
