@@ -1362,6 +1362,7 @@ public class PokerViewComponent : MonoBehaviour
 		// mapping and the GUI are not ready yet.
 		if(inited == false)
 		{
+			pokerController.actionFinished();
 			return;
 		}
 
@@ -1700,11 +1701,15 @@ public class PokerViewComponent : MonoBehaviour
         pokerController.OnPlayerChatRecieved -= HandleOnPlayerChatRecieved;
         pokerController.OnPublicNotificationReceived -= OnPublicNotificationReceived;
         pokerController.OnPlayerIsAway -= HandleOnPlayerIsAway;
+        pokerController.OnPlayerIsBack -= HandleOnPlayerIsBack;
         pokerController.OnRebuyActivated -= HandleOnRebuyActivated;
+        pokerController.OnGainedXp -= HandleOnGainedXp;
+        pokerController.OnNewHandStarted -= HandleOnNewHandStarted;
         pokerController.OnBigWinEventFinished -= HandleOnBigWinEventFinished;
         pokerController.OnMaintenanceMode -= HandleOnMaintenanceMode;
 		pokerController.OnConsumableUpdate -= HandleOnConsumableUpdate;
 		pokerController.OnProcessAppearanceChanged -= HandleProcessAppearanceChanged;
+		pokerController.OnConnectionFailed -= OnConnectionFailed;
     }
 
 	internal void fakeChat(ChatMessageData data)
