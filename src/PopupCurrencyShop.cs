@@ -86,9 +86,16 @@ public class PopupCurrencyShop : PopupBase
 
 		if (Grid != null)
 		{
-			// The old grid is destroyed and the pool list is emptied, so every item is created
-			// again under the new grid.
+			// The old grid and the pooled items are destroyed and the pool list is emptied, so
+			// every item is created again under the new grid.
 			Destroy(Grid.gameObject);
+			for (int i = 0; i < mItemList.Count; i++)
+			{
+				if (mItemList[i] != null)
+				{
+					Destroy(mItemList[i]);
+				}
+			}
 			mItemList.Clear();
 		}
 
