@@ -395,6 +395,15 @@ public class WatchVideoComponent : MonoBehaviour
 		Singleton<FreeCurrencyController>.Instance.onAdsAvailableStateChanged += checkStatus;
 	}
 
+	private void OnDestroy()
+	{
+		if (Singleton<FreeCurrencyController>.HasInstance())
+		{
+			Singleton<FreeCurrencyController>.Instance.onAddWatchedAndVerified -= OnWatchingComplete;
+			Singleton<FreeCurrencyController>.Instance.onAdsAvailableStateChanged -= checkStatus;
+		}
+	}
+
 	private void ToggleStatus(bool available)
 	{
 		if (available)
