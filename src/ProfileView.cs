@@ -101,8 +101,7 @@ public class ProfileView : PopupBase
 
 	void Awake()
 	{
-		// Only OnNameChanged is unsubscribed in OnDestroy; these three stay attached to the
-		// singletons after the view is destroyed.
+		// All four handlers are unsubscribed in OnDestroy.
 		Singleton<ProfileController>.Instance.OnRequestSuccess += OnRequestSucces;	
 		Singleton<ProfileController>.Instance.OnFriendsListUpdated += OnFriendsListUpdated;
 
@@ -513,7 +512,7 @@ public class ProfileView : PopupBase
 			{
 				// Unity's overloaded == is true for a destroyed view, so a late image load does
 				// nothing.
-				if ( this == null )
+				if ( this == null || userID != userId )
 					return;
 				if (tex != null)
 				{
@@ -552,6 +551,13 @@ public class ProfileView : PopupBase
 	{
 		if ( Singleton<UserGameInfo>.HasInstance()) {
 			Singleton<UserGameInfo>.Instance.OnNameChanged -= HandleChangeCharacter;
+		}
+		if ( Singleton<ProfileController>.HasInstance()) {
+			Singleton<ProfileController>.Instance.OnRequestSuccess -= OnRequestSucces;
+			Singleton<ProfileController>.Instance.OnFriendsListUpdated -= OnFriendsListUpdated;
+		}
+		if ( Singleton<PlayerStatusController>.HasInstance()) {
+			Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged -= SetPlayerStatus;
 		}
 	}
 	public void OnReportUserName()
