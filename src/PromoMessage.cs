@@ -180,9 +180,9 @@ public class PromoMessage:PopupBase
 			transform.localPosition = new Vector3(0,-40,1);
 		}
 
-		// The asset bundle lookup is skipped when the same image is already cached. resetInfo has
-		// cleared texture, though, so that path still falls through to the URL load.
-		if(cachedImageId != promoMessageData.promoImageId)
+		// resetInfo has cleared texture, so the asset bundle is looked up on every show; an image
+		// missing from the bundle falls through to the URL load below.
+		if(cachedImageId != promoMessageData.promoImageId || texture == null)
 		{
 			texture = AssetBundleController.GetAsset<Texture>(promoMessageData.promoImageId.ToString(), new string[] { "ex_assets/Promos/" });
 		}
