@@ -219,7 +219,7 @@ public class PromoMessageData {
             packages = new List<string>();
 
             List<JSONObject> list = data["packages"].list;
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; list != null && i < list.Count; i++)
             {
                 string tmp = list[i].str;
                 packages.Add(tmp);
