@@ -66,6 +66,19 @@ public class SaleIndicatorComponent : MonoBehaviour
         Singleton<ShopController>.Instance.OnSpecialOfferEnded += OnSpecialOfferEnded;
     }
 
+    private void OnDestroy()
+    {
+        if (Singleton<ShopController>.HasInstance())
+        {
+            Singleton<ShopController>.Instance.OnItemsUpdated -= OnItemDataRecieved;
+            Singleton<ShopController>.Instance.OnShopClosedEvent -= TryShowing;
+            Singleton<ShopController>.Instance.OnSpecialOfferTriggered -= OnSpecialOfferTriggerd;
+            Singleton<ShopController>.Instance.OnSpecialOfferEnded -= OnSpecialOfferEnded;
+        }
+        if (Singleton<PromoMessageController>.HasInstance())
+            Singleton<PromoMessageController>.Instance.OnPromoMessageClosed -= CheckPromoMessageToShow;
+    }
+
     private void OnSpecialOfferEnded()
     {
         TryShowing();
