@@ -102,8 +102,9 @@ public class SaloonInfoBigWinPopup : MonoBehaviour {
 		{
 			MessageLabel.text = Singleton<LocalizationController>.Instance.Localize(MessageLabel,"bigwinenter_subtitle_update");
 
-			// A handler is added to the timer on every Init. Each call to Init adds one more
-			// OnTimeZero subscription.
+			// The timer handler is removed before it is added, so repeated Init calls keep a
+			// single OnTimeZero subscription.
+			StartsTimeLabel.GetComponent<LocationTimer>().OnTimeZero -= OnTimeZero;
 			StartsTimeLabel.GetComponent<LocationTimer>().OnTimeZero += OnTimeZero;
 			StartsTimeLabel.GetComponent<LocationTimer>().StarTimer(Singleton<BigWinEventController>.Instance.GetBigWinTimeLeft(mBigWinId));
 			// Paid-entry events show the maximum buy-in plus the fee, for example "10K + 1K".
