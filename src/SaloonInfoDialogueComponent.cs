@@ -243,8 +243,9 @@ public class SaloonInfoDialogueComponent : MonoBehaviour
 					//"A new tournament has just started. Buy-in for this event is shown below. Good luck and have fun!";
 					subtitleLabel.text = Singleton<LocalizationController>.Instance.Localize(subtitleLabel, "bigwinenter_subtitle");
 					
-					// Adds OnTimeZero to the timer each time Init reaches this branch, and Init
-					// runs again after each data update.
+					// Removes any earlier OnTimeZero before adding it again, because Init runs
+					// again after each data update.
+					content2InfoLabel1.GetComponent<LocationTimer>().OnTimeZero -= OnTimeZero;
 					content2InfoLabel1.GetComponent<LocationTimer>().OnTimeZero += OnTimeZero;
 					content2InfoLabel1.GetComponent<LocationTimer>().StarTimer(Singleton<BigWinEventController>.Instance.GetBigWinTimeLeft(bigWinId));
 
