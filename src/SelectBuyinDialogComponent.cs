@@ -203,7 +203,8 @@ public class SelectBuyinDialogComponent : MonoBehaviour
         // of one step.
         double getValue = slider.value * (slider.numberOfSteps - 1);
 
-        selectedBuyin = (float)(minBuyinValue + getValue * System.Math.Round((diffBuyIn / (slider.numberOfSteps - 1))));
+        double stepSize = slider.numberOfSteps > 1 ? System.Math.Round((diffBuyIn / (slider.numberOfSteps - 1))) : 0;
+        selectedBuyin = (float)(minBuyinValue + getValue * stepSize);
 
         selectedBuyinLabel.text = UITools.StringFormatCurrency(selectedBuyin);
 
