@@ -26,6 +26,7 @@ public class SelectLanguageDialogueComponent : PopupBase
         }
         else
         {
+            SelectedLanguageKey = Localization.language;
             createLanguageList();
             mInited = true;
         }        
