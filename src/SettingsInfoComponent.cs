@@ -408,5 +408,13 @@ public class SettingsInfoComponent : MonoBehaviour
         {
             Singleton<UserGameInfo>.Instance.OnLanguageChanged -= updateLanguage;
         }
+        if (Singleton<ApplicationManager>.HasInstance())
+        {
+            Singleton<ApplicationManager>.Instance.OnChatDisabledOption -= OnChatDisabledOptionChanged;
+        }
+        if (Singleton<ReferralController>.HasInstance())
+        {
+            Singleton<ReferralController>.Instance.OnReferralActivated -= OnReferralActivated;
+        }
     }
 }
