@@ -406,8 +406,8 @@ public class ShopInfoItem : MonoBehaviour
         }
         else
         {
-            // The popup is given the list price even when the sale price was checked.
-            object[] arguments = new object[] { itemData.itemId, itemData.shopPriceValue, itemData.languageKeyName };
+            // The popup is given the same price that was checked.
+            object[] arguments = new object[] { itemData.itemId, newMinusOldChipPrice, itemData.languageKeyName };
             Singleton<PopupManager>.Instance.AddToQueue("ConfirmationPopup", arguments, true, "default");
         }
     }
@@ -431,7 +431,7 @@ public class ShopInfoItem : MonoBehaviour
         }
         else
         {
-            object[] arguments = new object[] { itemData.itemId, itemData.shopPriceValue, itemData.languageKeyName };
+            object[] arguments = new object[] { itemData.itemId, newMinusOldChipPrice, itemData.languageKeyName };
             Singleton<PopupManager>.Instance.AddToQueue("ConfirmationPopup", arguments, true, "default");
         }
     }
