@@ -67,6 +67,7 @@ public class SitNGoPopupComponent : MonoBehaviour
 	private string badgeType;
 	private Location location;
 	private SitNGoResultData resultData;
+	private bool isRelocalizing;
 
 	private Dictionary<string, string> badgeToLangKey = new Dictionary<string, string>() {
 		{ "HORSE_SHOE", string.Empty },
@@ -307,9 +308,11 @@ public class SitNGoPopupComponent : MonoBehaviour
 		else
 		{
 			// Leaving the room while the result view is up routes through OnExit, which also
-			// closes this popup.
-			Singleton<PokerEventHandler>.Instance.GetPokerEvents (transform.root.GetInstanceID ()).OnLeaveRoom += OnExit;
-			Singleton<AnalyticsHandler>.Instance.DeltaTournamentFinished(location.pokerTemplate.badge, location.type.ToString(), location.name, location.uid, data.place, data.tournamentDuration);
+			// closes this popup. A redraw for a language change subscribes and reports nothing again.
+			if (!isRelocalizing)
+				Singleton<PokerEventHandler>.Instance.GetPokerEvents (transform.root.GetInstanceID ()).OnLeaveRoom += OnExit;
+			if (!isRelocalizing)
+				Singleton<AnalyticsHandler>.Instance.DeltaTournamentFinished(location.pokerTemplate.badge, location.type.ToString(), location.name, location.uid, data.place, data.tournamentDuration);
 			NGUITools.SetActive (unlockedContentHolder, true);
 
 			resultData = data;
@@ -320,9 +323,10 @@ public class SitNGoPopupComponent : MonoBehaviour
 
 			if (data.place == 0)
 			{
-				Singleton<AchievementsController>.Instance.IncrementGPEvent("ACHIEVEMENT_ID_FIRST_PLACE", 1);
+				if (!isRelocalizing)
+					Singleton<AchievementsController>.Instance.IncrementGPEvent("ACHIEVEMENT_ID_FIRST_PLACE", 1);
 
-				if (location.uid == "r1a2l1") {
+				if (location.uid == "r1a2l1" && !isRelocalizing) {
 					Singleton<AchievementsController>.Instance.IncrementGPEvent("ACHIEVEMENT_ID_FIRST_PLACE_LOW", 1);
 				}
 
@@ -334,14 +338,15 @@ public class SitNGoPopupComponent : MonoBehaviour
 
 				txtTitleLabel.fontSize = 97;
 
-				// The prize is credited here on every Init with result data; updateLanguage calls
-				// Init again with the same data. The long prize is cast to int, so values above
+				// The prize is credited on Init with result data, but not when updateLanguage
+				// redraws the same data. The long prize is cast to int, so values above
 				// int.MaxValue wrap.
-				Singleton<UserGameInfo>.Instance.AddGolChipsXp (0, (int)firstPrize, 0, null, NGUITools.FindCameraForLayer (txtFirstPlaceGreyPrizeMoney.gameObject.layer).WorldToViewportPoint (txtFirstPlaceGreyPrizeMoney.transform.position));
+				if (!isRelocalizing)
+					Singleton<UserGameInfo>.Instance.AddGolChipsXp (0, (int)firstPrize, 0, null, NGUITools.FindCameraForLayer (txtFirstPlaceGreyPrizeMoney.gameObject.layer).WorldToViewportPoint (txtFirstPlaceGreyPrizeMoney.transform.position));
 
 				// Progress is incremented before the badge display below reads the level, so a
 				// badge just won already shows as won.
-				if (data.badgeProgressionMade) {
+				if (data.badgeProgressionMade && !isRelocalizing) {
 						BadgeLevel levelWon = Singleton<BadgeController>.Instance.incrementBadgeLevelProgression (badgeType);
 				
 						if (levelWon != null) {
@@ -355,7 +360,8 @@ public class SitNGoPopupComponent : MonoBehaviour
 				txtFirstPlaceGreyPrizeMoney.text = "$" + string.Format ("{0:n0}", firstPrize);
 				txtSecondPlaceWonChips.text = "$" + string.Format ("{0:n0}", secondPrize);
 
-				Singleton<UserGameInfo>.Instance.AddGolChipsXp (0, (int)secondPrize, 0, null, NGUITools.FindCameraForLayer (txtFirstPlaceGreyPrizeMoney.gameObject.layer).WorldToViewportPoint (txtFirstPlaceGreyPrizeMoney.transform.position));
+				if (!isRelocalizing)
+					Singleton<UserGameInfo>.Instance.AddGolChipsXp (0, (int)secondPrize, 0, null, NGUITools.FindCameraForLayer (txtFirstPlaceGreyPrizeMoney.gameObject.layer).WorldToViewportPoint (txtFirstPlaceGreyPrizeMoney.transform.position));
 			}
 			else
 			{
@@ -365,7 +371,8 @@ public class SitNGoPopupComponent : MonoBehaviour
 				setLobyInfo (firstPrize, secondPrize);
 
 				// Finishing third or lower counts as losing the full maximum buy-in.
-				Singleton<PlayerNavigationController>.Instance.CheckRevengePopup(location.maxBuyin, -location.maxBuyin);
+				if (!isRelocalizing)
+					Singleton<PlayerNavigationController>.Instance.CheckRevengePopup(location.maxBuyin, -location.maxBuyin);
 			}
 		}
 
@@ -447,7 +454,15 @@ public class SitNGoPopupComponent : MonoBehaviour
 			return;
 		}
 
-		Init (resultData, location);
+		isRelocalizing = true;
+		try
+		{
+			Init (resultData, location);
+		}
+		finally
+		{
+			isRelocalizing = false;
+		}
 	}
 
 	private void unlockBought(int _callId, JSONObject data)
