@@ -77,11 +77,11 @@ public class SpinAndPlaySpinData
 
     private void ParseDict(JSONObject _data)
     {
-        // Truncated through int before widening to double, so a fractional prize loses its
-        // fractional part, and a value beyond the int range does not survive the cast.
+        // Read directly into the double field, so a fractional prize keeps its fractional
+        // part and a value beyond the int range is not cut down.
         if (_data.HasField("prize"))
         {
-            prize = (int)_data["prize"].n;
+            prize = _data["prize"].n;
         }
         else
         {
