@@ -151,7 +151,8 @@ public class SpinningWheelComponent : PopupBase
         
         toggleLoader(true);
 
-        // Notification popups stay held until onGiveChips releases them.
+        // Notification popups stay held until onGiveChips releases them, or until an empty prize
+        // pool closes the popup.
         Singleton<NotificationsController>.Instance.HoldNotificationPopup(true);
 
         // Close removes this handler again; CustomStart is guarded by mOpen, so it is added once
@@ -189,6 +190,7 @@ public class SpinningWheelComponent : PopupBase
         // goes through.
         if (mPrizePool.Count == 0)
         {
+            Singleton<NotificationsController>.Instance.HoldNotificationPopup(false);
             Close(true);
             return;
         }
