@@ -30,11 +30,11 @@ public class SplashIcon : MonoBehaviour
     else
       this.particles.SetActive(false);
     // Kills any tweens left from a previous use of this pooled splash.
-    HOTween.Kill((object) ((Component) this).gameObject);
+    HOTween.Kill((object) ((Component) this).gameObject.transform);
     HOTween.To((object) ((Component) this).gameObject.transform, 0.2f, new TweenParms().Prop("localScale", (object) new Vector3(4f * scale, 4f * scale, 1f)).Ease(EaseType.EaseOutCubic));
     Vector3 eulerAngles = ((Component) this).gameObject.transform.rotation.eulerAngles;
     eulerAngles.z += 144f;
-    HOTween.To((object) ((Component) this).gameObject.transform.rotation, 0.6f * durationFactor, new TweenParms().Prop("eulerAngles", (object) eulerAngles).Ease(EaseType.Linear).OnComplete(new Holoville.HOTween.Core.TweenDelegate.TweenCallback(this.OnTweenComplete)));
+    HOTween.To((object) ((Component) this).gameObject.transform, 0.6f * durationFactor, new TweenParms().Prop("eulerAngles", (object) eulerAngles).Ease(EaseType.Linear).OnComplete(new Holoville.HOTween.Core.TweenDelegate.TweenCallback(this.OnTweenComplete)));
   }
 
   public float GetLaunchTime()
