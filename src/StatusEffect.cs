@@ -33,6 +33,12 @@ public class StatusEffect : MonoBehaviour
     NGUITools.SetActive(((Component) this).gameObject, false);
   }
 
+  private void OnDestroy()
+  {
+    if (Singleton<PlayerStatusController>.HasInstance())
+      Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged -= new System.Action<PlayerStatusInfo, bool>(this.InitStatusChanged);
+  }
+
   private void InitStatusChanged(PlayerStatusInfo psi, bool higher)
   {
     if (!higher)
