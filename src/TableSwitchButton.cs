@@ -143,7 +143,7 @@ public class TableSwitchButton : MonoBehaviour
             mTurnTime = _turnTime;
         }
         // Stops a running punch and restores scale once the flag is hidden.
-        if (!_toggle && mCanBlink)
+        if (!_toggle)
         {
             mCanBlink = false;
             iTween.Stop(ExclamationMark.gameObject);
@@ -186,11 +186,8 @@ public class TableSwitchButton : MonoBehaviour
 			Singleton<PokerEventHandler>.Instance.GetPokerEventsWithViewId(ButtonId).OnPlayerFolded -= showFold;
         }
 
-        if (mCanBlink)
-        {
-            mCanBlink = false;
-            iTween.Stop(ExclamationMark.gameObject);
-            this.transform.localScale = Vector3.one;
-        }
+        mCanBlink = false;
+        iTween.Stop(ExclamationMark.gameObject);
+        this.transform.localScale = Vector3.one;
     }
 }
