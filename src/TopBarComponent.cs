@@ -138,10 +138,10 @@ public class TopBarComponent : MonoBehaviour
         Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += HideConnectionBar;
 
         // A table hides the general buttons; back on the map they show again.
-        Singleton<PokerGamesController>.Instance.OnPokerStarted += delegate { ShowGeneralUIButtons(false); };
-        Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(Singleton<PokerGamesController>.Instance.pokerGames.Count == 0); };
-        Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted += delegate { ShowGeneralUIButtons(false); };
-        Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += delegate { ShowGeneralUIButtons(true); };
+        Singleton<PokerGamesController>.Instance.OnPokerStarted += HideGeneralUIButtons;
+        Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += ShowGeneralUIButtonsWithoutPokerGames;
+        Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted += HideGeneralUIButtons;
+        Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded += ShowGeneralUIButtonsAfterBlackjack;
 
         // Read again because the scale may have changed since Start; InitAchievmentPopup divides
         // by it.
@@ -492,6 +492,12 @@ public class TopBarComponent : MonoBehaviour
     }
     #endregion
 
+    void HideGeneralUIButtons() { ShowGeneralUIButtons(false); }
+
+    void ShowGeneralUIButtonsWithoutPokerGames() { ShowGeneralUIButtons(Singleton<PokerGamesController>.Instance.pokerGames.Count == 0); }
+
+    void ShowGeneralUIButtonsAfterBlackjack() { ShowGeneralUIButtons(true); }
+
     public void ShowGeneralUIButtons(bool show)
     {
         // During a tutorial this call changes nothing, so it cannot bring back buttons the
@@ -643,6 +649,9 @@ public class TopBarComponent : MonoBehaviour
     {
         if (Singleton<TopBarController>.HasInstance())
         {
+            Singleton<TopBarController>.Instance.OnNotificationUpdateEvent -= UpdateMessageButton;
+            Singleton<TopBarController>.Instance.OnAchievementUpdateEvent -= UpdateAchievementButton;
+            Singleton<TopBarController>.Instance.OnReserveValueEvent -= OnReserveValueUpdate;
             Singleton<TopBarController>.Instance.OnShowSaleIndicatorEvent -= ShowSaleIndicator;
             Singleton<TopBarController>.Instance.OnInventoryOpenedEvent -= HideInventoryIndicator;
             Singleton<TopBarController>.Instance.OnShowQuickNavButtonEvent -= ShowQuickNavButton;
@@ -657,7 +666,24 @@ public class TopBarComponent : MonoBehaviour
         if (Singleton<ShopController>.HasInstance())
         {
             Singleton<ShopController>.Instance.OnOpenShop -= OpenShop;
+            Singleton<ShopController>.Instance.OnOpenShopWithCatTag -= OpenShopWithCatTag;
             Singleton<ShopController>.Instance.OnBuyItemCompleteEvent -= ShowInventoryIndicator;
+        }
+
+        if (Singleton<PokerGamesController>.HasInstance())
+        {
+            Singleton<PokerGamesController>.Instance.OnPokerStarted -= ShowConnectionBar;
+            Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded -= HideConnectionBar;
+            Singleton<PokerGamesController>.Instance.OnPokerStarted -= HideGeneralUIButtons;
+            Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded -= ShowGeneralUIButtonsWithoutPokerGames;
+        }
+
+        if (Singleton<BlackjackGamesController>.HasInstance())
+        {
+            Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted -= ShowConnectionBar;
+            Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded -= HideConnectionBar;
+            Singleton<BlackjackGamesController>.Instance.OnBlackjackStarted -= HideGeneralUIButtons;
+            Singleton<BlackjackGamesController>.Instance.OnAllGameSessionsEnded -= ShowGeneralUIButtonsAfterBlackjack;
         }
     }
 
