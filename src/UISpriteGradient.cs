@@ -20,15 +20,17 @@ public class UISpriteGradient : UISprite
     }
     public override void OnFill(BetterList<UnityEngine.Vector3> verts, BetterList<UnityEngine.Vector2> uvs, BetterList<UnityEngine.Color32> cols)
     {
+        int offset = cols.size;
+        base.OnFill(verts, uvs, cols);
         if (this.gradientType == UISpriteGradient.GradientType.HORIZONTAL)
         {
-            // Added before the base fill, so these four colours come first; the 1,2,2,1 order
+            // Replaces the colours the base fill just added; the 1,2,2,1 order
             // gives each colour two of the four corners.
-            cols.Add(this.color1);
-            cols.Add(this.color2);
-            cols.Add(this.color2);
-            cols.Add(this.color1);
+            for (int i = offset; i < cols.size; i++)
+            {
+                int corner = (i - offset) % 4;
+                cols.buffer[i] = (corner == 0 || corner == 3) ? this.color1 : this.color2;
+            }
         }
-        base.OnFill(verts, uvs, cols);
     }
 }
