@@ -829,12 +829,21 @@ public class UserGameInfo : Singleton<UserGameInfo>
 
 	public bool CheckMinimumVersion(string _equalOrGreaterThanVersion)
 	{
-		// Versions are compared by removing dots and parsing, so "1.10" (110) ranks below "1.9.1"
-		// (191); parse fails throw.
-		int num = int.Parse(_equalOrGreaterThanVersion.Replace(".", string.Empty));
+		// Versions are compared segment by segment, missing segments counting as 0, so "1.10"
+		// ranks above "1.9.1"; parse fails throw.
+		string[] required = _equalOrGreaterThanVersion.Split('.');
 		Debug.Log("CheckMinimumVersion " + Singleton<YConfig>.Instance.Config.appVersion);
-		int num2 = int.Parse(Singleton<YConfig>.Instance.Config.appVersion.Replace(".", string.Empty));
-		return num2 >= num;
+		string[] current = Singleton<YConfig>.Instance.Config.appVersion.Split('.');
+		for (int i = 0; i < Math.Max(required.Length, current.Length); i++)
+		{
+			int num = (i < required.Length) ? int.Parse(required[i]) : 0;
+			int num2 = (i < current.Length) ? int.Parse(current[i]) : 0;
+			if (num2 != num)
+			{
+				return num2 > num;
+			}
+		}
+		return true;
 	}
 
 	public void AddDeviceIdToList(string _deviceId, string _source)
