@@ -71,6 +71,7 @@ public class UserInfoDataProccessor : Singleton<UserInfoDataProccessor> {
     public void OnGeneralGameDataLoaded(JSONObject data)
     {
         Singleton<AnalyticsHandler>.Instance.DeltaApplicationEvent("Load General Game Data Completed","startupFlow");
+        Singleton<ExternalCommunicator>.Instance.userService.OnGetGameData -= OnGeneralGameDataLoaded;
 
         JSONObject userData              = data["user"]; 
         Singleton<UserGameInfo>.Instance.email      = userData["email"].str;
@@ -400,9 +401,10 @@ public class UserInfoDataProccessor : Singleton<UserInfoDataProccessor> {
 
             string versionHash = (!data.HasField("regionListVersionHash")) ? string.Empty : data["regionListVersionHash"].str;
 
-            // A hash that differs from the stored one means fresh data: build from the response
-            // and replace the cache. A matching hash rebuilds from the cached text instead.
-            if (versionHash != GetRegionListVersion())
+            // A hash that differs from the stored one, or an empty cache, means fresh data: build
+            // from the response and replace the cache. A matching hash with a cached list rebuilds
+            // from the cached text instead.
+            if (versionHash != GetRegionListVersion() || GetRegionListCache() == string.Empty)
             {
                 navData = new NavData(data);
 
