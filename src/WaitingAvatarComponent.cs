@@ -43,8 +43,8 @@ public class WaitingAvatarComponent : MonoBehaviour
 			NGUITools.SetActive(chipAnimation, false);
 			this.playerName.text = playerName;
 			
-			// An empty URL falls back to the hat image; a null URL takes the download branch.
-			if(avatarUrl != string.Empty)
+			// An empty or null URL falls back to the hat image.
+			if(!string.IsNullOrEmpty(avatarUrl))
 			{
 				NGUITools.SetActive(hatTexture.gameObject, false);
 				NGUITools.SetActive(avatarTexture.gameObject, false);
