@@ -173,8 +173,7 @@ public class XpButtonComponent : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Only the UserGameInfo handlers are removed; the status handler added in Start stays
-	/// subscribed.
+	/// The UserGameInfo handlers and the status handler added in Start are removed.
 	/// </summary>
 	private void OnDestroy()
 	{
@@ -183,6 +182,10 @@ public class XpButtonComponent : MonoBehaviour
 			Singleton<UserGameInfo>.Instance.OnXpChanged -= SetAmountXp;
 			Singleton<UserGameInfo>.Instance.OnLevelChanged -= SetAmountLevel;
 			Singleton<UserGameInfo>.Instance.OnHatIdChanged -= UpdateButton;
+		}
+		if(Singleton<PlayerStatusController>.HasInstance())
+		{
+			Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged -= SetPlayerStatus;
 		}
 	}
 }
