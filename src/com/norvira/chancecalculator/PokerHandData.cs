@@ -51,6 +51,8 @@ namespace com.norvira.chancecalculator
                 }
 
                 bestHand.HandValue = temp.foundHand[0];
+                bestHand.CardsForResult.Clear();
+                bestHand.SideCards.Clear();
 
                 int cardsToAdd = CardsNeededForResult[bestHand.HandValue];
                 for (int i = 0; i < temp.foundHandCards.Count; i++)
