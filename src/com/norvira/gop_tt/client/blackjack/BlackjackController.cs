@@ -265,6 +265,7 @@ namespace com.norvira.gop_tt.client.blackjack
             TopBarController.Instance.OnBlackjackInfoPopupClosedEvent -= initPreBjPopupFlowInitPopup;
             Singleton<BlackjackEventHandler>.Instance.OnLeaveRoom -= HandleOnLeaveRoom;
             ExternalCommunicator.Instance.blackjackService.OnPlayGame -= PlayBlackjackGame;
+            ExternalCommunicator.Instance.OnCallFailed -= OnCallFailed;
             // Unhooking only happens when the service was created. Clearing init first makes a
             // second call skip this block.
             if (init) {
@@ -295,6 +296,7 @@ namespace com.norvira.gop_tt.client.blackjack
                 blackjackClient.OnRestartGame -= RestartBlackjackGame;
                 view.OnActionTimeout -= HandleOnActionTimeout;
                 TopBarController.Instance.OnExitRoomLeavePopupEvent -= OnPlayerExits;
+                Singleton<UserGameInfo>.Instance.OnChipsChangedWithDifference -= UpdateChips;
 
                 TopBarController.Instance.CloseBlackjackInfoPopup();
 
