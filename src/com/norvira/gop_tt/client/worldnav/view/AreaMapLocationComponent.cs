@@ -153,14 +153,16 @@ namespace com.norvira.gop_tt.client.worldnav.view
                 case Location.ACCESS_FLAG.FULL_ACCESS:
                 case Location.ACCESS_FLAG.ADVANCE_ACCESS:
 
+                    if (accessibleSprite.gameObject.activeSelf)
+                        break;
+
                     locationLockedComponent.gameObject.SetActive(false);
                     accessibleSprite.gameObject.SetActive(true);
 
                     // The locked sprite is drawn above the open one and faded to 0 over 1 s,
                     // revealing the open building underneath.
                     nonAccessibleSprite.sortingOrder = accessibleSprite.sortingOrder + 1;
-                    // A new TweenAlpha is added on each unlock event, so repeated events stack
-                    // tweens.
+                    // A new TweenAlpha is added only when the building changes to unlocked.
                     TweenAlpha alpha = nonAccessibleSprite.gameObject.AddComponent<TweenAlpha>();
 
                     alpha.from = 1f;
