@@ -327,10 +327,12 @@ namespace com.norvira.gop_tt.client.worldnav.view {
 						NGUITools.SetActive(IconSprite.gameObject, false);
 						NGUITools.SetActive(IconTexture.gameObject, false);
 						NGUITools.SetActive(LockSprite.gameObject, false);
+						NGUITools.SetActive(ContinueSprite.gameObject, false);
 
 						NGUITools.SetActive(LeaderboardButton, false);
 
 						LocBuyinLabel.color = new Color32(255, 255, 255, 255);
+						LocTypeLabel.color = new Color32(255, 255, 255, 255);
 				}
 
 				#region EVENTS
@@ -372,7 +374,7 @@ namespace com.norvira.gop_tt.client.worldnav.view {
 										
 										LocTypeLabel.color = new Color32(255, 255, 255, 255);
 																												
-										HOTween.Kill(OutlineSprite.gameObject);
+										HOTween.Kill(OutlineSprite);
 
 										mHasFocus = false;
 								}
