@@ -71,7 +71,8 @@ namespace com.norvira.gop_tt.client.worldnav.view
         void OnEnable() {
 
             // Used for Scaling effect
-            mOriginalScale = this.transform.localScale;
+            if (!mStarted)
+                mOriginalScale = this.transform.localScale;
             // The icon starts at zero scale and grows back to the captured scale in
             // OnBecameVisible.
             this.transform.localScale = Vector3.zero;
@@ -112,8 +113,8 @@ namespace com.norvira.gop_tt.client.worldnav.view
         
         void OnPress (bool isPressed)
         {
-            // Only the touch with ID -1 is handled; every other touch or button is ignored.
-            if (UICamera.currentTouchID != -1) { return;  } // Ignore multi-touch
+            // Only the left mouse button (ID -1) and the first touch (ID 0) are handled.
+            if (UICamera.currentTouchID != -1 && UICamera.currentTouchID != 0) { return;  } // Ignore multi-touch
 
             if (enabled)
             {
@@ -133,8 +134,8 @@ namespace com.norvira.gop_tt.client.worldnav.view
     
         public virtual void OnClick()
         {
-            // Only touch ID 0 passes, which differs from the -1 that OnPress accepts.
-            if (UICamera.currentTouchID != 0) { return; } // Only allow left click control
+            // Only the left mouse button (ID -1) and the first touch (ID 0) pass, as in OnPress.
+            if (UICamera.currentTouchID != -1 && UICamera.currentTouchID != 0) { return; } // Only allow left click control
             if (SelectableMapIcon.CLICKED) { return; }
 
             if ( enabled && trigger == Trigger.OnClick )
