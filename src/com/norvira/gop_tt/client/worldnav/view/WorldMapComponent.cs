@@ -239,7 +239,7 @@ namespace com.norvira.gop_tt.client.worldnav.view
 		/// </summary>
 		public void InitiateTargetArea()
 		{
-			if ( targetArea != null && !HintsController.Instance.IsTutorialActive() )
+			if ( targetArea != null && targetArea.MarkAreaLabel != null && !HintsController.Instance.IsTutorialActive() )
 	            targetArea.MarkAreaLabel( true, false );
 		}
 		
