@@ -71,12 +71,13 @@ namespace com.norvira.gop_tt.client.worldnav.view
 				return;
 			}
 			
-			// Subscribed on every call, and this runs again after each passing access check, so
-			// the handler can be attached several times. OnDestroy removes only one of them.
+			// Removed before subscribing, since this runs again after each passing access check,
+			// so the handler stays attached once. OnDestroy removes it.
+			UserGameInfo.Instance.OnLanguageChanged -= updateLanguage;
 			UserGameInfo.Instance.OnLanguageChanged += updateLanguage;
 
-			NGUITools.SetActive( DotNormal.gameObject, true );
-			NGUITools.SetActive( DotExternal.gameObject, false );
+			NGUITools.SetActive( DotNormal.gameObject, DotExternal.mainTexture == null );
+			NGUITools.SetActive( DotExternal.gameObject, DotExternal.mainTexture != null );
 			
 			// Passes drags on to the map parent so dragging over a label still scrolls the map.
 			// This needs a UIDragObject on the same object.
