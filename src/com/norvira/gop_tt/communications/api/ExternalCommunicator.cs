@@ -95,11 +95,11 @@ namespace com.norvira.gop_tt.communications.api {
 				BestHTTP.HTTPManager.Logger.Level = BestHTTP.Logger.Loglevels.Error;
 			}
 
-			InternetReachabilityVerifier.Instance.statusChangedDelegate += netStatusChanged;
 		}
 
         private void Awake()
         {
+			InternetReachabilityVerifier.Instance.statusChangedDelegate += netStatusChanged;
 			ApplicationManager.Instance.OnApplicationResumedAfterSecondsAction += OnApplicationResumed;
 			this.userService.OnHeartbeatComplete += OnHeartbeatComplete;
 		}
