@@ -85,9 +85,9 @@ namespace com.norvira.gop_tt.communications.smartfox.services
             // Turns seconds of pending response into a 0..1 meter against _maxTimeOutSF; with 7, 3
             // seconds gives about 0.43, and 10 seconds is clamped to 1.
             ConnectionMeterSF = (float)seconds /(float)_maxTimeOutSF;
-            // Throws if nothing subscribed to OnSfResponseTime, since the event is invoked without
-            // a null check.
-            OnSfResponseTime.Invoke (ConnectionMeterSF);
+            // Listeners hear the meter only when something subscribed to OnSfResponseTime.
+            if (OnSfResponseTime != null)
+                OnSfResponseTime.Invoke (ConnectionMeterSF);
             if (Debug.isDebugBuild)
             {
                 Debug.Log ("<color=red>OnTimePendingSmartFox seconds= " + seconds + " ConnectionMeterSF= " + ConnectionMeterSF + "</color>");
@@ -335,6 +335,7 @@ namespace com.norvira.gop_tt.communications.smartfox.services
                         {
                             // Schedules the next ping 4 seconds after this reply, so there is one
                             // ping in flight at a time and none after ForceKilled.
+                            CancelInvoke ("sendCustomPingPong");
                             Invoke ("sendCustomPingPong", 4);
                         }
                         break;
@@ -439,6 +440,11 @@ namespace com.norvira.gop_tt.communications.smartfox.services
             // busy flag are cleared so Update stops counting.
             ResponseTime = 0f;
             _pingPongBusy = false;
+            if (sfsConnectionState != ConnectionState.KILLED)
+            {
+                CancelInvoke ("sendCustomPingPong");
+                Invoke ("sendCustomPingPong", 4);
+            }
             if (OnConnectionResume != null)
             {
                 OnConnectionResume ();
