@@ -280,7 +280,7 @@ namespace com.norvira.utility
 		protected void stopMusic (string name)
 		{
 			// Find music from pool of music objects
-			Transform obj = GetMusicObjectFromPool (name);
+			Transform obj = GetMusicObjectFromPool (name, true);
 			if (obj == null) {
 				Debug.LogError ("<color=magenta>### WARNING!: " + name + " sound can not be stopped : Reason: Not loaded in to memory #### </color>");
 				return;
