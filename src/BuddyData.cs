@@ -24,6 +24,7 @@ public class BuddyData
 		if (data.HasField("friendList"))
 			friendList = data["friendList"].list;
 
+		Singleton<UserGameInfo>.Instance.TotalGiftsSent = 0;
 		foreach (JSONObject o in friendList)
 		{
 			UserData friend = new UserData(o);

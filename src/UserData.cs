@@ -80,8 +80,8 @@ public class UserData
 		if (data.HasField("freeGiftSent"))
 		{
 			freeGiftSent = (int)data["freeGiftSent"].n;	
-			// Each parsed friend adds to a running total on UserGameInfo, so parsing the same list
-			// twice counts those gifts twice.
+			// Each parsed friend adds to the daily total on UserGameInfo, which BuddyData sets back
+			// to 0 before it parses the friend list.
 			Singleton<UserGameInfo>.Instance.TotalGiftsSent += freeGiftSent;
 		}	
 			

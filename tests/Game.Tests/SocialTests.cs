@@ -275,9 +275,11 @@ namespace Game.Tests
                 var again = Row(Friends().friendsList.Single(f => f.userId == b.id)); // as the menu rebuilt after a restart
                 again.GiftPressed();
                 Assert.Equal(new[] { "gift_onceperday" }, dialogs);
+                Assert.Equal(1, User.TotalGiftsSent); // the refreshed list and its rows count b's gift once
 
+                var toC = Row(Friends().friendsList.Single(f => f.userId == c.id)); // the list's reply counts the day's gifts afresh
                 User.TotalGiftsSent = User.MaxDailyFreeGifts;
-                Row(Friends().friendsList.Single(f => f.userId == c.id)).GiftPressed();
+                toC.GiftPressed();
                 Assert.Equal("gift_limitreached", dialogs.Last());
                 Assert.Single(NotesOf(b.token), n => (string)n["type"] == "freegift");
                 Assert.DoesNotContain(NotesOf(c.token), n => (string)n["type"] == "freegift");
