@@ -53,17 +53,16 @@ public class NotificationDialogueContainerComponent : PopupBase
 			{
 				bool flag = false;
 				// Match on notification id. A row whose object has been destroyed is dropped from
-				// the list and a new one is not created this pass, because flag is still set.
+				// the list and a new one is created for it below.
 				for (int j = 0; j < notifications.Count; j++)
 				{
 					if (this.notificationList[i].notificationId == notifications[j].messageId)
 					{
 						if (notifications[j].messageObject == null)
 						{
-							// Removing while the loop runs forward shifts later entries down by
-							// one, so the entry that moves into slot j is not checked on this
-							// pass.
+							// The search stops here, before flag is set.
 							notifications.RemoveAt(j);
+							break;
 						}
 						else
 						{
