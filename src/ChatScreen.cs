@@ -131,6 +131,16 @@ public class ChatScreen : PopupBase {
         Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded += CloseChat;
 	}
 
+    void OnDestroy() {
+        if (Singleton<ApplicationManager>.HasInstance())
+            Singleton<ApplicationManager>.Instance.OnChatDisabledOption -= ChatDisabledOptionToggle;
+        if (Singleton<PokerGamesController>.HasInstance()) {
+            Singleton<PokerGamesController>.Instance.OnPublicNotificationReceived -= PublicNotificationReceived;
+            Singleton<PokerGamesController>.Instance.OnGameRemoved -= OnGameRemoved;
+            Singleton<PokerGamesController>.Instance.OnAllGameSessionsEnded -= CloseChat;
+        }
+    }
+
     private void CloseChat() {
         Close(true, false);
     }

@@ -170,5 +170,7 @@ public class ChipsButtonComponent : MonoBehaviour
 
     void OnDestroy()
     {
+        if (Singleton<ShopController>.HasInstance())
+            Singleton<ShopController>.Instance.OnSpecialOfferTriggered -= SpecialOfferTriggerd;
     }
 }

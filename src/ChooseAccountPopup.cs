@@ -32,6 +32,12 @@ public class ChooseAccountPopup : PopupBase
         Singleton<ConnectAccountController>.Instance.OnAccountChoosenConfirmed += OnConfirmResponse;
     }
 
+    void OnDestroy()
+    {
+        if (Singleton<ConnectAccountController>.HasInstance())
+            Singleton<ConnectAccountController>.Instance.OnAccountChoosenConfirmed -= OnConfirmResponse;
+    }
+
 
     /// <summary>
     /// Nothing is kept yet. The confirm popup gets the full payload and the current choice. The

@@ -16,8 +16,14 @@ public class ReferFriendMenu : PopupBase
 	
 	private void Awake()
 	{
-		// Subscribed once, in Awake, and never removed here.
+		// Subscribed once, in Awake, and removed in OnDestroy.
 		ReferralController.Instance.OnReferralActivated += OnReferralActivated;
+	}
+
+	private void OnDestroy()
+	{
+		if (ReferralController.HasInstance())
+			ReferralController.Instance.OnReferralActivated -= OnReferralActivated;
 	}
 
 	public override void CustomStart(object _object = null)

@@ -14,13 +14,22 @@ public class ShopButton : MonoBehaviour
 
     void Awake()
     {
-        // These subscriptions are never removed, so this object relies on ShopController living at
-        // least as long as it does.
+        // Removed in OnDestroy.
         Singleton<ShopController>.Instance.OnSpecialOfferTriggered += ShopUpdateDisplay;
         Singleton<ShopController>.Instance.OnSpecialOfferEnded += ShowNormalShopButton;
         Singleton<ShopController>.Instance.OnShopClosedEvent += ShowNormalShopButton;
 
         ShowNormalShopButton();
+    }
+
+    void OnDestroy()
+    {
+        if (Singleton<ShopController>.HasInstance())
+        {
+            Singleton<ShopController>.Instance.OnSpecialOfferTriggered -= ShopUpdateDisplay;
+            Singleton<ShopController>.Instance.OnSpecialOfferEnded -= ShowNormalShopButton;
+            Singleton<ShopController>.Instance.OnShopClosedEvent -= ShowNormalShopButton;
+        }
     }
 
     public void CloseLabel()
