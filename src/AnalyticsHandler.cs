@@ -463,7 +463,7 @@ public class AnalyticsHandler : Singleton<AnalyticsHandler>
 		string transactionServer = string.Empty;
 		if(googleAnalyticsInit)
 		{
-			googleAnalytics.LogTransaction(packageData.sku,"In-Game Store",Convert.ToDouble(_value),0,0);
+			googleAnalytics.LogTransaction(packageData.sku,"In-Game Store",Convert.ToDouble(_value, System.Globalization.CultureInfo.InvariantCulture),0,0);
 		}
 		Debug.Log("AppsFlyer.trackEvent -purchase :"+_value);
 		AppsflyerPurchase(_value, packageData);
@@ -472,7 +472,7 @@ public class AnalyticsHandler : Singleton<AnalyticsHandler>
 		if(Singleton<YConfig>.Instance.Config.deviceProvider == "amazon_kindle")
 			transactionServer = "AMAZON";
 
-		Singleton<FacebookManager>.Instance.TrackPurchase(float.Parse(_value));
+		Singleton<FacebookManager>.Instance.TrackPurchase(float.Parse(_value, System.Globalization.CultureInfo.InvariantCulture));
 		ProductBuilder productsResived = new ProductBuilder();
 		
 		List<int> shopItemIds = packageData.items;

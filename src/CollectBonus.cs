@@ -31,12 +31,12 @@ public class CollectBonus
 
 		if(data.HasField("startTime"))
 		{
-			startTime = System.Convert.ToDouble(data["startTime"].str);
+			startTime = System.Convert.ToDouble(data["startTime"].str, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		if(data.HasField("endTime"))
 		{
-			endTime = System.Convert.ToDouble(data["endTime"].str);
+			endTime = System.Convert.ToDouble(data["endTime"].str, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		// "reward" is read after "collectedBonus", so when both are present the reward amounts

@@ -198,7 +198,7 @@ public class Notification
 			string value = data["time"].str;
 			// Time arrives as a string of milliseconds. A non-numeric value throws FormatException
 			// out of the constructor.
-			time = System.Convert.ToDouble(value);
+			time = System.Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (data.HasField("status"))
 		{

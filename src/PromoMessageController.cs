@@ -180,19 +180,19 @@ public class PromoMessageController : Singleton<PromoMessageController> {
 
 		if (pmd.conditions.ltComfortPrice != 0)
 		{
-			if (pmd.conditions.ltComfortPrice <= double.Parse(Singleton<UserGameInfo>.Instance.comfortPrice))
+			if (pmd.conditions.ltComfortPrice <= double.Parse(Singleton<UserGameInfo>.Instance.comfortPrice, System.Globalization.CultureInfo.InvariantCulture))
 				return false;
 			// The lower comfort price bound uses a strict comparison, so a value equal to
 			// gtComfortPrice still passes.
-			if (pmd.conditions.gtComfortPrice > double.Parse(Singleton<UserGameInfo>.Instance.comfortPrice))
+			if (pmd.conditions.gtComfortPrice > double.Parse(Singleton<UserGameInfo>.Instance.comfortPrice, System.Globalization.CultureInfo.InvariantCulture))
 				return false;
 		}
 
 		if (pmd.conditions.ltHighestPricePoint != 0)
 		{
-			if (pmd.conditions.ltHighestPricePoint <= double.Parse(Singleton<UserGameInfo>.Instance.highestPricePoint))
+			if (pmd.conditions.ltHighestPricePoint <= double.Parse(Singleton<UserGameInfo>.Instance.highestPricePoint, System.Globalization.CultureInfo.InvariantCulture))
 				return false;
-			if (pmd.conditions.gtHighestPricePoint >= double.Parse(Singleton<UserGameInfo>.Instance.highestPricePoint))
+			if (pmd.conditions.gtHighestPricePoint >= double.Parse(Singleton<UserGameInfo>.Instance.highestPricePoint, System.Globalization.CultureInfo.InvariantCulture))
 				return false;
 		}
 	

@@ -739,9 +739,9 @@ public class ShopController : Singleton<ShopController>
 			// the count.
 			if (packageBaseList.packageContainers[0] == 2)
 			{
-				// float.Parse uses the current culture, so the price string has to match it. A
-				// price that will not parse throws and stops the whole loop.
-				float num3 = float.Parse(packageBaseList.dollarPrice);
+				// The price is read with the invariant culture, as the server writes it. A price
+				// that will not parse throws and stops the whole loop.
+				float num3 = float.Parse(packageBaseList.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
 				if (num3 < num)
 				{
 					packageData = packageBaseList;
@@ -750,7 +750,7 @@ public class ShopController : Singleton<ShopController>
 			}
 			if (packageBaseList.packageContainers[0] == 1)
 			{
-				float num4 = float.Parse(packageBaseList.dollarPrice);
+				float num4 = float.Parse(packageBaseList.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
 				if (num4 < num2)
 				{
 					packageData2 = packageBaseList;
@@ -764,7 +764,7 @@ public class ShopController : Singleton<ShopController>
 			{
 				if (package.packageContainers.Count > 0 && package.packageContainers[0] == 2)
 				{
-					float num5 = float.Parse(package.dollarPrice);
+					float num5 = float.Parse(package.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
 					if (num5 < num)
 					{
 						packageData = package;
@@ -775,7 +775,7 @@ public class ShopController : Singleton<ShopController>
 				{
 					continue;
 				}
-				float num6 = float.Parse(package.dollarPrice);
+				float num6 = float.Parse(package.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
 				if (num6 < num2)
 				{
 					packageData2 = package;

@@ -13,8 +13,8 @@ public class StatusCollectBonus
 		{
 			JSONObject bonusCollectList = data["bonusCollectList"];
 			// The times arrive as strings; a missing key or non-numeric text throws here.
-			startTime = System.Convert.ToDouble(bonusCollectList["startTime"].str);
-			endTime = System.Convert.ToDouble(bonusCollectList["endTime"].str);
+			startTime = System.Convert.ToDouble(bonusCollectList["startTime"].str, System.Globalization.CultureInfo.InvariantCulture);
+			endTime = System.Convert.ToDouble(bonusCollectList["endTime"].str, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -219,8 +219,8 @@ public class UserInfoDataProccessor : Singleton<UserInfoDataProccessor> {
 
         if (data.HasField("bonusCollectList")){
             JSONObject bonusCollectObject           = data["bonusCollectList"];
-            Singleton<UserGameInfo>.Instance.bonusStartTime     = System.Convert.ToDouble(bonusCollectObject["startTime"].str);
-            Singleton<UserGameInfo>.Instance.bonusEndTime       = System.Convert.ToDouble(bonusCollectObject["endTime"].str);
+            Singleton<UserGameInfo>.Instance.bonusStartTime     = System.Convert.ToDouble(bonusCollectObject["startTime"].str, System.Globalization.CultureInfo.InvariantCulture);
+            Singleton<UserGameInfo>.Instance.bonusEndTime       = System.Convert.ToDouble(bonusCollectObject["endTime"].str, System.Globalization.CultureInfo.InvariantCulture);
             Singleton<UserGameInfo>.Instance.bonusChips         = (int)bonusCollectObject["reward"]["chips"].n;
             Singleton<UserGameInfo>.Instance.bonusGold          = (int)bonusCollectObject["reward"]["gold"].n;
         }

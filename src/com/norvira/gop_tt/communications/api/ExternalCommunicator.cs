@@ -458,7 +458,7 @@ namespace com.norvira.gop_tt.communications.api {
 						NetworkLog ("OnWWWResponds lastServiceCalled:" + lastServiceCalled + " data = null:" + _wwwRequest.www.Response.DataAsText);
 					} else {
 						JSONObject responseList = data ["responseList"];	
-						double serverTime = double.Parse (data ["time"].str);
+						double serverTime = double.Parse (data ["time"].str, System.Globalization.CultureInfo.InvariantCulture);
 						Singleton<TimeManager>.Instance.serverTime = serverTime;
 				
 						foreach (JSONObject _data in responseList.list) {
