@@ -300,7 +300,7 @@ public class GUIElementPlayerInfo : MonoBehaviour
 
         // An empty URL clears the avatar at once. Otherwise the texture arrives later through the
         // loader callback.
-        if (_playerData.avatarUrl != string.Empty)
+        if (!string.IsNullOrEmpty(_playerData.avatarUrl))
         {
             SetAvatarFromUrl(_playerData.avatarUrl);
         }
@@ -854,8 +854,8 @@ public class GUIElementPlayerInfo : MonoBehaviour
         ExternalImageLoader.Instance.LoadImageFromWWWOrCache(url, delegate(Texture tex)
         {
             // The callback can fire after this component is destroyed. Unity's overloaded null
-            // check catches that case.
-            if (this == null)
+            // check catches that case; a seat taken by another player since the call is left alone.
+            if (this == null || cacheKey != "avatar_" + userId)
                 return;
 
             if (tex == null)

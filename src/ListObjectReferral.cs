@@ -100,11 +100,12 @@ public class ListObjectReferral : MonoBehaviour
 		// With no avatar URL, the hat image is shown instead and the placeholder hidden.
 		if (avatar != string.Empty)
 		{
+			this.AvatarTexture.mainTexture = null;
 			Singleton<ExternalImageLoader>.Instance.LoadImageFromWWWOrCache(avatar.Replace("\\", string.Empty), delegate(Texture tex)
 			{
 				// The row may be destroyed before the download returns; Unity's null check stops
-				// writes to a dead object.
-				if(this == null) return;
+				// writes to a dead object. A row reused for another referral is left alone.
+				if(this == null || loaderId != "avatar_" + this.mData.UserData.userId) return;
 				if (tex != null)
 				{
 					this.AvatarTexture.mainTexture = tex;

@@ -301,7 +301,7 @@ public class PokerPlayer
 			}
 		}
 		
-		if(this.avatarUrl != string.Empty && this.avatarUrl.IndexOf("http") == -1) {
+		if(!string.IsNullOrEmpty(this.avatarUrl) && this.avatarUrl.IndexOf("http") == -1) {
 			this.avatarUrl = "https://" + this.avatarUrl;
 		}
 	 

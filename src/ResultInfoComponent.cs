@@ -18,6 +18,7 @@ public class ResultInfoComponent : MonoBehaviour
 	private List<PokerCard> mCardList = new List<PokerCard>();
 	private List<PokerCard> mPocketCardList = new List<PokerCard>();
 	private string 	cachedFbId;
+	private string 	avatarKey;
 
 	private Color32 textColor = new Color32( 49, 44, 48, 255 );
 	private Color32 textColorYou = new Color32( 251, 245, 212, 255 );
@@ -84,11 +85,13 @@ public class ResultInfoComponent : MonoBehaviour
 		string avatarUrlCacheKey = "avatar_" + _data.userId;
 
 		// With a URL the avatar is loaded from the web or cache; otherwise the hat image is used.
+		avatarKey = avatarUrlCacheKey;
 		if (url != string.Empty) {
+			Avatar.mainTexture = null;
 			Singleton<ExternalImageLoader>.Instance.LoadImageFromWWWOrCache(url.Replace ("\\", string.Empty), (tex) => {
 				// The row may be destroyed before the download finishes; a destroyed Unity object
-				// compares equal to null.
-				if( this == null)
+				// compares equal to null. A row reused for another player is left alone.
+				if( this == null || avatarKey != avatarUrlCacheKey)
 					return;
 				
 				if( tex != null )

@@ -94,7 +94,7 @@ public class XpButtonComponent : MonoBehaviour
 
 		// An empty URL means no avatar: the hat's shop image is shown from the asset bundle
 		// instead.
-		if (avatarUrl == string.Empty)
+		if (string.IsNullOrEmpty(avatarUrl))
 		{
 			int imageId = Singleton<ShopController>.Instance.GetImageId(Singleton<UserGameInfo>.Instance.hatId);
 
