@@ -293,8 +293,9 @@ public class FreeCurrencyController : Singleton<FreeCurrencyController>
 			Singleton<UserGameInfo>.Instance.claimedFreeCurrency = data["claimedFreeCurrency"];
 			
 			if(rewardKey == WatchVideoComponent.VideoType.VIDEOGOLD_REWARD.ToString() || rewardKey == WatchVideoComponent.VideoType.VIDEOCHIPS_REWARD.ToString()) {
-				// Video rewards go to the video listener; this throws if nobody subscribed.
-				onAddWatchedAndVerified(rewardKey);
+				// Video rewards go to the video listener, if one is still subscribed.
+				if(onAddWatchedAndVerified != null)
+					onAddWatchedAndVerified(rewardKey);
 			} else {
 				triggerComplete(true, currencyType, currencyAmount);
 			}
