@@ -30,7 +30,7 @@ namespace Game.Tests
             Singleton<PopupManager>.Instance.CloseAllPopups(); // the item-bought note
         }
 
-        // Issue 4: the store stand-in answers unpaid; a store-paid purchase still needs the server's verification, which it never gives.
+        // The store stand-in answers unpaid; a store-paid purchase still needs the server's verification, which it never gives.
         [Fact]
         public void StorePurchaseIsRefusedUnpaidAndNotCreditedEvenWhenTheStoreSaysPaid()
         {

@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job15_AddAFriendByCodeSeeThemInTheListSendAGiftAndDeleteThem()
+        public void AddAFriendByCodeSeeThemInTheListSendAGiftAndDeleteThem()
         {
             var b = Login();
             var menu = AddFriend("gop" + b.id);
@@ -146,7 +146,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job16_ReferralCodeRefusesOwnCodeActivatesAFriendsAndListsReferredFriends()
+        public void ReferralCodeRefusesOwnCodeActivatesAFriendsAndListsReferredFriends()
         {
             var referred = Login();
             Api("user/activate-referrer", referred.token, new JsonObject { ["referrerCode"] = "gop" + User.userId });
@@ -173,7 +173,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_NotificationsAreListedAGiftIsClaimedAndAnInviteRequestDeleted()
+        public void NotificationsAreListedAGiftIsClaimedAndAnInviteRequestDeleted()
         {
             var b = Login();
             Api("notification/send-gift", b.token, new JsonObject { ["receiverUserId"] = User.userId, ["itemId"] = 401, ["freeGift"] = true });
@@ -195,7 +195,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job18_ProfilesOfOthersAndOwnShowTheirDataAndTheNameCanBeChanged()
+        public void ProfilesOfOthersAndOwnShowTheirDataAndTheNameCanBeChanged()
         {
             var b = Login();
             GameSession.ClosePopups();
