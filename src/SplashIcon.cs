@@ -13,14 +13,14 @@ public class SplashIcon : MonoBehaviour
 
   private void Awake()
   {
-    ((Component) this).GetComponent<UISprite>().depth = 0;
+    GetComponent<UISprite>().depth = 0;
   }
 
   public void Init(float scale, float durationFactor = 1f, bool showPartices = false)
   {
     this._launchTime = Time.time;
-    ((Component) this).gameObject.SetActive(true);
-    ((Component) this).transform.localScale = new Vector3(0.2f, 0.2f, 1f);
+    gameObject.SetActive(true);
+    transform.localScale = new Vector3(0.2f, 0.2f, 1f);
     if (showPartices)
     {
       this.particles.SetActive(true);
@@ -30,11 +30,11 @@ public class SplashIcon : MonoBehaviour
     else
       this.particles.SetActive(false);
     // Kills any tweens left from a previous use of this pooled splash.
-    HOTween.Kill((object) ((Component) this).gameObject.transform);
-    HOTween.To((object) ((Component) this).gameObject.transform, 0.2f, new TweenParms().Prop("localScale", (object) new Vector3(4f * scale, 4f * scale, 1f)).Ease(EaseType.EaseOutCubic));
-    Vector3 eulerAngles = ((Component) this).gameObject.transform.rotation.eulerAngles;
+    HOTween.Kill(gameObject.transform);
+    HOTween.To(gameObject.transform, 0.2f, new TweenParms().Prop("localScale", new Vector3(4f * scale, 4f * scale, 1f)).Ease(EaseType.EaseOutCubic));
+    Vector3 eulerAngles = gameObject.transform.rotation.eulerAngles;
     eulerAngles.z += 144f;
-    HOTween.To((object) ((Component) this).gameObject.transform, 0.6f * durationFactor, new TweenParms().Prop("eulerAngles", (object) eulerAngles).Ease(EaseType.Linear).OnComplete(new Holoville.HOTween.Core.TweenDelegate.TweenCallback(this.OnTweenComplete)));
+    HOTween.To(gameObject.transform, 0.6f * durationFactor, new TweenParms().Prop("eulerAngles", eulerAngles).Ease(EaseType.Linear).OnComplete(OnTweenComplete));
   }
 
   public float GetLaunchTime()
@@ -45,13 +45,13 @@ public class SplashIcon : MonoBehaviour
   private void OnTweenComplete()
   {
     // The tween can complete after the object has been destroyed.
-    if ((Object) ((Component) this).gameObject == (Object) null)
+    if (gameObject == null)
       return;
-    ((Component) this).gameObject.SetActive(false);
+    gameObject.SetActive(false);
   }
 
   private void OnScaleDownComplete()
   {
-    ((Component) this).gameObject.SetActive(false);
+    gameObject.SetActive(false);
   }
 }
