@@ -13,8 +13,8 @@ public class RotateSprite : MonoBehaviour
 
   private void Update()
   {
-    Vector3 eulerAngles = ((Component) this).transform.eulerAngles;
+    Vector3 eulerAngles = transform.eulerAngles;
     eulerAngles.z += this.rSpeed;
-    ((Component) this).transform.eulerAngles = eulerAngles;
+    transform.eulerAngles = eulerAngles;
   }
 }
