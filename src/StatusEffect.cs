@@ -29,14 +29,14 @@ public class StatusEffect : MonoBehaviour
   private void Awake()
   {
     // Subscribes before deactivating, so the banner still hears status changes while hidden.
-    Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged += new System.Action<PlayerStatusInfo, bool>(this.InitStatusChanged);
-    NGUITools.SetActive(((Component) this).gameObject, false);
+    Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged += InitStatusChanged;
+    NGUITools.SetActive(gameObject, false);
   }
 
   private void OnDestroy()
   {
     if (Singleton<PlayerStatusController>.HasInstance())
-      Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged -= new System.Action<PlayerStatusInfo, bool>(this.InitStatusChanged);
+      Singleton<PlayerStatusController>.Instance.OnPlayerStatusChanged -= InitStatusChanged;
   }
 
   private void InitStatusChanged(PlayerStatusInfo psi, bool higher)
@@ -44,7 +44,7 @@ public class StatusEffect : MonoBehaviour
     if (!higher)
       return;
     Singleton<SoundEngine>.Instance.PlayAudioFromResource("level_up", 1f, 0.0f);
-    NGUITools.SetActive(((Component) this).gameObject, true);
+    NGUITools.SetActive(gameObject, true);
     // Default header showing the tier's chip threshold. The elite tier overrides it below.
     this.txtTopTitle.text = Singleton<LocalizationController>.Instance.Localize(this.txtTopTitle, "status_up_header", new List<string>() { UITools.ShortFormatNumber(psi.chipsHt, 1000) });
     NGUITools.SetActive(this.sharkTitle, false);
@@ -82,28 +82,28 @@ public class StatusEffect : MonoBehaviour
 
   private void PlayAnimation()
   {
-    HOTween.From((object) this.squareContent.transform, 0.7f, "localScale", (object) new Vector3(0.0f, 0.0f, 0.0f), false, EaseType.EaseOutBounce, 0.0f);
+    HOTween.From(this.squareContent.transform, 0.7f, "localScale", new Vector3(0.0f, 0.0f, 0.0f), false, EaseType.EaseOutBounce, 0.0f);
     // Always pops the VipTitle, whichever tier title is active.
-    HOTween.From((object) this.VipTitle.transform, 0.8f, "localScale", (object) new Vector3(0.0f, 0.0f, 0.0f), false, EaseType.EaseOutBounce, 0.5f);
-    ((MonoBehaviour) this).StartCoroutine(this.particleDelay());
-    ((MonoBehaviour) this).StartCoroutine(this.delayCancelAnimation());
+    HOTween.From(this.VipTitle.transform, 0.8f, "localScale", new Vector3(0.0f, 0.0f, 0.0f), false, EaseType.EaseOutBounce, 0.5f);
+    StartCoroutine(this.particleDelay());
+    StartCoroutine(this.delayCancelAnimation());
   }
 
   private IEnumerator delayCancelAnimation()
   {
-    yield return (object) new WaitForSeconds(6f);
-    HOTween.To((object) ((Component) this).gameObject.transform, 0.5f, "localScale", (object) new Vector3(0.0f, 0.0f, 0.0f), false, EaseType.EaseInCubic, 0.0f);
+    yield return new WaitForSeconds(6f);
+    HOTween.To(gameObject.transform, 0.5f, "localScale", new Vector3(0.0f, 0.0f, 0.0f), false, EaseType.EaseInCubic, 0.0f);
     this.twinkelParticles.Stop();
     this.chipsParticles.Stop();
-    yield return (object) new WaitForSeconds(0.6f);
-    ((Component) this).gameObject.transform.localScale = Vector3.one;
-    NGUITools.SetActive(((Component) this).gameObject, false);
+    yield return new WaitForSeconds(0.6f);
+    gameObject.transform.localScale = Vector3.one;
+    NGUITools.SetActive(gameObject, false);
   }
 
   private IEnumerator particleDelay()
   {
     // Particles start after the 0.6 s scale-in.
-    yield return (object) new WaitForSeconds(0.6f);
+    yield return new WaitForSeconds(0.6f);
     this.twinkelParticles.Play();
     this.chipsParticles.Play();
   }
