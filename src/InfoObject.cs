@@ -28,10 +28,10 @@ public class InfoObject : MonoBehaviour
 
   public void Init(long xpAmount, string title = "", string message = "", string iconType = "", float scale = 1f, float durationFactor = 1f)
   {
-    ((Component) this.xpAmountLabel).gameObject.SetActive(false);
-    ((Component) this.titleLabel).gameObject.SetActive(false);
-    ((Component) this.messageLabel).gameObject.SetActive(false);
-    ((Component) this.iconSprite).gameObject.SetActive(false);
+    this.xpAmountLabel.gameObject.SetActive(false);
+    this.titleLabel.gameObject.SetActive(false);
+    this.messageLabel.gameObject.SetActive(false);
+    this.iconSprite.gameObject.SetActive(false);
     // Reset every time, because the object is pooled and keeps state from the previous use.
     this.showXp = false;
     this.showTitle = false;
@@ -55,7 +55,7 @@ public class InfoObject : MonoBehaviour
     if (iconType == "effectTypeXpDoubler")
     {
       this.showIcon = true;
-      ((Component) this.iconSprite).gameObject.SetActive(true);
+      this.iconSprite.gameObject.SetActive(true);
       this.iconSprite.spriteName = "XP_doubler_available";
     }
     else if (iconType == "effectTypeLevelUp")
@@ -84,27 +84,27 @@ public class InfoObject : MonoBehaviour
     }
     if (this.showXp)
     {
-      ((MonoBehaviour) this).StartCoroutine(this.TweenObjectIn(((Component) this.xpAmountLabel).gameObject, 0.5f, scale * 0.7f));
+      StartCoroutine(this.TweenObjectIn(this.xpAmountLabel.gameObject, 0.5f, scale * 0.7f));
       // Scale-out delays are counted from now, not from the scale-in, so each part stays visible
       // for 0.5 × durationFactor minus its in-delay.
-      this.TweenObjectOut(((Component) this.xpAmountLabel).gameObject, 0.5f * durationFactor);
+      this.TweenObjectOut(this.xpAmountLabel.gameObject, 0.5f * durationFactor);
     }
     if (this.showTitle)
     {
-      ((MonoBehaviour) this).StartCoroutine(this.TweenObjectIn(((Component) this.titleLabel).gameObject, 0.3f, scale * 0.7f));
-      this.TweenObjectOut(((Component) this.titleLabel).gameObject, 0.5f * durationFactor);
+      StartCoroutine(this.TweenObjectIn(this.titleLabel.gameObject, 0.3f, scale * 0.7f));
+      this.TweenObjectOut(this.titleLabel.gameObject, 0.5f * durationFactor);
     }
     if (this.showMessage)
     {
-      ((MonoBehaviour) this).StartCoroutine(this.TweenObjectIn(((Component) this.messageLabel).gameObject, 0.7f, scale * 0.7f));
-      this.TweenObjectOut(((Component) this.messageLabel).gameObject, 0.5f * durationFactor);
+      StartCoroutine(this.TweenObjectIn(this.messageLabel.gameObject, 0.7f, scale * 0.7f));
+      this.TweenObjectOut(this.messageLabel.gameObject, 0.5f * durationFactor);
     }
     if (this.showIcon)
     {
-      ((MonoBehaviour) this).StartCoroutine(this.TweenObjectIn(((Component) this.iconSprite).gameObject, 0.0f, scale));
-      this.TweenObjectOut(((Component) this.iconSprite).gameObject, 0.5f * durationFactor);
+      StartCoroutine(this.TweenObjectIn(this.iconSprite.gameObject, 0.0f, scale));
+      this.TweenObjectOut(this.iconSprite.gameObject, 0.5f * durationFactor);
     }
-    ((MonoBehaviour) this).StartCoroutine("Hide", (object) (2.4f * durationFactor));
+    StartCoroutine("Hide", 2.4f * durationFactor);
   }
 
   /// <summary>
@@ -112,29 +112,29 @@ public class InfoObject : MonoBehaviour
   /// </summary>
   private IEnumerator TweenObjectIn(GameObject gameObject, float delay, float scale)
   {
-    yield return (object) new WaitForSeconds(delay);
+    yield return new WaitForSeconds(delay);
     gameObject.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
     gameObject.SetActive(true);
     Hashtable hashtable = new Hashtable();
-    hashtable.Add((object) "scale", (object) new Vector3(scale, scale, 1f));
-    hashtable.Add((object) "time", (object) 0.2f);
-    hashtable.Add((object) "easetype", (object) iTween.EaseType.easeOutBack);
+    hashtable.Add("scale", new Vector3(scale, scale, 1f));
+    hashtable.Add("time", 0.2f);
+    hashtable.Add("easetype", iTween.EaseType.easeOutBack);
     iTween.ScaleTo(gameObject, hashtable);
   }
 
   public void TweenObjectOut(GameObject gameObject, float delay)
   {
     Hashtable hashtable = new Hashtable();
-    hashtable.Add((object) "scale", (object) new Vector3(0.0f, 0.0f, 1f));
-    hashtable.Add((object) "time", (object) 0.3f);
-    hashtable.Add((object) "delay", (object) delay);
-    hashtable.Add((object) "easetype", (object) iTween.EaseType.easeInBack);
+    hashtable.Add("scale", new Vector3(0.0f, 0.0f, 1f));
+    hashtable.Add("time", 0.3f);
+    hashtable.Add("delay", delay);
+    hashtable.Add("easetype", iTween.EaseType.easeInBack);
     iTween.ScaleTo(gameObject, hashtable);
   }
 
   private IEnumerator Hide(float delay)
   {
-    yield return (object) new WaitForSeconds(delay);
-    NGUITools.SetActive(((Component) this).gameObject, false);
+    yield return new WaitForSeconds(delay);
+    NGUITools.SetActive(gameObject, false);
   }
 }
