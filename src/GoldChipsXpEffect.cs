@@ -84,7 +84,7 @@ public class GoldChipsXpEffect : MonoBehaviour
   {
     // viewPortPos is in viewport space (0..1), so it is converted to a world point to match the
     // target positions.
-    Vector3 position = ((Component) camera).GetComponent<Camera>().ViewportToWorldPoint(viewPortPos);
+    Vector3 position = camera.GetComponent<Camera>().ViewportToWorldPoint(viewPortPos);
     if (skipAnimation)
     {
       if (goldAmount > 0L)
@@ -101,13 +101,13 @@ public class GoldChipsXpEffect : MonoBehaviour
       // When a splash is still active at the same spot, showing is postponed by 1.5 s so two
       // bursts do not overlap. After the delay ShowEffect runs again and checks once more.
       float delay = this.GetDelay(position);
-      if ((double) delay > 0.0)
+      if (delay > 0.0)
       {
-        ((MonoBehaviour) this).StartCoroutine(this.DelayedShowEffect(delay, goldAmount, chipsAmount, xpAmount, itemIds, viewPortPos, camera, infoTitle, infoMessage, infoIconName, splashEffect));
+        StartCoroutine(this.DelayedShowEffect(delay, goldAmount, chipsAmount, xpAmount, itemIds, viewPortPos, camera, infoTitle, infoMessage, infoIconName, splashEffect));
       }
       else
       {
-        bool flag1 = false;
+        bool shown = false;
         if (infoIconName == "effectTypeLevelUp")
           Singleton<SoundEngine>.Instance.PlayAudioFromResource("level_up", 1f, 0.0f);
         else
@@ -118,26 +118,26 @@ public class GoldChipsXpEffect : MonoBehaviour
         float scale = !(infoIconName == "effectTypeLevelUp") ? 1f : 1.4f;
         float durationFactor = !(infoIconName == "effectTypeLevelUp") ? 2f : 4f;
         // Particles on the splash only for level-up.
-        bool flag2 = (uint) (infoIconName == "effectTypeLevelUp" ? 1 : 0) > 0U;
+        bool showParticles = infoIconName == "effectTypeLevelUp";
         if (goldAmount > 0L)
         {
-          flag1 = true;
+          shown = true;
           this.InitEffectIcons(this._effectCount, "gold_piece", position, this._targetGoldPos, this.GetGoldIconAmount(goldAmount), goldAmount, scale, durationFactor);
         }
         if (chipsAmount > 0L)
         {
-          flag1 = true;
+          shown = true;
           this.InitEffectIcons(this._effectCount, "chip_piece", position, this._targetChipsPos, this.GetChipsIconAmount(chipsAmount), chipsAmount, scale, durationFactor);
         }
         if (xpAmount > 0L)
         {
-          flag1 = true;
+          shown = true;
           this.InitEffectIcons(this._effectCount, "Star", position, this._targetXpPos, this.GetXpIconAmount(xpAmount), xpAmount, scale, durationFactor);
         }
         // An info popup is shown for any XP, or for any non-empty title even with no currency.
         if (xpAmount > 0L || infoTitle != string.Empty)
         {
-          flag1 = true;
+          shown = true;
           this.ShowInfoObject(position, xpAmount, infoTitle, infoMessage, infoIconName, scale, durationFactor);
         }
         if (itemIds != null)
@@ -147,34 +147,34 @@ public class GoldChipsXpEffect : MonoBehaviour
             // Items whose texture is in none of these bundles are skipped silently and count as no
             // effect.
             Texture asset = AssetBundleController.GetAsset<Texture>(Singleton<ShopController>.Instance.GetImageId(itemIds[index]).ToString(), new string[] { "ex_assets/Hats/", "ex_assets/Buttons/", "ex_assets/Shirts/", "ex_assets/ClientChests/" }) as Texture2D;
-            if (!((Object) asset == (Object) null))
+            if (!(asset == null))
             {
-              Transform transform1 = (Transform) null;
-              foreach (Transform transform2 in this.itemIcons)
+              Transform icon = null;
+              foreach (Transform pooledIcon in this.itemIcons)
               {
-                if (!((Component) transform2).gameObject.activeInHierarchy)
+                if (!pooledIcon.gameObject.activeInHierarchy)
                 {
-                  transform1 = transform2;
+                  icon = pooledIcon;
                   break;
                 }
               }
               // Item icons have no prewarmed pool. A new icon is instantiated when none is free.
-              if ((Object) transform1 == (Object) null)
-                transform1 = Object.Instantiate(this.itemIcon);
-              transform1.parent = this.transform;
-              ((Component) transform1).gameObject.SetActive(true);
-              ((Component) transform1).GetComponent<EffectItem>().Init(itemIds[index], position, this._targetItemPos, scale, durationFactor);
-              ((Component) transform1).GetComponent<EffectItem>().OnEffectComplete += new EffectItem.EffectCompleteDelegate(this.OnEffectComplete);
+              if (icon == null)
+                icon = Object.Instantiate(this.itemIcon);
+              icon.parent = this.transform;
+              icon.gameObject.SetActive(true);
+              icon.GetComponent<EffectItem>().Init(itemIds[index], position, this._targetItemPos, scale, durationFactor);
+              icon.GetComponent<EffectItem>().OnEffectComplete += OnEffectComplete;
               // This also adds a reused icon again, so the list can hold duplicates.
-              this.itemIcons.Add(transform1);
-              flag1 = true;
+              this.itemIcons.Add(icon);
+              shown = true;
             }
           }
         }
         // The splash is shown only if something was actually displayed.
-        if (!splashEffect || !flag1)
+        if (!splashEffect || !shown)
           return;
-        this.ShowSplash(position, scale, durationFactor, flag2);
+        this.ShowSplash(position, scale, durationFactor, showParticles);
       }
     }
   }
@@ -185,7 +185,7 @@ public class GoldChipsXpEffect : MonoBehaviour
   /// </summary>
   public void ShowEffect(string _spriteName, Vector3 viewPortPos, Vector3 _targetPos, UICamera camera, bool splashEffect = true)
   {
-    Vector3 position = ((Component) camera).GetComponent<Camera>().ViewportToWorldPoint(viewPortPos);
+    Vector3 position = camera.GetComponent<Camera>().ViewportToWorldPoint(viewPortPos);
     Singleton<SoundEngine>.Instance.PlayAudioFromResource("currency_effect", 1f, 0.0f);
     ++this._effectCount;
     float scale = 1f;
@@ -195,14 +195,14 @@ public class GoldChipsXpEffect : MonoBehaviour
       this.ShowSplash(position, scale, durationFactor, showPartices);
     this.mSpriteIcon = Object.Instantiate(this.spriteIcon);
     this.mSpriteIcon.parent = this.transform;
-    ((Component) this.mSpriteIcon).gameObject.SetActive(true);
-    ((Component) this.mSpriteIcon).GetComponent<EffectSprite>().Init(_spriteName, position, _targetPos, scale, durationFactor);
-    ((Component) this.mSpriteIcon).GetComponent<EffectSprite>().OnEffectComplete += new EffectSprite.EffectCompleteDelegate(this.OnEffectComplete);
+    this.mSpriteIcon.gameObject.SetActive(true);
+    this.mSpriteIcon.GetComponent<EffectSprite>().Init(_spriteName, position, _targetPos, scale, durationFactor);
+    this.mSpriteIcon.GetComponent<EffectSprite>().OnEffectComplete += OnEffectComplete;
   }
 
   private IEnumerator DelayedShowEffect(float delay, long goldAmount, long chipsAmount, long xpAmount, List<int> itemIds, Vector3 viewPortPos, UICamera camera, string infoTitle = "", string infoMessage = "", string infoIconName = "effectTypeDefault", bool splashEffect = true)
   {
-    yield return (object) new WaitForSeconds(delay);
+    yield return new WaitForSeconds(delay);
     this.ShowEffect(goldAmount, chipsAmount, xpAmount, itemIds, viewPortPos, camera, infoTitle, infoMessage, infoIconName, splashEffect);
   }
 
@@ -214,10 +214,9 @@ public class GoldChipsXpEffect : MonoBehaviour
   {
     for (int index = 0; index < this.splashes.Count; ++index)
     {
-      if (((Component) this.splashes[index]).gameObject.activeInHierarchy)
+      if (this.splashes[index].gameObject.activeInHierarchy)
       {
-        Vector3 position = ((Component) this.splashes[index]).transform.position;
-        if ((double) position.x == (double) pos.x && (double) ((Component) this.splashes[index]).transform.position.y == (double) pos.y)
+        if (this.splashes[index].transform.position.x == pos.x && this.splashes[index].transform.position.y == pos.y)
           return 1.5f;
       }
     }
@@ -242,13 +241,13 @@ public class GoldChipsXpEffect : MonoBehaviour
 
   private EffectIcon CreateEffectIcon()
   {
-    Transform transform = Object.Instantiate(this.effectIcon);
-    transform.parent = this.transform;
-    ((Component) transform).gameObject.SetActive(false);
-    EffectIcon component = ((Component) transform).GetComponent<EffectIcon>();
-    component.OnEffectComplete += new EffectIcon.EffectCompleteDelegate(this.OnEffectComplete);
-    this.effectIcons.Add(component);
-    return component;
+    Transform iconTransform = Object.Instantiate(this.effectIcon);
+    iconTransform.parent = this.transform;
+    iconTransform.gameObject.SetActive(false);
+    EffectIcon icon = iconTransform.GetComponent<EffectIcon>();
+    icon.OnEffectComplete += OnEffectComplete;
+    this.effectIcons.Add(icon);
+    return icon;
   }
 
   /// <summary>
@@ -259,16 +258,16 @@ public class GoldChipsXpEffect : MonoBehaviour
   private void InitEffectIcons(int effectCount, string spriteName, Vector3 startPos, Vector3 targetPos, int effectAmount, long amount, float scale, float durationFactor)
   {
     // amount / effectAmount is integer long division, so it already truncates before rounding.
-    long num = GopUtil.RoundToLong(amount / effectAmount);
+    long share = GopUtil.RoundToLong(amount / effectAmount);
     for (int index = 0; index < effectAmount; ++index)
     {
       EffectIcon effectIcon = this.GetEffectIcon();
-      ((Component) effectIcon).gameObject.SetActive(true);
+      effectIcon.gameObject.SetActive(true);
       if (index + 1 == effectAmount)
-        num = amount;
+        share = amount;
       else
-        amount -= num;
-      effectIcon.Init(effectCount, spriteName, num, startPos, targetPos, scale, durationFactor);
+        amount -= share;
+      effectIcon.Init(effectCount, spriteName, share, startPos, targetPos, scale, durationFactor);
     }
   }
 
@@ -276,7 +275,7 @@ public class GoldChipsXpEffect : MonoBehaviour
   {
     for (int index = 0; index < this.effectIcons.Count; ++index)
     {
-      if (!((Component) this.effectIcons[index]).gameObject.activeInHierarchy)
+      if (!this.effectIcons[index].gameObject.activeInHierarchy)
         return this.effectIcons[index];
     }
     return this.CreateEffectIcon();
@@ -290,26 +289,26 @@ public class GoldChipsXpEffect : MonoBehaviour
 
   private Transform CreateSplashIcon()
   {
-    Transform transform = Object.Instantiate(this.splashIcon);
-    transform.parent = this.transform;
-    ((Component) transform).gameObject.SetActive(false);
-    this.splashes.Add(transform);
-    return transform;
+    Transform splash = Object.Instantiate(this.splashIcon);
+    splash.parent = this.transform;
+    splash.gameObject.SetActive(false);
+    this.splashes.Add(splash);
+    return splash;
   }
 
   private void ShowSplash(Vector3 startPos, float scale, float durationFactor, bool showParticles)
   {
     Transform splashIcon = this.GetSplashIcon();
-    NGUITools.SetActive(((Component) splashIcon).gameObject, true);
-    ((Component) splashIcon).GetComponent<SplashIcon>().Init(scale, durationFactor, showParticles);
-    ((Component) splashIcon).transform.position = startPos;
+    NGUITools.SetActive(splashIcon.gameObject, true);
+    splashIcon.GetComponent<SplashIcon>().Init(scale, durationFactor, showParticles);
+    splashIcon.transform.position = startPos;
   }
 
   private Transform GetSplashIcon()
   {
     for (int index = 0; index < this.splashes.Count; ++index)
     {
-      if (!((Component) this.splashes[index]).gameObject.activeInHierarchy)
+      if (!this.splashes[index].gameObject.activeInHierarchy)
         return this.splashes[index];
     }
     return this.CreateSplashIcon();
@@ -323,26 +322,26 @@ public class GoldChipsXpEffect : MonoBehaviour
 
   private Transform CreateInfoObject()
   {
-    Transform transform = Object.Instantiate(this.infoObject);
-    transform.parent = this.transform;
-    NGUITools.SetActive(((Component) transform).gameObject, false);
-    this.infoObjects.Add(transform);
-    return transform;
+    Transform info = Object.Instantiate(this.infoObject);
+    info.parent = this.transform;
+    NGUITools.SetActive(info.gameObject, false);
+    this.infoObjects.Add(info);
+    return info;
   }
 
   private void ShowInfoObject(Vector3 startPos, long xpAmount, string infoTitle = "", string infoMessage = "", string infoIconName = "", float scale = 1f, float durationfactor = 1f)
   {
     Transform infoObject = this.GetInfoObject();
-    NGUITools.SetActive(((Component) infoObject).gameObject, true);
-    ((Component) infoObject).transform.position = startPos;
-    ((Component) infoObject).GetComponent<InfoObject>().Init(xpAmount, infoTitle, infoMessage, infoIconName, scale, durationfactor);
+    NGUITools.SetActive(infoObject.gameObject, true);
+    infoObject.transform.position = startPos;
+    infoObject.GetComponent<InfoObject>().Init(xpAmount, infoTitle, infoMessage, infoIconName, scale, durationfactor);
   }
 
   private Transform GetInfoObject()
   {
     for (int index = 0; index < this.infoObjects.Count; ++index)
     {
-      if (!((Component) this.infoObjects[index]).gameObject.activeInHierarchy)
+      if (!this.infoObjects[index].gameObject.activeInHierarchy)
         return this.infoObjects[index];
     }
     return this.CreateInfoObject();
@@ -408,7 +407,7 @@ public class GoldChipsXpEffect : MonoBehaviour
   /// </summary>
   private void UpdateEffectAmount(int effectCount, string spriteName, long addAmount)
   {
-    string key = spriteName + (object) effectCount;
+    string key = spriteName + effectCount;
     if (!this.activeEffectAmountLabels.ContainsKey(key))
     {
       this.activeEffectAmountLabels[key] = this.GetEffectAmountLabel(effectCount, spriteName);
@@ -439,13 +438,13 @@ public class GoldChipsXpEffect : MonoBehaviour
   {
     for (int index = 0; index < this.effectAmountLabels.Count; ++index)
     {
-      if (!((Component) this.effectAmountLabels[index]).gameObject.activeInHierarchy)
+      if (!this.effectAmountLabels[index].gameObject.activeInHierarchy)
         return this.effectAmountLabels[index];
     }
     EffectAmountLabel effectAmountLabel = Object.Instantiate(this.effectAmountLabel);
-    ((Component) effectAmountLabel).transform.parent = this.transform;
-    ((Component) effectAmountLabel).transform.localScale = Vector3.one;
-    NGUITools.SetActive(((Component) effectAmountLabel).gameObject, false);
+    effectAmountLabel.transform.parent = this.transform;
+    effectAmountLabel.transform.localScale = Vector3.one;
+    NGUITools.SetActive(effectAmountLabel.gameObject, false);
     this.effectAmountLabels.Add(effectAmountLabel);
     return effectAmountLabel;
   }
@@ -456,7 +455,7 @@ public class GoldChipsXpEffect : MonoBehaviour
   /// </summary>
   public void RemoveEffectAmountLabel(int effectCount, string spriteName)
   {
-    string key = spriteName + (object) effectCount;
+    string key = spriteName + effectCount;
     if (!this.activeEffectAmountLabels.ContainsKey(key))
       return;
     this.activeEffectAmountLabels.Remove(key);
