@@ -86,38 +86,38 @@ public class DragSnapScript : MonoBehaviour
 		if (this.mDragging)
 		{
 			this.mDragNewPos = this.mCamera.ScreenToWorldPoint(Input.mousePosition);
-			float num = this.mDragNewPos.x - this.mDragPos.x;
+			float deltaX = this.mDragNewPos.x - this.mDragPos.x;
 			this.mDragPos = this.mDragNewPos;
-			this.mDragTarget.position = new Vector3(this.mDragTarget.position.x + num, this.mDragTarget.position.y, this.mDragTarget.position.z);
+			this.mDragTarget.position = new Vector3(this.mDragTarget.position.x + deltaX, this.mDragTarget.position.y, this.mDragTarget.position.z);
 		}
 	}
 
 	private int getPosNr()
 	{
 		// Page index from position: x = -2500 gives 2500/1920 ≈ 1.30, rounded to page 1.
-		float num = Mathf.Abs(this.mDragTarget.localPosition.x) / 1920f;
-		int num2 = Mathf.RoundToInt(num);
+		float exactPage = Mathf.Abs(this.mDragTarget.localPosition.x) / 1920f;
+		int page = Mathf.RoundToInt(exactPage);
 		// A drag of 100 or more to the left moves to the next page, to the right the previous,
 		// clamped to 0..mAreaCount-1.
 		if (this.mDragTarget.localPosition.x - this.mStartPos.x <= -this.mSensitivity)
 		{
-			num2 = Mathf.FloorToInt(num);
-			num2++;
-			if (num2 == this.mAreaCount)
+			page = Mathf.FloorToInt(exactPage);
+			page++;
+			if (page == this.mAreaCount)
 			{
-				num2--;
+				page--;
 			}
 		}
 		else if (this.mDragTarget.localPosition.x - this.mStartPos.x >= this.mSensitivity)
 		{
-			num2 = Mathf.CeilToInt(num);
-			num2--;
-			if (num2 < 0)
+			page = Mathf.CeilToInt(exactPage);
+			page--;
+			if (page < 0)
 			{
-				num2++;
+				page++;
 			}
 		}
-		return num2;
+		return page;
 	}
 
 	private void LateUpdate()
