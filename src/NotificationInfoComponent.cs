@@ -119,38 +119,35 @@ public class NotificationInfoComponent : MonoBehaviour
 			}
 			// serverTime and time are in milliseconds. Example: a 7,500,000 ms difference gives
 			// 7500 s, 125 min, 2 h, which shows as "2 hours".
-			int num = Mathf.RoundToInt((float)(Singleton<TimeManager>.Instance.serverTime - notification.time) / 1000f);
-			int num2 = num / 60;
-			int num3 = num2 / 60;
-			int num4 = num3 / 24;
+			int seconds = Mathf.RoundToInt((float)(Singleton<TimeManager>.Instance.serverTime - notification.time) / 1000f);
+			int minutes = seconds / 60;
+			int hours = minutes / 60;
+			int days = hours / 24;
 			// The checks are strict, so exactly 1 day falls through to hours and exactly 1 hour
 			// falls through to minutes. 90 min shows as "90 minutes".
-			if (num4 > 1)
+			if (days > 1)
 			{
-				UILabel timeLabel = TimeLabel;
 				List<string> list = new List<string>();
-				list.Add(num4.ToString());
-				TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(timeLabel, "notification_days", list);
+				list.Add(days.ToString());
+				TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(TimeLabel, "notification_days", list);
 			}
-			else if (num3 > 1)
+			else if (hours > 1)
 			{
-				UILabel timeLabel2 = TimeLabel;
 				List<string> list = new List<string>();
-				list.Add(num3.ToString());
-				TimeLabel.text = (TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(timeLabel2, "notification_hours", list));
+				list.Add(hours.ToString());
+				TimeLabel.text = (TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(TimeLabel, "notification_hours", list));
 			}
 			else
 			{
 				// A timestamp ahead of server time would give negative minutes, so it is clamped
 				// to 0.
-				if (num2 < 0)
+				if (minutes < 0)
 				{
-					num2 = 0;
+					minutes = 0;
 				}
-				UILabel timeLabel3 = TimeLabel;
 				List<string> list = new List<string>();
-				list.Add(num2.ToString());
-				TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(timeLabel3, "notification_minutes", list);
+				list.Add(minutes.ToString());
+				TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(TimeLabel, "notification_minutes", list);
 			}
 			SetIcon(notification.key);
 		}
@@ -163,53 +160,53 @@ public class NotificationInfoComponent : MonoBehaviour
 		NGUITools.SetActive(SoloMessage.gameObject, false);
 		// The placeholders are filled in from the localized string. The server message field is
 		// not used for display.
-		string text = Localization.Get(notification.languageKeyMessage);
-		if (text.Contains("[user_name]"))
+		string message = Localization.Get(notification.languageKeyMessage);
+		if (message.Contains("[user_name]"))
 		{
-			text = text.Replace("[user_name]", notification.userName);
+			message = message.Replace("[user_name]", notification.userName);
 		}
-		if (text.Contains("[item_name]"))
+		if (message.Contains("[item_name]"))
 		{
-			text = text.Replace("[item_name]", notification.itemName);
+			message = message.Replace("[item_name]", notification.itemName);
 		}
-		if (text.Contains("[area_name]"))
+		if (message.Contains("[area_name]"))
 		{
-			text = text.Replace("[area_name]", notification.areaName);
+			message = message.Replace("[area_name]", notification.areaName);
 		}
-		if (text.Contains("[trophy_key]"))
+		if (message.Contains("[trophy_key]"))
 		{
-			text = text.Replace("[trophy_key]", notification.trophyKey);
+			message = message.Replace("[trophy_key]", notification.trophyKey);
 		}
-		string text2 = Localization.Get(notification.languageKeyTitle);
-		if (text2.Contains("[user_name]"))
+		string title = Localization.Get(notification.languageKeyTitle);
+		if (title.Contains("[user_name]"))
 		{
-			text2 = text2.Replace("[user_name]", notification.userName);
+			title = title.Replace("[user_name]", notification.userName);
 		}
-		if (text2.Contains("[item_name]"))
+		if (title.Contains("[item_name]"))
 		{
-			text2 = text2.Replace("[item_name]", notification.itemName);
+			title = title.Replace("[item_name]", notification.itemName);
 		}
-		if (text2.Contains("[area_name]"))
+		if (title.Contains("[area_name]"))
 		{
-			text2 = text2.Replace("[area_name]", notification.areaName);
+			title = title.Replace("[area_name]", notification.areaName);
 		}
-		if (text2.Contains("[trophy_key]"))
+		if (title.Contains("[trophy_key]"))
 		{
-			text2 = text2.Replace("[trophy_key]", notification.trophyKey);
+			title = title.Replace("[trophy_key]", notification.trophyKey);
 		}
 		// Without a title, only the single-line label is shown. The localized title text is
 		// ignored in that case.
 		if (string.IsNullOrEmpty(notification.title))
 		{
 			NGUITools.SetActive(SoloMessage.gameObject, true);
-			SoloMessage.text = text;
+			SoloMessage.text = message;
 		}
 		else
 		{
 			NGUITools.SetActive(InfoLabel.gameObject, true);
 			NGUITools.SetActive(TitleLabel.gameObject, true);
-			TitleLabel.text = text2;
-			InfoLabel.text = text;
+			TitleLabel.text = title;
+			InfoLabel.text = message;
 		}
 	}
 
@@ -257,10 +254,10 @@ public class NotificationInfoComponent : MonoBehaviour
 		NGUITools.SetActive(_button, _state);
 		// Only the background child is recoloured. A null _color leaves whatever colour was set
 		// last.
-		Transform transform = _button.transform.FindChild("Sprite - Background");
-		if (transform != null && _color.HasValue)
+		Transform background = _button.transform.FindChild("Sprite - Background");
+		if (background != null && _color.HasValue)
 		{
-			transform.GetComponent<UISprite>().color = _color.Value;
+			background.GetComponent<UISprite>().color = _color.Value;
 		}
 	}
 
@@ -290,8 +287,8 @@ public class NotificationInfoComponent : MonoBehaviour
 		if (item.currencyType.Equals("chips"))
 		{
 			// The amount is cast to int, so it is truncated beyond int range.
-			int num = (int)item.amount;
-			Singleton<UserGameInfo>.Instance.AddGolChipsXp(0L, num, 0L, null, NGUITools.FindCameraForLayer(base.gameObject.layer).WorldToViewportPoint(AcceptGiftButton.transform.position));
+			int chips = (int)item.amount;
+			Singleton<UserGameInfo>.Instance.AddGolChipsXp(0L, chips, 0L, null, NGUITools.FindCameraForLayer(base.gameObject.layer).WorldToViewportPoint(AcceptGiftButton.transform.position));
 			if (Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).HasField(PushWooshTags.TOTAL_AMOUNT_OF_SOFT_CURRENCY_BOUGHT))
 			{
 				Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).AddField(PushWooshTags.TOTAL_AMOUNT_OF_SOFT_CURRENCY_BOUGHT, (float)((long)Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString())[PushWooshTags.TOTAL_AMOUNT_OF_SOFT_CURRENCY_BOUGHT].n + item.amount));
@@ -301,8 +298,8 @@ public class NotificationInfoComponent : MonoBehaviour
 		}
 		else if (item.currencyType.Equals("gold"))
 		{
-			int num2 = (int)item.amount;
-			Singleton<UserGameInfo>.Instance.AddGolChipsXp(num2, 0L, 0L, null, NGUITools.FindCameraForLayer(base.gameObject.layer).WorldToViewportPoint(AcceptGiftButton.transform.position));
+			int gold = (int)item.amount;
+			Singleton<UserGameInfo>.Instance.AddGolChipsXp(gold, 0L, 0L, null, NGUITools.FindCameraForLayer(base.gameObject.layer).WorldToViewportPoint(AcceptGiftButton.transform.position));
 			if (Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).HasField(PushWooshTags.TOTAL_AMOUNT_OF_HARD_CURRENCY_BOUGHT))
 			{
 				Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).AddField(PushWooshTags.TOTAL_AMOUNT_OF_HARD_CURRENCY_BOUGHT, (float)((long)Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString())[PushWooshTags.TOTAL_AMOUNT_OF_HARD_CURRENCY_BOUGHT].n + item.amount));
@@ -330,9 +327,9 @@ public class NotificationInfoComponent : MonoBehaviour
 	/// Every row receives every accept or claim event, so only the row whose id matches grants the
 	/// gift and removes itself.
 	/// </summary>
-	private void OnNotificationDataAccepted(int _callId, JSONObject obj)
+	private void OnNotificationDataAccepted(int _callId, JSONObject _data)
 	{
-		if (obj.HasField("notificationId") && (int)obj["notificationId"].n == notification.notificationId)
+		if (_data.HasField("notificationId") && (int)_data["notificationId"].n == notification.notificationId)
 		{
 			processGift();
 			RemoveNotification();
