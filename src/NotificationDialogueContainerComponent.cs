@@ -51,7 +51,7 @@ public class NotificationDialogueContainerComponent : PopupBase
 			UpdateTotalMessagesLabel(totalMessages);
 			for (int i = 0; i < this.notificationList.Count; i++)
 			{
-				bool flag = false;
+				bool found = false;
 				// Match on notification id. A row whose object has been destroyed is dropped from
 				// the list and a new one is created for it below.
 				for (int j = 0; j < notifications.Count; j++)
@@ -60,7 +60,7 @@ public class NotificationDialogueContainerComponent : PopupBase
 					{
 						if (notifications[j].messageObject == null)
 						{
-							// The search stops here, before flag is set.
+							// The search stops here, before found is set.
 							notifications.RemoveAt(j);
 							break;
 						}
@@ -69,10 +69,10 @@ public class NotificationDialogueContainerComponent : PopupBase
 							NGUITools.SetActive(notifications[j].messageObject, true);
 							notifications[j].messageObject.GetComponent<NotificationInfoComponent>().UpdateInfo(this.notificationList[i]);
 						}
-						flag = true;
+						found = true;
 					}
 				}
-				if (!flag)
+				if (!found)
 				{
 					NotificationInfo notificationInfo = new NotificationInfo();
 					notificationInfo.messageId = this.notificationList[i].notificationId;
