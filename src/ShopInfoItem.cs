@@ -389,49 +389,49 @@ public class ShopInfoItem : MonoBehaviour
 
         // Sale price when discounted, otherwise list price, e.g. newPrice 800 against 1,000 chips
         // passes the check.
-        int newMinusOldChipPrice = 0;
+        int price = 0;
 
         if (onSale)
         {
-            newMinusOldChipPrice = discountData.newPrice;
+            price = discountData.newPrice;
         }
         else
         {
-            newMinusOldChipPrice = itemData.shopPriceValue;
+            price = itemData.shopPriceValue;
         }
 
-        if (newMinusOldChipPrice > Singleton<UserGameInfo>.Instance.chips)
+        if (price > Singleton<UserGameInfo>.Instance.chips)
         {
             Singleton<ShopController>.Instance.OpenNotEnoughVirtualCurrency("chips", NotEnoughVirtualCurrencyComponent.NOT_ENOUGE_CHIPS_FOR_ITEM);
         }
         else
         {
             // The popup is given the same price that was checked.
-            object[] arguments = new object[] { itemData.itemId, newMinusOldChipPrice, itemData.languageKeyName };
+            object[] arguments = new object[] { itemData.itemId, price, itemData.languageKeyName };
             Singleton<PopupManager>.Instance.AddToQueue("ConfirmationPopup", arguments, true, "default");
         }
     }
 
     public void BuyWithGoldPressed()
     {
-        int newMinusOldChipPrice = 0;
+        int price = 0;
 
         if (onSale)
         {
-            newMinusOldChipPrice = discountData.newPrice;
+            price = discountData.newPrice;
         }
         else
         {
-            newMinusOldChipPrice = itemData.shopPriceValue;
+            price = itemData.shopPriceValue;
         }
 
-        if (newMinusOldChipPrice > Singleton<UserGameInfo>.Instance.gold)
+        if (price > Singleton<UserGameInfo>.Instance.gold)
         {
             Singleton<ShopController>.Instance.OpenNotEnoughVirtualCurrency("gold", NotEnoughVirtualCurrencyComponent.NOT_ENOUGE_GOLD_FOR_ITEM);
         }
         else
         {
-            object[] arguments = new object[] { itemData.itemId, newMinusOldChipPrice, itemData.languageKeyName };
+            object[] arguments = new object[] { itemData.itemId, price, itemData.languageKeyName };
             Singleton<PopupManager>.Instance.AddToQueue("ConfirmationPopup", arguments, true, "default");
         }
     }
