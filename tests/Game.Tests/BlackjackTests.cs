@@ -91,6 +91,8 @@ namespace Game.Tests
             Assert.Equal(20, lastRound.hands.Sum(h => h.amountBet));
             Assert.Equal(User.chips - before, Leave());
             Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
+            // A later chips gain reaches no controller of the left table.
+            Assert.DoesNotContain(User.OnChipsChangedWithDifference.GetInvocationList(), d => d.Target is BlackjackController);
         }
 
         // The popup's own stakes stay unless the seat reply names a bets config n, which takes template bets (n-1)*4 .. (n-1)*4+3.

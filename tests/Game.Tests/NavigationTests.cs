@@ -6,6 +6,7 @@ using com.norvira.gop_tt.client.worldnav.model;
 using com.norvira.gop_tt.client.worldnav.view;
 using com.norvira.gop_tt.communications.api;
 using com.norvira.gop_tt.communications.api.services;
+using Holoville.HOTween;
 using UnityEngine;
 using Xunit;
 
@@ -73,6 +74,7 @@ namespace Game.Tests
             Assert.True(Building("r0a1l3").label.gameObject.activeSelf);
 
             var popup = SaloonInfo("r0a1l2");
+            Assert.True(HOTween.IsTweening(Building("r0a1l2").label.OutlineSprite)); // the chosen saloon's label pulses
             Assert.True(popup.unlockButton.activeSelf);
             long gold = User.gold;
             popup.UnlockPressed();
@@ -81,8 +83,10 @@ namespace Game.Tests
             Assert.True(User.IsLocationInUnlockList(popup.location.saloonId));
             Assert.False(Building("r0a1l2").locationLockedComponent.gameObject.activeSelf);
             Assert.True(Building("r0a1l2").label.gameObject.activeSelf);
+            Assert.Empty(Building("r0a1l3").nonAccessibleSprite.GetComponents<TweenAlpha>()); // an open building is not faded in again
             Close(popup);
             Assert.Equal(PlayerNavigationController.STATE.AREA_MAP, PlayerNavigationController.GetState());
+            Assert.False(HOTween.IsTweening(Building("r0a1l2").label.OutlineSprite)); // its focus went off with the table
 
             WorldMapAreaLabelComponent second = AreaLabel("r0a2");
             Assert.True(GameSession.Until(() => !second.GetComponent<SpriteRenderer>().isVisible, 3), "the world map hidden");
