@@ -128,9 +128,9 @@ public class ShopController : Singleton<ShopController>
 		specialOfferCountdown = defaultSpecialOfferCooldown;
 	}
 
-	private void OnSpecialOfferResponseWithOutBool(JSONObject obj)
+	private void OnSpecialOfferResponseWithOutBool(JSONObject response)
 	{
-		OnSpecialOfferResponse(obj);
+		OnSpecialOfferResponse(response);
 	}
 
 	public void ItemDescriptionOpened()
@@ -442,8 +442,7 @@ public class ShopController : Singleton<ShopController>
 
 	public bool HasItemTag(ItemData data, string tagName)
 	{
-		int tagIdFromName = GetTagIdFromName(tagName);
-		if (data.tags.IndexOf(tagIdFromName) == -1)
+		if (data.tags.IndexOf(GetTagIdFromName(tagName)) == -1)
 		{
 			return false;
 		}
@@ -455,8 +454,7 @@ public class ShopController : Singleton<ShopController>
 		tagList.Clear();
 		foreach (JSONObject datum in data)
 		{
-			TagData item = new TagData(datum);
-			tagList.Add(item);
+			tagList.Add(new TagData(datum));
 		}
 	}
 
@@ -550,7 +548,7 @@ public class ShopController : Singleton<ShopController>
 	{
 		List<PackageData> _packages = new List<PackageData>();
 		List<string> _tags = new List<string> { "revengePackage" };
-		List<PackageData> list = new List<PackageData>();
+		List<PackageData> candidates = new List<PackageData>();
 		foreach (PackageData package in itemList.packageList)
 		{
 			for (int j = 0; j < package.tags.Count; j++)
@@ -562,80 +560,79 @@ public class ShopController : Singleton<ShopController>
 					// out of the result.
 					if (package.tags[j] == _tags[k])
 					{
-						list.Add(package);
+						candidates.Add(package);
 					}
 				}
 			}
 		}
-		PackageData packageData = null;
-		foreach (PackageData item in list)
+		PackageData comfortPricePackage = null;
+		foreach (PackageData candidate in candidates)
 		{
-			if (item.currencyPrice != comfortPrice)
+			if (candidate.currencyPrice != comfortPrice)
 			{
 				continue;
 			}
-			if (packageData == null)
+			if (comfortPricePackage == null)
 			{
-				packageData = item;
+				comfortPricePackage = candidate;
 			}
-			else if (item.GetChipsPerCentValue() > packageData.GetChipsPerCentValue())
+			else if (candidate.GetChipsPerCentValue() > comfortPricePackage.GetChipsPerCentValue())
 			{
-				packageData = item;
+				comfortPricePackage = candidate;
 			}
 		}
-		if (packageData != null)
+		if (comfortPricePackage != null)
 		{
-			if (packageData.GetChipsValue() < maxBuyin)
+			if (comfortPricePackage.GetChipsValue() < maxBuyin)
 			{
-				packageData = null;
+				comfortPricePackage = null;
 			}
 			else
 			{
-				_packages.Add(packageData);
+				_packages.Add(comfortPricePackage);
 			}
 		}
 		// An in-range comfort price (0 to below 999) walks cheapest first. Any other value walks
 		// most expensive first, so the larger packs fill the slots.
 		if (comfortPriceValue >= 0f && comfortPriceValue < 999f)
 		{
-			list = list.OrderBy((PackageData o) => o.GetDolarValueInCents()).ThenBy((PackageData o) => o.GetChipsPerCentValue()).ToList();
+			candidates = candidates.OrderBy((PackageData o) => o.GetDolarValueInCents()).ThenBy((PackageData o) => o.GetChipsPerCentValue()).ToList();
 		}
 		else
 		{
-			list = list.OrderByDescending((PackageData o) => o.GetDolarValueInCents()).ThenByDescending((PackageData o) => o.GetChipsPerCentValue()).ToList();
+			candidates = candidates.OrderByDescending((PackageData o) => o.GetDolarValueInCents()).ThenByDescending((PackageData o) => o.GetChipsPerCentValue()).ToList();
 		}
-		foreach (PackageData item2 in list)
+		foreach (PackageData candidate in candidates)
 		{
-			if (item2.GetDolarValueInCents() > 2500f)
+			if (candidate.GetDolarValueInCents() > 2500f)
 			{
 				continue;
 			}
-			bool flag = false;
+			bool samePriceOffered = false;
 			for (int l = 0; l < _packages.Count; l++)
 			{
-				PackageData packageData2 = _packages[l];
 				// Only one package per dollar price is offered, so the comfort-price pick blocks
 				// other packs at the same price.
-				if (item2.dollarPrice == packageData2.dollarPrice)
+				if (candidate.dollarPrice == _packages[l].dollarPrice)
 				{
-					flag = true;
+					samePriceOffered = true;
 					break;
 				}
 			}
-			if (flag)
+			if (samePriceOffered)
 			{
 				continue;
 			}
-			if (_packages.Count < 3 && item2.GetChipsValue() > maxBuyin)
+			if (_packages.Count < 3 && candidate.GetChipsValue() > maxBuyin)
 			{
 				// Skips packs cheaper than the comfort price (compared in cents), so the filled
 				// slots are priced at or above it. This runs only when comfortPriceValue is 999 or
 				// less.
-				if (comfortPriceValue <= 999f && item2.GetDolarValueInCents() < comfortPriceValue)
+				if (comfortPriceValue <= 999f && candidate.GetDolarValueInCents() < comfortPriceValue)
 				{
 					continue;
 				}
-				_packages.Add(item2);
+				_packages.Add(candidate);
 			}
 		}
 		_packages = _packages.OrderBy((PackageData o) => o.GetChipsPerCentValue()).ToList();
@@ -669,15 +666,15 @@ public class ShopController : Singleton<ShopController>
 			includeComportPricePack = false;
 		}
 		mPackages.Clear();
-		foreach (PackageData packageList in itemList.packageList)
+		foreach (PackageData package in itemList.packageList)
 		{
-			for (int i = 0; i < packageList.tags.Count; i++)
+			for (int i = 0; i < package.tags.Count; i++)
 			{
 				for (int j = 0; j < _tags.Count; j++)
 				{
-					if (packageList.tags[i] == _tags[j])
+					if (package.tags[i] == _tags[j])
 					{
-						mPackages.Add(packageList);
+						mPackages.Add(package);
 					}
 				}
 			}
@@ -686,28 +683,28 @@ public class ShopController : Singleton<ShopController>
 		{
 			// Iterates backwards so that RemoveAt does not shift entries that are still to be
 			// visited.
-			for (int num = mPackages.Count - 1; num > -1; num--)
+			for (int i = mPackages.Count - 1; i > -1; i--)
 			{
-				PackageData packageData = mPackages[num];
-				bool flag = true;
+				PackageData packageData = mPackages[i];
+				bool remove = true;
 				for (int k = 0; k < packageData.userSegmentIds.Count; k++)
 				{
 					// A segment id of 0 marks the package as open to all segments. A package with
 					// no segment ids is always removed once the filter is on.
 					if (packageData.userSegmentIds[k] == Singleton<UserGameInfo>.Instance.userSegment || packageData.userSegmentIds[k] == 0)
 					{
-						flag = false;
+						remove = false;
 					}
 				}
 				// Keeps a package outside the player's segment when its currency price equals the
 				// player's comfort price and the comfort value is in (99, 1000].
 				if (includeComportPricePack && Singleton<UserGameInfo>.Instance.GetComfortPriceValue() <= 1000 && Singleton<UserGameInfo>.Instance.GetComfortPriceValue() > 99 && Singleton<UserGameInfo>.Instance.comfortPrice == packageData.currencyPrice)
 				{
-					flag = false;
+					remove = false;
 				}
-				if (flag)
+				if (remove)
 				{
-					mPackages.RemoveAt(num);
+					mPackages.RemoveAt(i);
 				}
 			}
 		}
@@ -728,79 +725,79 @@ public class ShopController : Singleton<ShopController>
 	/// </summary>
 	private void setBaseValues()
 	{
-		float num = float.MaxValue;
-		PackageData packageData = null;
-		float num2 = float.MaxValue;
-		PackageData packageData2 = null;
-		foreach (PackageData packageBaseList in itemList.packageBaseList)
+		float cheapestChipsPrice = float.MaxValue;
+		PackageData chosenChipsPackage = null;
+		float cheapestGoldPrice = float.MaxValue;
+		PackageData chosenGoldPackage = null;
+		foreach (PackageData basePackage in itemList.packageBaseList)
 		{
 			// Indexes the first container with no count check, so every entry in packageBaseList
 			// must have at least one container or this throws. The fallback loop below does check
 			// the count.
-			if (packageBaseList.packageContainers[0] == 2)
+			if (basePackage.packageContainers[0] == 2)
 			{
 				// The price is read with the invariant culture, as the server writes it. A price
 				// that will not parse throws and stops the whole loop.
-				float num3 = float.Parse(packageBaseList.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
-				if (num3 < num)
+				float chipsPrice = float.Parse(basePackage.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
+				if (chipsPrice < cheapestChipsPrice)
 				{
-					packageData = packageBaseList;
-					num = num3;
+					chosenChipsPackage = basePackage;
+					cheapestChipsPrice = chipsPrice;
 				}
 			}
-			if (packageBaseList.packageContainers[0] == 1)
+			if (basePackage.packageContainers[0] == 1)
 			{
-				float num4 = float.Parse(packageBaseList.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
-				if (num4 < num2)
+				float goldPrice = float.Parse(basePackage.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
+				if (goldPrice < cheapestGoldPrice)
 				{
-					packageData2 = packageBaseList;
-					num2 = num4;
+					chosenGoldPackage = basePackage;
+					cheapestGoldPrice = goldPrice;
 				}
 			}
 		}
-		if (packageData == null || packageData2 == null)
+		if (chosenChipsPackage == null || chosenGoldPackage == null)
 		{
 			foreach (PackageData package in itemList.packageList)
 			{
 				if (package.packageContainers.Count > 0 && package.packageContainers[0] == 2)
 				{
-					float num5 = float.Parse(package.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
-					if (num5 < num)
+					float chipsPrice = float.Parse(package.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
+					if (chipsPrice < cheapestChipsPrice)
 					{
-						packageData = package;
-						num = num5;
+						chosenChipsPackage = package;
+						cheapestChipsPrice = chipsPrice;
 					}
 				}
 				if (package.packageContainers.Count <= 0 || package.packageContainers[0] != 1)
 				{
 					continue;
 				}
-				float num6 = float.Parse(package.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
-				if (num6 < num2)
+				float goldPrice = float.Parse(package.dollarPrice, System.Globalization.CultureInfo.InvariantCulture);
+				if (goldPrice < cheapestGoldPrice)
 				{
-					packageData2 = package;
-					num2 = num6;
+					chosenGoldPackage = package;
+					cheapestGoldPrice = goldPrice;
 				}
 			}
 		}
-		if (packageData == null)
+		if (chosenChipsPackage == null)
 		{
 			Debug.LogError("setBaseValues: Could not set chosenChipsPackage");
 			return;
 		}
-		if (packageData2 == null)
+		if (chosenGoldPackage == null)
 		{
 			Debug.LogError("setBaseValues: Could not find chosenGoldPackage");
 			return;
 		}
 		// Each early return below leaves the start amounts and prices at their previous values,
 		// which are the inspector defaults on first load.
-		if (Singleton<ShopController>.Instance.GetItem(packageData.items[0]) == null)
+		if (Singleton<ShopController>.Instance.GetItem(chosenChipsPackage.items[0]) == null)
 		{
 			Debug.LogError("setBaseValues: Could not get item for chosenChipsPackage");
 			return;
 		}
-		if (Singleton<ShopController>.Instance.GetItem(packageData2.items[0]) == null)
+		if (Singleton<ShopController>.Instance.GetItem(chosenGoldPackage.items[0]) == null)
 		{
 			Debug.LogError("setBaseValues: Could not get item for chosenGoldPackage");
 			return;
@@ -808,9 +805,9 @@ public class ShopController : Singleton<ShopController>
 		// Sets the rate of chips per dollar of the cheapest package, floored. Example: 100000
 		// chips at 4.99 gives FloorToInt(100000 / 4.99) = 20040. The price is then fixed at 0.99
 		// whatever the package price was.
-		ChipsStartAmount = Mathf.FloorToInt((float)Singleton<ShopController>.Instance.GetItem(packageData.items[0]).amount / num);
+		ChipsStartAmount = Mathf.FloorToInt((float)Singleton<ShopController>.Instance.GetItem(chosenChipsPackage.items[0]).amount / cheapestChipsPrice);
 		ChipsStartPrice = 0.99f;
-		GoldStartAmount = Mathf.FloorToInt((float)Singleton<ShopController>.Instance.GetItem(packageData2.items[0]).amount / num2);
+		GoldStartAmount = Mathf.FloorToInt((float)Singleton<ShopController>.Instance.GetItem(chosenGoldPackage.items[0]).amount / cheapestGoldPrice);
 		GoldStartPrice = 0.99f;
 	}
 
@@ -869,9 +866,9 @@ public class ShopController : Singleton<ShopController>
 				{
 					continue;
 				}
-				foreach (int item2 in package.items)
+				foreach (int itemId in package.items)
 				{
-					if (item2 == item.itemId)
+					if (itemId == item.itemId)
 					{
 						item.packageData = package;
 					}
@@ -919,27 +916,26 @@ public class ShopController : Singleton<ShopController>
 	private List<ItemData> getItemsWithTag(int _tagId)
 	{
 		List<ItemData> _itemDataList = new List<ItemData>();
-		for (int num = 0; num < itemList.itemList.Count; num++)
+		for (int i = 0; i < itemList.itemList.Count; i++)
 		{
-			for (int num2 = 0; num2 < itemList.itemList[num].tags.Count; num2++)
+			for (int j = 0; j < itemList.itemList[i].tags.Count; j++)
 			{
-				if (itemList.itemList[num].tags[num2] != _tagId || !itemList.itemList[num].shopActive)
+				if (itemList.itemList[i].tags[j] != _tagId || !itemList.itemList[i].shopActive)
 				{
 					continue;
 				}
 				// Gender "UNKNOWN" is accepted here, but the on-sale and tag-type queries accept
 				// only "both" or the player's gender.
-				if (itemList.itemList[num].gender == "UNKNOWN" || itemList.itemList[num].gender == "both" || itemList.itemList[num].gender == Singleton<UserGameInfo>.Instance.gender)
+				if (itemList.itemList[i].gender == "UNKNOWN" || itemList.itemList[i].gender == "both" || itemList.itemList[i].gender == Singleton<UserGameInfo>.Instance.gender)
 				{
-					_itemDataList.Add(itemList.itemList[num]);
+					_itemDataList.Add(itemList.itemList[i]);
 				}
 			}
 		}
 		// Sorts by the item's priority for the last opened category. Items with no entry for it,
 		// or calls made while no category has been opened, count as 0. An item carrying the tag
 		// twice is added twice.
-		List<ItemData> result = _itemDataList.OrderByDescending((ItemData o) => (lastOpenCatData != null && o.priority.ContainsKey(lastOpenCatData.catId)) ? o.priority[lastOpenCatData.catId] : 0).ToList();
-		return result;
+		return _itemDataList.OrderByDescending((ItemData o) => (lastOpenCatData != null && o.priority.ContainsKey(lastOpenCatData.catId)) ? o.priority[lastOpenCatData.catId] : 0).ToList();
 	}
 
 	private List<ItemData> getItemsWithTags(List<int> tags)
@@ -947,13 +943,11 @@ public class ShopController : Singleton<ShopController>
 		List<ItemData> _itemDataList = new List<ItemData>();
 		for (int i = 0; i < tags.Count; i++)
 		{
-			List<ItemData> itemsWithTag = getItemsWithTag(tags[i]);
-			_itemDataList.AddRange(itemsWithTag);
+			_itemDataList.AddRange(getItemsWithTag(tags[i]));
 		}
 		// Re-sorts the merged list, because each per-tag result was sorted only within itself. An
 		// item matching several tags appears once per tag.
-		List<ItemData> result = _itemDataList.OrderByDescending((ItemData o) => (lastOpenCatData != null && o.priority.ContainsKey(lastOpenCatData.catId)) ? o.priority[lastOpenCatData.catId] : 0).ToList();
-		return result;
+		return _itemDataList.OrderByDescending((ItemData o) => (lastOpenCatData != null && o.priority.ContainsKey(lastOpenCatData.catId)) ? o.priority[lastOpenCatData.catId] : 0).ToList();
 	}
 
 	public bool ItemHasTag(int _itemId, int _tagId)
@@ -1016,19 +1010,19 @@ public class ShopController : Singleton<ShopController>
 	private List<ItemData> getAllInventoryItems()
 	{
 		List<ItemData> list = new List<ItemData>();
-		for (int num = 0; num < itemList.itemList.Count; num++)
+		for (int i = 0; i < itemList.itemList.Count; i++)
 		{
-			for (int num2 = 0; num2 < itemList.inventoryList.Count; num2++)
+			for (int j = 0; j < itemList.inventoryList.Count; j++)
 			{
-				if (itemList.itemList[num].itemId != itemList.inventoryList[num2].itemId)
+				if (itemList.itemList[i].itemId != itemList.inventoryList[j].itemId)
 				{
 					continue;
 				}
 				// Adds the item once per owned unit, so an amount of 3 gives three entries. A zero
 				// or negative amount adds none.
-				for (int num3 = 0; num3 < itemList.inventoryList[num2].amount; num3++)
+				for (int k = 0; k < itemList.inventoryList[j].amount; k++)
 				{
-					list.Add(itemList.itemList[num]);
+					list.Add(itemList.itemList[i]);
 				}
 			}
 		}
@@ -1039,13 +1033,13 @@ public class ShopController : Singleton<ShopController>
 	{
 		List<ItemData> allInventoryItems = getAllInventoryItems();
 		List<ItemData> _itemDataList = new List<ItemData>();
-		for (int num = 0; num < allInventoryItems.Count; num++)
+		for (int i = 0; i < allInventoryItems.Count; i++)
 		{
-			for (int num2 = 0; num2 < allInventoryItems[num].tags.Count; num2++)
+			for (int j = 0; j < allInventoryItems[i].tags.Count; j++)
 			{
-				if (allInventoryItems[num].tags[num2] == _tagId)
+				if (allInventoryItems[i].tags[j] == _tagId)
 				{
-					_itemDataList.Add(allInventoryItems[num]);
+					_itemDataList.Add(allInventoryItems[i]);
 				}
 			}
 		}
@@ -1054,8 +1048,7 @@ public class ShopController : Singleton<ShopController>
 
 	private List<CategoryData> getAreaShopCategories()
 	{
-		List<CategoryData> list = itemList.categoryList.OrderBy((CategoryData o) => o.order).ToList();
-		return list;
+		return itemList.categoryList.OrderBy((CategoryData o) => o.order).ToList();
 	}
 
 	private List<CategoryData> getCategoryWithId(int _id)
@@ -1090,14 +1083,13 @@ public class ShopController : Singleton<ShopController>
 	private List<ItemData> getItemsAndPackagesOnSale()
 	{
 		List<ItemData> list = new List<ItemData>();
-		for (int num2 = 0; num2 < itemList.itemList.Count; num2++)
+		for (int i = 0; i < itemList.itemList.Count; i++)
 		{
-			if (itemList.itemList[num2].gender == "both" || itemList.itemList[num2].gender == Singleton<UserGameInfo>.Instance.gender)
+			if (itemList.itemList[i].gender == "both" || itemList.itemList[i].gender == Singleton<UserGameInfo>.Instance.gender)
 			{
-				DiscountData discountData = getDiscountData(itemList.itemList[num2].itemId);
-				if (discountData != null)
+				if (getDiscountData(itemList.itemList[i].itemId) != null)
 				{
-					list.Add(itemList.itemList[num2]);
+					list.Add(itemList.itemList[i]);
 				}
 			}
 		}
@@ -1109,19 +1101,18 @@ public class ShopController : Singleton<ShopController>
 		List<ItemData> list = new List<ItemData>();
 		List<PackageData> _packageList = new List<PackageData>();
 		_packageList = GetPackagesWithTag(new List<string> { "goldShopPackage", "chipsShopPackage" }, true, true);
-		for (int num = 0; num < _packageList.Count; num++)
+		for (int i = 0; i < _packageList.Count; i++)
 		{
-			PackageData packageData = _packageList[num];
-			for (int num2 = 0; num2 < packageData.items.Count; num2++)
+			PackageData packageData = _packageList[i];
+			for (int j = 0; j < packageData.items.Count; j++)
 			{
-				DiscountData discountData = getDiscountData(packageData.items[num2]);
-				if (discountData != null)
+				if (getDiscountData(packageData.items[j]) != null)
 				{
-					ItemData item = GetItem(packageData.items[num2]);
+					ItemData item = GetItem(packageData.items[j]);
 					if (item == null)
 					{
-						Debug.LogError("itemId:" + packageData.items[num2] + " itemData = null");
-						Singleton<AnalyticsHandler>.Instance.DeltaApplicationEvent("getPackagesOnSale itemId:" + packageData.items[num2] + " itemData = null", "gameError");
+						Debug.LogError("itemId:" + packageData.items[j] + " itemData = null");
+						Singleton<AnalyticsHandler>.Instance.DeltaApplicationEvent("getPackagesOnSale itemId:" + packageData.items[j] + " itemData = null", "gameError");
 					}
 					else
 					{
@@ -1140,7 +1131,7 @@ public class ShopController : Singleton<ShopController>
 		{
 			// serverTime is divided by 1000, which gives seconds to compare with the discount
 			// start and end dates. The segment filter used by getDiscountData is not applied here.
-			if (discount.startDate > (long)((double)Singleton<TimeManager>.Instance.serverTime / 1000.0) || discount.endDate < (long)((double)Singleton<TimeManager>.Instance.serverTime / 1000.0))
+			if (discount.startDate > (long)(Singleton<TimeManager>.Instance.serverTime / 1000.0) || discount.endDate < (long)(Singleton<TimeManager>.Instance.serverTime / 1000.0))
 			{
 				continue;
 			}
@@ -1159,18 +1150,18 @@ public class ShopController : Singleton<ShopController>
 
 	private DiscountData getDiscountData(int _itemId)
 	{
-		long num = (long)((double)Singleton<TimeManager>.Instance.serverTime / 1000.0);
-		long num2 = 0L;
-		long num3 = 0L;
+		long now = (long)(Singleton<TimeManager>.Instance.serverTime / 1000.0);
+		long startDate = 0L;
+		long endDate = 0L;
 		int userSegment = Singleton<UserGameInfo>.Instance.userSegment;
 		for (int i = 0; i < itemList.discountList.Count; i++)
 		{
 			DiscountData discountData = itemList.discountList[i];
-			num2 = discountData.startDate;
-			num3 = discountData.endDate;
+			startDate = discountData.startDate;
+			endDate = discountData.endDate;
 			// Returns the first discount for the item that is active now. An empty userSegments
 			// list means the discount applies to every segment. Both date bounds are inclusive.
-			if (_itemId != discountData.itemId || ((discountData.userSegments.Count != 0 && discountData.userSegments.IndexOf(userSegment) == -1) || num < num2 || num > num3))
+			if (_itemId != discountData.itemId || ((discountData.userSegments.Count != 0 && discountData.userSegments.IndexOf(userSegment) == -1) || now < startDate || now > endDate))
 			{
 				continue;
 			}
@@ -1191,11 +1182,11 @@ public class ShopController : Singleton<ShopController>
 
 	private ItemData getItem(int _itemId)
 	{
-		for (int num = 0; num < itemList.itemList.Count; num++)
+		for (int i = 0; i < itemList.itemList.Count; i++)
 		{
-			if (itemList.itemList[num].itemId == _itemId)
+			if (itemList.itemList[i].itemId == _itemId)
 			{
-				return itemList.itemList[num];
+				return itemList.itemList[i];
 			}
 		}
 		return null;
@@ -1203,11 +1194,11 @@ public class ShopController : Singleton<ShopController>
 
 	private ItemData getItemDataXPDoubler()
 	{
-		for (int num = 0; num < itemList.itemList.Count; num++)
+		for (int i = 0; i < itemList.itemList.Count; i++)
 		{
-			if (itemList.itemList[num].timedConsumableType == "xp_doubler")
+			if (itemList.itemList[i].timedConsumableType == "xp_doubler")
 			{
-				return itemList.itemList[num];
+				return itemList.itemList[i];
 			}
 		}
 		return null;
@@ -1248,14 +1239,12 @@ public class ShopController : Singleton<ShopController>
 
 	private string getCategoryNameForItem(int _itemId)
 	{
-		string text = "TODO";
-		return text;
+		return "TODO";
 	}
 
 	private string getCategoryNameFromId(int _catId)
 	{
-		string result = string.Empty;
-		return result;
+		return string.Empty;
 	}
 
 	private void addItemToInventory(int itemId)
@@ -1343,8 +1332,8 @@ public class ShopController : Singleton<ShopController>
 		{
 			// Remaining seconds equal the duration minus the seconds elapsed since
 			// durationStartTime. serverTime is in milliseconds.
-			double num = specialOfferData.duration - ((double)Singleton<TimeManager>.Instance.serverTime / 1000.0 - specialOfferData.durationStartTime);
-			if (num <= 0.0)
+			double secondsLeft = specialOfferData.duration - (Singleton<TimeManager>.Instance.serverTime / 1000.0 - specialOfferData.durationStartTime);
+			if (secondsLeft <= 0.0)
 			{
 				RemoveSpecialOffer();
 			}
@@ -1357,11 +1346,11 @@ public class ShopController : Singleton<ShopController>
 		{
 			return;
 		}
-		JSONObject jSONObject = data["offer"];
-		Debug.LogError("data:" + jSONObject.ToString());
+		JSONObject offer = data["offer"];
+		Debug.LogError("data:" + offer.ToString());
 		// Any current offer is overwritten. An offer without package data clears specialOfferData
 		// entirely rather than keeping the previous one.
-		specialOfferData = new SpecialOfferData(jSONObject);
+		specialOfferData = new SpecialOfferData(offer);
 		if (specialOfferData.packageData == null)
 		{
 			specialOfferData = null;
@@ -1372,26 +1361,26 @@ public class ShopController : Singleton<ShopController>
 		// be called elsewhere, or the notification and analytics repeat on every response.
 		if (!HasPlayerSeenOffer(specialOfferData.offerId))
 		{
-			string text = Localization.Get(specialOfferData.topLineNotificationLangKey);
-			TopScreenNotificationData data2 = new TopScreenNotificationData();
-			data2.topLine = text;
+			string topLine = Localization.Get(specialOfferData.topLineNotificationLangKey);
+			TopScreenNotificationData notification = new TopScreenNotificationData();
+			notification.topLine = topLine;
 			// Localization.Get returning the key itself means there is no translation, so the raw
 			// text sent with the offer is used instead.
-			if (text == specialOfferData.topLineNotificationLangKey)
+			if (topLine == specialOfferData.topLineNotificationLangKey)
 			{
-				data2.topLine = specialOfferData.topLineNotification;
+				notification.topLine = specialOfferData.topLineNotification;
 			}
-			data2.bottomLine = Localization.Get("topline_notification_shopupdate");
-			data2.sparkles = true;
+			notification.bottomLine = Localization.Get("topline_notification_shopupdate");
+			notification.sparkles = true;
 			if (specialOfferData.HasShopTab("chips"))
 			{
-				data2.type = TopScreenNotificationData.TopScreenNType.SHOP_UPDATE_CHIPS;
+				notification.type = TopScreenNotificationData.TopScreenNType.SHOP_UPDATE_CHIPS;
 			}
 			else if (specialOfferData.HasShopTab("gold"))
 			{
-				data2.type = TopScreenNotificationData.TopScreenNType.SHOP_UPDATE_GOLD;
+				notification.type = TopScreenNotificationData.TopScreenNType.SHOP_UPDATE_GOLD;
 			}
-			Singleton<PopupManager>.Instance.AddToQueue("TopScreenNotification", data2, true);
+			Singleton<PopupManager>.Instance.AddToQueue("TopScreenNotification", notification, true);
 			Singleton<AnalyticsHandler>.Instance.DeltaOfferEvent(specialOfferData.offerType, specialOfferData.referenceName, "OFFER_TRIGGERED", 0, (int)specialOfferData.offerId);
 		}
 		if (OnSpecialOfferTriggered != null)
@@ -1434,41 +1423,39 @@ public class ShopController : Singleton<ShopController>
 	{
 		if (data.HasField("itemList"))
 		{
-			string arg = (data.HasField("itemListVersionHash") ? data["itemListVersionHash"].str : string.Empty);
+			string versionHash = (data.HasField("itemListVersionHash") ? data["itemListVersionHash"].str : string.Empty);
 			// The server sends the list only when the cached hash is out of date. A matching hash
 			// means the stored JSON is reparsed. A changed hash with an empty list leaves the
 			// items and the cache untouched.
-			if (arg != GetItemListVersion())
+			if (versionHash != GetItemListVersion())
 			{
-				List<JSONObject> list = data["itemList"].list;
-				if (list.Count > 0)
+				List<JSONObject> items = data["itemList"].list;
+				if (items.Count > 0)
 				{
-					updateItemData(list);
-					UpdateItemsListVersion(arg, data.ToString());
+					updateItemData(items);
+					UpdateItemsListVersion(versionHash, data.ToString());
 				}
 			}
 			else
 			{
 				// Depends on UpdateItemsAndDiscount sending an empty version when no cache exists,
 				// so this branch has a cached string to parse.
-				JSONObject jSONObject = new JSONObject(GetItemListCache());
-				List<JSONObject> list2 = jSONObject["itemList"].list;
-				updateItemData(list2);
+				JSONObject cachedList = new JSONObject(GetItemListCache());
+				updateItemData(cachedList["itemList"].list);
 			}
 		}
 		if (data.HasField("categoryList"))
 		{
-			List<JSONObject> list3 = new List<JSONObject>();
-			list3 = data["categoryList"].list;
-			if (list3 != null && list3.Count > 0)
+			List<JSONObject> categories = new List<JSONObject>();
+			categories = data["categoryList"].list;
+			if (categories != null && categories.Count > 0)
 			{
-				UpdateCategoryData(list3);
+				UpdateCategoryData(categories);
 			}
 		}
 		if (data.HasField("discountList"))
 		{
-			List<JSONObject> list4 = data["discountList"].list;
-			UpdateDiscountData(list4);
+			UpdateDiscountData(data["discountList"].list);
 		}
 		List<JSONObject> _data = new List<JSONObject>();
 		if (data.HasField("inventory"))
@@ -1531,28 +1518,28 @@ public class ShopController : Singleton<ShopController>
 		if (status == "Success")
 		{
 			PackageData packageFromId = getPackageFromId(packageId);
-			int num = 0;
-			long num2 = 0L;
-			List<int> list = new List<int>();
-			bool flag = false;
+			int goldAmount = 0;
+			long chipsAmount = 0L;
+			List<int> itemIds = new List<int>();
+			bool discounted = false;
 			// Throws if the package id is not in packageList, or if any item id in the package is
 			// not in the catalogue.
 			for (int i = 0; i < packageFromId.items.Count; i++)
 			{
 				ItemData item = Singleton<ShopController>.Instance.GetItem(packageFromId.items[i]);
-				int num3 = item.amount;
+				int amount = item.amount;
 				DiscountData discountData = Singleton<ShopController>.Instance.GetDiscountData(item.itemId);
 				if (discountData != null)
 				{
-					flag = true;
+					discounted = true;
 					// A discount replaces the granted amount with its newAmount. The push-tag
 					// totals below still add the undiscounted item.amount.
-					num3 = discountData.newAmount;
+					amount = discountData.newAmount;
 				}
 				if (item.currencyType.Equals("chips"))
 				{
-					num2 += num3;
-					Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("GRIND", "iap_purchase", num3);
+					chipsAmount += amount;
+					Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("GRIND", "iap_purchase", amount);
 					if (Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).HasField(PushWooshTags.TOTAL_AMOUNT_OF_SOFT_CURRENCY_BOUGHT))
 					{
 						Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).AddField(PushWooshTags.TOTAL_AMOUNT_OF_SOFT_CURRENCY_BOUGHT, (float)((long)Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString())[PushWooshTags.TOTAL_AMOUNT_OF_SOFT_CURRENCY_BOUGHT].n + (long)item.amount));
@@ -1560,8 +1547,8 @@ public class ShopController : Singleton<ShopController>
 				}
 				else if (item.currencyType.Equals("gold"))
 				{
-					num += num3;
-					Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("PREMIUM_GRIND", "iap_purchase", num3);
+					goldAmount += amount;
+					Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("PREMIUM_GRIND", "iap_purchase", amount);
 					if (Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).HasField(PushWooshTags.TOTAL_AMOUNT_OF_HARD_CURRENCY_BOUGHT))
 					{
 						Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString()).AddField(PushWooshTags.TOTAL_AMOUNT_OF_HARD_CURRENCY_BOUGHT, (float)((long)Singleton<UserGameInfo>.Instance.getUserData(Singleton<UserGameInfo>.Instance.userId.ToString())[PushWooshTags.TOTAL_AMOUNT_OF_HARD_CURRENCY_BOUGHT].n + (long)item.amount));
@@ -1572,16 +1559,16 @@ public class ShopController : Singleton<ShopController>
 					// Non-currency items go into inventory one unit at a time. Chests among them
 					// are opened by ConsumeChestsInInventory at the end.
 					addItemToInventory(item.itemId);
-					list.Add(item.itemId);
+					itemIds.Add(item.itemId);
 					Singleton<ShopController>.Instance.RegisterItemCollected("iap_purchase", item);
 				}
 			}
-			Singleton<UserGameInfo>.Instance.AddGolChipsXp(num, num2, 0L, list, purchaseTransformPosition);
+			Singleton<UserGameInfo>.Instance.AddGolChipsXp(goldAmount, chipsAmount, 0L, itemIds, purchaseTransformPosition);
 			Singleton<UserGameInfo>.Instance.inAppPurchaseCount++;
-			Singleton<AnalyticsHandler>.Instance.TrackPurchase(packageFromId.dollarPrice, packageFromId, receipt, flag, Singleton<UserGameInfo>.Instance.userSegment, Singleton<UserGameInfo>.Instance.engagementDiscountGroup, Singleton<UserGameInfo>.Instance.engagementPromoMessageGroup, Singleton<UserGameInfo>.Instance.engagementOfferGroup, Singleton<UserGameInfo>.Instance.engagementBonusCollectGroup, Singleton<UserGameInfo>.Instance.inAppPurchaseCount, Singleton<UserGameInfo>.Instance.loginCount, Singleton<PaymentVerificationManager>.Instance.lastPaymentPoint, Singleton<UserGameInfo>.Instance.GetComfortPriceValue());
+			Singleton<AnalyticsHandler>.Instance.TrackPurchase(packageFromId.dollarPrice, packageFromId, receipt, discounted, Singleton<UserGameInfo>.Instance.userSegment, Singleton<UserGameInfo>.Instance.engagementDiscountGroup, Singleton<UserGameInfo>.Instance.engagementPromoMessageGroup, Singleton<UserGameInfo>.Instance.engagementOfferGroup, Singleton<UserGameInfo>.Instance.engagementBonusCollectGroup, Singleton<UserGameInfo>.Instance.inAppPurchaseCount, Singleton<UserGameInfo>.Instance.loginCount, Singleton<PaymentVerificationManager>.Instance.lastPaymentPoint, Singleton<UserGameInfo>.Instance.GetComfortPriceValue());
 			if (this.OnBuyRealCurrencyItemCompleteEvent != null)
 			{
-				this.OnBuyRealCurrencyItemCompleteEvent(packageId, flag);
+				this.OnBuyRealCurrencyItemCompleteEvent(packageId, discounted);
 			}
 		}
 		else
@@ -1605,51 +1592,51 @@ public class ShopController : Singleton<ShopController>
 		}
 	}
 
-	private void OnItemBought(int _callId, JSONObject obj)
+	private void OnItemBought(int _callId, JSONObject response)
 	{
 		Singleton<TopBarController>.Instance.OpenItemBoughtPopup();
-		InventoryData inventoryData = new InventoryData(obj["inventoryRow"]);
+		InventoryData inventoryData = new InventoryData(response["inventoryRow"]);
 		addItemToInventory(inventoryData);
 		// The ownership flags are rebuilt from inventory before the item is read and worn.
 		tagItemsOwned();
 		ItemData item = getItem(inventoryData.itemId);
 		DiscountData discountData = getDiscountData(inventoryData.itemId);
 		TryAndWearItem(item);
-		int num = 0;
+		int price = 0;
 		// Charges the discounted price when a discount is active. The local balance deduction
 		// below uses the same value.
-		num = ((discountData != null) ? discountData.newPrice : item.shopPriceValue);
-		string empty = string.Empty;
-		string empty2 = string.Empty;
-		string empty3 = string.Empty;
+		price = ((discountData != null) ? discountData.newPrice : item.shopPriceValue);
+		string currencyType = string.Empty;
+		string currencyName = string.Empty;
+		string itemType = string.Empty;
 		// Price type 0 is chips and 1 is gold. Any other value records no balance change and
 		// deducts nothing.
-		if ((int)item.shopPriceType == 0)
+		if (item.shopPriceType == 0)
 		{
-			empty = "GRIND";
-			empty2 = "chips";
-			Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("GRIND", "item_purchase", -num);
+			currencyType = "GRIND";
+			currencyName = "chips";
+			Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("GRIND", "item_purchase", -price);
 		}
-		else if ((int)item.shopPriceType == 1)
+		else if (item.shopPriceType == 1)
 		{
-			empty = "PREMIUM_GRIND";
-			empty2 = "gold";
-			Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("PREMIUM_GRIND", "item_purchase", -num);
+			currencyType = "PREMIUM_GRIND";
+			currencyName = "gold";
+			Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("PREMIUM_GRIND", "item_purchase", -price);
 		}
-		empty3 = GetItemType(item);
-		if (empty3 == "hat")
+		itemType = GetItemType(item);
+		if (itemType == "hat")
 		{
 			Singleton<SocialManager>.Instance.UnlockAchievement("HAT_ACHIEVEMENT_ID_PLACEHOLDER");
 		}
-		Singleton<AnalyticsHandler>.Instance.DeltaItemBought(empty3, item.name, Singleton<UserGameInfo>.Instance.gender.ToUpper(), item.itemId, 1, num, empty2, empty, discountData != null);
-		RegisterItemCollected("shop", item, discountData, num, empty2, empty);
-		if ((int)item.shopPriceType == 0)
+		Singleton<AnalyticsHandler>.Instance.DeltaItemBought(itemType, item.name, Singleton<UserGameInfo>.Instance.gender.ToUpper(), item.itemId, 1, price, currencyName, currencyType, discountData != null);
+		RegisterItemCollected("shop", item, discountData, price, currencyName, currencyType);
+		if (item.shopPriceType == 0)
 		{
-			Singleton<UserGameInfo>.Instance.chips -= num;
+			Singleton<UserGameInfo>.Instance.chips -= price;
 		}
-		else if ((int)item.shopPriceType == 1)
+		else if (item.shopPriceType == 1)
 		{
-			Singleton<UserGameInfo>.Instance.gold -= num;
+			Singleton<UserGameInfo>.Instance.gold -= price;
 		}
 		if (OnBuyItemCompleteEvent != null)
 		{
@@ -1663,21 +1650,21 @@ public class ShopController : Singleton<ShopController>
 	/// </summary>
 	public string GetItemType(ItemData ido)
 	{
-		string text = ido.type;
-		string text2 = ido.type;
-		if (text2 != null)
+		string itemType = ido.type;
+		string type = ido.type;
+		if (type != null)
 		{
-			switch (text2)
+			switch (type)
 			{
 			case "appearance":
-				text = ido.appearanceType;
+				itemType = ido.appearanceType;
 				break;
 			case "timedConsumable":
-				text = "timedConsumable";
+				itemType = "timedConsumable";
 				break;
 			}
 		}
-		return text;
+		return itemType;
 	}
 
 	public void RegisterItemCollected(string source, ItemData itemData, DiscountData dd = null, int checkedPrice = 0, string currencyName = "none", string currencyType = "GRIND")
@@ -1685,7 +1672,7 @@ public class ShopController : Singleton<ShopController>
 		Singleton<AnalyticsHandler>.Instance.DeltaItemCollected(source, GetItemType(itemData), itemData.name, Singleton<UserGameInfo>.Instance.gender.ToUpper(), itemData.itemId, 1, checkedPrice, currencyName, currencyType, dd != null);
 	}
 
-	private void OnItemUsed(int _callId, JSONObject obj)
+	private void OnItemUsed(int _callId, JSONObject response)
 	{
 		if (this.OnItemUsedEvent != null)
 		{
