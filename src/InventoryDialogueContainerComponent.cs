@@ -31,15 +31,15 @@ public class InventoryDialogueContainerComponent : PopupBase
 		this.HatScrollView.scrollWheelFactor = this.scrollWheelFactor;
 		this.PinScrollView.scrollWheelFactor = this.scrollWheelFactor;
 		this.ShirtScrollView.scrollWheelFactor = this.scrollWheelFactor;
-		Singleton<InventoryController>.Instance.OnItemButtonPressedEvent += new InventoryController.ItemButtonPressedDelegate(this.HandleItemButtonPressedEvent);
+		Singleton<InventoryController>.Instance.OnItemButtonPressedEvent += HandleItemButtonPressedEvent;
 		this.mCamera = NGUITools.FindCameraForLayer(base.gameObject.layer);
-		UIWidget component = this.PanelLooks.GetComponent<UIWidget>();
-		component.leftAnchor.target = this.mCamera.transform;
+		UIWidget panelWidget = this.PanelLooks.GetComponent<UIWidget>();
+		panelWidget.leftAnchor.target = this.mCamera.transform;
 		// The panel's left edge is held 409 pixels from the camera's left edge, and its right edge
 		// is tied to the left side (relative 0).
-		component.leftAnchor.absolute = 409;
-		component.rightAnchor.target = this.mCamera.transform;
-		component.rightAnchor.relative = 0f;
+		panelWidget.leftAnchor.absolute = 409;
+		panelWidget.rightAnchor.target = this.mCamera.transform;
+		panelWidget.rightAnchor.relative = 0f;
 		NGUITools.SetActive(this.ArrowsHats, false);
 		NGUITools.SetActive(this.ArrowsShirts, false);
 		NGUITools.SetActive(this.ArrowsPins, false);
@@ -159,16 +159,16 @@ public class InventoryDialogueContainerComponent : PopupBase
 		// any.
 		for (int i = this.hats.Count - 1; i >= 0; i--)
 		{
-			bool flag = false;
+			bool stillOwned = false;
 			for (int j = 0; j < this.hatInvList.Count; j++)
 			{
 				if (this.hatInvList[j].itemId == this.hats[i].itemId)
 				{
-					flag = true;
+					stillOwned = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!stillOwned)
 			{
 				NGUITools.Destroy(this.hats[i].itemObject);
 				this.hats.RemoveAt(i);
@@ -176,8 +176,8 @@ public class InventoryDialogueContainerComponent : PopupBase
 		}
 		for (int k = 0; k < this.hatInvList.Count; k++)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool found = false;
+			bool inUse = false;
 			int l;
 			// Matching rows whose objects were already destroyed are dropped. They still count as
 			// found, so no new row is built for them this pass.
@@ -187,7 +187,7 @@ public class InventoryDialogueContainerComponent : PopupBase
 				{
 					if (this.hats[l].itemId == this.hatId)
 					{
-						flag2 = true;
+						inUse = true;
 						this.selectedHat = this.hats[l];
 					}
 					if (this.hats[l].itemObject == null)
@@ -196,24 +196,24 @@ public class InventoryDialogueContainerComponent : PopupBase
 					}
 					else
 					{
-						this.hats[l].itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.hatInvList[k], flag2, null);
+						this.hats[l].itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.hatInvList[k], inUse, null);
 					}
-					flag = true;
+					found = true;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				ItemInfo itemInfo = new ItemInfo();
 				itemInfo.itemId = this.hatInvList[k].itemId;
 				if (itemInfo.itemId == this.hatId)
 				{
-					flag2 = true;
+					inUse = true;
 					this.selectedHat = itemInfo;
 				}
 				// A row is created for an owned item that has no row yet; only the current hatId
 				// is marked as in use.
 				itemInfo.itemObject = NGUITools.AddChild(this.HatGrid.gameObject, this.HatInfo);
-				itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.hatInvList[k], flag2, null);
+				itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.hatInvList[k], inUse, null);
 				this.hats.Add(itemInfo);
 			}
 		}
@@ -226,16 +226,16 @@ public class InventoryDialogueContainerComponent : PopupBase
 		this.ShirtScrollView.ResetPosition();
 		for (int i = this.shirts.Count - 1; i >= 0; i--)
 		{
-			bool flag = false;
+			bool stillOwned = false;
 			for (int j = 0; j < this.shirtInvList.Count; j++)
 			{
 				if (this.shirtInvList[j].itemId == this.shirts[i].itemId)
 				{
-					flag = true;
+					stillOwned = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!stillOwned)
 			{
 				NGUITools.Destroy(this.shirts[i].itemObject);
 				this.shirts.RemoveAt(i);
@@ -243,8 +243,8 @@ public class InventoryDialogueContainerComponent : PopupBase
 		}
 		for (int k = 0; k < this.shirtInvList.Count; k++)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool found = false;
+			bool inUse = false;
 			int l;
 			for (l = this.shirts.Count - 1; l >= 0; l--)
 			{
@@ -252,7 +252,7 @@ public class InventoryDialogueContainerComponent : PopupBase
 				{
 					if (this.shirts[l].itemId == this.shirtId)
 					{
-						flag2 = true;
+						inUse = true;
 						this.selectedShirt = this.shirts[l];
 					}
 					if (this.shirts[l].itemObject == null)
@@ -261,22 +261,22 @@ public class InventoryDialogueContainerComponent : PopupBase
 					}
 					else
 					{
-						this.shirts[l].itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.shirtInvList[k], flag2, null);
+						this.shirts[l].itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.shirtInvList[k], inUse, null);
 					}
-					flag = true;
+					found = true;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				ItemInfo itemInfo = new ItemInfo();
 				itemInfo.itemId = this.shirtInvList[k].itemId;
 				if (itemInfo.itemId == this.shirtId)
 				{
-					flag2 = true;
+					inUse = true;
 					this.selectedShirt = itemInfo;
 				}
 				itemInfo.itemObject = NGUITools.AddChild(this.ShirtGrid.gameObject, this.ShirtInfo);
-				itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.shirtInvList[k], flag2, null);
+				itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.shirtInvList[k], inUse, null);
 				this.shirts.Add(itemInfo);
 			}
 		}
@@ -298,16 +298,16 @@ public class InventoryDialogueContainerComponent : PopupBase
 			// anyway.
 			if (this.pins[i].itemId != -1)
 			{
-				bool flag = false;
+				bool stillOwned = false;
 				for (int j = 0; j < this.pinInvList.Count; j++)
 				{
 					if (this.pinInvList[j].itemId == this.pins[i].itemId)
 					{
-						flag = true;
+						stillOwned = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!stillOwned)
 				{
 					NGUITools.Destroy(this.pins[i].itemObject);
 					this.pins.RemoveAt(i);
@@ -316,8 +316,8 @@ public class InventoryDialogueContainerComponent : PopupBase
 		}
 		for (int k = 0; k < this.pinInvList.Count; k++)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool found = false;
+			bool inUse = false;
 			int l;
 			for (l = this.pins.Count - 1; l >= 0; l--)
 			{
@@ -325,7 +325,7 @@ public class InventoryDialogueContainerComponent : PopupBase
 				{
 					if (this.pins[l].itemId == this.pinId)
 					{
-						flag2 = true;
+						inUse = true;
 						this.selectedPin = this.pins[l];
 					}
 					if (this.pins[l].itemObject == null)
@@ -334,22 +334,22 @@ public class InventoryDialogueContainerComponent : PopupBase
 					}
 					else if (this.pins[l].itemId == -1)
 					{
-						this.pins[l].itemObject.GetComponent<InventoryItemComponent>().SetNoButton(flag2);
+						this.pins[l].itemObject.GetComponent<InventoryItemComponent>().SetNoButton(inUse);
 					}
 					else
 					{
-						this.pins[l].itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.pinInvList[k], flag2, null);
+						this.pins[l].itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.pinInvList[k], inUse, null);
 					}
-					flag = true;
+					found = true;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				ItemInfo itemInfo = new ItemInfo();
 				itemInfo.itemId = this.pinInvList[k].itemId;
 				if (itemInfo.itemId == this.pinId)
 				{
-					flag2 = true;
+					inUse = true;
 					this.selectedPin = itemInfo;
 				}
 				itemInfo.itemObject = NGUITools.AddChild(this.PinGrid.gameObject, this.PinInfo);
@@ -357,11 +357,11 @@ public class InventoryDialogueContainerComponent : PopupBase
 				// addEmptyButton then finds it and adds no second one.
 				if (itemInfo.itemId == -1)
 				{
-					itemInfo.itemObject.GetComponent<InventoryItemComponent>().SetNoButton(flag2);
+					itemInfo.itemObject.GetComponent<InventoryItemComponent>().SetNoButton(inUse);
 				}
 				else
 				{
-					itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.pinInvList[k], flag2, null);
+					itemInfo.itemObject.GetComponent<InventoryItemComponent>().UpdateInfo(this.pinInvList[k], inUse, null);
 				}
 				this.pins.Add(itemInfo);
 			}
@@ -440,18 +440,18 @@ public class InventoryDialogueContainerComponent : PopupBase
 
 	public void ApplyPressed()
 	{
-		JSONObject obj = new JSONObject();
+		JSONObject itemIds = new JSONObject();
 		// The payload lists the hat and shirt ids, plus the pin only when one is chosen.
-		obj.Add(this.hatId);
-		obj.Add(this.shirtId);
+		itemIds.Add(this.hatId);
+		itemIds.Add(this.shirtId);
 		if (this.pinId != -1)
 		{
-			obj.Add(this.pinId);
+			itemIds.Add(this.pinId);
 		}
-		int num = Singleton<ExternalCommunicator>.Instance.itemService.UseItem(obj);
+		int callId = Singleton<ExternalCommunicator>.Instance.itemService.UseItem(itemIds);
 		// The handler is subscribed after UseItem returns. It fires on any item-used reply, not
 		// only this call id.
-		Singleton<InventoryController>.Instance.OnItemUsedEvent += new Action<int>(this.LoadingDone);
+		Singleton<InventoryController>.Instance.OnItemUsedEvent += LoadingDone;
 		// With no pin chosen, the pin is explicitly unworn on the server, since it is left out of
 		// the payload.
 		if (this.pinId == -1)
@@ -460,7 +460,7 @@ public class InventoryDialogueContainerComponent : PopupBase
 		}
 		// The loading indicator is keyed by the call id returned from UseItem; LoadingDone
 		// finishes it with the id from the reply.
-		this.mLoadingIndicator.StartLoading(num, true);
+		this.mLoadingIndicator.StartLoading(callId, true);
 	}
 
 	public void CancelPressed()
@@ -526,7 +526,7 @@ public class InventoryDialogueContainerComponent : PopupBase
 	private void LoadingDone(int _callId)
 	{
 		// This unsubscribes at once, so each Apply gets one completion.
-		Singleton<InventoryController>.Instance.OnItemUsedEvent -= new Action<int>(this.LoadingDone);
+		Singleton<InventoryController>.Instance.OnItemUsedEvent -= LoadingDone;
 		// The stored outfit is updated only after the server answers, so until then Reset and
 		// OutfitHasChanged compare against the old values.
 		Singleton<UserGameInfo>.Instance.hatId = this.hatId;
@@ -599,7 +599,7 @@ public class InventoryDialogueContainerComponent : PopupBase
 		if (Singleton<InventoryController>.HasInstance())
 		{
 			// The check avoids touching a singleton that was already torn down during shutdown.
-			Singleton<InventoryController>.Instance.OnItemButtonPressedEvent -= new InventoryController.ItemButtonPressedDelegate(this.HandleItemButtonPressedEvent);
+			Singleton<InventoryController>.Instance.OnItemButtonPressedEvent -= HandleItemButtonPressedEvent;
 		}
 	}
 
