@@ -13,17 +13,17 @@ public class UserGameInfo : Singleton<UserGameInfo>
 {
 	public int GetComfortPriceValue()
 	{
-		int num;
+		int comfortPriceValue;
 		try
 		{
 			// Strips dots before parsing, so "1.999" gives 1999; any unparsable value yields 0.
-			num = Convert.ToInt32(this.comfortPrice.Replace(".", string.Empty));
+			comfortPriceValue = Convert.ToInt32(this.comfortPrice.Replace(".", string.Empty));
 		}
 		catch (Exception)
 		{
-			num = 0;
+			comfortPriceValue = 0;
 		}
-		return num;
+		return comfortPriceValue;
 	}
 
 	public string fbUserToken = string.Empty;
@@ -417,10 +417,10 @@ public class UserGameInfo : Singleton<UserGameInfo>
 							switch (type)
 							{
 							case "chips":
-								rewardChips += (long)rewardData.value;
+								rewardChips += rewardData.value;
 								break;
 							case "gold":
-								rewardGold += (long)rewardData.value;
+								rewardGold += rewardData.value;
 								break;
 							}
 						}
@@ -507,7 +507,7 @@ public class UserGameInfo : Singleton<UserGameInfo>
 		{
 			// Difference is taken before the field is overwritten; setting 500 when holding 800
 			// reports -300.
-			long obj = value - this._chips;
+			long difference = value - this._chips;
 			this._chips = value;
 			if (this.OnChipsChanged != null)
 			{
@@ -515,7 +515,7 @@ public class UserGameInfo : Singleton<UserGameInfo>
 			}
 			if (this.OnChipsChangedWithDifference != null)
 			{
-				this.OnChipsChangedWithDifference(obj);
+				this.OnChipsChangedWithDifference(difference);
 			}
 		}
 	}
@@ -544,18 +544,18 @@ public class UserGameInfo : Singleton<UserGameInfo>
 		{
 			return this.userSaveData[userId];
 		}
-		string @string;
+		string savedJson;
 		if (withBuildVersion)
 		{
-			@string = PlayerPrefs.GetString(Singleton<YConfig>.Instance.Config.buildVersion + "_" + userId);
+			savedJson = PlayerPrefs.GetString(Singleton<YConfig>.Instance.Config.buildVersion + "_" + userId);
 		}
 		else
 		{
-			@string = PlayerPrefs.GetString(userId);
+			savedJson = PlayerPrefs.GetString(userId);
 		}
-		if (@string.Length > 0)
+		if (savedJson.Length > 0)
 		{
-			this.userSaveData[userId] = new JSONObject(@string, -2, false, false, false);
+			this.userSaveData[userId] = new JSONObject(savedJson, -2, false, false, false);
 		}
 		else
 		{
@@ -592,23 +592,23 @@ public class UserGameInfo : Singleton<UserGameInfo>
 	/// </summary>
 	public void SaveConsumablePurchaseData(PurchageResponds data)
 	{
-		int num = -1;
+		int freeSlot = -1;
 		for (int i = 0; i < this.mMemSize; i++)
 		{
 			if (!PlayerPrefs.HasKey("PurchaseBackup" + i))
 			{
-				num = i;
+				freeSlot = i;
 				break;
 			}
 		}
-		if (num == -1)
+		if (freeSlot == -1)
 		{
 			global::UnityEngine.Debug.LogError("Memory capacity exceeded! The amount of stored <SaveConsumablePurchaseData> is bigger than " + this.mMemSize);
 			return;
 		}
 		// Fields are joined with '*' and read back by position, so a field containing '*' would
 		// shift every later field.
-		PlayerPrefs.SetString("PurchaseBackup" + num, string.Concat(new string[]
+		PlayerPrefs.SetString("PurchaseBackup" + freeSlot, string.Concat(new string[]
 		{
 			data.orderId,
 			"*",
@@ -625,7 +625,7 @@ public class UserGameInfo : Singleton<UserGameInfo>
 			data.externalUserId
 		}));
 		PlayerPrefs.Save();
-		Debug.Log("######### Amount of purchases in the backup: " + (num + 1));
+		Debug.Log("######### Amount of purchases in the backup: " + (freeSlot + 1));
 	}
 
 	public List<PurchageResponds> GetConsumablePurchaseData()
@@ -637,17 +637,17 @@ public class UserGameInfo : Singleton<UserGameInfo>
 			{
 				PurchageResponds purchageResponds = new PurchageResponds();
 				// Expects seven '*'-separated parts; a shorter entry throws on indexing.
-				string[] array = PlayerPrefs.GetString("PurchaseBackup" + i).Split(new char[]
+				string[] parts = PlayerPrefs.GetString("PurchaseBackup" + i).Split(new char[]
 				{
 					'*'
 				});
-				purchageResponds.orderId = array[0];
-				purchageResponds.packageName = array[1];
-				purchageResponds.receipt = array[2];
-				purchageResponds.SKU = array[3];
-				purchageResponds.token = array[4];
-				purchageResponds.developerPayload = array[5];
-				purchageResponds.externalUserId = array[6];
+				purchageResponds.orderId = parts[0];
+				purchageResponds.packageName = parts[1];
+				purchageResponds.receipt = parts[2];
+				purchageResponds.SKU = parts[3];
+				purchageResponds.token = parts[4];
+				purchageResponds.developerPayload = parts[5];
+				purchageResponds.externalUserId = parts[6];
 				list.Add(purchageResponds);
 			}
 		}
@@ -665,16 +665,16 @@ public class UserGameInfo : Singleton<UserGameInfo>
 				if (PlayerPrefs.HasKey("PurchaseBackup" + i))
 				{
 					PurchageResponds purchageResponds = new PurchageResponds();
-					string[] array = PlayerPrefs.GetString("PurchaseBackup" + i).Split(new char[]
+					string[] parts = PlayerPrefs.GetString("PurchaseBackup" + i).Split(new char[]
 					{
 						'*'
 					});
-					purchageResponds.orderId = array[0];
-					purchageResponds.packageName = array[1];
-					purchageResponds.receipt = array[2];
-					purchageResponds.SKU = array[3];
-					purchageResponds.token = array[4];
-					purchageResponds.developerPayload = array[5];
+					purchageResponds.orderId = parts[0];
+					purchageResponds.packageName = parts[1];
+					purchageResponds.receipt = parts[2];
+					purchageResponds.SKU = parts[3];
+					purchageResponds.token = parts[4];
+					purchageResponds.developerPayload = parts[5];
 					if (purchageResponds.SKU.CompareTo(_sku) == 0)
 					{
 						PlayerPrefs.DeleteKey("PurchaseBackup" + i);
@@ -697,13 +697,12 @@ public class UserGameInfo : Singleton<UserGameInfo>
 
 	public JSONObject getTutorialData(string userId)
 	{
-		JSONObject userData = this.getUserData(userId, false);
-		JSONObject jsonObject = userData["tutorial"];
-		if (jsonObject == null)
+		JSONObject tutorialData = this.getUserData(userId, false)["tutorial"];
+		if (tutorialData == null)
 		{
-			jsonObject = new JSONObject();
+			tutorialData = new JSONObject();
 		}
-		return jsonObject;
+		return tutorialData;
 	}
 
 	public void cleanSaveData(string userId)
@@ -715,10 +714,10 @@ public class UserGameInfo : Singleton<UserGameInfo>
 
 	public void loadLevelData(List<JSONObject> levelData)
 	{
-		foreach (JSONObject current in levelData)
+		foreach (JSONObject levelJson in levelData)
 		{
-			LevelData value = new LevelData(current);
-			this.levels[value.levelId] = value;
+			LevelData parsedLevel = new LevelData(levelJson);
+			this.levels[parsedLevel.levelId] = parsedLevel;
 		}
 	}
 
@@ -770,10 +769,9 @@ public class UserGameInfo : Singleton<UserGameInfo>
 		this.unlockedLocations.Clear();
 		if (data.HasField("unlockedLocations"))
 		{
-			List<JSONObject> list = data["unlockedLocations"].list;
-			foreach (JSONObject jsonObject in list)
+			foreach (JSONObject locationId in data["unlockedLocations"].list)
 			{
-				this.unlockedLocations.Add((int)jsonObject.n);
+				this.unlockedLocations.Add((int)locationId.n);
 			}
 			if (this.OnUnlockedLocationsUpdated != null)
 			{
@@ -785,24 +783,23 @@ public class UserGameInfo : Singleton<UserGameInfo>
 	private void OnChangeCharacter(int _callId, JSONObject _data)
 	{
 		Debug.LogError("_data:" + _data);
-		List<JSONObject> list = (!_data.HasField("inventory")) ? null : _data["inventory"].list;
-		if (list != null && list.Count > 0)
+		List<JSONObject> inventory = (!_data.HasField("inventory")) ? null : _data["inventory"].list;
+		if (inventory != null && inventory.Count > 0)
 		{
-			Singleton<ShopController>.Instance.UpdateInventoryData(list);
+			Singleton<ShopController>.Instance.UpdateInventoryData(inventory);
 		}
-		JSONObject jsonObject = (!_data.HasField("looks")) ? null : _data["looks"];
-		if (jsonObject != null && !jsonObject.IsNull)
+		JSONObject looks = (!_data.HasField("looks")) ? null : _data["looks"];
+		if (looks != null && !looks.IsNull)
 		{
 			// Each setter raises its own change event only if the value differs.
-			this.buttonId = (int)jsonObject["pinId"].n;
-			this.shirtId = (int)jsonObject["shirtId"].n;
-			this.hatId = (int)jsonObject["hatId"].n;
+			this.buttonId = (int)looks["pinId"].n;
+			this.shirtId = (int)looks["shirtId"].n;
+			this.hatId = (int)looks["hatId"].n;
 		}
 		// gender and nameAllowed are read without HasField checks, so the response must carry
 		// them.
 		this.gender = _data["gender"].str;
-		bool b = _data["nameAllowed"].b;
-		if (b)
+		if (_data["nameAllowed"].b)
 		{
 			Debug.Log("Name " + this.NameToCheck + " is oke: continue the flow");
 			// The name is committed only after the server allows it; NameToCheck must be set
@@ -836,11 +833,11 @@ public class UserGameInfo : Singleton<UserGameInfo>
 		string[] current = Singleton<YConfig>.Instance.Config.appVersion.Split('.');
 		for (int i = 0; i < Math.Max(required.Length, current.Length); i++)
 		{
-			int num = (i < required.Length) ? int.Parse(required[i]) : 0;
-			int num2 = (i < current.Length) ? int.Parse(current[i]) : 0;
-			if (num2 != num)
+			int requiredPart = (i < required.Length) ? int.Parse(required[i]) : 0;
+			int currentPart = (i < current.Length) ? int.Parse(current[i]) : 0;
+			if (currentPart != requiredPart)
 			{
-				return num2 > num;
+				return currentPart > requiredPart;
 			}
 		}
 		return true;
@@ -872,45 +869,45 @@ public class UserGameInfo : Singleton<UserGameInfo>
 
 	public void CheckAccountsAndSelectLastUsed()
 	{
-		JSONObject jsonObject = new JSONObject();
+		JSONObject deviceList = new JSONObject();
 		foreach (KeyValuePair<string, string> keyValuePair in Singleton<UserGameInfo>.Instance.DeviceIds)
 		{
-			JSONObject jsonObject2 = new JSONObject();
-			jsonObject2.AddField("deviceId", keyValuePair.Key);
-			jsonObject2.AddField("deviceProvider", Singleton<UserGameInfo>.Instance.connectProvider);
-			jsonObject.Add(jsonObject2);
+			JSONObject device = new JSONObject();
+			device.AddField("deviceId", keyValuePair.Key);
+			device.AddField("deviceProvider", Singleton<UserGameInfo>.Instance.connectProvider);
+			deviceList.Add(device);
 		}
 		// One-shot subscription; HandleProfilesList removes it on the first reply.
 		Singleton<ExternalCommunicator>.Instance.userService.OnUserProfilesReceived += this.HandleProfilesList;
-		Singleton<ExternalCommunicator>.Instance.userService.GetProfiles(null, jsonObject, true);
+		Singleton<ExternalCommunicator>.Instance.userService.GetProfiles(null, deviceList, true);
 	}
 
 	private void HandleProfilesList(JSONObject _data)
 	{
 		Singleton<ExternalCommunicator>.Instance.userService.OnUserProfilesReceived -= this.HandleProfilesList;
-		List<JSONObject> list = _data["profiles"].list;
-		string text = string.Empty;
+		List<JSONObject> profiles = _data["profiles"].list;
+		string lastUsedToken = string.Empty;
 		// Picks the profile with the latest lastLoginTime; if none qualifies the empty string is
 		// passed on, and SetAndSaveDeviceId then uses the device identifier.
-		double num = 0.0;
-		foreach (JSONObject jsonObject in list)
+		double latestLoginTime = 0.0;
+		foreach (JSONObject profile in profiles)
 		{
-			if (jsonObject.HasField("user") && jsonObject.HasField("gameStatistics") && jsonObject.HasField("providerToken"))
+			if (profile.HasField("user") && profile.HasField("gameStatistics") && profile.HasField("providerToken"))
 			{
-				JSONObject jsonObject2 = jsonObject["user"];
-				JSONObject jsonObject3 = jsonObject["gameStatistics"];
-				if (jsonObject3.HasField("lastLoginTime"))
+				JSONObject user = profile["user"];
+				JSONObject statistics = profile["gameStatistics"];
+				if (statistics.HasField("lastLoginTime"))
 				{
-					double num2 = (double)jsonObject3["lastLoginTime"].n;
-					if (num2 > num)
+					double loginTime = (double)statistics["lastLoginTime"].n;
+					if (loginTime > latestLoginTime)
 					{
-						num = num2;
-						text = jsonObject["providerToken"].str;
+						latestLoginTime = loginTime;
+						lastUsedToken = profile["providerToken"].str;
 					}
 				}
 			}
 		}
-		Singleton<UserGameInfo>.Instance.AccountChosen(text);
+		Singleton<UserGameInfo>.Instance.AccountChosen(lastUsedToken);
 	}
 
 	public void AccountChosen(string _deviceId)
