@@ -69,51 +69,50 @@ public class ReferralOption : MonoBehaviour
 
 	private void copyCode()
 	{
-		string text = Localization.Get("referral_referafriend_message5");
+		string message = Localization.Get("referral_referafriend_message5");
 		// In the localized text "*[1]" is replaced by the quoted referral code and "*[2]" by the
 		// link.
-		text = text.Replace("*[1]", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"").Replace("*[2]", this.oneLink);
-		UniPasteBoard.SetClipBoardString(text);
+		message = message.Replace("*[1]", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"").Replace("*[2]", this.oneLink);
+		UniPasteBoard.SetClipBoardString(message);
 	}
 
 	private void sendMail()
 	{
 		string subject = Localization.Get("freechips_emailsubject");
-		string text = Localization.Get("referral_referafriend_message5");
-		text = text.Replace("*[1]", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"").Replace("*[2]", this.oneLink);
+		string message = Localization.Get("referral_referafriend_message5");
+		message = message.Replace("*[1]", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"").Replace("*[2]", this.oneLink);
 		// This uses the Android composer from Prime31 Etcetera whatever the build platform, so the
 		// option's platform flags need to match.
-		EtceteraAndroid.showEmailComposer(string.Empty, subject, text, false);
+		EtceteraAndroid.showEmailComposer(string.Empty, subject, message, false);
 	}
 
 	private void shareOnFacebook()
 	{
-		string text = Localization.Get("referral_referafriend_message3");
+		string message = Localization.Get("referral_referafriend_message3");
 		// Every "*" is replaced, not only the first.
-		text = text.Replace("*", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"");
+		message = message.Replace("*", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"");
 		// Line breaks are turned into URL-encoded CRLF before being passed as the share
 		// description.
-		text = text.Replace("\n", "%0D%0A");
-		FB.ShareLink(new Uri("https://www.facebook.com/FACEBOOK_PAGE_ID"), "Governor of Poker 3", text, new Uri("http://www.game.example/wp-content/app_page_share.jpg"), new FacebookDelegate<IShareResult>(this.OnShareResult));
+		message = message.Replace("\n", "%0D%0A");
+		FB.ShareLink(new Uri("https://www.facebook.com/FACEBOOK_PAGE_ID"), "Governor of Poker 3", message, new Uri("http://www.game.example/wp-content/app_page_share.jpg"), OnShareResult);
 	}
 
 	private void shareApp()
 	{
-		FB.Mobile.AppInvite(new Uri("https://fb.me/APP_LINK_ID"), new Uri("http://www.game.example/wp-content/app_page_share.jpg"), new FacebookDelegate<IAppInviteResult>(this.OnAppInviteResult));
+		FB.Mobile.AppInvite(new Uri("https://fb.me/APP_LINK_ID"), new Uri("http://www.game.example/wp-content/app_page_share.jpg"), OnAppInviteResult);
 	}
 
 	private void shareGeneric()
 	{
-		string text = Localization.Get("referral_referafriend_message4");
+		string message = Localization.Get("referral_referafriend_message4");
 		// "*[2]" is filled with the reward amount from the controller, and "*[3]" with the link.
-		text = text.Replace("*[1]", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"").Replace("*[2]", Singleton<ReferralController>.Instance.GetReferralReward().ToString()).Replace("*[3]", this.oneLink);
-		Singleton<ShareManager>.Instance.Share("Governor of Poker 3", "Governor of Poker 3", text);
+		message = message.Replace("*[1]", "\"" + Singleton<ReferralController>.Instance.GetReferralCode() + "\"").Replace("*[2]", Singleton<ReferralController>.Instance.GetReferralReward().ToString()).Replace("*[3]", this.oneLink);
+		Singleton<ShareManager>.Instance.Share("Governor of Poker 3", "Governor of Poker 3", message);
 	}
 
 	private void OnAppInviteResult(IAppInviteResult _result)
 	{
-		bool flag = this.resultSuccess(_result);
-		if (flag)
+		if (this.resultSuccess(_result))
 		{
 			Debug.Log("IAppInviteResult: Succes");
 		}
@@ -121,8 +120,7 @@ public class ReferralOption : MonoBehaviour
 
 	private void OnShareResult(IShareResult _result)
 	{
-		bool flag = this.resultSuccess(_result);
-		if (flag)
+		if (this.resultSuccess(_result))
 		{
 			Debug.Log("IShareResult: Success");
 		}
