@@ -115,10 +115,10 @@ public class ListObjectSaloon : MonoBehaviour
 	/// </summary>
 	public void SetLock(string _reason)
 	{
-		string text = _reason;
-		if (text != null)
+		string reason = _reason;
+		if (reason != null)
 		{
-			Dictionary<string, int> dictionary = new Dictionary<string, int>(5)
+			Dictionary<string, int> reasonCases = new Dictionary<string, int>(5)
 			{
 				{
 					"locked_bigwin",
@@ -141,10 +141,10 @@ public class ListObjectSaloon : MonoBehaviour
 					4
 				}
 			};
-			int num;
-			if (dictionary.TryGetValue(text, out num))
+			int reasonCase;
+			if (reasonCases.TryGetValue(reason, out reasonCase))
 			{
-				switch (num)
+				switch (reasonCase)
 				{
 				case 0:
 					this.setLock(true, "saloon_select_locked_bigwin");
@@ -187,12 +187,12 @@ public class ListObjectSaloon : MonoBehaviour
 		this.mIsLocked = _toggle;
 		NGUITools.SetActive(this.LockedHolder, _toggle);
 		NGUITools.SetActive(this.UnlockedHolder, !_toggle);
-		string text = Localization.Get(_reason);
-		if (text.Contains("*"))
+		string reasonText = Localization.Get(_reason);
+		if (reasonText.Contains("*"))
 		{
-			text = text.Replace("*", this.mLocation.reqLevel.ToString());
+			reasonText = reasonText.Replace("*", this.mLocation.reqLevel.ToString());
 		}
-		this.LockReasonLabel.text = text;
+		this.LockReasonLabel.text = reasonText;
 		if (_toggle)
 		{
 			this.HeaderSprite.color = this.mHeaderColorClosed;
