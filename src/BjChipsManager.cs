@@ -35,7 +35,7 @@ public class BjChipsManager : MonoBehaviour
 
 			chips.chipsId = i;
 			chips.isUsed = false;
-			chips.chips = Instantiate(mChips) as Transform;
+			chips.chips = Instantiate(mChips);
 			chips.chips.gameObject.SetActive(false);
 
 			if (mParent != null)
@@ -163,7 +163,7 @@ public class BjChipsManager : MonoBehaviour
 
 	void returnDone(TweenEvent _event)
 	{
-		BjChipStack chips = (BjChipStack)((object[])_event.parms)[0];
+		BjChipStack chips = (BjChipStack)_event.parms[0];
 
         Singleton<PokerEventHandler>.Instance.GetPokerEvents(transform.root.GetInstanceID()).HideBetLabel(chips.playerIndex);
 
@@ -176,8 +176,8 @@ public class BjChipsManager : MonoBehaviour
 	/// </summary>
 	private void placeDone(TweenEvent _event)
 	{
-		BjChipStack chips = (BjChipStack)((object[])_event.parms)[0];
-        bool alreadyPlacedBet = (bool)((object[])_event.parms)[1];
+		BjChipStack chips = (BjChipStack)_event.parms[0];
+        bool alreadyPlacedBet = (bool)_event.parms[1];
 
 		int playerId = chips.playerIndex;
 		long amount = chips.amount;
@@ -233,7 +233,7 @@ public class BjChipsManager : MonoBehaviour
 	/// </summary>
 	private void combineDone(TweenEvent _event)
 	{
-        BjChipStack chips = (BjChipStack)((object[])_event.parms)[0];
+        BjChipStack chips = (BjChipStack)_event.parms[0];
 
 		bool toWinner = false;
 		for (int i = 0; i < mWinningPlayersList.Count; i++)
@@ -292,7 +292,7 @@ public class BjChipsManager : MonoBehaviour
 
 	private void divideDone(TweenEvent _event)
 	{
-        BjChipStack chips = (BjChipStack)((object[])_event.parms)[0];
+        BjChipStack chips = (BjChipStack)_event.parms[0];
 
         Singleton<PokerEventHandler>.Instance.GetPokerEvents(transform.root.GetInstanceID()).HideBetLabel(chips.playerIndex);
         disableChips(chips);
@@ -335,7 +335,7 @@ public class BjChipsManager : MonoBehaviour
 
 		chips.chipsId = mChipsList.Count;
 		chips.isUsed = false;
-		chips.chips = Instantiate(mChips) as Transform;
+		chips.chips = Instantiate(mChips);
 		chips.chips.gameObject.SetActive(false);
 
 		if (mParent != null)
