@@ -15,32 +15,32 @@ public class AmazonGameCircle : Singleton<AmazonGameCircle>
 	public AmazonGameCircle()
 	{
 		this.mAchievementList = new List<AGSAchievement>();
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> targets = new Dictionary<string, int>();
 		// Each value is the number of increments to complete the achievement; 1 means a single
 		// call completes it.
-		dictionary.Add("CgkI1OyVzfYIEAIQAQ", 5);
-		dictionary.Add("CgkI1OyVzfYIEAIQAg", 20);
-		dictionary.Add("CgkI1OyVzfYIEAIQAw", 100);
-		dictionary.Add("CgkI1OyVzfYIEAIQBA", 1);
-		dictionary.Add("CgkI1OyVzfYIEAIQBQ", 1);
-		dictionary.Add("CgkI1OyVzfYIEAIQBg", 1);
-		dictionary.Add("CgkI1OyVzfYIEAIQCQ", 1);
-		dictionary.Add("CgkI1OyVzfYIEAIQCg", 1);
-		this.mAchievementTargets = dictionary;
+		targets.Add("CgkI1OyVzfYIEAIQAQ", 5);
+		targets.Add("CgkI1OyVzfYIEAIQAg", 20);
+		targets.Add("CgkI1OyVzfYIEAIQAw", 100);
+		targets.Add("CgkI1OyVzfYIEAIQBA", 1);
+		targets.Add("CgkI1OyVzfYIEAIQBQ", 1);
+		targets.Add("CgkI1OyVzfYIEAIQBg", 1);
+		targets.Add("CgkI1OyVzfYIEAIQCQ", 1);
+		targets.Add("CgkI1OyVzfYIEAIQCg", 1);
+		this.mAchievementTargets = targets;
 	}
 
 	public void Init()
 	{
 		// Event handlers are attached before AGSClient.Init so the ready callback cannot be
 		// missed.
-		this.mGameCircleObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("general/AmazonGameCircleManager"));
+		this.mGameCircleObject = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("general/AmazonGameCircleManager"));
 		bool set_DebugLoggingEnabled = false;
 		bool set_UsingGameLoop = true;
 		bool set_UsingIAP = false;
-		AGSClient.ServiceReadyEvent += new Action(this.serviceReadyHandler);
-		AGSClient.ServiceNotReadyEvent += new Action<string>(this.serviceNotReadyHandler);
-		AGSAchievementsClient.UpdateAchievementCompleted += new Action<AGSUpdateAchievementResponse>(this.updateAchievementSucceeded);
-		AGSAchievementsClient.RequestAchievementsCompleted += new Action<AGSRequestAchievementsResponse>(this.requestAchievementsSucceeded);
+		AGSClient.ServiceReadyEvent += serviceReadyHandler;
+		AGSClient.ServiceNotReadyEvent += serviceNotReadyHandler;
+		AGSAchievementsClient.UpdateAchievementCompleted += updateAchievementSucceeded;
+		AGSAchievementsClient.RequestAchievementsCompleted += requestAchievementsSucceeded;
 		AGSClient.Init(set_DebugLoggingEnabled, set_UsingGameLoop, set_UsingIAP);
 	}
 
@@ -69,9 +69,9 @@ public class AmazonGameCircle : Singleton<AmazonGameCircle>
 		}
 		// Progress is a percentage: a target of 20 adds 100/20 = 5 per call, so 20 calls reach
 		// 100.
-		float num = achievementData.progress + 100 / (float)achievementTarget;
-		achievementData.progress = num;
-		AGSAchievementsClient.UpdateAchievementProgress(_key, num, 0);
+		float progress = achievementData.progress + 100 / (float)achievementTarget;
+		achievementData.progress = progress;
+		AGSAchievementsClient.UpdateAchievementProgress(_key, progress, 0);
 	}
 
 	public bool IsReady()
@@ -110,9 +110,9 @@ public class AmazonGameCircle : Singleton<AmazonGameCircle>
 		AGSAchievementsClient.RequestAchievements(0);
 	}
 
-	private void serviceNotReadyHandler(string obj)
+	private void serviceNotReadyHandler(string reason)
 	{
-		Debug.LogError("AGSClient not ready: " + obj);
+		Debug.LogError("AGSClient not ready: " + reason);
 	}
 
 	private void updateAchievementSucceeded(AGSUpdateAchievementResponse _response)
