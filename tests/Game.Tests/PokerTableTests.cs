@@ -476,6 +476,15 @@ namespace Game.Tests
             long[] paid = { 1800, 900, 0 };
             Assert.Equal(paid[result.place], result.prize);
             Assert.True(GameSession.Until(() => User.chips == chips - 1100 + paid[result.place]), "prize paid");
+            // A language chosen in the settings' language popup while the result shows redraws it, but pays nothing again.
+            string language = Localization.language;
+            var languages = GameSession.Popup<SelectLanguageDialogueComponent>("SelectLanguagePopup");
+            Singleton<PopupManager>.Instance.AddToQueue("SelectLanguagePopup", null, true);
+            languages.Grid.GetComponentsInChildren<SelectLanguageInfoComponent>().First(l => l.LanguageKey != language).ButtonPressedLanguage();
+            languages.ButtonPressedOke();
+            Localization.language = language;
+            PlayerPrefs.SetString("Language", language);
+            Assert.Equal(chips - 1100 + paid[result.place], User.chips);
             popup.OnExit();
             Gone("left");
             Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());

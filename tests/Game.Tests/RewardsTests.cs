@@ -61,6 +61,14 @@ namespace Game.Tests
             Api.bonusSpinService.OnSpinStart -= onSpin;
             Assert.False(spin["spinPerformed"].b);
             Assert.Equal(1, Singleton<SpinningWheelController>.Instance.GetBonusProgress());
+            // The spin button during the cooldown: the refused spin closes the wheel and lets notification popups show again.
+            bool? held = null;
+            System.Action<bool> onHold = h => held = h;
+            Singleton<NotificationsController>.Instance.OnHoldPopup += onHold;
+            Singleton<SpinningWheelController>.Instance.OpenWheel(SpinningWheelController.Type.FREE_SPIN);
+            Assert.True(held == true && GameSession.Until(() => !wheel.gameObject.activeSelf), "the wheel opens, holding notifications, and closes");
+            Singleton<NotificationsController>.Instance.OnHoldPopup -= onHold;
+            Assert.False(held, "notification popups released");
         }
 
         // Job 13: the login's list, a claim refused while unfinished, progress from the server, then the claim and the next level.

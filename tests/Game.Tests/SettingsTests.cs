@@ -54,6 +54,12 @@ namespace Game.Tests
             try
             {
                 Singleton<PopupManager>.Instance.AddToQueue("SelectLanguagePopup", null, true);
+                Assert.Equal(before, dialog.SelectedLanguageKey); // the first opening starts on the current language
+                dialog.ButtonPressedOke(); // and OK with no pick keeps it
+                Assert.Equal(before, Localization.language);
+                Assert.Equal(before, PlayerPrefs.GetString("Language"));
+                announced = 0;
+                Singleton<PopupManager>.Instance.AddToQueue("SelectLanguagePopup", null, true);
                 var shown = dialog.Grid.GetComponentsInChildren<SelectLanguageInfoComponent>();
                 Assert.Equal(Localization.knownLanguages.Count(l => l != "#"), shown.Length);
                 Assert.True(shown.Single(l => l.LanguageKey == before).CheckMark.activeSelf);

@@ -93,6 +93,29 @@ namespace Game.Tests
             Assert.Null(Shop.GetDiscountData(101));
         }
 
+        // Job 9, sales, from the shop: the sale tile's buy button has the confirmation send the sale price it checked.
+        [Fact]
+        public void TheShopTileOfAnItemOnSaleSendsItsDiscountedPrice()
+        {
+            DiscountData sale = Shop.GetDiscountData(103);
+            var send = Items.OnCallApi; int sent = 0;
+            Items.OnCallApi = (m, d, e, t, b) => { if (m.EndsWith("buy-item.json")) sent = (int)d["price"].n; return send(m, d, e, t, b); };
+            try
+            {
+                UnityEngine.Object.FindObjectOfType<TopBarComponent>().HandleShopPressed();
+                ShopInfoItem tile = null;
+                Assert.True(GameSession.Until(() => (tile = UnityEngine.Object.FindObjectsOfType<ShopInfoItem>().FirstOrDefault(t => t.itemData?.itemId == 103)) != null), "hats tab");
+                long chips = User.chips;
+                tile.BuyWithChipsPressed();
+                var popup = GameSession.Popup<ConfirmationPopup>("ConfirmationPopup");
+                popup.ButtonConfirmPressed();
+                Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "buy-item reply");
+                Assert.Equal(sale.newPrice, sent);
+                Assert.Equal(chips - sale.newPrice, User.chips);
+            }
+            finally { Items.OnCallApi = send; GameSession.ClosePopups(); }
+        }
+
         // Too few chips or gold: the server refuses and nothing is charged or owned.
         [Theory]
         [InlineData(103, "not_enough_chips")]
@@ -167,6 +190,24 @@ namespace Game.Tests
             Singleton<InventoryController>.Instance.OnItemUsedEvent -= onUsed;
             Assert.DoesNotContain(refused, used);
             Items.UnwearItem("hat", (int)User.userId);
+        }
+
+        // Job 10, the outfit popup: on its first opening, its no-pin row takes the worn pin off.
+        [Fact]
+        public void TheOutfitPopupsNoPinRowTakesTheWornPinOff()
+        {
+            BuyWithPopup(251, 5); // bought, so worn
+            var menu = GameSession.Popup<InventoryDialogueContainerComponent>("InventoryMenu");
+            UnityEngine.Object.FindObjectOfType<TopBarComponent>().InventoryButton.GetComponent<InventoryButtonComponent>().ButtonPressed();
+            try
+            {
+                Assert.True(GameSession.Until(() => menu.gameObject.activeSelf), "outfit popup");
+                menu.PinGrid.GetComponentsInChildren<InventoryItemComponent>().Last().ButtonPressed(); // the no-pin row follows the pins
+                Assert.True(menu.ButtonApply.activeSelf, "the outfit changed");
+                menu.ApplyPressed();
+                Assert.True(GameSession.Until(() => User.buttonId == -1), "no pin worn");
+            }
+            finally { menu.ClosePressed(); }
         }
 
         // Job 10: a chest bought with gold is opened by the chest popup; it leaves the inventory and its rewards are credited.
