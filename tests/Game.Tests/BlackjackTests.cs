@@ -14,7 +14,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Blackjack (job 7): the saloon is chosen (PlayerNavigationController), the info popup picks the stakes, and BlackjackController
+    /// Blackjack: the saloon is chosen (PlayerNavigationController), the info popup picks the stakes, and BlackjackController
     /// plays the table server stand-in's events through BlackjackViewComponent and the scene's bare Blackjack UI.
     /// </summary>
     public class BlackjackTests : IDisposable

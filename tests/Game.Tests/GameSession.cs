@@ -68,7 +68,7 @@ namespace Game.Tests
             PlayTutorial();
         }
 
-        /// <summary>What the start's tutorial did (job 23's test reads it): the chips held back and those given back, the gender
+        /// <summary>What the start's tutorial did (the tutorial test reads it): the chips held back and those given back, the gender
         /// replies to two presses, the tutorial table's room data.</summary>
         public static long HeldBack, GivenBack;
         public static int GenderReplies;

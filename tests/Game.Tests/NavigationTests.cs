@@ -44,7 +44,7 @@ namespace Game.Tests
             Assert.True(GameSession.Until(() => PlayerNavigationController.GetState() != PlayerNavigationController.STATE.POKER), "the table left");
         }
 
-        // Job 1: once the login token is older than 75 s the client checks it with a heartbeat, which renews its age.
+        // Once the login token is older than 75 s the client checks it with a heartbeat, which renews its age.
         [Fact]
         public void AnAgedTokenIsCheckedWithAHeartbeat()
         {
@@ -61,7 +61,7 @@ namespace Game.Tests
             Assert.True(ConnectionManager.Instance.GetTokenExpireTime() < 5); // checked afresh, not again on the next frame
         }
 
-        // Job 2: an area label of the world map opens its area, where a locked saloon's building shows its lock and no label;
+        // An area label of the world map opens its area, where a locked saloon's building shows its lock and no label;
         // tapped, its popup at the table buys the unlock with gold, which opens the building; back on the world map the labels
         // take a click again, and the locked area shows its locked saloons.
         [Fact]
@@ -100,7 +100,7 @@ namespace Game.Tests
             back.HandleBackPressed();
         }
 
-        // Job 2's mistake: too little gold sends no unlock and spends nothing.
+        // Too little gold for an unlock sends none and spends nothing.
         [Fact]
         public void UnlockingWithTooLittleGoldSendsNothing()
         {
@@ -127,7 +127,7 @@ namespace Game.Tests
             }
         }
 
-        // Job 23: a first launch ran the starter tutorial (GameSession.Start): two presses of the gender hint sent one request,
+        // A first launch ran the starter tutorial (GameSession.Start): two presses of the gender hint sent one request,
         // the free chips gave back what was held back, the hints led to a tutorial table, the server was told of the end, and
         // back on the map the top bar's general buttons are live.
         [Fact]
@@ -143,7 +143,7 @@ namespace Game.Tests
             Assert.All(new[] { bar.ShopButton.gameObject, bar.SpinButton, bar.FreeCurrencyButton, bar.LeaderboardButton, bar.PlayNowButton }, b => Assert.True(b.activeSelf));
         }
 
-        // Job 24: xp past the level's need raises the level, carries the rest over and pays the level's reward through the top bar.
+        // Xp past the level's need raises the level, carries the rest over and pays the level's reward through the top bar.
         [Fact]
         public void XpPastTheLevelsNeedLevelsUpAndPaysTheReward()
         {

@@ -88,7 +88,7 @@ namespace Game.Tests
 
         static string Money(long amount) => UITools.StringFormatCurrency(amount);
 
-        // Job 3: the table shows the dealt cards, the blinds' bets and the pot; a raise, calls to the showdown and a fold in the
+        // The table shows the dealt cards, the blinds' bets and the pot; a raise, calls to the showdown and a fold in the
         // next hand are sent by the turn buttons; leaving gives the stack back.
         [Fact]
         public void TheTablePlaysThroughItsButtonsAndLeavingGivesTheStackBack()
@@ -141,7 +141,7 @@ namespace Game.Tests
             Assert.Equal(chips + (long)back, User.chips);
         }
 
-        // Switching tables (job 3) after the start's tutorial, whose table was the first poker session: the own seat shows the
+        // Switching tables after the start's tutorial, whose table was the first poker session: the own seat shows the
         // nickname and the top bar shows the switch buttons; a free one opens the area's saloon picker, whose saloon seats the
         // player at a second table in another game, and the first table's button shows that table again.
         [Fact]
@@ -168,7 +168,7 @@ namespace Game.Tests
             Assert.Equal(first.viewId, Singleton<PokerGamesController>.Instance.GetActiveViewId());
         }
 
-        // The exit popup's switch button (job 3) seats the player in another game of the same saloon.
+        // The exit popup's switch button seats the player in another game of the same saloon.
         [Fact]
         public void TheExitPopupsSwitchSeatsThePlayerInAnotherGameOfTheSaloon()
         {
@@ -219,7 +219,7 @@ namespace Game.Tests
             Assert.Equal(first.players.Sum(p => p.betted), first.players.Sum(p => p.totalWon));
             WinningPlayerData me0 = first.players.First(p => p.index == me);
             Assert.Equal(2000 - me0.betted + me0.totalWon, first.valueUpdatePlayer.First(v => v.index == me).chipsLeft);
-            // Hand odds at the table (job 6): the calculator names the same showdown hand as the table.
+            // Hand odds at the table: the calculator names the same showdown hand as the table.
             string best = Singleton<ChanceCalculatorProxy>.Instance.GetBestHand(me0.pocketCards, first.TableCards);
             Assert.Equal(HandNames.GetHandNameByNumber(me0.handTypeInt), best);
             Singleton<SmartFoxClientServerCommunicator>.Instance.DestroySmartfoxService(svc);
@@ -270,7 +270,7 @@ namespace Game.Tests
             Leave(pc);
         }
 
-        // Table chat (job 8): an emoticon chosen in the chat menu goes round the table to the seat's balloon; a chat type the
+        // Table chat: an emoticon chosen in the chat menu goes round the table to the seat's balloon; a chat type the
         // client doesn't know is dropped.
         [Fact]
         public void EmoticonFromTheChatMenuShowsAtTheSeat()
@@ -289,7 +289,7 @@ namespace Game.Tests
             Leave(pc);
         }
 
-        // Sharing (job 25): the table's camera button shows a screenshot in its preview, and its next press hands it to the share
+        // Sharing: the table's camera button shows a screenshot in its preview, and its next press hands it to the share
         // popup, whose Share starts the Facebook connect (not connected here), which the stand-in refuses.
         [Fact]
         public void TheCameraButtonSharesAScreenshotAndShareStartsTheFacebookConnect()
@@ -311,7 +311,7 @@ namespace Game.Tests
             share.Close();
         }
 
-        // Play now (job 4): the top bar's quick-seat button asks the server for a table that the chips allow, which opens with
+        // Play now: the top bar's quick-seat button asks the server for a table that the chips allow, which opens with
         // its buy-in popup; too few chips for any table are refused in the message popup and no game starts. (A refusal leaves
         // the button locked, so it comes last.)
         [Fact]
@@ -348,7 +348,7 @@ namespace Game.Tests
             Assert.Equal(state, PlayerNavigationController.GetState());
         }
 
-        // The Big Win saloon (job 5), locked below its level: its info popup refuses the unlock with too little gold, offering
+        // The Big Win saloon, locked below its level: its info popup refuses the unlock with too little gold, offering
         // gold, and unlocks it with enough. Play checks the admission cooldown, asks for a hat of the event's dress code (bought
         // in its popup) and takes the fixed buy-in. The next admission waits out the cooldown, which its popup skips for gold.
         [Fact]
@@ -391,7 +391,7 @@ namespace Game.Tests
             Leave(pc);
         }
 
-        // Big Win events (job 5): the event list and the leaderboard; an unknown event gets no leaderboard.
+        // Big Win events: the event list and the leaderboard; an unknown event gets no leaderboard.
         [Fact]
         public void BigWinEventListAndLeaderboard()
         {
@@ -411,7 +411,7 @@ namespace Game.Tests
             Assert.True(boards[known]["leaderboard"].HasField("entries"));
         }
 
-        // Choosing the buy-in (job 3) in the table's popup: the last buy-in kept for the saloon is offered, stepped down to
+        // Choosing the buy-in in the table's popup: the last buy-in kept for the saloon is offered, stepped down to
         // what the player can afford, and Play sends the chosen amount; too few chips offer the shop.
         [Fact]
         public void TheBuyinPopupOffersTheLastBuyinWithinTheChipsAndSendsTheChosenOne()
@@ -457,7 +457,7 @@ namespace Game.Tests
             }
         }
 
-        // Sit & Go (job 5) from its popup: the buy-in and the fee are taken, the tournament is played to its result popup,
+        // Sit & Go from its popup: the buy-in and the fee are taken, the tournament is played to its result popup,
         // which pays the first two places their share of the prize pool.
         [Fact]
         public void SitAndGoFromItsPopupToTheResultPaysThePlace()
@@ -490,7 +490,7 @@ namespace Game.Tests
             Assert.Equal(PlayerNavigationController.STATE.WORLD_MAP, PlayerNavigationController.GetState());
         }
 
-        // Spin & Play (job 5): the popup's buy-in is taken, the wheel draws the prize before the first hand, and the result
+        // Spin & Play: the popup's buy-in is taken, the wheel draws the prize before the first hand, and the result
         // popup pays the winner that prize.
         [Fact]
         public void SpinAndPlaySpinsTheWheelAndPaysItsPrizeToTheWinner()

@@ -21,7 +21,7 @@ namespace Game.Tests
         static double Now => Singleton<TimeManager>.Instance.getUnixTimeSeconds();
         static void Frames(double seconds) => GameSession.Until(() => false, seconds);
 
-        // Job 11: the bonus button collects once its countdown is over, then waits 4 hours; the wheel spins once, then waits too.
+        // The bonus button collects once its countdown is over, then waits 4 hours; the wheel spins once, then waits too.
         [Fact]
         public void BonusCollectsOnceAndTheWheelSpinsOnceThenBothWait()
         {
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.False(held, "notification popups released");
         }
 
-        // Job 13: the login's list, a claim refused while unfinished, progress from the server, then the claim and the next level.
+        // The login's list, a claim refused while unfinished, progress from the server, then the claim and the next level.
         [Fact]
         public void AchievementProgressesAndIsClaimedOnlyWhenReached()
         {
@@ -100,7 +100,7 @@ namespace Game.Tests
             Assert.True(invite().levels[0].target > target, "the next level leads");
         }
 
-        // Job 14: the area leaderboard as the popup asks for it, and the Big Win board of an event and of an unknown one.
+        // The area leaderboard as the popup asks for it, and the Big Win board of an event and of an unknown one.
         [Fact]
         public void LeaderboardsListTheRichestWithThePlayerAndTheBigWinBoard()
         {
@@ -134,7 +134,7 @@ namespace Game.Tests
             Assert.Equal("event_not_found", error);
         }
 
-        // Job 20: the challenge saloon's door opens the popup, which buys the admission with gold; each Play is a round at the
+        // The challenge saloon's door opens the popup, which buys the admission with gold; each Play is a round at the
         // saloon's table, counted as a win or a strike, after which the popup is back; the reward is paid once the run is over.
         [Fact]
         public void ChallengeAdmissionIsBoughtPlayedAndClaimedButNotWithTooLittleGold()

@@ -69,7 +69,7 @@ namespace Game.Tests
             }
         }
 
-        // Job 9: an item bought with chips through the confirmation popup is charged, owned and worn.
+        // An item bought with chips through the confirmation popup is charged, owned and worn.
         [Fact]
         public void BuyingAHatWithChipsChargesItsPriceAndWearsIt()
         {
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Equal(101, User.hatId);
         }
 
-        // Job 9, sales: an item on sale is charged its sale price, on the server as on the client.
+        // Sales: an item on sale is charged its sale price, on the server as on the client.
         [Fact]
         public void AnItemOnSaleIsChargedItsDiscountedPrice()
         {
@@ -93,7 +93,7 @@ namespace Game.Tests
             Assert.Null(Shop.GetDiscountData(101));
         }
 
-        // Job 9, sales, from the shop: the sale tile's buy button has the confirmation send the sale price it checked.
+        // Sales, from the shop: the sale tile's buy button has the confirmation send the sale price it checked.
         [Fact]
         public void TheShopTileOfAnItemOnSaleSendsItsDiscountedPrice()
         {
@@ -135,7 +135,7 @@ namespace Game.Tests
             Assert.Equal(owned, Owned(itemId));
         }
 
-        // Job 9, special offers: the server's offer is taken with its package, then ends.
+        // Special offers: the server's offer is taken with its package, then ends.
         [Fact]
         public void ASpecialOfferFromTheServerAddsItsPackageUntilRemoved()
         {
@@ -151,7 +151,7 @@ namespace Game.Tests
             Assert.Null(Shop.specialOfferData);
         }
 
-        // Job 9, the revenge offer: chips packs that cover the table's max buy-in, one per price, best value last.
+        // The revenge offer: chips packs that cover the table's max buy-in, one per price, best value last.
         [Theory]
         [InlineData(5000, new[] { 1, 2 })]
         [InlineData(20000, new[] { 2 })]
@@ -172,7 +172,7 @@ namespace Game.Tests
             Assert.Equal("2", Shop.getPackageFromSku("chips_50000"));
         }
 
-        // Job 10: an owned hat is worn through item/use-item; an item that is not an outfit is refused.
+        // An owned hat is worn through item/use-item; an item that is not an outfit is refused.
         [Fact]
         public void WearingAnOwnedHatIsConfirmedAndAChestCannotBeWorn()
         {
@@ -192,7 +192,7 @@ namespace Game.Tests
             Items.UnwearItem("hat", (int)User.userId);
         }
 
-        // Job 10, the outfit popup: on its first opening, its no-pin row takes the worn pin off.
+        // The outfit popup: on its first opening, its no-pin row takes the worn pin off.
         [Fact]
         public void TheOutfitPopupsNoPinRowTakesTheWornPinOff()
         {
@@ -210,7 +210,7 @@ namespace Game.Tests
             finally { menu.ClosePressed(); }
         }
 
-        // Job 10: a chest bought with gold is opened by the chest popup; it leaves the inventory and its rewards are credited.
+        // A chest bought with gold is opened by the chest popup; it leaves the inventory and its rewards are credited.
         [Fact]
         public void OpeningAChestCreditsItsRewards()
         {
@@ -233,7 +233,7 @@ namespace Game.Tests
             Assert.Equal(gold + wonGold, User.gold);
         }
 
-        // Job 12: a one-time offer (like us) is claimed when the player comes back, once.
+        // A one-time offer (like us) is claimed when the player comes back, once.
         [Fact]
         public void AOneTimeOfferIsClaimedOnReturnAndOnlyOnce()
         {
@@ -250,7 +250,7 @@ namespace Game.Tests
             Assert.Equal(1, (int)User.claimedFreeCurrency["LIKEUS_REWARD"].n);
         }
 
-        // Job 21: a known coupon credits its items; an unknown or used one is refused with the server's message.
+        // A known coupon credits its items; an unknown or used one is refused with the server's message.
         [Fact]
         public void ACouponCreditsItsGoldAndHat()
         {
@@ -283,7 +283,7 @@ namespace Game.Tests
             Assert.Equal(chips, User.chips);
         }
 
-        // Job 22: the game data's promos are queued once each; the deal stays out of the shop until its timer starts.
+        // The game data's promos are queued once each; the deal stays out of the shop until its timer starts.
         [Fact]
         public void PromosAreQueuedOnceAndTheDealWaitsForItsTimer()
         {
