@@ -30,7 +30,7 @@ namespace Game.Tests
             Singleton<PopupManager>.Instance.CloseAllPopups(); // the item-bought note
         }
 
-        // Issue 4: the store stand-in answers unpaid; a store-paid purchase still needs the server's verification, which it never gives.
+        // The store stand-in answers unpaid; a store-paid purchase still needs the server's verification, which it never gives.
         [Fact]
         public void StorePurchaseIsRefusedUnpaidAndNotCreditedEvenWhenTheStoreSaysPaid()
         {
@@ -69,7 +69,7 @@ namespace Game.Tests
             }
         }
 
-        // Job 9: an item bought with chips through the confirmation popup is charged, owned and worn.
+        // An item bought with chips through the confirmation popup is charged, owned and worn.
         [Fact]
         public void BuyingAHatWithChipsChargesItsPriceAndWearsIt()
         {
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Equal(101, User.hatId);
         }
 
-        // Job 9, sales: an item on sale is charged its sale price, on the server as on the client.
+        // Sales: an item on sale is charged its sale price, on the server as on the client.
         [Fact]
         public void AnItemOnSaleIsChargedItsDiscountedPrice()
         {
@@ -91,6 +91,29 @@ namespace Game.Tests
             BuyWithPopup(103, sale.newPrice);
             Assert.Equal(chips - sale.newPrice, User.chips);
             Assert.Null(Shop.GetDiscountData(101));
+        }
+
+        // Sales, from the shop: the sale tile's buy button has the confirmation send the sale price it checked.
+        [Fact]
+        public void TheShopTileOfAnItemOnSaleSendsItsDiscountedPrice()
+        {
+            DiscountData sale = Shop.GetDiscountData(103);
+            var send = Items.OnCallApi; int sent = 0;
+            Items.OnCallApi = (m, d, e, t, b) => { if (m.EndsWith("buy-item.json")) sent = (int)d["price"].n; return send(m, d, e, t, b); };
+            try
+            {
+                UnityEngine.Object.FindObjectOfType<TopBarComponent>().HandleShopPressed();
+                ShopInfoItem tile = null;
+                Assert.True(GameSession.Until(() => (tile = UnityEngine.Object.FindObjectsOfType<ShopInfoItem>().FirstOrDefault(t => t.itemData?.itemId == 103)) != null), "hats tab");
+                long chips = User.chips;
+                tile.BuyWithChipsPressed();
+                var popup = GameSession.Popup<ConfirmationPopup>("ConfirmationPopup");
+                popup.ButtonConfirmPressed();
+                Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "buy-item reply");
+                Assert.Equal(sale.newPrice, sent);
+                Assert.Equal(chips - sale.newPrice, User.chips);
+            }
+            finally { Items.OnCallApi = send; GameSession.ClosePopups(); }
         }
 
         // Too few chips or gold: the server refuses and nothing is charged or owned.
@@ -112,7 +135,7 @@ namespace Game.Tests
             Assert.Equal(owned, Owned(itemId));
         }
 
-        // Job 9, special offers: the server's offer is taken with its package, then ends.
+        // Special offers: the server's offer is taken with its package, then ends.
         [Fact]
         public void ASpecialOfferFromTheServerAddsItsPackageUntilRemoved()
         {
@@ -128,7 +151,7 @@ namespace Game.Tests
             Assert.Null(Shop.specialOfferData);
         }
 
-        // Job 9, the revenge offer: chips packs that cover the table's max buy-in, one per price, best value last.
+        // The revenge offer: chips packs that cover the table's max buy-in, one per price, best value last.
         [Theory]
         [InlineData(5000, new[] { 1, 2 })]
         [InlineData(20000, new[] { 2 })]
@@ -149,7 +172,7 @@ namespace Game.Tests
             Assert.Equal("2", Shop.getPackageFromSku("chips_50000"));
         }
 
-        // Job 10: an owned hat is worn through item/use-item; an item that is not an outfit is refused.
+        // An owned hat is worn through item/use-item; an item that is not an outfit is refused.
         [Fact]
         public void WearingAnOwnedHatIsConfirmedAndAChestCannotBeWorn()
         {
@@ -169,7 +192,25 @@ namespace Game.Tests
             Items.UnwearItem("hat", (int)User.userId);
         }
 
-        // Job 10: a chest bought with gold is opened by the chest popup; it leaves the inventory and its rewards are credited.
+        // The outfit popup: on its first opening, its no-pin row takes the worn pin off.
+        [Fact]
+        public void TheOutfitPopupsNoPinRowTakesTheWornPinOff()
+        {
+            BuyWithPopup(251, 5); // bought, so worn
+            var menu = GameSession.Popup<InventoryDialogueContainerComponent>("InventoryMenu");
+            UnityEngine.Object.FindObjectOfType<TopBarComponent>().InventoryButton.GetComponent<InventoryButtonComponent>().ButtonPressed();
+            try
+            {
+                Assert.True(GameSession.Until(() => menu.gameObject.activeSelf), "outfit popup");
+                menu.PinGrid.GetComponentsInChildren<InventoryItemComponent>().Last().ButtonPressed(); // the no-pin row follows the pins
+                Assert.True(menu.ButtonApply.activeSelf, "the outfit changed");
+                menu.ApplyPressed();
+                Assert.True(GameSession.Until(() => User.buttonId == -1), "no pin worn");
+            }
+            finally { menu.ClosePressed(); }
+        }
+
+        // A chest bought with gold is opened by the chest popup; it leaves the inventory and its rewards are credited.
         [Fact]
         public void OpeningAChestCreditsItsRewards()
         {
@@ -192,7 +233,7 @@ namespace Game.Tests
             Assert.Equal(gold + wonGold, User.gold);
         }
 
-        // Job 12: a one-time offer (like us) is claimed when the player comes back, once.
+        // A one-time offer (like us) is claimed when the player comes back, once.
         [Fact]
         public void AOneTimeOfferIsClaimedOnReturnAndOnlyOnce()
         {
@@ -209,7 +250,7 @@ namespace Game.Tests
             Assert.Equal(1, (int)User.claimedFreeCurrency["LIKEUS_REWARD"].n);
         }
 
-        // Job 21: a known coupon credits its items; an unknown or used one is refused with the server's message.
+        // A known coupon credits its items; an unknown or used one is refused with the server's message.
         [Fact]
         public void ACouponCreditsItsGoldAndHat()
         {
@@ -242,7 +283,7 @@ namespace Game.Tests
             Assert.Equal(chips, User.chips);
         }
 
-        // Job 22: the game data's promos are queued once each; the deal stays out of the shop until its timer starts.
+        // The game data's promos are queued once each; the deal stays out of the shop until its timer starts.
         [Fact]
         public void PromosAreQueuedOnceAndTheDealWaitsForItsTimer()
         {

@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job15_AddAFriendByCodeSeeThemInTheListSendAGiftAndDeleteThem()
+        public void AddAFriendByCodeSeeThemInTheListSendAGiftAndDeleteThem()
         {
             var b = Login();
             var menu = AddFriend("gop" + b.id);
@@ -146,7 +146,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job16_ReferralCodeRefusesOwnCodeActivatesAFriendsAndListsReferredFriends()
+        public void ReferralCodeRefusesOwnCodeActivatesAFriendsAndListsReferredFriends()
         {
             var referred = Login();
             Api("user/activate-referrer", referred.token, new JsonObject { ["referrerCode"] = "gop" + User.userId });
@@ -173,7 +173,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_NotificationsAreListedAGiftIsClaimedAndAnInviteRequestDeleted()
+        public void NotificationsAreListedAGiftIsClaimedAndAnInviteRequestDeleted()
         {
             var b = Login();
             Api("notification/send-gift", b.token, new JsonObject { ["receiverUserId"] = User.userId, ["itemId"] = 401, ["freeGift"] = true });
@@ -195,7 +195,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job18_ProfilesOfOthersAndOwnShowTheirDataAndTheNameCanBeChanged()
+        public void ProfilesOfOthersAndOwnShowTheirDataAndTheNameCanBeChanged()
         {
             var b = Login();
             GameSession.ClosePopups();
@@ -275,9 +275,11 @@ namespace Game.Tests
                 var again = Row(Friends().friendsList.Single(f => f.userId == b.id)); // as the menu rebuilt after a restart
                 again.GiftPressed();
                 Assert.Equal(new[] { "gift_onceperday" }, dialogs);
+                Assert.Equal(1, User.TotalGiftsSent); // the refreshed list and its rows count b's gift once
 
+                var toC = Row(Friends().friendsList.Single(f => f.userId == c.id)); // the list's reply counts the day's gifts afresh
                 User.TotalGiftsSent = User.MaxDailyFreeGifts;
-                Row(Friends().friendsList.Single(f => f.userId == c.id)).GiftPressed();
+                toC.GiftPressed();
                 Assert.Equal("gift_limitreached", dialogs.Last());
                 Assert.Single(NotesOf(b.token), n => (string)n["type"] == "freegift");
                 Assert.DoesNotContain(NotesOf(c.token), n => (string)n["type"] == "freegift");
