@@ -32,7 +32,7 @@ public class InventoryController : Singleton<InventoryController>
 
 	private void initialize()
 	{
-		Singleton<ExternalCommunicator>.Instance.userService.OnItemUsed += new Action<int, JSONObject>(this.OnItemUsed);
+		Singleton<ExternalCommunicator>.Instance.userService.OnItemUsed += this.OnItemUsed;
 	}
 
 	private void OnItemUsed(int _callId, JSONObject obj)
@@ -50,7 +50,7 @@ public class InventoryController : Singleton<InventoryController>
 		// recreate it, so it is checked first.
 		if (Singleton<ExternalCommunicator>.HasInstance())
 		{
-			Singleton<ExternalCommunicator>.Instance.userService.OnItemUsed -= new Action<int, JSONObject>(this.OnItemUsed);
+			Singleton<ExternalCommunicator>.Instance.userService.OnItemUsed -= this.OnItemUsed;
 		}
 	}
 

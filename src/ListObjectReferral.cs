@@ -28,7 +28,7 @@ public class ListObjectReferral : MonoBehaviour
 	{
 		// Every row listens to the same claim event; mClaimMode limits the response to the row
 		// whose button was pressed.
-		Singleton<ExternalCommunicator>.Instance.achievementService.OnReferralAchievementClaimed += new Action<JSONObject>(this.OnClaimed);
+		Singleton<ExternalCommunicator>.Instance.achievementService.OnReferralAchievementClaimed += this.OnClaimed;
 	}
 
 	public void UpdateInfo(ReferralFriendData _data)

@@ -77,8 +77,8 @@ public class SaloonSelectPopup : PopupBase
 				SaloonObject saloonObject = this.getSaloonObject(this.mLocations[i].saloonId);
 				saloonObject.Object.transform.parent = this.Grid.transform;
 				saloonObject.Object.transform.localScale = Vector3.one;
-				bool flag = this.mLocations[i].saloonId == saloonId;
-				saloonObject.Script.SetInfo(flag, this.mViewId, this.mLocations[i], this);
+				bool selected = this.mLocations[i].saloonId == saloonId;
+				saloonObject.Script.SetInfo(selected, this.mViewId, this.mLocations[i], this);
 				int totalActiveSaloonsById = Singleton<PokerGamesController>.Instance.GetTotalActiveSaloonsById(this.mLocations[i].saloonId);
 				// Lock checks run in priority order: maintenance, coming soon, any other limited
 				// access as too low a level, then the open-table cap.
