@@ -1,5 +1,5 @@
 // Stand-in for the popup prefabs of the first scene's "Popup Loader" (no prefab files exist): one bare, inactive popup
-// for each name that the game opens, closes or triggers, with the parts that its code reads (../shared/views.md part B),
+// for each name that the game opens, closes or triggers, with the parts that its code reads,
 // and the background blocker that PopupManager.Init loads.
 using System.Collections.Generic;
 using System.Linq;
