@@ -135,7 +135,7 @@ public class NotificationInfoComponent : MonoBehaviour
 			{
 				List<string> list = new List<string>();
 				list.Add(hours.ToString());
-				TimeLabel.text = (TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(TimeLabel, "notification_hours", list));
+				TimeLabel.text = Singleton<LocalizationController>.Instance.Localize(TimeLabel, "notification_hours", list);
 			}
 			else
 			{
