@@ -22,8 +22,14 @@ namespace Game.Tests
         // Opens the confirmation popup as a shop tile's buy button does, confirms, and waits for the popup to close on the reply.
         static void BuyWithPopup(int itemId, int price)
         {
-            var popup = GameSession.Popup<ConfirmationPopup>("ConfirmationPopup");
             Singleton<PopupManager>.Instance.AddToQueue("ConfirmationPopup", new object[] { itemId, price, "item_name_" + itemId }, true);
+            Confirm();
+        }
+
+        // Confirms the open confirmation popup and waits for it to close on the reply.
+        static void Confirm()
+        {
+            var popup = GameSession.Popup<ConfirmationPopup>("ConfirmationPopup");
             Assert.True(popup.gameObject.activeSelf);
             popup.ButtonConfirmPressed();
             Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "buy-item reply");
@@ -80,40 +86,30 @@ namespace Game.Tests
             Assert.Equal(101, User.hatId);
         }
 
-        // Sales: an item on sale is charged its sale price, on the server as on the client.
+        // Sales: an item on sale is charged its sale price, on the server as on the client; its shop tile's buy button has the
+        // confirmation send the sale price it checked.
         [Fact]
         public void AnItemOnSaleIsChargedItsDiscountedPrice()
         {
             DiscountData sale = Shop.GetDiscountData(103);
             Assert.NotNull(sale);
             Assert.Contains(Shop.GetItemsOnSale(), i => i.itemId == 103);
-            long chips = User.chips;
-            BuyWithPopup(103, sale.newPrice);
-            Assert.Equal(chips - sale.newPrice, User.chips);
-            Assert.Null(Shop.GetDiscountData(101));
-        }
-
-        // Sales, from the shop: the sale tile's buy button has the confirmation send the sale price it checked.
-        [Fact]
-        public void TheShopTileOfAnItemOnSaleSendsItsDiscountedPrice()
-        {
-            DiscountData sale = Shop.GetDiscountData(103);
             var send = Items.OnCallApi; int sent = 0;
             Items.OnCallApi = (m, d, e, t, b) => { if (m.EndsWith("buy-item.json")) sent = (int)d["price"].n; return send(m, d, e, t, b); };
             try
             {
+                GameSession.ClosePopups();
                 UnityEngine.Object.FindObjectOfType<TopBarComponent>().HandleShopPressed();
                 ShopInfoItem tile = null;
                 Assert.True(GameSession.Until(() => (tile = UnityEngine.Object.FindObjectsOfType<ShopInfoItem>().FirstOrDefault(t => t.itemData?.itemId == 103)) != null), "hats tab");
                 long chips = User.chips;
                 tile.BuyWithChipsPressed();
-                var popup = GameSession.Popup<ConfirmationPopup>("ConfirmationPopup");
-                popup.ButtonConfirmPressed();
-                Assert.True(GameSession.Until(() => !popup.gameObject.activeSelf), "buy-item reply");
+                Confirm();
                 Assert.Equal(sale.newPrice, sent);
                 Assert.Equal(chips - sale.newPrice, User.chips);
             }
             finally { Items.OnCallApi = send; GameSession.ClosePopups(); }
+            Assert.Null(Shop.GetDiscountData(101));
         }
 
         // Too few chips or gold: the server refuses and nothing is charged or owned.
