@@ -86,6 +86,9 @@ public class LbResultBigWin : MonoBehaviour {
     }
 
     public void OnRewardClaimed(int _callId, JSONObject jsonObject) {
+        // Only the reply for this popup's notification credits its prize.
+        if (mNotification == null || !jsonObject.HasField("notificationId") || (int)jsonObject["notificationId"].n != mNotification.notificationId)
+            return;
         if (_goldAmount > 0)
             Singleton<AnalyticsHandler>.Instance.DeltaEconomyBalanceEvent("PREMIUM_GRIND", "bigwin_prize", _goldAmount);
         if (_chipsAmount > 0)
