@@ -26,8 +26,8 @@ public class ListObjectReferral : MonoBehaviour
 
 	private void Awake()
 	{
-		// Every row listens to the same claim event; mClaimMode limits the response to the row
-		// whose button was pressed.
+		// Every row listens to the same claim event; mClaimMode limits the response to the rows
+		// whose button was pressed, and a reply naming its friend to that friend's row.
 		Singleton<ExternalCommunicator>.Instance.achievementService.OnReferralAchievementClaimed += this.OnClaimed;
 	}
 
@@ -124,7 +124,7 @@ public class ListObjectReferral : MonoBehaviour
 
 	private void OnClaimed(JSONObject _data)
 	{
-		if (this.mClaimMode)
+		if (this.mClaimMode && (!_data.HasField("nextAchievement") || new ReferralFriendData(_data["nextAchievement"]).UserData.userId == this.mData.UserData.userId))
 		{
 			this.mClaimMode = false;
 			Camera camera = NGUITools.FindCameraForLayer(base.gameObject.layer);
