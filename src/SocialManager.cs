@@ -286,7 +286,7 @@ public class SocialManager : Singleton<SocialManager>
     }
 
     /// <summary>
-    /// The first result is cached in friendData and reused for the rest of the session.
+    /// The first reply with data is cached in friendData and reused for the rest of the session.
     /// </summary>
     public void GetFriendsList(JSONDelegate onComplete)
     {
@@ -307,8 +307,10 @@ public class SocialManager : Singleton<SocialManager>
             // characters.
             r = SpecialChar.DecodeEncodedNonAsciiCharacters(r);
             Debug.Log("r:" + r);
-            friendData = new JSONObject(r, -2, false, false, true);
-            onComplete(friendData);
+            JSONObject friends = new JSONObject(r, -2, false, false, true);
+            // An error reply has no data and is not kept, so a later call asks again.
+            if (friends.HasField("data")) friendData = friends;
+            onComplete(friends);
         }
                 );
 
@@ -342,7 +344,7 @@ public class SocialManager : Singleton<SocialManager>
 
 
     /// <summary>
-    /// Cached after the first response, like GetFriendsList.
+    /// Cached after the first reply with data, like GetFriendsList.
     /// </summary>
     public void GetInvitableFriendsList(JSONDelegate onComplete)
     {
@@ -359,8 +361,9 @@ public class SocialManager : Singleton<SocialManager>
         {
             string r = result.RawResult;
             r = SpecialChar.DecodeEncodedNonAsciiCharacters(r);
-            inviteAbleFriends = new JSONObject(r, -2, false, false, true);
-            onComplete(inviteAbleFriends);
+            JSONObject friends = new JSONObject(r, -2, false, false, true);
+            if (friends.HasField("data")) inviteAbleFriends = friends;
+            onComplete(friends);
         }
                 );
     }

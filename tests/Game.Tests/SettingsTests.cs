@@ -93,6 +93,12 @@ namespace Game.Tests
                 Singleton<SettingsController>.Instance.ConnectFacebook();
                 Assert.True(GameSession.Until(() => errors == 2), "a failed connect lets the button start again");
                 Assert.Equal(string.Empty, Singleton<ConnectAccountController>.Instance.lastConnectProvider);
+
+                // The friends list that a Facebook login asks for: a refused reply is not kept as the list.
+                JSONObject friends = null;
+                Singleton<SocialManager>.Instance.GetFriendsList(f => friends = f);
+                Assert.True(GameSession.Until(() => friends != null), "friends list reply");
+                Assert.False(Singleton<SocialManager>.Instance.IsFriendAFbFriend("1"));
             }
             finally { Singleton<UserFacebookAuthentication>.Instance.OnFacebookError -= count; }
         }
