@@ -65,7 +65,7 @@ public class UnlockDefaultSaloonComponent : MonoBehaviour
 						":" + 
 						UITools.ShortFormatNumber(location.minBuyin, 1000) + 
 						"  -  " + 
-						Localization.Get("unlockedsaloon_pushfolddesc") + 
+						Localization.Get("sitngoenter_firstplaceheader") + 
 						": "+UITools.ShortFormatNumber((int)location.pokerTemplate.prizeDistribution[0].prize, 1000) + 
 						"\n" + Localization.Get("unlockedsaloon_sitngodesc");
 				break;
