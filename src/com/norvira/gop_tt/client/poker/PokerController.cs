@@ -581,6 +581,7 @@ namespace com.norvira.gop_tt.client.poker
             if(selectedBuyin > location.maxBuyin && location.type != Location.LocationType.SPIN_AND_PLAY_SALOON)
             {
                 initPrePokerPopupFlow();
+                return;
             }
             
                 Singleton<ExternalCommunicator>.Instance.OnCallFailed += OnCallFailed;
@@ -927,6 +928,7 @@ namespace com.norvira.gop_tt.client.poker
                 Singleton<TopBarController>.Instance.OnHeadsupEndGamePopupNewGameEvent -= OnHeadsupNewGame;
                 Singleton<TopBarController>.Instance.OnHeadsupRematchPopupExitEvent -= OnHeadsupPlayerLeave;
                 Singleton<TopBarController>.Instance.OnRematchRequestEvent -= RequestRematch;
+                Singleton<TopBarController>.Instance.OnHeadsupEndGamePopupExitEvent -= OnCloseRoom;
 
                 Singleton<UserGameInfo>.Instance.OnHatIdChanged -= OnAppearaceChanged;
                 Singleton<UserGameInfo>.Instance.OnShirtIdChanged -= OnAppearaceChanged;
@@ -1666,6 +1668,7 @@ namespace com.norvira.gop_tt.client.poker
                 Singleton<PlayerNavigationController>.Instance.CheckRevengePopup(location.maxBuyin, location.maxBuyin);
             }
             Singleton<PokerEventHandler>.Instance.GetPokerEvents(mView.transform.GetInstanceID()).OnSelectBuyinPopupPlayEvent += HandleUseRebuy;
+            Singleton<PokerEventHandler>.Instance.GetPokerEvents(mView.transform.GetInstanceID()).OnSelectBuyinPopupClosedEvent += HandleCloseAfterRebuy;
             view.OpenSelectBuyinPopup(location.minBuyin, location.maxBuyin, location.getBlindByTypeAndLevel(1, 0).amount, location.uid, true, 0, location.pokerTemplate.privateGameOption, true);
         }
         
@@ -1839,6 +1842,8 @@ namespace com.norvira.gop_tt.client.poker
 
         private void HandleCloseAfterRebuy()
         {
+            Singleton<PokerEventHandler>.Instance.GetPokerEvents(mView.transform.GetInstanceID()).OnSelectBuyinPopupPlayEvent -= HandleUseRebuy;
+            Singleton<PokerEventHandler>.Instance.GetPokerEvents(mView.transform.GetInstanceID()).OnSelectBuyinPopupClosedEvent -= HandleCloseAfterRebuy;
             pokerClient.RequestToLeave();
         }
 
