@@ -61,7 +61,7 @@ namespace com.norvira.gop_tt.client.worldnav.view.gui {
 				bigWinTimeLabel.text = "On going";
 			}
 			
-			aboveButtonLabel.text = "No Access!";
+			aboveButtonLabel.text = Singleton<UserGameInfo>.Instance.level >= anArea.level ? string.Empty : "No Access!";
 			
 			mArea = anArea;
 		}
