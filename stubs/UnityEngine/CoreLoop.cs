@@ -361,7 +361,7 @@ namespace UnityEngine
         public static void Reload() { values = null; }
     }
 
-    public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
     public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }

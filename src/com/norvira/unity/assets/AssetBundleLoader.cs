@@ -24,7 +24,6 @@ namespace com.norvira.unity.assets {
 		
 		STATE mStatus;
 
-		[SerializeField]
 		public STATE status {
 			get { return mStatus; }
 		}
@@ -41,7 +40,6 @@ namespace com.norvira.unity.assets {
 		[SerializeField]
 		public uint crc;
 
-		[SerializeField]
 		public bool IsDone {
 			get {
 				if (mWww == null) {
