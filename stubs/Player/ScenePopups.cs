@@ -183,7 +183,7 @@ namespace Player
                 // social, profile and settings
                 friends,
                 Popup<AddFriendMenu>("AddFriendPopup", InPoker | InTutorial),
-                Popup<InviteFriendsComponent>("InviteFriendsPopup", InPoker | InTutorial, ":LoadingIndicator", ":InfiniteListPopulator"),
+                Popup<InviteFriendsComponent>("InviteFriendsPopup", InPoker | InTutorial, ":LoadingIndicator", ":InfiniteListPopulator", "^itemPrefab"),
                 Popup<RequestTableComponent>("RequestTablePopup", InPoker | InTutorial),
                 referral,
                 Popup<ReferFriendMenu>("ReferFriendMenu", InPoker | InTutorial),
