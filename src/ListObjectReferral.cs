@@ -124,7 +124,7 @@ public class ListObjectReferral : MonoBehaviour
 
 	private void OnClaimed(JSONObject _data)
 	{
-		if (this.mClaimMode && (!_data.HasField("nextAchievement") || new ReferralFriendData(_data["nextAchievement"]).UserData.userId == this.mData.UserData.userId))
+		if (this.mClaimMode && (!_data.HasField("nextAchievement") || (int)_data["nextAchievement"]["userInfo"]["userId"].n == this.mData.UserData.userId))
 		{
 			this.mClaimMode = false;
 			Camera camera = NGUITools.FindCameraForLayer(base.gameObject.layer);
